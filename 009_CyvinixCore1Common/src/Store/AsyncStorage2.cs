@@ -1,0 +1,16 @@
+using System;
+using Cyvinix.Core1.Common.StorageManagement;
+
+namespace Cyvinix.Core1.Common.Store {
+	public class AsyncStorage2 {
+		public class AsyncStorage2OccupationReason : Cyvinix.Core1.Common.StorageManagement.StorageManager.IOccupationReason {
+			String Cyvinix.Core1.Common.StorageManagement.StorageManager.IOccupationReason.Id => nameof( AsyncStorage2OccupationReason );
+
+			/// <summary>
+			/// Equality needs both the same reason type and the same Id, so any instance of this
+			/// reason matches any other and disk space held by all stores counts as one tag.
+			/// </summary>
+			Boolean Cyvinix.Core1.Common.StorageManagement.StorageManager.IOccupationReason.IsEqualsTo( Cyvinix.Core1.Common.StorageManagement.StorageManager.IOccupationReason another ) => another is AsyncStorage2OccupationReason && ( (Cyvinix.Core1.Common.StorageManagement.StorageManager.IOccupationReason)this ).Id == another.Id;
+		} // class AsyncStorage2OccupationReason
+	} // class AsyncStorage2
+} // namespace Cyvinix.Core1.Common.Store

@@ -1,0 +1,56 @@
+using System;
+using Yuzu;
+using Cyvinix.Core1.Common;
+using Cyvinix.Core1.Common.DebugCheck;
+using Cyvinix.Core1.Common.Extensions;
+using Cyvinix.Core1.Common.States;
+using Cyvinix.Core1.Common.Utils;
+using Lime;
+using Color = Lime.Color4;
+
+namespace Cyvinix.Core2.Common.ActivitiesSystem
+{
+	public enum InputFragmentState
+	{
+		Detached,
+
+		Idle,
+
+		Ready,
+
+		Working,
+
+		Pending,
+	}
+
+	public abstract class FragmentInput : Fragment
+	{
+		public abstract InputFragmentState InputState { get; }
+
+		public FragmentInput(int fragmentLayer) : base(fragmentLayer) { }
+
+		[Obsolete("For Yuzu only")]
+		public FragmentInput() { }
+	}
+
+	public class FragmentStateProvider : IStateProvider
+	{
+		[TangerineInspect]
+		[TangerineReadOnly]
+		[TangerineStaticProperty]
+		public string AvailableStates => EnumExtensions.EnumToJoinString<StatesLibrary.TransitionalVisibilityWidgetState>(", ") + ", Missing";
+
+		public void Subscribe(out IResultSubscription<string> subscription, System.Action onChanged, IContextSeeker contextSeeker)
+		{
+			// A null contextSeeker or no fragment found leaves provider null, so nothing is
+			// subscribed and "Missing" is reported.
+			Fragment provider = contextSeeker?.FindContext<Fragment>();
+
+			new DelegatableNaiveResultSubscription<string>(
+				out subscription,
+				holder => provider?.StateChanged.Subscribe(out holder.Subscription, onChanged: onChanged),
+				() => provider?.VisibilityState.ToString() ?? "Missing",
+				holder => holder.Subscription?.Unsubscribe()).Start();
+		}
+	}
+}

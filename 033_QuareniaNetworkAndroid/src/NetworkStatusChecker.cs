@@ -1,0 +1,47 @@
+using System;
+using Android.Content;
+using Android.Net;
+using Quarenia.Native.Android;
+
+namespace Quarenia.Network.Android
+{
+    public class NetworkStatusChecker : INetworkConnectionChecker
+    {
+        private readonly ConnectivityManager connectivityManager;
+
+        public NetworkStatusChecker()
+        {
+            // The service is fetched once from the current activity, so the native environment
+            // must hold an activity before this constructor runs.
+            connectivityManager = ((Context)NativeEnvironment.Instance.Activity).GetSystemService(Context.ConnectivityService) as ConnectivityManager;
+        }
+
+        public NetworkConnectionType GetConnectionType()
+        {
+            var networkInfo = connectivityManager.ActiveNetworkInfo;
+            // A null ActiveNetworkInfo means no active network, and the null-conditional check
+            // reports it as Offline.
+            if (networkInfo?.IsConnected == true)
+            {
+                switch (networkInfo.Type)
+                {
+                    case ConnectivityType.Mobile:
+                        return NetworkConnectionType.Mobile;
+                    case ConnectivityType.Wifi:
+                        return NetworkConnectionType.WiFi;
+                    // Connected through any other transport reports Unknown rather than Offline.
+                    default:
+                        return NetworkConnectionType.Unknown;
+                }
+            }
+
+            return NetworkConnectionType.Offline;
+        }
+
+        public bool GetIsNetworkAvailable()
+        {
+            var networkInfo = connectivityManager.ActiveNetworkInfo;
+            return networkInfo?.IsConnected == true;
+        }
+    }
+}

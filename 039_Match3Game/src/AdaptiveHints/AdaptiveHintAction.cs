@@ -1,0 +1,11 @@
+namespace Match3.Game.AdaptiveHints
+{
+	/// <summary>
+	/// Tap is zero, the default value.
+	/// </summary>
+	public enum AdaptiveHintAction
+	{
+		Tap,
+		Swap
+	}
+}

@@ -1,0 +1,10 @@
+namespace Match3.Game.Mechanics
+{
+	/// <summary>
+	/// Id tells instances of this blocker apart.
+	/// </summary>
+	public interface IMatchAround : IBlocker
+	{
+		string Id { get; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Match3.Game
+{
+	/// <summary>
+	/// None is the default value zero.
+	/// </summary>
+	public enum ModType
+	{
+		None,
+		MysteryBag
+	}
+}

@@ -1,0 +1,9 @@
+namespace Robot.Layer3.Common.QuestSystem
+{
+	/// <summary>
+	/// Has no members and does not derive from AvailabilityConditionBase.
+	/// </summary>
+	public class ConditionHasWatchedCutScenes
+	{
+	}
+}

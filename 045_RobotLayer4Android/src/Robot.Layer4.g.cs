@@ -1,0 +1,39 @@
+#pragma warning disable 1591
+
+namespace Robot.Layer4.Android
+{
+	public partial class Resource
+	{
+		
+		public partial class Styleable
+		{
+			
+			private Styleable()
+			{
+			}
+		}
+		
+		public class Xml
+		{
+			
+			// aapt resource value: 0x7f150000
+			public static int hs__provider_paths = 2131820544;
+			
+			// aapt resource value: 0x7f150001
+			public static int image_share_filepaths = 2131820545;
+			
+			// aapt resource value: 0x7f150002
+			public static int xamarin_essentials_fileprovider_file_paths = 2131820546;
+			
+			static Xml ()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml()
+			{
+			}
+		}
+	}
+}
+#pragma warning restore 1591

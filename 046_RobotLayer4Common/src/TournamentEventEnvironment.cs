@@ -1,0 +1,70 @@
+using System;
+using Cyvinix.Core1.Common.SettingsProvider;
+using Cyvinix.Core2.Common.QuestionMarkSystem;
+using CyvaNex.Common.GameEvent.LevelEvent;
+using CyvaNex.Common.Tournament;
+using CyvaNex.Common.Tournament.MainSystem;
+using Cyvinix.Solvelix.Common.Profile;
+using Lime;
+using Robot.Layer3.Common.Match3Game;
+using Robot.Layer3.Common.Match3Meta;
+using Robot.Layer3.Common.Player;
+using TournamentEvent2 = CyvaNex.Common.Tournament.TournamentEvent2;
+
+namespace Robot.Layer4.Common
+{
+	public class TournamentEventEnvironment : ITournamentEnvironment
+	{
+		public enum Settings
+		{
+			BotFirstNames,
+			BotLastNames,
+		}
+		
+		private readonly SettingsProvider<Settings> settingsProvider;
+
+		public TournamentEventEnvironment(SettingsProvider<Settings> settingsProvider)
+		{
+			this.settingsProvider = settingsProvider;
+		}
+
+		string ITournamentEnvironment.GetAvatarId() => null;
+		/// <summary>
+		/// Falls back to "en" when the application has no current language.
+		/// </summary>
+		string ITournamentEnvironment.GetPlayerLang() => Application.CurrentLanguage ?? "en";
+		/// <summary>
+		/// Falls back to level 1 when the level manager instance is null.
+		/// </summary>
+		public int GetPlayerLevel() => TournamentEventLevelManager.Instance?.NextPlayerLevel ?? 1;
+		string ITournamentEnvironment.GetPlayerName() => PlayerProfile.Instance.PlayerName;
+
+		string ITournamentEnvironment.GetTournamentEventDescriptionPath() => "Group_EventEOCTournament/Master/TournamentEventDescription";
+
+		void ITournamentEnvironment.TryStartNextLevel()
+		{
+			var manager = Match3MetaManager.Instance;
+			// Builds the level id from the tournament city and the next level number.
+			var levelId = manager.BuildLevelId(TournamentEventLevelManager.Instance.City.Id, TournamentEventLevelManager.Instance.GetNextLevelNumber());
+			// Runs as a replay with automatic duplication handling.
+			manager.TryStartLevel(levelId, Match3Manager.DuplicationType.Auto, isReplay: true);
+		}
+
+		int ITournamentEnvironment.GetRewardFragmentLayer() => 50;
+
+		/// <summary>
+		/// An empty or missing name list in settings makes this throw.
+		/// </summary>
+		string ITournamentEnvironment.GetRandomName()
+		{
+			// Creates a new Random on every call; two calls very close together can get the same
+			// seed and so the same name.
+			var rnd = new Random();
+			var firstNameList = settingsProvider.GetValue<string[]>(Settings.BotFirstNames);
+			var lastNameList = settingsProvider.GetValue<string[]>(Settings.BotLastNames);
+
+			// Joins one random first name and one random last name with a space.
+			return firstNameList[rnd.Next(firstNameList.Length)] + " " + lastNameList[rnd.Next(lastNameList.Length)];
+		}
+	}
+}
