@@ -18,7 +18,7 @@ namespace Quarenia.Network
         /// </summary>
         /// <param name="context">Request info and cancellation token</param>
         /// <returns>Yield Response </returns>
-        Task<(byte[] response, INetworkError error)> PerformRequest(IRequestActionContext context);
+        Task<(byte[] rawResponse, INetworkError error)> PerformRequest(IRequestActionContext context);
 
         string ToString();
     }

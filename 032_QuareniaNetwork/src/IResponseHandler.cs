@@ -6,6 +6,6 @@ namespace Quarenia.Network
     /// </summary>
     public interface IResponseHandler<TResult>
     {
-        (TResult result, INetworkError error) HandleResponse(byte[] data);
+        (TResult value, INetworkError error) HandleResponse(byte[] data);
     }
 }
