@@ -24,7 +24,7 @@ namespace Quarenia.Network
 			{
 				// On first read the status is checked synchronously, before the background polling
 				// has reported anything.
-				if (status == NetworkStatus.Unknown)
+				if (status == NetworkStatus.Undefined)
 					Status = checker.GetIsNetworkAvailable()
 						? NetworkStatus.Available
 						: NetworkStatus.Unavailable;
@@ -73,7 +73,7 @@ namespace Quarenia.Network
 		{
 			// AlwaysNew batches are not stored in the map, so they are never shared with other
 			// requests.
-			if (requestParams.BatchingType == RequestParams.Batching.AlwaysNew)
+			if (requestParams.BatchingType == BatchingType.NoBatch)
 				return new RequestBatch<TResponse>(cachingStrategy);
 				
 			string tag = requestAction.UniversalId;

@@ -159,7 +159,7 @@ namespace Quarenia.Network
                         // response, even if its context changed.
                         if (requestItem == request || requestItem.InitialContext == requestItem.RequestParams?.ContextProvider?.Invoke())
                         {
-                            requestItem.HandleResponse(response);
+                            requestItem.HandleResponse(response, false);
                         }
                     });
                 }

@@ -15,17 +15,17 @@ namespace Quarenia.Common.Extensions
             return await Task.Factory.StartNew(() => fileStream.Seek(offset, origin));
         }
 
-        public static async Task<bool> ExistsAsync(string path)
+        public static async Task<bool> ExistsAsync(this string path)
         {
             return await Task.Factory.StartNew(() => File.Exists(path));
         }
 
-        public static Task DeleteAsync(string path)
+        public static Task DeleteAsync(this string path)
         {
             return Task.Factory.StartNew(() => File.Delete(path));
         }
 
-        public static Task MoveAsync(string sourceFileName, string destFileName)
+        public static Task MoveAsync(this string sourceFileName, string destFileName)
         {
             return Task.Factory.StartNew(() => File.Move(sourceFileName, destFileName));
         }
