@@ -19,6 +19,8 @@ namespace Quarenia.Network
         public readonly ClearMethod ClearMethod;
         public readonly IRepeatRequestStrategy? RepeatStrategy;
 
+        public static readonly RequestParams Default = new RequestParams(BatchingType.NoBatch, CachingType.NoCache, null);
+
         /// <summary>
         /// By default a request stays in memory until it completes and is not retried.
         /// </summary>

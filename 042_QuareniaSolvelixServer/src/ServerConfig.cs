@@ -1,4 +1,3 @@
-using Quarenia.Network.Configuration;
 using System.Collections.Generic;
 using Yuzu;
 

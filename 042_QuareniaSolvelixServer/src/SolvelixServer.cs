@@ -1,6 +1,5 @@
 using System;
 using Quarenia.Network;
-using Quarenia.Network.Configuration;
 
 namespace Quarenia.Solvelix.Server
 {

@@ -11,7 +11,7 @@ namespace Quarenia.Solvelix.Server.Requests
 		/// Decodes the bytes to a string, then deserializes it; deserializer exceptions propagate
 		/// to the caller.
 		/// </summary>
-		public (TResponse resultValue, INetworkError error) HandleResponse(byte[] data)
+		public (TResponse value, INetworkError error) HandleResponse(byte[] data)
 		{
 			var (stringValue, _) = stringResponseHandler.HandleResponse(data);
 			return (Utils.JsonDeserializer.FromString<TResponse>(stringValue), error: null);

@@ -1,4 +1,3 @@
-using Quarenia.Extensions;
 using System.Collections.Generic;
 using Yuzu;
 

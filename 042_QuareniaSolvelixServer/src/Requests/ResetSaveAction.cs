@@ -1,4 +1,3 @@
-using Quarenia.Extensions;
 using System.Collections.Generic;
 
 namespace Quarenia.Solvelix.Server.Requests

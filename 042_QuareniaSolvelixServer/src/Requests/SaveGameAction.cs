@@ -1,4 +1,3 @@
-using Quarenia.Extensions;
 using System;
 using Yuzu;
 

@@ -36,7 +36,7 @@ namespace Quarenia.Solvelix.Server.Requests
 			this.permissionLevel = permissionLevel;
 		}
 
-		public override async Task<(byte[] response, INetworkError error)> PerformRequest(IRequestActionContext context)
+		public override async Task<(byte[] rawResponse, INetworkError error)> PerformRequest(IRequestActionContext context)
 		{
 			// Content is rebuilt on each attempt because the signing step works on this instance
 			// and a sent HttpContent cannot be reused.

@@ -10,7 +10,7 @@ namespace Quarenia.Solvelix.Server.Requests
 	{
 		private readonly JsonResponseHandler<ServerResult<TResponse>> jsonResponseHandler = new JsonResponseHandler<ServerResult<TResponse>>();
 
-		public virtual (TResponse resultValue, INetworkError error) HandleResponse(byte[] data)
+		public virtual (TResponse value, INetworkError error) HandleResponse(byte[] data)
 		{
 			// The inner error is discarded, so failures surface as exceptions or default values.
 			var (response, _) = jsonResponseHandler.HandleResponse(data);

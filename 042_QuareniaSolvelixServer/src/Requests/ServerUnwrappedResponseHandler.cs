@@ -10,7 +10,7 @@ namespace Quarenia.Solvelix.Server.Requests
 	{
 		private readonly JsonResponseHandler<TResponse> jsonResponseHandler = new JsonResponseHandler<TResponse>();
 
-		public virtual (TResponse resultValue, INetworkError error) HandleResponse(byte[] data)
+		public virtual (TResponse value, INetworkError error) HandleResponse(byte[] data)
 		{
 			// Any parse error is discarded; this handler never reports an error.
 			var (response, _) = jsonResponseHandler.HandleResponse(data);
