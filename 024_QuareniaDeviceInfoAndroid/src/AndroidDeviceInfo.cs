@@ -31,11 +31,11 @@ namespace Quarenia.DeviceInfo.Android
         private const ulong LowRamBytes = 1000L * 1024 * 1024; // 1 GB
 
         /// <summary>
-        /// Each access creates a new instance. Its frequency is in the same units as
-        /// CpuDeviceInfo.MaxFrequencyMHz.
+        /// Each access creates a new instance. Its frequency is passed in Hz, so that
+        /// CpuDeviceInfo.MaxFrequencyMHz reads 1200 or 1400.
         /// </summary>
-        private static CpuDeviceInfo LowCpuDeviceInfo => new CpuDeviceInfo(2, 1200, UnknownParameterValue);
-        private static CpuDeviceInfo MediumCpuDeviceInfo => new CpuDeviceInfo(4, 1400, UnknownParameterValue);
+        private static CpuDeviceInfo LowCpuDeviceInfo => new CpuDeviceInfo(2, 1200UL * 1000 * 1000, UnknownParameterValue);
+        private static CpuDeviceInfo MediumCpuDeviceInfo => new CpuDeviceInfo(4, 1400UL * 1000 * 1000, UnknownParameterValue);
 
         #region IDeviceInfo implementation
         public string Model

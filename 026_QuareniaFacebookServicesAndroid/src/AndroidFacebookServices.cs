@@ -21,36 +21,33 @@ namespace Quarenia.FacebookServices.Android
 		#region Public Members
 
 		/// <summary>
-		/// Several enum values map to the same SDK name, such as both level values to
-		/// "fb_mobile_level_achieved", so distinct enum values can arrive as one event. An event
-		/// missing from this map throws KeyNotFoundException in LogEvent.
+		/// An event missing from this map throws KeyNotFoundException in LogEvent.
 		/// </summary>
 		public static readonly Dictionary<FacebookAnalyticsEvent, string> EventNameMap =
 			new Dictionary<FacebookAnalyticsEvent, string>
 			{
-				{FacebookAnalyticsEvent.FB_MOBILE_LEVEL_ACHIEVED,"fb_mobile_level_achieved"},
-				{FacebookAnalyticsEvent.ACHIEVE_LEVEL,"fb_mobile_level_achieved"},
-				{FacebookAnalyticsEvent.DONATE,"Donate"},
-				{FacebookAnalyticsEvent.MOBILE_DEACTIVATE_APP,"fb_mobile_deactivate_app"},
-				{FacebookAnalyticsEvent.CUSTOMIZE_PRODUCT,"CustomizeProduct"},
-				{FacebookAnalyticsEvent.CONTACT,"Contact"},
-				{FacebookAnalyticsEvent.COMPLETE_REGISTRATION,"fb_mobile_complete_registration"},
-				{FacebookAnalyticsEvent.AD_IMPRESSION,"AdImpression"},
-				{FacebookAnalyticsEvent.AD_CLICK,"AdClick"},
-				{FacebookAnalyticsEvent.ADD_TO_WISHLIST,"fb_mobile_add_to_wishlist"},
-				{FacebookAnalyticsEvent.ADD_TO_CART,"fb_mobile_add_to_cart"},
-				{FacebookAnalyticsEvent.ADD_PAYMENT_INFO,"fb_mobile_add_payment_info"},
-				{FacebookAnalyticsEvent.ACTIVATE_APP,"fb_mobile_activate_app"},
-				{FacebookAnalyticsEvent.TUTORIAL_COMPLETION,"fb_mobile_tutorial_completion"},
-				{FacebookAnalyticsEvent.ACHIEVE_UNLOCKED,"fb_mobile_achievement_unlocked"},
-				{FacebookAnalyticsEvent.SUBMIT_APPLICATION,"SubmitApplication"},
-				{FacebookAnalyticsEvent.START_TRIAL,"StartTrial"},
-				{FacebookAnalyticsEvent.SUBSCRIBE,"Subscribe"},
-				{FacebookAnalyticsEvent.SEARCH,"fb_mobile_search"},
-				{FacebookAnalyticsEvent.RATE,"fb_mobile_rate"},
-				{FacebookAnalyticsEvent.PURCHASE,"fb_mobile_purchase"},
-				{FacebookAnalyticsEvent.SPENT_CREDITS,"fb_mobile_spent_credits"},
-				{FacebookAnalyticsEvent.CONTENT_VIEW,"fb_mobile_content_view"}
+				{FacebookAnalyticsEvent.AchievedLevel,"fb_mobile_level_achieved"},
+				{FacebookAnalyticsEvent.Donate,"Donate"},
+				{FacebookAnalyticsEvent.DeactivatedApp,"fb_mobile_deactivate_app"},
+				{FacebookAnalyticsEvent.CustomizeProduct,"CustomizeProduct"},
+				{FacebookAnalyticsEvent.Contact,"Contact"},
+				{FacebookAnalyticsEvent.CompletedRegistration,"fb_mobile_complete_registration"},
+				{FacebookAnalyticsEvent.AdImpression,"AdImpression"},
+				{FacebookAnalyticsEvent.AdClick,"AdClick"},
+				{FacebookAnalyticsEvent.AddedToWishlist,"fb_mobile_add_to_wishlist"},
+				{FacebookAnalyticsEvent.AddedToCart,"fb_mobile_add_to_cart"},
+				{FacebookAnalyticsEvent.AddedPaymentInfo,"fb_mobile_add_payment_info"},
+				{FacebookAnalyticsEvent.ActivatedApp,"fb_mobile_activate_app"},
+				{FacebookAnalyticsEvent.CompletedTutorial,"fb_mobile_tutorial_completion"},
+				{FacebookAnalyticsEvent.UnlockedAchievement,"fb_mobile_achievement_unlocked"},
+				{FacebookAnalyticsEvent.SubmitApplication,"SubmitApplication"},
+				{FacebookAnalyticsEvent.StartTrial,"StartTrial"},
+				{FacebookAnalyticsEvent.Subscribe,"Subscribe"},
+				{FacebookAnalyticsEvent.Searched,"fb_mobile_search"},
+				{FacebookAnalyticsEvent.Rated,"fb_mobile_rate"},
+				{FacebookAnalyticsEvent.Purchased,"fb_mobile_purchase"},
+				{FacebookAnalyticsEvent.SpentCredits,"fb_mobile_spent_credits"},
+				{FacebookAnalyticsEvent.ViewedContent,"fb_mobile_content_view"}
 			};
 
 		/// <summary>
@@ -60,24 +57,24 @@ namespace Quarenia.FacebookServices.Android
 		public static readonly Dictionary<FacebookAnalyticsParam, string> ParamsNameMap =
 			new Dictionary<FacebookAnalyticsParam, string>
 			{
-				{FacebookAnalyticsParam.AD_TYPE,"ad_type"},
-				{FacebookAnalyticsParam.CONTENT,"fb_content"},
-				{FacebookAnalyticsParam.CONTENT_ID,"fb_content_id"},
-				{FacebookAnalyticsParam.CONTENT_TYPE,"fb_content_type"},
-				{FacebookAnalyticsParam.CURRENCY,"fb_currency"},
-				{FacebookAnalyticsParam.DESCRIPTION,"fb_description"},
-				{FacebookAnalyticsParam.LEVEL,"fb_level"},
-				{FacebookAnalyticsParam.MAX_RATING_VALUE,"fb_max_rating_value"},
-				{FacebookAnalyticsParam.NUM_ITEMS,"fb_num_items"},
-				{FacebookAnalyticsParam.ORDER_ID,"fb_order_id"},
-				{FacebookAnalyticsParam.VALUE_TO_SUM,"_valueToSum"},
-				{FacebookAnalyticsParam.PAYMENT_INFO_AVAILABLE,"fb_payment_info_available"},
-				{FacebookAnalyticsParam.REGISTRATION_METHOD,"fb_registration_method"},
-				{FacebookAnalyticsParam.DESCRIPTION_MAX_RATING,"_valueToSum"},
-				{FacebookAnalyticsParam.SEARCH_STRING,"fb_search_string"},
-				{FacebookAnalyticsParam.SUCCESS,"fb_success"},
-				{FacebookAnalyticsParam.RATING,"_valueToSum"},
-				{FacebookAnalyticsParam.PAID,"_valueToSum"}
+				{FacebookAnalyticsParam.AdType,"ad_type"},
+				{FacebookAnalyticsParam.Content,"fb_content"},
+				{FacebookAnalyticsParam.ContentId,"fb_content_id"},
+				{FacebookAnalyticsParam.ContentType,"fb_content_type"},
+				{FacebookAnalyticsParam.Currency,"fb_currency"},
+				{FacebookAnalyticsParam.Description,"fb_description"},
+				{FacebookAnalyticsParam.Level,"fb_level"},
+				{FacebookAnalyticsParam.MaxRatingValue,"fb_max_rating_value"},
+				{FacebookAnalyticsParam.NumItems,"fb_num_items"},
+				{FacebookAnalyticsParam.OrderId,"fb_order_id"},
+				{FacebookAnalyticsParam.TotalValue,"_valueToSum"},
+				{FacebookAnalyticsParam.PaymentInfoAvailable,"fb_payment_info_available"},
+				{FacebookAnalyticsParam.RegistrationMethod,"fb_registration_method"},
+				{FacebookAnalyticsParam.Price,"_valueToSum"},
+				{FacebookAnalyticsParam.SearchString,"fb_search_string"},
+				{FacebookAnalyticsParam.Success,"fb_success"},
+				{FacebookAnalyticsParam.RatingGiven,"_valueToSum"},
+				{FacebookAnalyticsParam.TotalPrice,"_valueToSum"}
 			};
 
 		public static AndroidFacebookServices Instance { get; private set; }
@@ -117,7 +114,7 @@ namespace Quarenia.FacebookServices.Android
 			LogEvent(EventNameMap[eventType], MergeParams(@params, additionalParams), valueToSum);
 		}
 
-		public void LogEvent(string eventName, Dictionary<string, object> @params, double? valueToSum)
+		public void LogEvent(string eventName, Dictionary<string, object> @params, double? valueToSum = null)
 		{
 			var bundle = ObjectsConverter.DictionaryToBundle(@params);
 

@@ -20,7 +20,7 @@ namespace Quarenia.Network.Android
         {
             var networkInfo = connectivityManager.ActiveNetworkInfo;
             // A null ActiveNetworkInfo means no active network, and the null-conditional check
-            // reports it as Offline.
+            // reports it as None.
             if (networkInfo?.IsConnected == true)
             {
                 switch (networkInfo.Type)
@@ -28,14 +28,14 @@ namespace Quarenia.Network.Android
                     case ConnectivityType.Mobile:
                         return NetworkConnectionType.Mobile;
                     case ConnectivityType.Wifi:
-                        return NetworkConnectionType.WiFi;
-                    // Connected through any other transport reports Unknown rather than Offline.
+                        return NetworkConnectionType.Wifi;
+                    // Connected through any other transport reports Other rather than None.
                     default:
-                        return NetworkConnectionType.Unknown;
+                        return NetworkConnectionType.Other;
                 }
             }
 
-            return NetworkConnectionType.Offline;
+            return NetworkConnectionType.None;
         }
 
         public bool GetIsNetworkAvailable()
