@@ -76,7 +76,7 @@ namespace Com.Evdemex.Sdk {
 		internal EvdemexHelper (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {}
 
 		[global::Android.Runtime.Register (".ctor", "()V", "")]
-		public EvdemexHelper () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe EvdemexHelper () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A non-zero Handle means a Java peer is already bound, for example when the Java side
 			// created this object first. Creating another here would orphan one of the two.

@@ -7,33 +7,21 @@ namespace Android.Graphics
 	[Register ("android/graphics/Bitmap", DoNotGenerateAcw = true)]
 	public sealed partial class Bitmap : Java.Lang.Object
 	{
-		internal Bitmap (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("android/graphics/Point", DoNotGenerateAcw = true)]
 	public partial class Point : Java.Lang.Object
 	{
-		public Point (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("android/graphics/Typeface", DoNotGenerateAcw = true)]
 	public partial class Typeface : Java.Lang.Object
 	{
-		public Typeface (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("android/graphics/Paint", DoNotGenerateAcw = true)]
 	public partial class Paint : Java.Lang.Object
 	{
-		public Paint (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }
 
@@ -42,9 +30,6 @@ namespace Android.Net
 	[Register ("android/net/Uri", DoNotGenerateAcw = true)]
 	public abstract partial class Uri : Java.Lang.Object
 	{
-		protected Uri (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }
 
@@ -69,9 +54,6 @@ namespace Android.Database.Sqlite
 	[Register ("android/database/sqlite/SQLiteDatabase", DoNotGenerateAcw = true)]
 	public sealed partial class SQLiteDatabase : Java.Lang.Object
 	{
-		internal SQLiteDatabase (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }
 
@@ -80,9 +62,6 @@ namespace Android.Webkit
 	[Register ("android/webkit/WebChromeClient", DoNotGenerateAcw = true)]
 	public partial class WebChromeClient : Java.Lang.Object
 	{
-		protected WebChromeClient (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }
 

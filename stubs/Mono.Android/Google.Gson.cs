@@ -1,5 +1,4 @@
 // Stand-in for the Gson Java library on the Android device's Java runtime: the types the SDK bindings name, as empty peers.
-using System;
 using Android.Runtime;
 
 namespace Google.Gson
@@ -7,9 +6,6 @@ namespace Google.Gson
 	[Register ("com/google/gson/JsonElement", DoNotGenerateAcw = true)]
 	public abstract partial class JsonElement : Java.Lang.Object
 	{
-		protected JsonElement (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
-		{
-		}
 	}
 
 	[Register ("com/google/gson/JsonDeserializationContext", DoNotGenerateAcw = true)]

@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (java.io): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Java.IO
@@ -12,8 +11,5 @@ namespace Java.IO
 	[Register ("java/io/File", DoNotGenerateAcw = true)]
 	public partial class File : Java.Lang.Object
 	{
-		public File (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }

@@ -119,9 +119,6 @@ namespace Java.Lang
 	[Register ("java/lang/Class", DoNotGenerateAcw = true)]
 	public sealed partial class Class : Object
 	{
-		internal Class (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("java/lang/Enum", DoNotGenerateAcw = true)]

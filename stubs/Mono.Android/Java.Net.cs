@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (java.net): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Java.Net
@@ -7,8 +6,5 @@ namespace Java.Net
 	[Register ("java/net/URL", DoNotGenerateAcw = true)]
 	public sealed partial class URL : Java.Lang.Object
 	{
-		internal URL (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (java.text): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Java.Text
@@ -7,8 +6,5 @@ namespace Java.Text
 	[Register ("java/text/SimpleDateFormat", DoNotGenerateAcw = true)]
 	public partial class SimpleDateFormat : Java.Lang.Object
 	{
-		public SimpleDateFormat (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (java.util): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Java.Util
@@ -7,25 +6,16 @@ namespace Java.Util
 	[Register ("java/util/Date", DoNotGenerateAcw = true)]
 	public partial class Date : Java.Lang.Object
 	{
-		public Date (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("java/util/Locale", DoNotGenerateAcw = true)]
 	public sealed partial class Locale : Java.Lang.Object
 	{
-		internal Locale (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 
 	[Register ("java/util/LinkedHashMap", DoNotGenerateAcw = true)]
 	public partial class LinkedHashMap : Java.Lang.Object
 	{
-		public LinkedHashMap (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }
 

@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (javax.net): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Javax.Net.Ssl
@@ -7,8 +6,5 @@ namespace Javax.Net.Ssl
 	[Register ("javax/net/ssl/SSLSocketFactory", DoNotGenerateAcw = true)]
 	public abstract partial class SSLSocketFactory : Java.Lang.Object
 	{
-		protected SSLSocketFactory (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Android device's Java runtime (org.json): managed peers with no Java object behind them.
-using System;
 using Android.Runtime;
 
 namespace Org.Json
@@ -7,8 +6,5 @@ namespace Org.Json
 	[Register ("org/json/JSONObject", DoNotGenerateAcw = true)]
 	public partial class JSONObject : Java.Lang.Object
 	{
-		public JSONObject (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
-		{
-		}
 	}
 }

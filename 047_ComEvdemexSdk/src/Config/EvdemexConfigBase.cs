@@ -141,7 +141,7 @@ namespace Com.Evdemex.Sdk.Config {
         /// side only if the runtime has not already attached one.
         /// </summary>
         [global::Android.Runtime.RegisterAttribute (".ctor", "()V", "")]
-        public EvdemexConfigBase () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+        public unsafe EvdemexConfigBase () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
         {
             // Handle is already set when the Java object was created first and the runtime then
             // built this managed peer for it. In that case the Java constructor has already run

@@ -14,7 +14,7 @@ namespace Com.Evdemex.Sdk.Conversations {
 
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.evdemex.sdk.conversations']/class[@name='EvdemexConversation']"
 	[global::Android.Runtime.Register ("com/evdemex/sdk/conversations/EvdemexConversation", DoNotGenerateAcw=true)]
-	public class EvdemexConversation : global::Com.Evdemex.Sdk.Conversations.EvdemexBaseConversation, global::Java.IO.ISerializable {
+	public class EvdemexConversation : global::Com.Evdemex.Sdk.EvdemexBaseConversation, global::Java.IO.ISerializable {
 
 		/// <summary>
 		/// Binds the type to the Java class in the Register attribute. The two names must match.

@@ -617,18 +617,18 @@ namespace Com.Evdemex.Sdk.Localstorage
 			global::Com.Evdemex.Sdk.Localstorage.SQLiteLocalStorage __this = global::Java.Lang.Object.GetObject<global::Com.Evdemex.Sdk.Localstorage.SQLiteLocalStorage> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
 			// Keys are Java strings and values EvdemexCacheItem wrappers, matching the Java Map
 			// type in the signature.
-			global::System.Collections.Generic.IDictionary<string, global::Com.Evdemex.Sdk.EvdemexCacheItem> cacheItemMap = global::Android.Runtime.JavaDictionary<string, global::Com.Evdemex.Sdk.EvdemexCacheItem>.FromJniHandle (native_cacheItemMap, JniHandleOwnership.DoNotTransfer);
+			global::System.Collections.Generic.IDictionary<string, global::Com.Evdemex.Sdk.Localstorage.EvdemexCacheItem> cacheItemMap = global::Android.Runtime.JavaDictionary<string, global::Com.Evdemex.Sdk.Localstorage.EvdemexCacheItem>.FromJniHandle (native_cacheItemMap, JniHandleOwnership.DoNotTransfer);
 			__this.SaveMultipleCacheItems (cacheItemMap);
 		}
 #pragma warning restore 0169
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.evdemex.sdk.localstorage']/class[@name='SQLiteLocalStorage']/method[@name='saveMultipleCacheItems' and count(parameter)=1 and parameter[1][@type='java.util.Map&lt;java.lang.String, com.evdemex.sdk.EvdemexCacheItem&gt;']]"
 		[Register ("saveMultipleCacheItems", "(Ljava/util/Map;)V", "GetSaveMultipleCacheItems_Ljava_util_Map_Handler")]
-		public virtual unsafe void SaveMultipleCacheItems (global::System.Collections.Generic.IDictionary<string, global::Com.Evdemex.Sdk.EvdemexCacheItem> cacheItemMap)
+		public virtual unsafe void SaveMultipleCacheItems (global::System.Collections.Generic.IDictionary<string, global::Com.Evdemex.Sdk.Localstorage.EvdemexCacheItem> cacheItemMap)
 		{
 			const string __id = "saveMultipleCacheItems.(Ljava/util/Map;)V";
 			// The map's local reference is owned here and deleted after the call.
-			IntPtr native_cacheItemMap = global::Android.Runtime.JavaDictionary<string, global::Com.Evdemex.Sdk.EvdemexCacheItem>.ToLocalJniHandle (cacheItemMap);
+			IntPtr native_cacheItemMap = global::Android.Runtime.JavaDictionary<string, global::Com.Evdemex.Sdk.Localstorage.EvdemexCacheItem>.ToLocalJniHandle (cacheItemMap);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (native_cacheItemMap);
@@ -656,18 +656,18 @@ namespace Com.Evdemex.Sdk.Localstorage
 		static void n_SaveMultipleEventItems_Ljava_util_List_ (IntPtr jnienv, IntPtr native__this, IntPtr native_eventList)
 		{
 			global::Com.Evdemex.Sdk.Localstorage.SQLiteLocalStorage __this = global::Java.Lang.Object.GetObject<global::Com.Evdemex.Sdk.Localstorage.SQLiteLocalStorage> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
-			global::System.Collections.Generic.IList<global::Com.Evdemex.Sdk.EvdemexEventItem> eventList = global::Android.Runtime.JavaList<global::Com.Evdemex.Sdk.EvdemexEventItem>.FromJniHandle (native_eventList, JniHandleOwnership.DoNotTransfer);
+			global::System.Collections.Generic.IList<global::Com.Evdemex.Sdk.Localstorage.EvdemexEventItem> eventList = global::Android.Runtime.JavaList<global::Com.Evdemex.Sdk.Localstorage.EvdemexEventItem>.FromJniHandle (native_eventList, JniHandleOwnership.DoNotTransfer);
 			__this.SaveMultipleEventItems (eventList);
 		}
 #pragma warning restore 0169
 
 		// Metadata.xml XPath method reference: path="/api/package[@name='com.evdemex.sdk.localstorage']/class[@name='SQLiteLocalStorage']/method[@name='saveMultipleEventItems' and count(parameter)=1 and parameter[1][@type='java.util.List&lt;com.evdemex.sdk.EvdemexEventItem&gt;']]"
 		[Register ("saveMultipleEventItems", "(Ljava/util/List;)V", "GetSaveMultipleEventItems_Ljava_util_List_Handler")]
-		public virtual unsafe void SaveMultipleEventItems (global::System.Collections.Generic.IList<global::Com.Evdemex.Sdk.EvdemexEventItem> eventList)
+		public virtual unsafe void SaveMultipleEventItems (global::System.Collections.Generic.IList<global::Com.Evdemex.Sdk.Localstorage.EvdemexEventItem> eventList)
 		{
 			const string __id = "saveMultipleEventItems.(Ljava/util/List;)V";
 			// The list's local reference is owned here and deleted after the call.
-			IntPtr native_eventList = global::Android.Runtime.JavaList<global::Com.Evdemex.Sdk.EvdemexEventItem>.ToLocalJniHandle (eventList);
+			IntPtr native_eventList = global::Android.Runtime.JavaList<global::Com.Evdemex.Sdk.Localstorage.EvdemexEventItem>.ToLocalJniHandle (eventList);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
 				__args [0] = new JniArgumentValue (native_eventList);
