@@ -8,6 +8,7 @@ using Cyvinix.Core1.Common.Native;
 using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Exception = System.Exception;
 using Cyvinix.Core1.Common.BundleManager;
 
 namespace Cyvinix.Core1.Common.Assets
@@ -201,11 +202,11 @@ namespace Cyvinix.Core1.Common.Assets
 			GetDateTimeProviderPartial(ref dateTimeProvider);
 			sharedCachingHelper = new BackgroundCachingHelper<LoadingDescriptor, object>(
 				preloadingProcessor: null,
-				selfProcessor: LoadSharedNode,
+				LoadSharedNode,
 				postActionExtractor: ExtractPostAction,
-				mainThreadInvoker: ApplicationExtensions.InvokeOnMainThreadDeadlockFree,
-				mainThreadInvokesCleaner: ApplicationExtensions.ProcessMainThreadActionsQueue,
-				errorReporter: (tuple =>
+				ApplicationExtensions.InvokeOnMainThreadDeadlockFree,
+				ApplicationExtensions.ProcessMainThreadActionsQueue,
+				(tuple =>
 				{
 					var (descriptor, exception) = tuple;
 					if (descriptor.ReportBrokenAsset)
@@ -214,10 +215,10 @@ namespace Cyvinix.Core1.Common.Assets
 						BrokenAssetRequested?.Invoke((descriptor.Path, exception));
 					}
 				}),
-				activePreloadingsCountChanged: activePreloadingsFillsStateHelper.ModelChangedForSubscription,
-				cacheAllowedDelegate: IsCacheAllowed(),
+				activePreloadingsFillsStateHelper.ModelChangedForSubscription,
+				IsCacheAllowed(),
 				dateTimeProvider: dateTimeProvider,
-				backgroundLoadingReporter: data => AssetFromBundleLoaded?.Invoke(data)
+				data => AssetFromBundleLoaded?.Invoke(data)
 					);
 			// The cloned cache has a preloading step that waits for the shared copy, so background
 			// preloading of a Mutable asset fills the shared cache first.
@@ -225,9 +226,9 @@ namespace Cyvinix.Core1.Common.Assets
 				LoadClonedNodePreloading,
 				LoadClonedNode,
 				postActionExtractor: ExtractPostAction,
-				mainThreadInvoker: ApplicationExtensions.InvokeOnMainThreadDeadlockFree,
-				mainThreadInvokesCleaner: ApplicationExtensions.ProcessMainThreadActionsQueue,
-				errorReporter: (tuple =>
+				ApplicationExtensions.InvokeOnMainThreadDeadlockFree,
+				ApplicationExtensions.ProcessMainThreadActionsQueue,
+				(tuple =>
 				{
 					var (descriptor, exception) = tuple;
 					if (descriptor.ReportBrokenAsset)
@@ -236,8 +237,8 @@ namespace Cyvinix.Core1.Common.Assets
 						BrokenAssetRequested?.Invoke((descriptor.Path, exception));
 					}
 				}),
-				activePreloadingsCountChanged: activePreloadingsFillsStateHelper.ModelChangedForSubscription,
-				cacheAllowedDelegate: IsCacheAllowed(),
+				activePreloadingsFillsStateHelper.ModelChangedForSubscription,
+				IsCacheAllowed(),
 				dateTimeProvider: dateTimeProvider
 					);
 			// Locking or releasing this lock re-evaluates HasActivePreloadings, letting callers

@@ -1,5 +1,6 @@
 using System;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.Assets;
 using Cit = Cyvinix.Core1.Common.Assets.AssetsManager;

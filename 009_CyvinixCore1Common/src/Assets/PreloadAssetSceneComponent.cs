@@ -2,6 +2,7 @@ using System;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Yuzu;
 
 namespace Cyvinix.Core1.Common.Assets
 {

@@ -23,7 +23,7 @@ namespace Cyvinix.Core1.Common.BundleManager
 				// installed one.
 				if (instance == null)
 				{
-					instance = new BasicAssetBundleManager();
+					instance = new BasicAssetBundleManager(null);
 					instance.Initialize();
 				}
 

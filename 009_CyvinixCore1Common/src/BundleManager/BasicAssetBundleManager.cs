@@ -4,6 +4,7 @@ using Cyvinix.Core1.Common.Native;
 using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Exception = System.Exception;
 
 using System.Linq;
 
@@ -52,7 +53,7 @@ namespace Cyvinix.Core1.Common.BundleManager
 				subscriptionByAttachmentProviderMap[provider] = subscriptionValueHolder;
 				// The subscription is written into the holder by ref so the detach callback can
 				// find it through the map after this lambda returns.
-				provider.Changed.Subscribe(ref subscriptionValueHolder.Value, handler: attachmentProvidersFillStateHelper.ModelChangedForSubscription);
+				provider.Changed.Subscribe(ref subscriptionValueHolder.Value, attachmentProvidersFillStateHelper.ModelChangedForSubscription);
 			}, provider =>
 			{
 				subscriptionByAttachmentProviderMap[provider].Value.Unsubscribe();
@@ -64,9 +65,9 @@ namespace Cyvinix.Core1.Common.BundleManager
 			// The fill helper is created after the lock helper lambdas capture it; they only run
 			// once providers are added, by which time this field is set.
 			attachmentProvidersFillStateHelper = new FillStateHelper(
-				animates: false,
-				invalidatesChecked: true,
-				invalidatesAttempted: false,
+				false,
+				true,
+				false,
 				onFillState: FillStateAttachmentProviders);
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using Cyvinix.Core1.Common.DependencyInjections;
 using Lime;
 using Yuzu;
 

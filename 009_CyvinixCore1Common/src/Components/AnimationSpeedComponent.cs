@@ -68,8 +68,8 @@ public class AnimationSpeedComponent : CitronComponent<AnimationSpeedComponent>
 	public AnimationSpeedComponent()
 	{
 		fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(
-			onFillStateOnAnimationChanged: true,
-			useAnimatedPropertiesGetter: false,
+			true,
+			false,
 			onFillState: FillStateInner);
 	}
 

@@ -29,7 +29,7 @@ namespace Cyvinix.Core1.Common.Components {
 				// The check flag is refreshed only by FillState, so rewinding follows the last
 				// condition result rather than evaluating conditions each frame.
 				if (animation.Id == selectAnimationsHelper.AnimationId && animation.IsRunning && check) {
-					animation.Rewind();
+					animation.Rewind(1f);
 				}
 			}
 		}

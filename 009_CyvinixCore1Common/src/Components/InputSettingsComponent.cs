@@ -50,8 +50,8 @@ public class InputSettingsComponent : CitronComponent<InputSettingsComponent>
 	public InputSettingsComponent()
 	{
 		fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(
-			onFillStateOnAnimationChanged: true,
-			useAnimatedPropertiesGetter: false,
+			true,
+			false,
 			onFillState: FillState);
 	}
 

@@ -1,5 +1,5 @@
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Lime;
 using Yuzu;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.DependencyInjections;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using JetBrains.Annotations;

@@ -72,12 +72,12 @@ namespace Cyvinix.Core1.Common.Components {
 		}
 
 		private void CtorPartial() {
-			fillStateHelper = new FillStateHelper(onlySpecifiedNodesInHierarchy: false,
-				onlySpecifiedNodesInLane: true, tangerineOnly: false,
+			fillStateHelper = new FillStateHelper(false,
+				true, false,
 				onFillState: FillState, onStartState: StartState, onCleanState: CleanState);
 
-			textAcceptorReferenceHelper.Resetup(parentedNodeReferenceHired:null,
-				changeOnVanishReferencedNode: null, modelChangedForSubscription: fillStateHelper.ModelChangedForSubscription);
+			textAcceptorReferenceHelper.Resetup(null,
+				null, fillStateHelper.ModelChangedForSubscription);
 		}
 
 		/// <summary>

@@ -398,13 +398,13 @@ namespace Cyvinix.Core1.Common.Components
         private void CtorPartial()
         {
             fillStateHelper = new FillStateHelper<Condition>(
-                HideStateByNotCheck: true,
-                ShowStateByNotCheck: false,
+                true,
+                false,
                 onFillState: FillState,
                 onStartState: null,
                 onCleanState: CleanState,
                 onRestartState: null,
-                GetCurrentBehaviourIndex: null
+                null
             );
         }
 

@@ -1,4 +1,3 @@
-using Cyvinix.Core1.Common.Components.Reactors;
 using Lime;
 using Yuzu;
 

@@ -84,11 +84,11 @@ namespace Cyvinix.Core1.Common.Components
 		{
 			// Filling is not triggered by start and state is not cleaned by stop; StartState and
 			// CleanState build and tear down the ScrollView instead.
-			fillStateHelper = new FillStateHelper<Condition>(needFillOnStart: false, needCleanOnStop: false, FillState, StartState, CleanState);
+			fillStateHelper = new FillStateHelper<Condition>(false, false, FillState, StartState, CleanState);
 
 			// Changes to the focus reference are reported to the fill helper, which applies them
 			// later in OnPostLateUpdate.
-			focusWidgetReferenceHelper.Resetup(onUpdate: null, onResolveFailed: null, fillStateHelper.ModelChangedForSubscription);
+			focusWidgetReferenceHelper.Resetup(null, null, fillStateHelper.ModelChangedForSubscription);
 		}
 
 		protected override void OnInGameOwnerChanged()

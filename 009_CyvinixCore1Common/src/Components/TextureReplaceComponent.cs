@@ -192,8 +192,8 @@ public class TextureReplaceComponent : CitronComponent<TextureReplaceComponent>
 		((Animable)elements).Owner = this;
 		Elements = elements;
 		fillStateHelper = new FillStateHelper<Flags>(
-			onFillStateOnAnimationChanged: true,
-			useAnimatedPropertiesGetter: false,
+			true,
+			false,
 			onFillState: OnFillState,
 			onStartState: null,
 			onCleanState: OnCleanState

@@ -5,6 +5,7 @@ using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Yuzu;
 using Lime;
+using Exception = System.Exception;
 using Yuzu;
 
 namespace Cyvinix.Core1.Common.Conditions

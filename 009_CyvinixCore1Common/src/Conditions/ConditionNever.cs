@@ -16,7 +16,7 @@ namespace Cyvinix.Core1.Common.Conditions
 		{
 			new DelegatableNaiveConditionSubscription(out subscription,
 				null,
-				OnCheck: delegate (out TimeSpan? time, out int? increment)
+				delegate (out TimeSpan? time, out int? increment)
 				{
 					increment = default;
 					time = default;

@@ -30,13 +30,13 @@ namespace Cyvinix.Core1.Common.Conditions
 			IResultSubscription<string> localSubscription = null;
 
 			new DelegatableNaiveConditionSubscription(out subscription,
-				OnSubscribe: _ =>
+				_ =>
 				{
 					// StateProvider must be set. Its changes go straight to onChanged, and no
 					// initial notification is sent here.
 					StateProvider.Subscribe(out localSubscription, onChanged, contextSeeker);
 				},
-				OnCheck: (out TimeSpan? time, out int? increment) =>
+				(out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;
 					time = null;
@@ -48,7 +48,7 @@ namespace Cyvinix.Core1.Common.Conditions
 					// extra states.
 					return result == State || (OrStates?.Contains(result) ?? false);
 				},
-				OnUnsubscribe: _ =>
+				_ =>
 				{
 					localSubscription?.Unsubscribe();
 				},

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Exception = System.Exception;
 using Yuzu;
 
 namespace Cyvinix.Core1.Common.CyvinixLifeCycle
@@ -12,7 +14,7 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 	/// </summary>
 	[TangerineRegisterNode(CanBeRoot = true)]
 	[TangerineMenuPath("Custom/")]
-	public class CyvinixBaseFrame : Frame, ICyvinixLifeCycleProvider, IsInGamePattern.Entity, OnRootChangedPattern.IOnRootChangedHandler
+	public partial class CyvinixBaseFrame : Frame, ICyvinixLifeCycleProvider, IsInGamePattern.Entity, OnRootChangedPattern.IOnRootChangedHandler
 	{
 
 		private readonly UpdatesComponent currentUpdatesComponent;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 {
@@ -11,8 +13,8 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 	/// Most of the overrides a done for old code so it is not so efficient.
 	/// In case this class is called too much, redesign class and components inside.
 	/// </summary>
-	public class CyvinixComponent<C> : BehaviorComponent, ICyvinixLifeCycleProvider, IsInGamePattern.Entity, OnRootChangedPattern.IOnRootChangedHandler where C : CyvinixComponent<C> {
-		private List<CyvinixBehaviorComponent> registeredComponents = new List<CyvinixBehaviorComponent>();
+	public partial class CyvinixComponent<C> : BehaviorComponent, ICyvinixLifeCycleProvider, IsInGamePattern.Entity, OnRootChangedPattern.IOnRootChangedHandler where C : CyvinixComponent<C> {
+		private List<CitronBehaviorComponent> registeredComponents = new List<CitronBehaviorComponent>();
 		private List<ICyvinixLifeCycleConsumer> lifeCycleConsumers = null;
 		private bool isBuilt;
 		private Node registeredForOwner = null;
@@ -181,9 +183,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 
 			#region PreEarlyUpdate
 			if (IsMethodOverriden(nameof(OnPreEarlyUpdate), ref preEarlyUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PreEarlyUpdate<CyvinixComponent<C>>(OnPreEarlyUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PreEarlyUpdate<CyvinixComponent<C>>(OnPreEarlyUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -192,9 +194,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			
 			#region Update
 			if (IsMethodOverriden(nameof(OnUpdate), ref earlyUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.EarlyUpdate<CyvinixComponent<C>>(OnUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.EarlyUpdate<CyvinixComponent<C>>(OnUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -203,9 +205,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			
 			#region PostEarlyUpdate
 			if (IsMethodOverriden(nameof(OnPostEarlyUpdate), ref postEarlyUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PostEarlyUpdate<CyvinixComponent<C>>(OnPostEarlyUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PostEarlyUpdate<CyvinixComponent<C>>(OnPostEarlyUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -214,9 +216,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			
 			#region PreAfterAnimationUpdate
 			if (IsMethodOverriden(nameof(OnPreAfterAnimationUpdate), ref preAfterAnimationUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PreAfterAnimationUpdate<CyvinixComponent<C>>(OnPreAfterAnimationUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PreAfterAnimationUpdate<CyvinixComponent<C>>(OnPreAfterAnimationUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -230,7 +232,7 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 				var behaviour = new AfterAnimationUpdate(this);
 				afterAnimationUpdate = behaviour;
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -239,9 +241,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			
 			#region PostAfterAnimationUpdate
 			if (IsMethodOverriden(nameof(OnPostAfterAnimationUpdate), ref postAfterAnimationUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PostAfterAnimationUpdate<CyvinixComponent<C>>(OnPostAfterAnimationUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PostAfterAnimationUpdate<CyvinixComponent<C>>(OnPostAfterAnimationUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -250,9 +252,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			
 			#region PreLateUpdate
 			if (IsMethodOverriden(nameof(OnPreLateUpdate), ref preLateUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PreLateUpdate<CyvinixComponent<C>>(OnPreLateUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PreLateUpdate<CyvinixComponent<C>>(OnPreLateUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -261,9 +263,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 
 			#region LateUpdate
 			if (IsMethodOverriden(nameof(OnLateUpdate), ref lateUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.LateUpdate<CyvinixComponent<C>>(OnLateUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.LateUpdate<CyvinixComponent<C>>(OnLateUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -272,9 +274,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 
 			#region PostLateUpdate
 			if (IsMethodOverriden(nameof(OnPostLateUpdate), ref postLateUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PostLateUpdate<CyvinixComponent<C>>(OnPostLateUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PostLateUpdate<CyvinixComponent<C>>(OnPostLateUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -283,9 +285,9 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 
 			#region PostPostLateUpdate
 			if (IsMethodOverriden(nameof(OnPostPostLateUpdate), ref postPostLateUpdateOverriden)) {
-				var behaviour = new CyvinixBehaviorComponentLibrary.PostPostLateUpdate<CyvinixComponent<C>>(OnPostPostLateUpdate);
+				var behaviour = new CitronBehaviorComponentLibrary.PostPostLateUpdate<CyvinixComponent<C>>(OnPostPostLateUpdate);
 				if (registeredComponents == null) {
-					registeredComponents = new List<CyvinixBehaviorComponent>();
+					registeredComponents = new List<CitronBehaviorComponent>();
 				}
 				registeredComponents.Add(behaviour);
 				Owner.Components.Add(behaviour);
@@ -360,7 +362,7 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 		/// </summary>
 		[NodeComponentDontSerialize]
 		[UpdateStage(typeof(AfterAnimationStage))]
-		private class AfterAnimationUpdate : CyvinixBehaviorComponent {
+		private class AfterAnimationUpdate : CitronBehaviorComponent {
 			private readonly CyvinixComponent<C> owner;
 			public AfterAnimationUpdate(CyvinixComponent<C> owner) {
 				this.owner = owner;

@@ -216,7 +216,7 @@ EntitiesListTemplateComponent will not work correctly."
 					{
 						stateHelper.Value = preferredRemoveBefore ? EntityState.DisappearingBefore : EntityState.Disappearing;
 					}
-					else if (currentEntity.IsListEntitiesEquals(targetEntity)) break;
+					else if (currentEntity.IsListEntitiesEquals(targetEntity, 0, 0)) break;
 					else                                                       stateHelper.Value = preferredSmooth ? EntityState.AltSmoothDisappearing : EntityState.AltImmediateDisappearing;
 
 					break;

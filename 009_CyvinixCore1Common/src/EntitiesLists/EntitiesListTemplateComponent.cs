@@ -247,7 +247,7 @@ namespace Cyvinix.Core1.Common.EntitiesLists
                         if (calcNode.TemplateComponent.CurrentEntity != null)
                         {
                             var afterType = newEntity.IsAfterOf(calcNode.TemplateComponent.CurrentEntity, true);
-                            if (afterType != IListEntity.AfterType.NoBefored)
+                            if (afterType != IListEntity.AfterType.None)
                             {
                                 if (!calcNodes.Where((innerNode, index) => 
                                     innerNode.TemplateComponent.CurrentEntity.IsListEntitiesEquals(newEntity, index, j)
@@ -311,8 +311,8 @@ namespace Cyvinix.Core1.Common.EntitiesLists
                             null,
                             animated,
                             hasSmoothOrImmediate.Value
-                                ? IListEntityComponent.EntityAction.RemoveInsteadBefore_SmoothTime
-                                : IListEntityComponent.EntityAction.RemoveInsteadBefore_ImmediateTime,
+                                ? IListEntityComponent.EntityAction.RemoveInsteadSmooth
+                                : IListEntityComponent.EntityAction.RemoveInsteadImmediate,
                             removedEntity
                         );
                     }
@@ -322,7 +322,7 @@ namespace Cyvinix.Core1.Common.EntitiesLists
                             null,
                             animated,
                             removedCount >= 1 
-                                ? IListEntityComponent.EntityAction.RemoveBeforeExistingWidgets 
+                                ? IListEntityComponent.EntityAction.RemoveBefore 
                                 : IListEntityComponent.EntityAction.Remove,
                             null
                         );
@@ -340,7 +340,7 @@ namespace Cyvinix.Core1.Common.EntitiesLists
                     
                     if (outerEntity != entity)
                     {
-                        var isAfter = entity.IsAfterOf(outerEntity, false) != IListEntity.AfterType.NoBefored;
+                        var isAfter = entity.IsAfterOf(outerEntity, false) != IListEntity.AfterType.None;
                         if (isAfter)
                         {
                             newEntities.RemoveAt(in_);

@@ -28,5 +28,5 @@ public interface IListEntityComponent
 	/// entity and anotherEntity may be null; anotherEntity is the counterpart for Instead, Before
 	/// and Move actions.
 	/// </summary>
-	void ProvideEntity(IListEntity? entity, bool animated, EntityAction action, IListEntity? anotherEntity);
+	void ProvideEntity(IListEntity? entity, bool animated, EntityAction action, IListEntity? anotherEntity = null);
 }

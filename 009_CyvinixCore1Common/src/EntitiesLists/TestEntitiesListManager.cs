@@ -98,7 +98,7 @@ namespace Cyvinix.Core1.Common.EntitiesLists
 
             // Releasing the lock sends a single Notify, so any number of grouped changes reach
             // subscribers as one update.
-            TransactionLock = new LockHelper(releaseCallback: () => Changed.Notify());
+            TransactionLock = new LockHelper(null, () => Changed.Notify());
 
             // Preparing initial state
             AddNewEntity();
@@ -711,86 +711,86 @@ namespace Cyvinix.Core1.Common.EntitiesLists
             {
                 // Re-filling on reference change makes newly bound number widgets show the current
                 // item at once.
-                contentReferenceHelper.Resetup(setupCallback: null, cleanupCallback: null, valueChangedCallback: FillState);
-                phaseReferenceHelper.Resetup(setupCallback: null, cleanupCallback: null, valueChangedCallback: FillState);
-                phasesReferenceHelper.Resetup(setupCallback: null, cleanupCallback: null, valueChangedCallback: FillState);
+                contentReferenceHelper.Resetup(null, null, FillState);
+                phaseReferenceHelper.Resetup(null, null, FillState);
+                phasesReferenceHelper.Resetup(null, null, FillState);
 
                 // Each setup and cleanup pair adds and removes the same method group. Delegate
                 // equality by target and method lets the removal detach the handler, so rebinding
                 // a widget does not stack clicks.
                 lockTransReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += LockTrans,
-                    cleanupCallback: w => w.Clicked -= LockTrans, 
-                    valueChangedCallback: null);
+                    w => w.Clicked += LockTrans,
+                    w => w.Clicked -= LockTrans, 
+                    null);
                 
                 unlockTransReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += UnlockTrans,
-                    cleanupCallback: w => w.Clicked -= UnlockTrans, 
-                    valueChangedCallback: null);
+                    w => w.Clicked += UnlockTrans,
+                    w => w.Clicked -= UnlockTrans, 
+                    null);
 
                 // This handler belongs to the singleton and not to this item, so the phased item
                 // is appended at the end of the list.
                 addPhasedReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += Instance.AddNewEntityWithPhase,
-                    cleanupCallback: w => w.Clicked -= Instance.AddNewEntityWithPhase,
-                    valueChangedCallback: null);
+                    w => w.Clicked += Instance.AddNewEntityWithPhase,
+                    w => w.Clicked -= Instance.AddNewEntityWithPhase,
+                    null);
 
                 incContentReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += IncChangeEntity,
-                    cleanupCallback: w => w.Clicked -= IncChangeEntity, 
-                    valueChangedCallback: null);
+                    w => w.Clicked += IncChangeEntity,
+                    w => w.Clicked -= IncChangeEntity, 
+                    null);
                 decContentReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += DecChangeEntity,
-                    cleanupCallback: w => w.Clicked -= DecChangeEntity,
-                    valueChangedCallback: null);
+                    w => w.Clicked += DecChangeEntity,
+                    w => w.Clicked -= DecChangeEntity,
+                    null);
                 incPhaseReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += IncPhaseEntity,
-                    cleanupCallback: w => w.Clicked -= IncPhaseEntity,
-                    valueChangedCallback: null);
+                    w => w.Clicked += IncPhaseEntity,
+                    w => w.Clicked -= IncPhaseEntity,
+                    null);
                 addAfterReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += AddAfter,
-                    cleanupCallback: w => w.Clicked -= AddAfter,
-                    valueChangedCallback: null);
+                    w => w.Clicked += AddAfter,
+                    w => w.Clicked -= AddAfter,
+                    null);
                 addBeforeReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += AddBefore,
-                    cleanupCallback: w => w.Clicked -= AddBefore,
-                    valueChangedCallback: null);
+                    w => w.Clicked += AddBefore,
+                    w => w.Clicked -= AddBefore,
+                    null);
                 addInsteadReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += AddInstead,
-                    cleanupCallback: w => w.Clicked -= AddInstead,
-                    valueChangedCallback: null);
+                    w => w.Clicked += AddInstead,
+                    w => w.Clicked -= AddInstead,
+                    null);
                 addInstead2ReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += AddInstead2,
-                    cleanupCallback: w => w.Clicked -= AddInstead2,
-                    valueChangedCallback: null);
+                    w => w.Clicked += AddInstead2,
+                    w => w.Clicked -= AddInstead2,
+                    null);
                 removeReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += Remove,
-                    cleanupCallback: w => w.Clicked -= Remove,
-                    valueChangedCallback: null);
+                    w => w.Clicked += Remove,
+                    w => w.Clicked -= Remove,
+                    null);
                 moveNextReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveNext,
-                    cleanupCallback: w => w.Clicked -= MoveNext,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveNext,
+                    w => w.Clicked -= MoveNext,
+                    null);
                 moveNext2ReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveNext2,
-                    cleanupCallback: w => w.Clicked -= MoveNext2,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveNext2,
+                    w => w.Clicked -= MoveNext2,
+                    null);
                 moveNext3ReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveNext3,
-                    cleanupCallback: w => w.Clicked -= MoveNext3,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveNext3,
+                    w => w.Clicked -= MoveNext3,
+                    null);
                 moveBeforeReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveBefore,
-                    cleanupCallback: w => w.Clicked -= MoveBefore,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveBefore,
+                    w => w.Clicked -= MoveBefore,
+                    null);
                 moveBefore2ReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveBefore2,
-                    cleanupCallback: w => w.Clicked -= MoveBefore2,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveBefore2,
+                    w => w.Clicked -= MoveBefore2,
+                    null);
                 moveBefore3ReferenceHelper.Resetup(
-                    setupCallback: w => w.Clicked += MoveBefore3,
-                    cleanupCallback: w => w.Clicked -= MoveBefore3,
-                    valueChangedCallback: null);
+                    w => w.Clicked += MoveBefore3,
+                    w => w.Clicked -= MoveBefore3,
+                    null);
             }
 
         }

@@ -55,9 +55,9 @@ namespace Cyvinix.Core1.Common.ExtAnimation
             {
                 switch (settings?.BlendingType ?? default)
                 {
-                    case AnimationExtensions.BlendingType.Simple:
+                    case AnimationExtensions.BlendingType.None:
                         return animation.RunningMarkerId;
-                    case AnimationExtensions.BlendingType.WithBatchProvider:
+                    case AnimationExtensions.BlendingType.Manual:
                     default:
                     {
                         if (settings?.BlendingBatchProvider != null)
@@ -252,10 +252,10 @@ namespace Cyvinix.Core1.Common.ExtAnimation
                 // tries a combined marker and falls back to the plain one.
                 switch (settings?.BlendingType ?? default)
                 {
-                    case AnimationExtensions.BlendingType.Simple:
+                    case AnimationExtensions.BlendingType.None:
                         return base.TryRunAnimation(animation, markerId, animationTimeCorrection);
 
-                    case AnimationExtensions.BlendingType.WithBatchProvider:
+                    case AnimationExtensions.BlendingType.Manual:
                     default:
                         string markerIdWithBlending;
                         {

@@ -5,7 +5,9 @@ using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
+using static Cyvinix.Core1.Common.Extensions.AnimationExtensions;
 using static Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode;
 using static Cyvinix.Core1.Common.Extensions.AnimationExtensions.BlendingType;
 
@@ -70,8 +72,8 @@ namespace Cyvinix.Core1.Common.ExtAnimation
             // Filling is tied to both names and in-game status, and runs OnFillStateInner when the
             // helper decides the hierarchy is ready.
             fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyDependentComponent>(
-                namesToProcess: true,
-                isInGameToProcess: true,
+                true,
+                true,
                 onFillState: OnFillStateInner);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using Lime;
+using Exception = System.Exception;
 using System.Collections.Concurrent;
 using System.Linq;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.Extensions
 {

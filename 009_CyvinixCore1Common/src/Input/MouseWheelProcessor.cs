@@ -1,5 +1,6 @@
 using System;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.Input
 {

@@ -64,7 +64,7 @@ namespace Cyvinix.Core1.Common.InteractivePhased
                           "\nSee ContinueButtonsId, this is an optional list of button ids to one ContinueButtonsId")]
         public List<string> AdditionalContinueButtonIds { get; private set; } = new List<string>();
 
-        [Yuzu.YuzuMember]
+        [global::Yuzu.YuzuMember]
         [System.Obsolete("Yuzu Only")]
         [TangerineTooltip("Список реализаций IInteractivePhasedLocker (например, InteractivePhasedLockerConditionComponent).\n" +
                           "Если хоть один Locker из этого списка Enabled, то автопереход в следующую фазу не произойдет,\n" +
@@ -80,7 +80,7 @@ namespace Cyvinix.Core1.Common.InteractivePhased
             set => lockersReferenceHelper.SyncSetWith(value);
         }
 
-        [Yuzu.YuzuMember]
+        [global::Yuzu.YuzuMember]
         [TangerineInspect]
         [TangerineStaticProperty]
         [System.Obsolete("Yuzu Only")]

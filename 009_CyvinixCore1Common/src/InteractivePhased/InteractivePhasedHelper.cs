@@ -96,7 +96,7 @@ namespace Cyvinix.Core1.Common.InteractivePhased
 
 					locker.Changed.Subscribe(
 						ref subscription.Value,
-						onInvalidated: () => TryAutoContinue(resignAllowed: false));
+						() => TryAutoContinue(resignAllowed: false));
 				},
 				locker =>
 				{
@@ -117,14 +117,14 @@ namespace Cyvinix.Core1.Common.InteractivePhased
 
 		public void OnInGameOwnerChanged()
 		{
-			if (target.GetOwner() is {} && CyvinixLifeCycle.IsInGamePattern.IsInGame(target.GetOwner()))
+			if (target.GetOwner() is {} && CitronLifeCycle.IsInGamePattern.IsInGame(target.GetOwner()))
 			{
 				var localSeeker = new DefaultNodesContextSeeker(target.GetOwner());
 				currentFastSkippableHost = localSeeker.FindContext<IFastSkippableHost>();
 
 				currentFastSkippableHost?.Changed.Subscribe(
 					ref fastSkippableHostSubscription,
-					onInvalidated: () =>
+					() =>
 					{
 						// Runs at most once per helper, and only after the host asks for a fast
 						// skip. Later notifications are ignored because fastSkipPerformed is never
@@ -186,7 +186,7 @@ namespace Cyvinix.Core1.Common.InteractivePhased
 							lastMarker.Id,
 							animationName,
 							AnimationExtensions.StartMode.IgnoreSameMarker,
-							animationSpeed: 1f,
+							1f,
 							AnimationExtensions.TriggersInvocationMode.InvokeAlways);
 
 						// After the jump, the stop callback lets the normal auto-continue path

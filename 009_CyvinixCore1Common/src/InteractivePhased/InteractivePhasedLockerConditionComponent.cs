@@ -1,6 +1,7 @@
 using System;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Conditions;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;
@@ -51,10 +52,10 @@ namespace Cyvinix.Core1.Common.InteractivePhased
 		public InteractivePhasedLockerConditionComponent()
 		{
 			fillStateHelper = new FillStateHelper(
-				addToClearDuringClone: true,
-				addAndAwakeValueDuringLoad: true,
-				awakeOnMarkerRallback: false,
-				fillState: FillState);
+				true,
+				true,
+				false,
+				FillState);
 		}
 
 		protected override void OnInGameOwnerChanged()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.IsometricSorting
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.IsometricSorting
 {

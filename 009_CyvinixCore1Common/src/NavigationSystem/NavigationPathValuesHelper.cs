@@ -52,8 +52,8 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 				EnsureWaySections();
 				var searchResult = waySections.BinarySearch(time);
 				// A miss, or a time that falls in a gap between sections, gives NaN and false.
-				var found = searchResult.index != -1 && searchResult.exact;
-				angle = found ? waySections[searchResult.index].GetAngle(time) : float.NaN;
+				var found = searchResult.Index != -1 && searchResult.IsExact;
+				angle = found ? waySections[searchResult.Index].GetAngle(time) : float.NaN;
 				return found;
 			}
 			else
@@ -67,13 +67,13 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 		{
 			EnsureWaySections();
 			var searchResult = rawSections.BinarySearch(time);
-			if (searchResult.index == -1 || !searchResult.exact)
+			if (searchResult.Index == -1 || !searchResult.IsExact)
 			{
 				frames = 0;
 				return false;
 			}
 
-			frames = rawSections[searchResult.index].GetRecommendedPathFrames(moveSpeed);
+			frames = rawSections[searchResult.Index].GetRecommendedPathFrames(moveSpeed);
 			return true;
 		}
 

@@ -42,8 +42,8 @@ namespace Cyvinix.Core1.Common.Pagination
 		{
 			Changed = new BasicSubscriptionHelper("ConditionalScenesPaginationProvider", 50);
 			fillStateHelper = new FillStateHelper(
-				suspended: false, fillPreparationStateKey: true, restart: false,
-				onFillAction: this.FillStateInner
+				false, true, false,
+				this.FillStateInner
 			);
 		}
 
@@ -69,11 +69,10 @@ namespace Cyvinix.Core1.Common.Pagination
 				{
 					this.activeScenes.Add(conditionalScene);
 					
-					// The comparison uses the index into Scenes, yet the result is later used as
-					// an index into activeScenes; the two agree only while no earlier scene is
-					// filtered out.
+					// The start page is given as an index into Scenes and kept as its index among
+					// the active scenes.
 					if (startPageIndex >= 0 && startPageIndex == i)
-						this.actualStartIndex = startPageIndex;
+						this.actualStartIndex = this.activeScenes.Count - 1;
 				}
 			}
 
@@ -118,7 +117,7 @@ namespace Cyvinix.Core1.Common.Pagination
 				AssetsManager.Instance.Subscribe(ref preloadingSceneServiceData.Subscription,
 							new AssetsManager.LoadingDescriptor(path,
 								cachePolicy: AssetsManager.CachePolicy.Immutable,
-								preloadAssets: AssetsManager.PreloadAssetsType.OnlyInBackground));
+								preloadAssets: AssetsManager.PreloadAssetsType.OnlyInBackground), _ => { });
 			}
 
 			this.Changed?.Notify();
@@ -130,7 +129,7 @@ namespace Cyvinix.Core1.Common.Pagination
 			{
 				scene.Conditions.Subscribe(
 					out var conditionsSubscription,
-					onAvailabilityChange: () => this.fillStateHelper.ModelChanged());
+					() => this.fillStateHelper.ModelChanged());
 
 				// Keyed by path, so two scenes with the same path share one entry, and the earlier
 				// subscription is overwritten without being unsubscribed.
@@ -166,7 +165,7 @@ namespace Cyvinix.Core1.Common.Pagination
 					path: this.activeScenes[index].Path,
 					cachePolicy: AssetsManager.CachePolicy.Mutable,
 					preloadAssets: AssetsManager.PreloadAssetsType.OnlyInBackground),
-				throwCrossParent: true);
+				true);
 			return widgetRef.Value;
 		}
 

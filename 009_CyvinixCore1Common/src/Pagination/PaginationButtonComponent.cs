@@ -60,8 +60,8 @@ namespace Cyvinix.Core1.Common.Pagination
 			selectAnimationsHelper.TryRunAnimation(
 				visible ? AnimationType.Show : AnimationType.Hide,
 				startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
-				jumpTo: animated ? 0 : 1,
-				triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways);
+				animated ? 0 : 1,
+				AnimationExtensions.TriggersInvocationMode.InvokeAlways);
 		}
 
 		private bool visible;
@@ -81,7 +81,7 @@ namespace Cyvinix.Core1.Common.Pagination
 
 		private readonly SelectAnimationsHelper<AnimationType> selectAnimationsHelper;
 		[TangerineStaticProperty]
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineDropDownListPropertyEditor(nameof(TangerineListAnimationIds))]
 		[TangerineTooltip("Название анимации состояния \"кнопки\"\nThe name of the \"button\" state animation. ")]
 		[System.Obsolete("Yuzu Only")]
@@ -89,14 +89,14 @@ namespace Cyvinix.Core1.Common.Pagination
 		public System.Collections.Generic.IEnumerable<(string name, object value)> TangerineListAnimationIds() => selectAnimationsHelper.TangerineListAnimationIds();
 
 		[TangerineStaticProperty]
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineDropDownListPropertyEditor(nameof(TangerineListMarkerIds))]
 		[TangerineTooltip("Название маркера появления \"кнопки\"\nThe name of the \"button\" show marker.")]
 		[System.Obsolete("Yuzu Only")]
 		public string ShowMarkerId { get => selectAnimationsHelper.GetMarkerId(AnimationType.Show); set => selectAnimationsHelper.SetMarkerId(AnimationType.Show, value); }
 
 		[TangerineStaticProperty]
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineDropDownListPropertyEditor(nameof(TangerineListMarkerIds))]
 		[TangerineTooltip("Название маркера скрытия \"кнопки\"\nThe name of the \"button\" hide marker.")]
 		[System.Obsolete("Yuzu Only")]
@@ -104,12 +104,12 @@ namespace Cyvinix.Core1.Common.Pagination
 
 		public System.Collections.Generic.IEnumerable<(string name, object value)> TangerineListMarkerIds()
 		{
-			return selectAnimationsHelper.TangerineListMarkerIds(allowNull: false);
+			return selectAnimationsHelper.TangerineListMarkerIds(false);
 		}
 
 		private readonly LimeReferenceHelper<Widget> clickedWidgetReferenceHelper;
 		[TangerineStaticProperty]
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineTooltip("Ссылка на объекты, которые будут отлавливать нажатие.\n"
 			+ "Reference to objects that will catch the click.")]
 		[System.Obsolete("Yuzu Only")]
@@ -136,15 +136,15 @@ namespace Cyvinix.Core1.Common.Pagination
 			// Starts suspended and fills only after both the OnBuilt and OnInGame starts have been
 			// signalled.
 			this.fillStateHelper = new FillStateHelper<Utils.FillStateHelperPredefinedEnums.HierarchyDependentComponent>(
-				suspended: true,
-				callFillStateInCtor: false,
-				onFillAction: this.FillState
+				true,
+				false,
+				this.FillState
 			);
 			// Every click handler that is added is removed again when its widget is destroyed, so
 			// a handler is never left behind or attached twice.
 			this.clickedWidgetReferenceHelper.Resetup(
-				onFreshWidgetFound: (widget) => widget.Clicked += this.OnClicked,
-				onDestroyingWidgetFound: (widget) => widget.Clicked -= this.OnClicked
+				(widget) => widget.Clicked += this.OnClicked,
+				(widget) => widget.Clicked -= this.OnClicked
 			);
 		}
 		#endregion

@@ -174,15 +174,15 @@ namespace Cyvinix.Core1.Common.Pagination
 
 		public PaginationComponent()
 		{
-			nextPaginationButtonReferenceHelper = new LimeReferenceHelper<PaginationButtonComponent>(this, "NextButton", isOwnersAncestorsLookupEnabled: false);
-			previousPaginationButtonReferenceHelper = new LimeReferenceHelper<PaginationButtonComponent>(this, "PreviousButton", isOwnersAncestorsLookupEnabled: false);
-			paginationProgressReferenceHelper = new LimeReferenceHelper<IPaginationProgressAcceptor>(this, "PaginationProgress", isOwnersAncestorsLookupEnabled: false);
+			nextPaginationButtonReferenceHelper = new LimeReferenceHelper<PaginationButtonComponent>(this, "NextButton", parentRelative: false);
+			previousPaginationButtonReferenceHelper = new LimeReferenceHelper<PaginationButtonComponent>(this, "PreviousButton", parentRelative: false);
+			paginationProgressReferenceHelper = new LimeReferenceHelper<IPaginationProgressAcceptor>(this, "PaginationProgress", parentRelative: false);
 			CtorPartial();
 		}
 
 		void CtorPartial()
 		{
-			fillStateHelper = new FillStateHelper(onStateFill: FillState, onStartState: StartState, onCleanState: CleanState);
+			fillStateHelper = new FillStateHelper(FillState, onStartState: StartState, onCleanState: CleanState);
 			paginationProgressReferenceHelper.Resetup(
 				paginationProgress => paginationProgress.PageSelected += OnProgressClicked,
 				paginationProgress => paginationProgress.PageSelected -= OnProgressClicked);

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Scroll;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;

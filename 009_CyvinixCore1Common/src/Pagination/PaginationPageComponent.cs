@@ -163,7 +163,7 @@ namespace Cyvinix.Core1.Common.Pagination
 			// singleInstance means the progress goes to at most one acceptor; the empty name is
 			// passed through as given.
 			progressReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "",
-				ReferenceTargetPathTypeEnum.Owner, singleInstance: true);
+				ReferenceTargetPathTypeEnum.Owner, true);
 			selectAnimationsHelper = new SelectAnimationsHelper<AnimationType>(Owner, "ShowingMode",
 				(AnimationType.Static, "Static"),
 				(AnimationType.Animated, "Animated"));

@@ -2,6 +2,7 @@ using Cyvinix.Core1.Common.TrieNet.PatriciaTrie;
 using System.IO;
 using System;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.PrefixTrees
 {

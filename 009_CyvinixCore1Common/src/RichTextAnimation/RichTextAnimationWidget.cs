@@ -1,5 +1,6 @@
 using System;
 using Lime;
+using Yuzu;
 
 namespace Cyvinix.Core1.Common.RichTextAnimation
 {

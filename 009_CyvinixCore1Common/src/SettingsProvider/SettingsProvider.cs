@@ -38,9 +38,9 @@ namespace Cyvinix.Core1.Common.SettingsProvider
       var pathOverride = Path.ChangeExtension(path, OverrideSuffix + extension);
 
       fillStateHelper = new FillStateHelper(
-        doOnModelChange: false,
-        observesChanges: true,
-        doOnFirstShow: false,
+        false,
+        true,
+        false,
         (animated) => Reload());
 
       loadingDescriptor = PersistenceLibrary.BuildLoadingDescriptor<Dictionary<string, object>>(persistence,
@@ -167,7 +167,7 @@ namespace Cyvinix.Core1.Common.SettingsProvider
 
     private void Reload()
     {
-      var main = AssetsManager.Instance.Get<Dictionary<string, object>>(loadingDescriptor);
+      var main = AssetsManager.Instance.Get<Dictionary<string, object>>(loadingDescriptor, true);
       // Without the main asset the merged dictionary is not rebuilt and keeps whatever it held
       // before.
       if (main.Value == null)
@@ -175,7 +175,7 @@ namespace Cyvinix.Core1.Common.SettingsProvider
         Log.Instance.Error($"Missing settings provider '{path}'");
         return;
       }
-      var @override = AssetsManager.Instance.Get<Dictionary<string, object>>(overrideLoadingDescriptor);
+      var @override = AssetsManager.Instance.Get<Dictionary<string, object>>(overrideLoadingDescriptor, true);
 
       dictionary = new Dictionary<string, object>();
 

@@ -6,7 +6,7 @@ namespace Cyvinix.Core1.Common.States
 	using Cyvinix.Core1.Common.Conditions;
 	using Cyvinix.Core1.Common.Utils;
 	using Lime;
-	using Yuzu;
+	using global::Yuzu;
 
 	/// <summary>
 	/// Yields the id of the first listed state whose conditions pass, else DefaultStateId.

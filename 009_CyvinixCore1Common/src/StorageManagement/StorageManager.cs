@@ -9,6 +9,7 @@ namespace Cyvinix.Core1.Common.StorageManagement
 	using Cyvinix.Core1.Common.Native;
 	using Cyvinix.Core1.Common.Utils;
 	using Lime;
+	using Exception = System.Exception;
 
 	/// <summary>
 	/// Singleton that hands out file-backed disk space to requests on the main thread; occupation

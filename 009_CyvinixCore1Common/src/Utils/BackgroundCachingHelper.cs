@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core1.Common.Utils
 {

@@ -1,5 +1,6 @@
 using Yuzu;
 using Lime;
+using Exception = System.Exception;
 using System;
 using System.Threading;
 using System.Collections;
@@ -464,9 +465,9 @@ namespace Cyvinix.Core1.Common.Utils
                                              // IndexOf runs when the callback runs, not now, so
                                              // the index reflects the helper's current position in
                                              // the list, or -1 once it has been removed.
-                                             LimeReferenceHelper<T> helper = new LimeReferenceHelper<T>(this, "", ReferenceTargetPathTypeEnum.Disabled, runOnAttach: true, resetupProcessingWhenReferenceWasLost: true,
-                                                                                                        setupProcessingBeginNodePath: "", setupInstance: obj => onSetupInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
-                                                                                                        cleanInstance: obj => onCleanInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
+                                             LimeReferenceHelper<T> helper = new LimeReferenceHelper<T>(this, "", ReferenceTargetPathTypeEnum.Disabled, true, true,
+                                                                                                        "", obj => onSetupInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
+                                                                                                        obj => onCleanInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
                                                                                                         onInstancesChanged: () => onInstancesChanged?.Invoke());
                                              helperHolder.Value = helper;
 
@@ -503,9 +504,9 @@ namespace Cyvinix.Core1.Common.Utils
                 ValueHolderClass<LimeReferenceHelper<T>> helperHolder = new ValueHolderClass<LimeReferenceHelper<T>>(null);
                 // Unlike helpers created by the change handler, these are made with runOnAttach
                 // false.
-                LimeReferenceHelper<T> helper = new LimeReferenceHelper<T>(this, "", ReferenceTargetPathTypeEnum.Disabled, runOnAttach: false, resetupProcessingWhenReferenceWasLost: true,
-                                                                           setupProcessingBeginNodePath: "", setupInstance: obj => onSetupInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
-                                                                           cleanInstance: obj => onCleanInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
+                LimeReferenceHelper<T> helper = new LimeReferenceHelper<T>(this, "", ReferenceTargetPathTypeEnum.Disabled, false, true,
+                                                                           "", obj => onSetupInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
+                                                                           obj => onCleanInstance?.Invoke(obj, () => IndexOf(helperHolder.Value)),
                                                                            onInstancesChanged: () => onInstancesChanged?.Invoke());
                 helperHolder.Value = helper;
                 
@@ -585,7 +586,7 @@ namespace Cyvinix.Core1.Common.Utils
     {
         public TValue Value;
 
-        public ValueHolderClass(TValue value) => Value = value;
+        public ValueHolderClass(TValue value = default) => Value = value;
     }
 
     public struct ValueHolderStruct<TValue>

@@ -1,4 +1,5 @@
 using System;
+using Log = Lime.Log;
 using System.Linq;
 using System.Collections.Generic;
 using Yuzu;

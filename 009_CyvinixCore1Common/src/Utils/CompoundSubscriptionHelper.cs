@@ -1,4 +1,5 @@
 using System;
+using Log = Lime.Log;
 using System.Linq;
 using Cyvinix.Core1.Common.Extensions;
 

@@ -12,9 +12,9 @@ namespace Cyvinix.Core1.Common.Utils
 		[TangerineToStringUsingMethod("GetIdForTangerine")]
 		public class AnimationMarkerPair
 		{
-			[Yuzu.YuzuMember]
+			[global::Yuzu.YuzuMember]
 			public string AnimationId { get; [Obsolete("Yuzu Only")] set; }
-			[Yuzu.YuzuMember]
+			[global::Yuzu.YuzuMember]
 			public string MarkerId { get; [Obsolete("Yuzu Only")] set; }
 
 			[Obsolete("Tangerine Only")]
@@ -25,7 +25,7 @@ namespace Cyvinix.Core1.Common.Utils
 			}
 		}
 
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		public List<AnimationMarkerPair> Pairs { get; [Obsolete("Yuzu Only")] set; } = new List<AnimationMarkerPair>();
 		
 		

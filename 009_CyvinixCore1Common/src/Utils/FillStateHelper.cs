@@ -43,8 +43,8 @@ namespace Cyvinix.Core1.Common.Utils
 			bool isAutoConsumeChanges,
 			bool fillStateOnStop,
 			FillStateHelper.OnFillState onFillState,
-			[CanBeNull] FillStateHelper.OnStartState onStartState,
-			[CanBeNull] FillStateHelper.OnCleanState onCleanState,
+			[CanBeNull] FillStateHelper.OnStartState onStartState = null,
+			[CanBeNull] FillStateHelper.OnCleanState onCleanState = null,
 			[CanBeNull] FillStateHelper.OnRestartState onRestartState = null,
 			[CanBeNull] Func<int> batchProvider = null
 #pragma warning restore EPS05

@@ -4,7 +4,7 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Yuzu;
+using global::Yuzu;
 using _LimeNode = Lime.Node;
 
 #pragma warning disable S3241
@@ -40,19 +40,19 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 	{
 		// Used only by Yuzu. No provider is set, so isOnAnimatedSupported stays false and every
 		// setter writes through stateHelper.
-		stateHelper = new(syncOnConstruct: false);
+		stateHelper = new(false);
 	}
 
 	public LimeReferenceHelper(
 		ICitronLifeCycleProvider lifeCycleProvider,
-		string targetPath,
-		ReferenceTargetPathTypeEnum targetPathType,
-		bool parentRelative,
-		bool includeComponents,
-		string? componentId,
-		Action<TType>? onSetupInstance,
-		Action<TType>? onCleanInstance,
-		Action? onInstancesChanged)
+		string targetPath = "",
+		ReferenceTargetPathTypeEnum targetPathType = ReferenceTargetPathTypeEnum.Relative,
+		bool parentRelative = true,
+		bool includeComponents = true,
+		string? componentId = "",
+		Action<TType>? onSetupInstance = null,
+		Action<TType>? onCleanInstance = null,
+		Action? onInstancesChanged = null)
 	{
 		this.targetPath = targetPath;
 		this.targetPathType = targetPathType;
@@ -65,7 +65,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 			onCleanInstance,
 			onInstancesChanged);
 
-		stateHelper = new(syncOnConstruct: false, true, fillState: FillState);
+		stateHelper = new(false, true, FillState);
 
 		this.lifeCycleProvider = lifeCycleProvider;
 		// Read once here, so each setter keeps the same write path for this helper's whole life.
@@ -79,7 +79,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 	public void Resetup(
 		Action<TType>? onSetupInstance,
 		Action<TType>? onCleanInstance,
-		Action? onInstancesChanged)
+		Action? onInstancesChanged = null)
 	{
 		this.onSetupInstance = onSetupInstance;
 		this.onCleanInstance = onCleanInstance;
@@ -101,7 +101,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 
 		// The fields above are copied directly and skip the setters, so the change is reported
 		// here. The callbacks are not copied.
-		stateHelper.ModelChanged(sync: false);
+		stateHelper.ModelChanged(false);
 	}
 
 	public void ProcessReferencedInstances(Action<TType> action)
@@ -363,7 +363,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 			case ReferenceTargetPathTypeEnum.Indexed:
 			case ReferenceTargetPathTypeEnum.IndexedLocal:
 			case ReferenceTargetPathTypeEnum.IndexedFirstInContext:
-				stateHelper.ModelChanged(sync: false);
+				stateHelper.ModelChanged(false);
 				break;
 		}
 	}
@@ -375,7 +375,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 			case ReferenceTargetPathTypeEnum.Relative:
 			case ReferenceTargetPathTypeEnum.Owner:
 			case ReferenceTargetPathTypeEnum.Descendants:
-				stateHelper.ModelChanged(sync: false);
+				stateHelper.ModelChanged(false);
 				break;
 		}
 	}
@@ -391,7 +391,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 
 		hasAnimatedChange = false;
 
-		stateHelper.ModelChanged(sync: false);
+		stateHelper.ModelChanged(false);
 	}
 	#endregion ICitronLifeCycleConsumer
 
@@ -509,7 +509,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 					// this id, then takes a single node from it.
 					var seeker = new DefaultNodesContextSeeker(lifeCycleProvider!.GetOwner());
 
-					var context = seeker.FindContext(
+					var context = seeker.FindContext<_LimeNode>(
 						node => NodeIndexationRegistry
 							.GetNodesById<_LimeNode>(TargetPath, node)
 							.Any());
@@ -552,7 +552,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 
 			NodeIndexationRegistry.Changed.Subscribe(
 				ref subscription,
-				targetId: TargetPath,
+				TargetPath,
 				onChanged: _ =>
 				{
 					if (suppressed)
@@ -560,7 +560,7 @@ public class LimeReferenceHelper<TType> : Lime.Animable, ICitronLifeCycleConsume
 						return;
 					}
 
-					stateHelper.ModelChanged(sync: false);
+					stateHelper.ModelChanged(false);
 				});
 
 			suppressed = false;

@@ -64,7 +64,7 @@ public class NodeIndexationProcessHelper
 		// No widgets are filled until the first change notice for this id arrives.
 		NodeIndexationRegistry.Changed.Subscribe(
 			ref this.nodeIndexationSubscription,
-			targetId: desiredWidgetId,
+			desiredWidgetId,
 			onChanged: OnNodeIndexationStoreComponentChanged);
 	}
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.Components.Playback;
-using Cyvinix.Core1.Common.Components.Trackers;
 using Lime;
 
 namespace Cyvinix.Core1.Common.Utils

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.Components.Playback;
 using Lime;
 
 namespace Cyvinix.Core1.Common.Utils

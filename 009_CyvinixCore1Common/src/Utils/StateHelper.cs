@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cyvinix.Core1.Common.Extensions;
-using Citron.Observable;
 
 namespace Cyvinix.Core1.Common.Utils
 {

@@ -17,7 +17,7 @@ namespace Cyvinix.Core1.Common.Utils
 		private readonly UniversalSubscriptionHelper<Action> universalSubscriptionHelper;
 		private int subscriptionsCount;
 
-		public BasicSubscriptionHelper(string tag, int subscriptionsCountLimit, Action onSubscribed = null, Action onUnsubscribed = null, Action onSubscriptionStarted = null, Action onSubscriptionEnded = null)
+		public BasicSubscriptionHelper(string tag, int subscriptionsCountLimit = 0, Action onSubscribed = null, Action onUnsubscribed = null, Action onSubscriptionStarted = null, Action onSubscriptionEnded = null)
 		{
 			universalSubscriptionHelper = new UniversalSubscriptionHelper<Action>(tag, subscriptionsCountLimit,
 				(out Action result, Action changed) =>
@@ -57,7 +57,7 @@ namespace Cyvinix.Core1.Common.Utils
 
 	public class BasicSubscriptionHelper<K> : UniversalSubscriptionHelper<K, Action<K>, Action<IEnumerable<K>>>
 	{
-		public BasicSubscriptionHelper(string tag, int subscriptionsCountLimit)
+		public BasicSubscriptionHelper(string tag, int subscriptionsCountLimit = 0)
 			: base(tag, subscriptionsCountLimit,
 				(out Action<K> result, K key, Action<K> changed) =>
 				{

@@ -1,6 +1,6 @@
 using Lime;
 using Yuzu;
-using Cyvinix.Core1.Common.CyvinixLifeCycle.CyvinixBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 
 namespace Cyvinix.Core1.Common.Widgets
 {

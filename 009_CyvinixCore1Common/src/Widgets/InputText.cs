@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Lime;
+using Exception = System.Exception;
 using Yuzu;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
-using Cyvinix.Core1.Common.CyvinixLifeCycle.CyvinixBehaviorComponentLibrary;
-using static Cyvinix.Core1.Common.CyvinixLifeCycle.IsInGamePattern;
-using Cyvinix.Core1.Common.Utils.OnRootChangedPattern;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.IsInGamePattern;
+using static Cyvinix.Core1.Common.Utils.OnRootChangedPattern;
 
 namespace Cyvinix.Core1.Common.Widgets
 {

@@ -19,7 +19,7 @@ namespace Cyvinix.Core1.Common.Widgets
 		private Color4 forRenderColor;
 		private List<List<Mesh2DPoint>> polygons;
 
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineKeyframeColor(15)]
 		public sealed override ITexture Texture
 		{
@@ -35,7 +35,7 @@ namespace Cyvinix.Core1.Common.Widgets
 			}
 		}
 
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		[TangerineIgnore]
 		public List<List<Mesh2DPoint>> Polygons
 		{
@@ -129,12 +129,12 @@ namespace Cyvinix.Core1.Common.Widgets
 	{
 		private Vector2 position;
 		private Vector2 uv;
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		public Vector2 Position { get => position;
 			[Obsolete("Yuzu Only")]
 			set => position = value;
 		}
-		[Yuzu.YuzuMember]
+		[global::Yuzu.YuzuMember]
 		public Vector2 UV { get => uv;
 			[Obsolete("Yuzu Only")]
 			set => uv = value;

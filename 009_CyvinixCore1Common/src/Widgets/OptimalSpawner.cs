@@ -5,7 +5,7 @@ using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 
@@ -384,7 +384,7 @@ namespace Cyvinix.Core1.Common.Widgets
 									// SenseZoneAsync attaches the full scene only when it is both
 									// in the attach zone and fully preloaded. Until then the
 									// placeholder is shown, even when the frame is out of range.
-									if (senseZoneAttached && activePreloadingDescriptor != null && AssetsManager.Instance.Get<Frame>(activePreloadingDescriptor).State == BackgroundCachingHelper.DataState.Loaded)
+									if (senseZoneAttached && activePreloadingDescriptor != null && AssetsManager.Instance.Get<Frame>(activePreloadingDescriptor, false).State == BackgroundCachingHelper.DataState.Loaded)
 									{
 										return new AssetsManager.LoadingDescriptorConfig(ActualScenePath, SceneCachePolicy, ScenePreloadAssetsType);
 									}
@@ -399,7 +399,7 @@ namespace Cyvinix.Core1.Common.Widgets
 							break;
 						}
 					case ModeType.SpawnAsync:
-						if (activePreloadingDescriptor != null && AssetsManager.Instance.Get<Frame>(activePreloadingDescriptor).State == BackgroundCachingHelper.DataState.Loaded)
+						if (activePreloadingDescriptor != null && AssetsManager.Instance.Get<Frame>(activePreloadingDescriptor, false).State == BackgroundCachingHelper.DataState.Loaded)
 						{
 							return new AssetsManager.LoadingDescriptorConfig(ActualScenePath, SceneCachePolicy, ScenePreloadAssetsType);
 						}

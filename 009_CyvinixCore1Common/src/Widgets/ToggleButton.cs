@@ -150,7 +150,7 @@ namespace Cyvinix.Core1.Common.Widgets
 				// On the first state shown, the animation is rewound so the widget opens already
 				// in that state.
 				if (currentState == State.Undefined)
-					this.RewindAnimation(selectAnimationsHelper.AnimationId);
+					this.RewindAnimation(selectAnimationsHelper.AnimationId, 1f);
 			}
 
 			currentState = state;

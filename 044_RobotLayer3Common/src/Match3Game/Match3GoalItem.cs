@@ -1,5 +1,3 @@
-using Robot.Layer2.Common.CitronAppCore;
-using Robot.Layer2.Common.CitronAppCore.RootUI;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;

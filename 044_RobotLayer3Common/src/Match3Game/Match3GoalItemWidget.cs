@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Robot.Layer2.Common.CitronAppCore;
-using Robot.Layer2.Common.CitronAppCore.RootUI;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Collections;
 using Cyvinix.Core1.Common.EntitiesLists;

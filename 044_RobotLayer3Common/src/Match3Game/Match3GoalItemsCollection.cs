@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Robot.Layer2.Common.CitronAppCore;
-using Robot.Layer2.Common.CitronAppCore.RootUI;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;

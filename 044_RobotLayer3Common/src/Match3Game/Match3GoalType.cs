@@ -1,6 +1,4 @@
 using System;
-using Robot.Layer2.Common.CitronAppCore;
-using Robot.Layer2.Common.CitronAppCore.RootUI;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Robot.Layer2.Common.CitronAppCore;
-using Robot.Layer2.Common.CitronAppCore.RootUI;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.EntitiesLists;

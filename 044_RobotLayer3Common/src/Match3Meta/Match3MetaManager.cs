@@ -6,7 +6,6 @@ using Match3.MiniGame;
 using Match3.MiniGame.Ops;
 using Robot.Layer3.Common.Match3Game;
 using Robot.Layer3.Common.Match3Monetization;
-using Robot.Layer2.Common.Monetization;
 using System;
 using System.Collections.Generic;
 using Robot.Layer3.Common.Advertisements;

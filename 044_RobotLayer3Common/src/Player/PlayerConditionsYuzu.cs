@@ -11,7 +11,6 @@ using System;
 using Match3.Game.Common;
 using Yuzu;
 using Robot.Layer3.Common.Match3Game;
-using Robot.Layer2.Common;
 
 namespace Robot.Layer3.Common.Player
 {

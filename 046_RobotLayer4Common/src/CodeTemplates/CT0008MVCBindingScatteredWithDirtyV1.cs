@@ -18,7 +18,6 @@ using Cyvinix.Core1.Common.Tutorial;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Solvelix.Common.Analytics;
 using Match3.Meta;
-using Robot.Layer1.Common;
 using Robot.Layer3.Common;
 
 namespace Robot.Layer4.Common.CodeTemplates

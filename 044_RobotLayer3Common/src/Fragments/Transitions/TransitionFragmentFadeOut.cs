@@ -1,5 +1,4 @@
 using Lime;
-using Robot.Layer2.Common.Extensions;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using System;
 

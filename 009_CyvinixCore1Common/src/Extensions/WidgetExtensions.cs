@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cyvinix.Core1.Common.Assets;
+using Lime;
+using Exception = System.Exception;
+
+namespace Cyvinix.Core1.Common.Extensions
+{
+	public static class WidgetExtensions
+	{
+		/// <summary>
+		/// A component that stops asset preloading from going below its owner.
+		/// </summary>
+		public interface IAssetsPreloadSuppressor
+		{
+		}
+
+		/// <summary>
+		/// Gathers, on the calling thread, the preload steps of the node and its descendants: each
+		/// step builds the animators of an animation that are not built yet. A node holding an
+		/// IAssetsPreloadSuppressor is left out together with its subtree.
+		/// </summary>
+		public static List<Action> EnumeratePreloadAssetsThreadSafe(this Node node)
+		{
+			var actions = new List<Action>();
+			Gather(node, actions);
+			return actions;
+		}
+
+		/// <summary>
+		/// The outermost widget above this one, or the widget itself when it has no widget parent.
+		/// </summary>
+		public static Widget FindTopmostParentWidget(this Widget widget)
+		{
+			var result = widget;
+			for (var parent = widget?.ParentWidget; parent != null; parent = parent.ParentWidget)
+			{
+				result = parent;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Loads the scene at the path, through the assets cache unless cache is false; a missing
+		/// path or a scene that can't be loaded gives null and a warning.
+		/// </summary>
+		public static T LoadOrDefault<T>(this string path, Func<T> factory = null, bool cache = true) where T : Node
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				return null;
+			}
+			try
+			{
+				return cache
+					? AssetsManager.Instance.GetSimpleSync(path, AssetsManager.PreloadAssetsType.None, AssetsManager.CachePolicy.Mutable, factory).Value
+					: Node.Load<T>(path, factory?.Invoke());
+			}
+			catch (Exception e)
+			{
+				Log.Instance.Warning($"Can't load '{path}': {e.Message}");
+				return null;
+			}
+		}
+
+		private static void Gather(Node node, List<Action> actions)
+		{
+			if (node.Components.OfType<IAssetsPreloadSuppressor>().Any())
+			{
+				return;
+			}
+			foreach (var animation in node.Animations)
+			{
+				if (!animation.IsLegacy && !animation.AnimationEngine.AreEffectiveAnimatorsValid(animation))
+				{
+					var a = animation;
+					actions.Add(() => a.AnimationEngine.BuildEffectiveAnimators(a));
+				}
+			}
+			foreach (var child in node.Nodes)
+			{
+				Gather(child, actions);
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using Cyvinix.Core1.Common.Utils;
+
+namespace Cyvinix.Core1.Common.Widgets
+{
+	/// <summary>
+	/// A context that pauses the sounds under it; Changed tells that IsPaused may have changed.
+	/// </summary>
+	public interface IPausableHost
+	{
+		SubscriptionHelper Changed { get; }
+		bool IsPaused { get; }
+	}
+}

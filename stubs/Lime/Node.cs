@@ -1,0 +1,469 @@
+// Stand-in for the Lime engine: the node tree (parents, children, ids, lookup, components, update).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Lime
+{
+	public partial class Node : IDisposable, IAnimable, IAnimationHost, IRenderChainBuilder
+	{
+		private NodeManager manager;
+		public string Id { get; set; }
+		public string Tag { get; set; }
+		public string ContentsPath { get; set; }
+		public Node Parent { get; internal set; }
+		public NodeList Nodes { get; private set; }
+		public NodeComponentCollection Components { get; private set; }
+		public AnimationCollection Animations { get; private set; }
+		public AnimatorCollection Animators { get; private set; }
+		public TaskList Tasks { get; private set; }
+		public TaskList LateTasks { get; private set; }
+		public IPresenter Presenter { get; set; }
+		public IPresenter PostPresenter { get; set; }
+		public CompoundPresenter CompoundPresenter { get; private set; } = new CompoundPresenter();
+		public CompoundPresenter CompoundPostPresenter { get; private set; } = new CompoundPresenter();
+		public IRenderChainBuilder RenderChainBuilder { get; set; }
+		public float AnimationSpeed { get; set; } = 1;
+		public int Layer { get; set; }
+		public string Trigger { get; set; }
+		public List<Gesture> Gestures { get; } = new List<Gesture>();
+		/// <summary>Called at the start of Update with the frame's delta.</summary>
+		public event Action<float> Updating;
+		public float EffectiveAnimationSpeed => AnimationSpeed * (Parent?.EffectiveAnimationSpeed ?? 1);
+		public bool GloballyFrozen { get { for (var n = this; n != null; n = n.Parent) if (n is Widget w && w.Frozen) return true; return false; } }
+		public bool HitTestTarget { get; set; }
+		public object UserData { get; set; }
+		public Node NextSibling => Parent == null ? null : Parent.Nodes.ElementAtOrDefault(Parent.Nodes.IndexOf(this) + 1);
+
+		public Node()
+		{
+			Nodes = new NodeList(this);
+			Components = new NodeComponentCollection(this);
+			Animations = new AnimationCollection(this);
+			Animators = new AnimatorCollection(this);
+			Tasks = new TaskList(this);
+			LateTasks = new TaskList(this);
+			RenderChainBuilder = this;
+		}
+
+		/// <summary>The manager of the tree this node belongs to (set on the root).</summary>
+		public NodeManager Manager
+		{
+			get => manager ?? Parent?.Manager;
+			internal set => manager = value;
+		}
+
+		public Widget AsWidget => this as Widget;
+		public Node3D AsNode3D => this as Node3D;
+		IAnimable IAnimable.Owner { get => Parent; set { } }
+		Node IAnimationHost.OwnerNode => this;
+		public Node OwnerNode => this;
+
+		public Animation DefaultAnimation
+		{
+			get
+			{
+				var a = Animations.Find(null);
+				if (a == null) {
+					a = new Animation();
+					Animations.Insert(0, a);
+				}
+				return a;
+			}
+		}
+
+		public string CurrentAnimation
+		{
+			get => DefaultAnimation.RunningMarkerId;
+			set => TryRunAnimation(value);
+		}
+
+		public bool IsRunning
+		{
+			get => DefaultAnimation.IsRunning;
+			set => DefaultAnimation.IsRunning = value;
+		}
+
+		public double AnimationTime
+		{
+			get => DefaultAnimation.Time;
+			set => DefaultAnimation.Time = value;
+		}
+
+		public int AnimationFrame
+		{
+			get => DefaultAnimation.Frame;
+			set => DefaultAnimation.Frame = value;
+		}
+
+		public Node GetRoot()
+		{
+			var n = this;
+			while (n.Parent != null)
+				n = n.Parent;
+			return n;
+		}
+
+		public bool DescendantOf(Node node)
+		{
+			for (var p = Parent; p != null; p = p.Parent)
+				if (p == node)
+					return true;
+			return false;
+		}
+
+		public bool DescendantOrThis(Node node) => this == node || DescendantOf(node);
+
+		public IEnumerable<Node> Descendants
+		{
+			get
+			{
+				foreach (var child in Nodes.ToList()) {
+					yield return child;
+					foreach (var d in child.Descendants)
+						yield return d;
+				}
+			}
+		}
+
+		public IEnumerable<Node> SelfAndDescendants => new[] { this }.Concat(Descendants);
+		public IEnumerable<Node> Ancestors { get { for (var p = Parent; p != null; p = p.Parent) yield return p; } }
+
+		/// <summary>Finds a descendant by id; a path like "a/b" walks down step by step.</summary>
+		public Node TryFindNode(string path)
+		{
+			if (path == null)
+				return null;
+			if (path.Contains('/')) {
+				Node n = this;
+				foreach (var part in path.Split('/')) {
+					n = n.TryFindNode(part);
+					if (n == null)
+						return null;
+				}
+				return n;
+			}
+			foreach (var d in Descendants)
+				if (d.Id == path)
+					return d;
+			return null;
+		}
+
+		public Node FindNode(string path) => TryFindNode(path) ?? throw new Lime.Exception("'{0}' not found for '{1}'", path, ToString());
+		public T Find<T>(string id) where T : Node => TryFind<T>(id) ?? throw new Lime.Exception("'{0}' of type {1} not found for '{2}'", id, typeof(T).Name, ToString());
+		public T TryFind<T>(string id) where T : Node => TryFindNode(id) as T;
+		public bool TryFind<T>(string id, out T node) where T : Node => (node = TryFind<T>(id)) != null;
+		public T Find<T>(string format, params object[] args) where T : Node => Find<T>(string.Format(format, args));
+
+		public void AddNode(Node node) => Nodes.Add(node);
+		public void PushNode(Node node) => Nodes.Insert(0, node);
+
+		public void Unlink() => Parent?.Nodes.Remove(this);
+
+		public void UnlinkAndDispose()
+		{
+			Unlink();
+			Dispose();
+		}
+
+		public virtual void Dispose()
+		{
+			foreach (var n in Nodes.ToList())
+				n.Dispose();
+			Tasks.Stop();
+			LateTasks.Stop();
+		}
+
+		/// <summary>Deep copy through the serializer-free path: fields of the same type are copied, children and components cloned.</summary>
+		public virtual Node Clone()
+		{
+			var clone = (Node)MemberwiseClone();
+			clone.Parent = null;
+			clone.manager = null;
+			clone.Nodes = new NodeList(clone);
+			clone.Components = new NodeComponentCollection(clone);
+			clone.Animations = new AnimationCollection(clone);
+			clone.Animators = new AnimatorCollection(clone);
+			clone.Tasks = new TaskList(clone);
+			clone.LateTasks = new TaskList(clone);
+			clone.CompoundPresenter = new CompoundPresenter();
+			clone.CompoundPostPresenter = new CompoundPresenter();
+			clone.RenderChainBuilder = RenderChainBuilder == this ? clone : RenderChainBuilder;
+			foreach (var a in Animations)
+				clone.Animations.Add(a.Clone());
+			foreach (var a in Animators)
+				clone.Animators.Add(a.Clone());
+			foreach (var n in Nodes)
+				clone.Nodes.Add(n.Clone());
+			foreach (var c in Components)
+				if (c.GetType().GetCustomAttributes(typeof(NodeComponentDontSerializeAttribute), true).Length == 0)
+					clone.Components.Add(c.Clone());
+			return clone;
+		}
+
+		public T Clone<T>() where T : Node => (T)Clone();
+
+		public virtual bool TryRunAnimation(string markerId, string animationId = null)
+		{
+			return Animations.TryFind(animationId, out var a) && a.TryRun(markerId);
+		}
+
+		public Animation RunAnimation(string markerId, string animationId = null)
+		{
+			if (!Animations.TryFind(animationId, out var a) || !a.TryRun(markerId))
+				throw new Lime.Exception("Unknown animation '{0}' or marker '{1}' in node '{2}'", animationId, markerId, ToString());
+			return a;
+		}
+
+		public bool IsAnimationRunning(string animationId = null) => Animations.TryFind(animationId, out var a) && a.IsRunning;
+
+		/// <summary>Advances animations, tasks and behaviours of this subtree.</summary>
+		public virtual void Update(float delta)
+		{
+			delta *= AnimationSpeed;
+			Updating?.Invoke(delta);
+			NodeManager.UpdateSubtree(this, delta);
+		}
+
+		/// <summary>Moves the animations of this node and all descendants forward.</summary>
+		public void AdvanceAnimationsRecursive(float delta)
+		{
+			foreach (var a in Animations.ToList())
+				a.Advance(delta * AnimationSpeed);
+			foreach (var n in Nodes.ToList())
+				n.AdvanceAnimationsRecursive(delta * AnimationSpeed);
+		}
+
+		/// <summary>Called once the scene this node belongs to is built (loaded or put under a manager).</summary>
+		protected internal virtual void OnBuilt() { }
+
+		/// <summary>Tells the node and its behaviours that the scene is built.</summary>
+		protected void NotifyOnBuilt()
+		{
+			OnBuilt();
+			foreach (var b in Components.OfType<BehaviorComponent>().ToList())
+				b.OnBuilt();
+		}
+
+		/// <summary>Takes the children and animations of another node in place of its own.</summary>
+		public void ReplaceContent(Node content)
+		{
+			Nodes.Clear();
+			Animations.Clear();
+			foreach (var n in content.Nodes.ToList()) {
+				n.Unlink();
+				Nodes.Add(n);
+			}
+			foreach (var a in content.Animations.ToList()) {
+				content.Animations.Remove(a);
+				Animations.Add(a);
+			}
+		}
+
+		public virtual void OnTrigger(string property, object value, double animationTimeCorrection = 0) { }
+
+		protected void PropagateDirtyFlags(DirtyFlags flags)
+		{
+			if (this is Widget w) {
+				w.RecalcGloballyVisible();
+				w.RecalcGloballyFrozen();
+			}
+		}
+
+		protected void ForceFilterNodes() { }
+
+		/// <summary>Removes the behaviour held in the field (if any) and adds a new one made by the factory.</summary>
+		protected void ReplaceBehaviour<T>(Func<T> factory, ref T field) where T : NodeComponent
+		{
+			if (field != null)
+				Components.Remove(field);
+			field = factory();
+			Components.Add(field);
+		}
+
+		public virtual void AddToRenderChain(RenderChain chain)
+		{
+		}
+
+		public virtual void Render()
+		{
+		}
+
+		public virtual void LoadExternalScenes()
+		{
+		}
+
+		public virtual bool PartialHitTest(ref HitTestArgs args) => false;
+
+		protected internal virtual void OnParentChanged(Node oldParent)
+		{
+		}
+
+		internal void RaiseHierarchyChanged(Node oldParent)
+		{
+			OnParentChanged(oldParent);
+			NodeManager.RaiseGlobalHierarchyChanged(oldParent == null
+				? new HierarchyChangedEventArgs(HierarchyAction.Attaching, Parent, this)
+				: new HierarchyChangedEventArgs(HierarchyAction.Detaching, oldParent, this));
+		}
+
+		public override string ToString() => $"{GetType().Name} '{Id}'";
+
+		/// <summary>Reads a scene file of the current asset bundle through the serializer; a missing file throws.</summary>
+		public static Node Load(string path) => Load<Node>(path);
+
+		public static T Load<T>(string path, T instance = null, bool ignoreExternals = false) where T : Node
+		{
+			using var stream = AssetBundle.Current.OpenFile(path);
+			var node = InternalPersistence.Instance.ReadObject<T>(path, stream, instance);
+			node.ContentsPath = path;
+			return node;
+		}
+
+		public static Node CreateFromAssetBundle(string path) => Load(path);
+	}
+
+	public partial class NodeList : IList<Node>, IReadOnlyList<Node>
+	{
+		private readonly Node owner;
+		private readonly List<Node> list = new List<Node>();
+		public NodeList(Node owner) { this.owner = owner; }
+		public int Count => list.Count;
+		public bool IsReadOnly => false;
+		public Node this[int index]
+		{
+			get => list[index];
+			set { RemoveAt(index); Insert(index, value); }
+		}
+
+		public void Add(Node node) => Insert(list.Count, node);
+		public void AddRange(IEnumerable<Node> nodes) { foreach (var n in nodes.ToList()) Add(n); }
+		public void Push(Node node) => Insert(0, node);
+
+		public void Insert(int index, Node node)
+		{
+			if (node.Parent != null)
+				throw new Lime.Exception("Can't add node '{0}': it already has a parent", node.ToString());
+			list.Insert(index, node);
+			node.Parent = owner;
+			node.RaiseHierarchyChanged(null);
+		}
+
+		public bool Remove(Node node)
+		{
+			if (!list.Remove(node))
+				return false;
+			node.Parent = null;
+			node.RaiseHierarchyChanged(owner);
+			return true;
+		}
+
+		public void RemoveAt(int index) => Remove(list[index]);
+		public void RemoveRange(int index, int count) { foreach (var n in list.GetRange(index, count)) Remove(n); }
+
+		public void Clear()
+		{
+			foreach (var n in list.ToList())
+				Remove(n);
+		}
+
+		/// <summary>Moves a child to another index without unlinking it.</summary>
+		public void Move(int oldIndex, int newIndex)
+		{
+			var n = list[oldIndex];
+			list.RemoveAt(oldIndex);
+			list.Insert(newIndex, n);
+		}
+
+		public void Swap(int a, int b) => (list[a], list[b]) = (list[b], list[a]);
+		public int IndexOf(Node node) => list.IndexOf(node);
+		public bool Contains(Node node) => list.Contains(node);
+		public void CopyTo(Node[] array, int index) => list.CopyTo(array, index);
+		public List<Node>.Enumerator GetEnumerator() => list.GetEnumerator();
+		IEnumerator<Node> IEnumerable<Node>.GetEnumerator() => list.GetEnumerator();
+		IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
+	}
+
+	public enum HierarchyAction
+	{
+		Attaching,
+		Detaching,
+	}
+
+	public partial class HierarchyChangedEventArgs : EventArgs
+	{
+		public readonly HierarchyAction Action;
+		public readonly Node Parent;
+		public readonly Node Child;
+		public HierarchyChangedEventArgs(HierarchyAction action, Node parent, Node child) { Action = action; Parent = parent; Child = child; }
+	}
+
+	public delegate void HierarchyChangedEventHandler(HierarchyChangedEventArgs args);
+
+	public partial class Frame : Widget, IUpdatableNode
+	{
+		public Frame() { }
+		public Frame(Vector2 position) { Position = position; }
+		public Frame(string path) { ContentsPath = path; }
+		public virtual void OnUpdate(float delta) { }
+		public static Frame CreateSubframe(string path) => new Frame(path);
+	}
+
+	[Flags]
+	public enum DirtyFlags
+	{
+		None = 0,
+		LocalTransform = 1,
+		GlobalTransform = 2,
+		GlobalVisibility = 4,
+		GlobalFrozen = 8,
+		Color = 16,
+		All = ~0,
+	}
+
+	public enum ClipMethod
+	{
+		None,
+		ScissorTest,
+		StencilTest,
+		NoRender,
+	}
+
+	public enum RenderTarget
+	{
+		None,
+		A,
+		B,
+		C,
+		D,
+	}
+
+	public partial class Node3D : Node
+	{
+		public Vector3 Position { get; set; }
+		public Quaternion Rotation { get; set; } = Quaternion.Identity;
+		public Vector3 Scale { get; set; } = Vector3.One;
+		public bool Visible { get; set; } = true;
+		public Color4 Color { get; set; } = Color4.White;
+	}
+
+	public partial class Mesh3D : Node3D
+	{
+		public List<Submesh3D> Submeshes { get; } = new List<Submesh3D>();
+	}
+
+	public partial class Submesh3D
+	{
+		public List<Node3D> Bones { get; } = new List<Node3D>();
+		public IMaterial Material { get; set; }
+	}
+
+	public partial class Model3D : Node3D
+	{
+	}
+
+	public partial class Viewport3D : Widget
+	{
+	}
+}
