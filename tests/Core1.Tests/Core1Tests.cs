@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Cyvinix.Core1.Common.BundleManager;
+using Cyvinix.Core1.Common.Conditions;
+using Cyvinix.Core1.Common.EntitiesLists;
+using Cyvinix.Core1.Common.Indexes;
+using Cyvinix.Core1.Common.Native;
+using Cyvinix.Core1.Common.Pagination;
+using Cyvinix.Core1.Common.StorageManagement;
+using Cyvinix.Core1.Common.Store;
+using Cyvinix.Core1.Common.Time;
+using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core1.Common.Yuzu;
+using Lime;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class Core1Tests
+{
+	private static string TempFile(string name) => Path.Combine(Path.GetTempPath(), $"core1-{Guid.NewGuid():N}-{name}");
+
+	[Fact]
+	public void StorageIsSavedAndLoadedBack()
+	{
+		var path = TempFile("local.json");
+		LocalUnsafeStorage.Activate(path, () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+		Assert.False(AssetBundleManager.IsBasicManagerUsageLocked());
+
+		AssetBundleManager.LockBasicManagerUsage();
+		// A new activation reads the file written by the change.
+		LocalUnsafeStorage.Activate(path, () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+
+		Assert.True(AssetBundleManager.IsBasicManagerUsageLocked());
+	}
+
+	[Fact]
+	public void ConditionsPassWhenAnyAndGroupPasses()
+	{
+		var conditions = new AvailabilityConditions();
+		var failing = new AvailabilityConditions.AndConditions();
+		failing.List.Add(new ConditionAlways());
+		failing.List.Add(new ConditionNever());
+		conditions.OrConditions.Add(failing);
+		Assert.False(conditions.CheckImmediately());
+
+		var passing = new AvailabilityConditions.AndConditions();
+		passing.List.Add(new ConditionInverse(new ConditionNever()));
+		conditions.OrConditions.Add(passing);
+		Assert.True(conditions.CheckImmediately());
+	}
+
+	[Fact]
+	public void EntitiesListNotifiesOnceWhenTransactionIsReleased()
+	{
+		var manager = TestEntitiesListManager.Instance;
+		var notifications = 0;
+		ISubscription subscription = null;
+		manager.Changed.Subscribe(ref subscription, () => notifications++);
+		notifications = 0;
+
+		LockHelper.ILock transaction = null;
+		manager.TransactionLock.Lock(ref transaction);
+		var first = System.Linq.Enumerable.First(manager.EnumerateEntities());
+		manager.ChangeEntity(first, 1);
+		manager.AddNewEntityInstead(first);
+		Assert.Equal(0, notifications);
+
+		transaction.Free();
+		Assert.Equal(1, notifications);
+		var replacement = System.Linq.Enumerable.First(manager.EnumerateEntities());
+		Assert.Equal(IListEntity.AfterType.InsteadSmooth, replacement.IsAfterOf(first, false));
+		subscription.Unsubscribe();
+	}
+
+	[Fact]
+	public void IndexSubscriptionReportsOnlyRealChanges()
+	{
+		long index = 5;
+		var changes = 0;
+		var generator = new DelegatableOptimizedNaiveIndexGeneratorSubscription(out var subscription, () => changes++,
+			null, (out TimeSpan? leftTime) => { leftTime = null; return index; }, null);
+		generator.Start();
+
+		Assert.Equal(5, subscription.GetIndex());
+		generator.NotifyChanged();
+		Assert.Equal(0, changes);
+		index = 6;
+		generator.NotifyChanged();
+		Assert.Equal(1, changes);
+		Assert.Equal(6, subscription.GetIndex());
+	}
+
+	private class Session : INativeEnvironment
+	{
+		public event Action LowMemoryRisen;
+		public event Action SessionBegan;
+		public event Action SessionEnded;
+		public void OnInitializing() { }
+		public string ProcessBundleShortNameToPlatformDependent(string bundleShortName) => bundleShortName;
+		public bool TryGetResourceAssembly(out string assemblyName) => (assemblyName = null) != null;
+		public long GetProcessSystemMemoryUsageBytes() => 0;
+		public Stream GetBuiltInSettingsFileStream() => null;
+		public bool CheckBundleIsBuiltIn(string bundleId, out string path, out string assemblyName) => (path = assemblyName = null) != null;
+		public StorageManager.INativeEnvironment CreateStorageManagerNativeEnvironment() => null;
+	}
+
+	[Fact]
+	public void InGameTimeIsKeptAcrossSessions()
+	{
+		SharedStorage.Activate(TempFile("shared.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+		if (NativeEnvironment.Instance == null)
+		{
+			NativeEnvironment.Initialize(new Session());
+		}
+		TimeManager.Resetup(new BasicTimeManager());
+		Thread.Sleep(50);
+		Application.ProcessPendingActions();
+		var played = TimeManager.Instance.TotalInGameTime;
+		Assert.True(played >= 0.05);
+
+		TimeManager.Resetup(new BasicTimeManager());
+		Assert.True(TimeManager.Instance.TotalInGameTime >= played);
+	}
+
+	[Fact]
+	public void PaginationStartsAtTheGivenSceneAmongActiveOnes()
+	{
+		var provider = new ConditionalScenesPaginationProvider();
+		provider.Scenes.Add(Scene("Locked", new ConditionNever()));
+		provider.Scenes.Add(Scene("Open", new ConditionAlways()));
+		provider.Scenes.Add(Scene("Chosen", new ConditionAlways()));
+		provider.Provider = new StartPage { Index = 2 };
+		var pagination = (IPaginationProvider)provider;
+
+		pagination.OnStart();
+
+		Assert.Equal(2, pagination.GetPagesCount());
+		Assert.Equal(1, pagination.GetStartPageIndex());
+		pagination.OnStop();
+	}
+
+	private class StartPage : IPaginationStartPageProvider
+	{
+		public int Index;
+		public int GetStartPageIndex() => Index;
+	}
+
+	private static ConditionalScenesPaginationProvider.ConditionalScene Scene(string path, AvailabilityConditionBase condition)
+	{
+		var conditions = new AvailabilityConditions();
+		var group = new AvailabilityConditions.AndConditions();
+		group.List.Add(condition);
+		conditions.OrConditions.Add(group);
+		return new ConditionalScenesPaginationProvider.ConditionalScene { Path = path, Conditions = conditions };
+	}
+}
