@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.Tools.RainbowMenu;
+using static Cyvinix.Core1.Common.Tools.RainbowMenu;
 using Cyvinix.Core2.Android.PlatformInfo;
 using Cyvinix.Core2.Common.DevMode.Cheats;
 using Cyvinix.Core2.Common.GameSystem;

@@ -3,6 +3,7 @@ using System.IO.Compression;
 using System.IO;
 using Cyvinix.Core1.Common;
 using Lime;
+using Exception = System.Exception;
 
 namespace Cyvinix.Core2.Common
 {

@@ -8,6 +8,7 @@ using AssetBundle = Lime.AssetBundle;
 using PackedAssetBundle = Lime.PackedAssetBundle;
 using AggregateAssetBundle = Lime.AggregateAssetBundle;
 using Path = System.IO.Path;
+using Exception = System.Exception;
 using Quarenia.Network;
 using Quarenia.Network.RequestActions;
 using Yuzu;
@@ -95,7 +96,7 @@ namespace DlcBundles
 				Started?.Invoke();
 				var item = Items[current];
 				var serverRelatedUrl = GetServerRelatedUrl(item.PatchInfo.Path);
-				currentPatchRequest = NetworkManager.Instance.ExecuteRequest(new FileDownloadHttpRequestAction(new Uri(serverRelatedUrl), resumeIfExists, null, Utils.IntegrityCheck, null, preoccupation), new DownloadBundleResponseHandler(), new RequestParams(batchingType: BatchingType.None, cachingType: CachingType.None, currentThreadDataProvider: null, clearMethod: ClearMethod.Oldest, repeatRequestStrategy: RepeatRequestStrategies.ExponentialBackoff()));
+				currentPatchRequest = NetworkManager.Instance.ExecuteRequest(new FileDownloadHttpRequestAction(new Uri(serverRelatedUrl), resumeIfExists, null, Utils.IntegrityCheck, null, preoccupation), new DownloadBundleResponseHandler(), new RequestParams(batchingType: BatchingType.NoBatch, cachingType: CachingType.NoCache, contextProvider: null, clearMethod: ClearMethod.GCAfterComplete, repeatStrategy: RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))));
 				currentPatchRequest.Changed += PatchRequest_Changed;
 				// Invoked directly once, so a request that has already finished, such as one
 				// served from cache, still advances the chain.
@@ -346,11 +347,11 @@ namespace DlcBundles
 			bundleInfoRequest = NetworkManager.Instance.ExecuteRequest(
 				requestAction: HttpRequestActionBuilder.Create().SetUrl(DlcBundleManager.Instance.Configuration.GetPathToBundleInfo(Id)).Build(), 
 				responseHandler: new StringResponseHandler(), 
-				parameters: new RequestParams(batchingType: BatchingType.Postpone, 
-					cachingType: CachingType.WithHashCheck, 
-					currentThreadDataProvider: DlcBundleManager.Instance.Configuration.GetAppVersion, 
-					clearMethod: ClearMethod.Oldest, 
-					repeatRequestStrategy: new CompoundRepeatStrategy(RepeatRequestStrategies.FixedInterval(infiniteRepetition: false, Config.BundleCheckPeriod), RepeatRequestStrategies.ExponentialBackoff()))
+				requestParams: new RequestParams(batchingType: BatchingType.Batch, 
+					cachingType: CachingType.ForceUpdate, 
+					contextProvider: DlcBundleManager.Instance.Configuration.GetAppVersion, 
+					clearMethod: ClearMethod.GCAfterComplete, 
+					repeatStrategy: new CompoundRepeatStrategy(RepeatRequestStrategies.FixedInterval(untilSuccess: false, Config.BundleCheckPeriod), RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))))
 			);
 
 			bundleInfoRequest.Changed += BundleInfoRequest_Changed;
@@ -450,11 +451,11 @@ namespace DlcBundles
 			NetworkManager.Instance.ExecuteRequest(
 				requestAction: HttpRequestActionBuilder.Create().SetUrl(serverRelatedUrl).Build(),
 				responseHandler: new StringResponseHandler(),
-				parameters: new RequestParams(batchingType: BatchingType.Prioritized,
-					cachingType: CachingType.WithHashCheck,
-					currentThreadDataProvider: DlcBundleManager.Instance.Configuration.GetAppVersion,
-					clearMethod: ClearMethod.Oldest,
-					repeatRequestStrategy: RepeatRequestStrategies.ExponentialBackoff())
+				requestParams: new RequestParams(batchingType: BatchingType.BatchForceUpdate,
+					cachingType: CachingType.ForceUpdate,
+					contextProvider: DlcBundleManager.Instance.Configuration.GetAppVersion,
+					clearMethod: ClearMethod.GCAfterComplete,
+					repeatStrategy: RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1)))
 			).Changed += (req) => {
 				// Failed requests are kept so that HasAnyPipelineError reports them, and a later
 				// success removes them again.
@@ -514,7 +515,7 @@ namespace DlcBundles
 
 	public class DownloadBundleResponseHandler : StringResponseHandler
 	{
-		public override (string Value, INetworkError NetworkError) HandleResponse(byte[] data)
+		public override (string value, INetworkError error) HandleResponse(byte[] data)
 		{
 			var (value, networkerror) = base.HandleResponse(data);
 			// The network error from the base handler is discarded. A downloaded file that fails

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Quarenia.Network.RequestActions;
 using Lime;
 using Path = System.IO.Path;
+using Task = System.Threading.Tasks.Task;
 
 namespace DlcBundles
 {

@@ -3,11 +3,7 @@ using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Match3.Game.Common;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Level.Definition;
-using Match3.Game.Common.Save;
 using Match3.Game.Mechanics;
-using Match3.Game.Mechanics.StirringCells;
-using Match3.SavedProgress;
 
 namespace Match3.Game
 {
@@ -29,9 +25,9 @@ namespace Match3.Game
 			if (CellExtraFactory.TryGet<TrashExtra>(extras, out var trashExtra) &&
 			   MechanicFactory.TryCreate(mechanicsContainer, trashExtra, out IChip trash))
 			{
-				// Trash level maps onto consecutive ItemKind values starting at BonusSingle: level
-				// 1 gives BonusSingle, level 3 gives the kind two places after it.
-				var itemKind = (ItemKind)((int)ItemKind.BonusSingle + trashExtra.Level - 1);
+				// Trash level maps onto consecutive ItemKind values starting at ItemTrash1Kind: level
+				// 1 gives ItemTrash1Kind, level 3 gives the kind two places after it.
+				var itemKind = (ItemKind)((int)ItemKind.ItemTrash1Kind + trashExtra.Level - 1);
 				Toolbox.CreateListAndAdd(ref descriptions, new ChipDescription(position, trash, itemKind, trashExtra));
 			}
 

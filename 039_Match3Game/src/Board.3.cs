@@ -1,18 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lime;
-using Match3.Game.Common.BoardItmes;
-using Match3.Game.ClientCommand;
 using Match3.Game.Common;
 using Yuzu.Json;
-using Yuzu.Util;
-using Match3.Game.Common.AI;
-using Assert = Yuzu.Util.Assert;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Platform.Adaptation;
 using Match3.Game.Common.Components.Mechanics;
 using System;
-using TransitionCurvesStrings = Lime.TransitionCurvesStrings;
 
 namespace Match3.Game
 {

@@ -506,10 +506,10 @@ namespace Match3.Game
 			// longboard lock holds.
 			return
 				IsValidCell(x, y) &&
-				Cells[x, y].blocked == CellBlocker.Empty &&
+				Cells[x, y].blocked == CellBlocker.None &&
 				Cells[x, y].blockedByTornado == 0 &&
 				Cells[x, y].Item != null &&
-				Cells[x, y].state == CellState.Normal &&
+				Cells[x, y].state == CellState.Idle &&
 				!Cells[x, y].isLockedByLongboard &&
 				true;
 		}
@@ -577,14 +577,14 @@ namespace Match3.Game
 						cell.IsColorQuadSlices ||
 						cell.isLockedByLongboard ||		
 						(cell.Item != null && (
-						cell.state != CellState.Normal ||
-						((cell.Item.kind < ItemKind.Color1)
+						cell.state != CellState.Idle ||
+						((cell.Item.kind < ItemKind.ItemMarble1)
 						&& (!MechanicFactory.IsTrash(cell.Content)) && (!MechanicFactory.IsTrashInnateLevelOne(cell.Content))
 						&& (!MechanicFactory.IsTrashInnateLevelTwo(cell.Content))
 						) ||
-						cell.Item.modifier != ItemModifier.None
+						cell.Item.modifier != ModType.None
 						)) ||
-						(clear && cell.blocked != CellBlocker.Empty)
+						(clear && cell.blocked != CellBlocker.None)
 					) {
 						continue;
 					}
@@ -600,9 +600,9 @@ namespace Match3.Game
 					if (Cells[x, y] != null) {
 						var cell = Cells[x, y];
 						if (cell.Item == null ||
-							cell.state != CellState.Normal ||
-							cell.Item.kind < ItemKind.Color1 ||
-							cell.Item.modifier != ItemModifier.None
+							cell.state != CellState.Idle ||
+							cell.Item.kind < ItemKind.ItemMarble1 ||
+							cell.Item.modifier != ModType.None
 						) {
 							continue;
 						}
@@ -623,9 +623,9 @@ namespace Match3.Game
 							continue;
 						}
 						// Comparing a null kind yields false, so empty cells are skipped here.
-						if ((cell.Item?.kind > 0) && (cell.blocked == CellBlocker.Empty) &&
-							(cell.state == CellState.Normal) &&
-							(cell.Item.modifier == ItemModifier.None)
+						if ((cell.Item?.kind > 0) && (cell.blocked == CellBlocker.None) &&
+							(cell.state == CellState.Idle) &&
+							(cell.Item.modifier == ModType.None)
 						) {
 							yield return new IntVector2(x, y);
 						}
@@ -643,8 +643,8 @@ namespace Match3.Game
 							continue;
 						}
 						if ((cell.Item != null) && cell.Item.IsBonusOrFlash &&
-							(cell.Item.modifier == ItemModifier.None) && (cell.blocked == CellBlocker.Empty) &&
-							(cell.state == CellState.Normal)
+							(cell.Item.modifier == ModType.None) && (cell.blocked == CellBlocker.None) &&
+							(cell.state == CellState.Idle)
 						) {
 							yield return new IntVector2(x, y);
 						}

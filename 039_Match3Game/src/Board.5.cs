@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using Lime;
 using Match3;
 using Match3.Game.Mechanics;
-using Renderer = Match3.Game.Render.Renderer;
-using Match3.Game.Render;
-using Match3.Painting;
 
 namespace Match3.Game
 {
 	using ItemIdMap = Dictionary<string, int>;
-	using CommonColorSchema = System.Collections.Generic.Dictionary<Components.GameMode, System.Collections.Generic.Dictionary<int, Lime.Color4>>;
 
 	public partial class Board : LogicBoard, Cyvinix.Core1.Common.Utils.IContextSeeker, Match3.Game.Common.ILinkerResolver, Match3.Game.Common.ILayeredRenderer, ISpawnResolver
 	{
@@ -72,7 +68,7 @@ namespace Match3.Game
 					if (item.widget.DefaultAnimation.Markers.TryFind(animation) == null) {
 						item.widget = GetMarble("MarbleDefault");
 					}
-					bool blocked = item.cell != null && item.cell.blocked != BlockType.None;
+					bool blocked = item.cell != null && item.cell.blocked != CellBlocker.None;
 					item.widget.Position = item.Position;
 					// Items inside a blocker get no extra rotation and use the blocker-specific
 					// scale factor.
@@ -357,7 +353,7 @@ namespace Match3.Game
 
 		public void SwapChips(Cell c1, Cell c2)
 		{
-			if (c1.blocked != BlockType.None || c2.blocked != BlockType.None) {
+			if (c1.blocked != CellBlocker.None || c2.blocked != CellBlocker.None) {
 				return;
 			}
 			bool c1isReserved = c1.Item?.kind == ItemKind.Reserved;
@@ -838,7 +834,7 @@ namespace Match3.Game
 			}
 		}
 
-		public override int NumMatchAroundsHits(bool localOnLongboard, Dictionary<string, int> hitsById = null)
+		public override int NumMatchAroundsHits(bool localOnLongboard = false, Dictionary<string, int> hitsById = null)
         {
             int counter = 0;
             foreach (var (position, mechanic) in Mechanics)
@@ -859,7 +855,7 @@ namespace Match3.Game
             return counter;
         }
 
-        public override int NumHoodedQuadSlicesHits(bool localOnLongboard, Dictionary<string, int> hitsById = null)
+        public override int NumHoodedQuadSlicesHits(bool localOnLongboard = false, Dictionary<string, int> hitsById = null)
         {
             int counter = 0;
             foreach (var (position, mechanic) in Mechanics)

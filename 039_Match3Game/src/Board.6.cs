@@ -4,16 +4,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Lime;
 using Cyvinix.Core1.Common.Utils;
-using Match3.Common.Extensions.LimeExtension;
 using Match3.Game.Common;
 using Match3.Game.Common.Extra;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
-using Match3.Common.Shufflers;
-using LayeredRenderData = Match3.Game.Extensions.FolderWidgetExtensions.LayeredRenderData;
-using Match3.Game.Extensions.MarbleExtensions;
 using Widget = Lime.Widget;
-using Match3.Game.Extensions.MechanicExtensions;
 
 namespace Match3.Game
 {
@@ -30,7 +25,7 @@ namespace Match3.Game
 		/// quads sharing an Id are summed.
 		/// </summary>
 		public override int NumColorQuadSlicesHits(
-			bool localOnLongboard,
+			bool localOnLongboard = false,
 			Dictionary<string, int> hitsById = null)
 		{
 			var accumulatedSlicesHits = 0;
@@ -79,8 +74,8 @@ namespace Match3.Game
 
 				// Only folds moving from a non-empty cover state to Empty are counted, meaning
 				// covers that are still to be cleared.
-				if (coverFold.From == CoverState.Empty ||
-				    coverFold.To != CoverState.Empty)
+				if (coverFold.From == Direction.Undefined ||
+				    coverFold.To != Direction.Undefined)
 				{
 					continue;
 				}
@@ -444,7 +439,7 @@ namespace Match3.Game
 			return false;
 		}
 
-		public int GetDecoratorsCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly)
+		public int GetDecoratorsCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly = false)
 			where TExtra : ICellExtraData
 		{
 			var sum = 0;

@@ -1,13 +1,10 @@
 using Lime;
-using Match3.Game.Common.UserInput;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Match3.Game.Mechanics;
 using Match3.Game.Common;
 using System.Runtime.CompilerServices;
-using Match3.Game.Common.Scripting;
-using Match3.Common;
 using Rectangle = Lime.Rectangle;
 using Match3.Game.Common.Extra;
 using Match3.Game.Common.Components;
@@ -36,7 +33,7 @@ namespace Match3.Game
 					default:
 						// The config value must lie between 1 and 5, or any draw of an item
 						// throws.
-						throw new Exception("Invalid MaxGalantineLevel");
+						throw new Lime.Exception("Invalid MaxGalantineLevel");
 				}
 			}
 
@@ -63,7 +60,7 @@ namespace Match3.Game
 			float highlight = 0f;
 
 			if (cell != null && cell.state == CellState.Dying) {
-				if (item.kind >= ItemKind.Square || item.kind == ItemKind.ItemCornerstoneKind || item.kind == ItemKind.Reserved
+				if (item.kind >= ItemKind.ItemMarble1 || item.kind == ItemKind.ItemCornerstoneKind || item.kind == ItemKind.Reserved
 					 || MechanicFactory.IsTrash(cell.Content) || MechanicFactory.IsHardTrash(cell.Content) || MechanicFactory.IsMovingHardTrash(cell.Content)
 					 || MechanicFactory.IsTrashInnateLevelOne(cell.Content) || MechanicFactory.IsTrashInnateLevelTwo(cell.Content)
 				) {
@@ -134,7 +131,7 @@ namespace Match3.Game
 				item.DropCapsule.Color = color;
 				ILayeredRenderer renderer = this;
 				IntVector2 coordinate = cell?.Coordinate ?? InvalidCell;
-				BoardLayer boardLayer = (cell?.IsGalantine == true || cell?.IsOriginallyGalantine == true) ? BoardLayer.GalantineDropCapsule : BoardLayer.BonusShadowedGradient;
+				BoardLayer boardLayer = (cell?.IsGalantine == true || cell?.IsOriginallyGalantine == true) ? BoardLayer.Galantine : BoardLayer.Items;
 
 				// A nonzero clipping means the item is split between two cells, so each copy is
 				// drawn under the DuplicateItem stencil.
@@ -221,7 +218,7 @@ namespace Match3.Game
 
 			var cell = item.cell;
 			int priority = MechanicFactory.CalcRenderOrder(cell.Coordinate, Vector2.Zero);
-			BoardLayer boardLayer = (cell.IsGalantine || cell.IsOriginallyGalantine) ? BoardLayer.GalantineDropCapsule : BoardLayer.BonusShadowedGradient;
+			BoardLayer boardLayer = (cell.IsGalantine || cell.IsOriginallyGalantine) ? BoardLayer.Galantine : BoardLayer.Items;
 
 			var renderJob = new BonusRenderJob(priority, boardLayer, item.bonusWidget, globalColor, offset, highlight, scale);
 			ILayeredRenderer renderer = this;
@@ -537,7 +534,7 @@ namespace Match3.Game
 
 		private void RenderWaffles(bool isOverBoard)
 		{
-			SetRenderingLayer((BoardLayer) ((isOverBoard) ? BoardLayer.CoverWafflesOverBoard : BoardLayer.CoverWaffles));
+			SetRenderingLayer((BoardLayer) ((isOverBoard) ? BoardLayer.OverBoardWaffles : BoardLayer.Waffles));
 			IntRectangle area = GetDrawingArea();
 			for (int j = area.Top; j < area.Bottom; ++j) {
 				for (int i = area.Left; i < area.Right; ++i) {

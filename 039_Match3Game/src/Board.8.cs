@@ -6,21 +6,13 @@ using System.Linq;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Components;
-using Cyvinix.Core1.Common.Random;
 using Cyvinix.Core1.Common.Yuzu;
 using Lime;
-using Match3.Common;
 using Match3.Game.Common;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 using Match3.Game.Common.Extra.SpawnEntries;
-using Match3.Game.Common.Extra.WeightedGenerators;
-using Match3.Game.Data;
-using Match3.Game.Data.General;
-using Match3.Game.Data.Storages;
-using Match3.Game.Data.Storages.Serializers;
 using Match3.Game.Extensions;
-using Match3.Game.ItemExternals;
-using Match3.Game.ItemExternals.Components;
 using Match3.Game.Mechanics;
 using Cyvinix.Core1.Common.Utils;
 
@@ -213,7 +205,7 @@ namespace Match3.Game
 		/// Cells with registered underlays count matching mechanics; cells without any fall back to
 		/// counting TExtra extras, so a cell is never counted both ways.
 		/// </summary>
-		public int GetUnderlaysCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly) where TExtra : ICellExtraData
+		public int GetUnderlaysCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly = false) where TExtra : ICellExtraData
 		{
 			int count = 0;
 			foreach (var cell in EnumerateCells())  {

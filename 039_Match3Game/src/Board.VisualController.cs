@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Lime;
 using Yuzu;
-using Yuzu.ScalableSize;
 using Cyvinix.Core1.Common;
 using Match3.Game.Common.Extra;
 using Match3.Game.Common;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
-using Match3.Game.Resources;
-using Match3.Game.Data;
 
 namespace Match3.Game
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Yuzu;
-using Yuzu.ScalableSize;
 using Lime;
 using Match3.Game.Common.Extra;
 using Match3.Game.Mechanics;
@@ -131,7 +130,7 @@ namespace Match3.Game
 			}
 			RendererWrapper.Current.PopState();
 			if (isLongboard) {
-				var layer = skipTransitionClipping ? BoardLayer.FieldUnderlayWithStencil : BoardLayer.FieldUnderlay;
+				var layer = skipTransitionClipping ? BoardLayer.SetupStencil : BoardLayer.Field;
 				// Later drawing passes only where stencil is non-zero, inside the rect or marked
 				// cells.
 				ApplyStencilMask(referenceValue: 0, cmp: CompareFunc.NotEqual);

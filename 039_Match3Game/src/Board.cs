@@ -6,15 +6,9 @@ using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.MatchIndicators;
-using Match3.Game.Common.Scoring;
-using Match3.Game.Common.Services;
 using Match3.Game.Mechanics;
-using PowerUpFabric = Match3.Game.Common.PowerUpFabric;
 using Yuzu;
 using Match3.Game.Common.Extra.SpawnEntries;
-using Match3.GameLogic;
-using Match3.Common.Extra;
 
 namespace Match3.Game
 {
@@ -51,7 +45,7 @@ namespace Match3.Game
 		}
 
 		/// <param name="selector">If null, all mechanics considered</param>
-		public int GetMechanicsCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly) where TExtra : ICellExtraData
+		public int GetMechanicsCount<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly = false) where TExtra : ICellExtraData
 		{
 			int mechanicsOnBoard = 0;
 			foreach (Cell cell in EnumerateCells())
@@ -77,7 +71,7 @@ namespace Match3.Game
 		}
 
 		/// <param name="selector">If null, all mechanics considered</param>
-		public int GetMechanicTargetsLeft<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly) where TExtra : MechanicExtra
+		public int GetMechanicTargetsLeft<TExtra>(Func<IMechanic, bool> selector, bool currentAreaOnly = false) where TExtra : MechanicExtra
 		{
 			int mechanicsOnBoard = 0;
 			foreach (Cell cell in EnumerateCells())

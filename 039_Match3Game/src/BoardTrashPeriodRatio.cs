@@ -1,4 +1,5 @@
 using System;
+using Lime;
 
 namespace Match3.Game
 {

@@ -5,15 +5,11 @@ using System.Collections.Generic;
 using Lime;
 
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Serialization;
 using Cyvinix.Core1.Common.Utils;
-using EmbeddedAssets;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Mechanics;
 
-using Freezer = Match3.Game.Freezer;
-using Platform = Cyvinix.Core1.Common.Utils.Platform;
 
 #endregion  // Using Directives
 

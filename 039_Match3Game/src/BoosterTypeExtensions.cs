@@ -1,5 +1,4 @@
 using Lime;
-using Match3.Game.FlashBomb;
 
 namespace Match3.Game
 {

@@ -3,6 +3,7 @@ namespace Match3.Game
 	using System;
 	using System.Collections.Generic;
 	using Common.Extra;
+	using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 	using Extensions;
 	using Lime;
 	using Mechanics;

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using Cyvinix.Core1.Common;
 using Lime;
-using Match3.Core2.Game;
 using Match3.Game.Common;
 using Match3.Game.Common.Extra;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
+using CellMechanic = Match3.Game.Mechanics.CellMechanic;
 
 namespace Match3.Game
 {

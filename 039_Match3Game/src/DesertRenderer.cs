@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lime;
-using Lime.App.Tasks;
 using Match3.Game.Extensions;
 
 namespace Match3.Game

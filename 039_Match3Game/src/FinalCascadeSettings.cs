@@ -182,7 +182,7 @@ namespace Match3.Game
 				// list, or empty.
 				if (item.IsMarble()) {
 					// Numbers are appended with no separator between them.
-					str.Append((int)item - (int)ItemKind.Marble1 + 1);
+					str.Append((int)item - (int)ItemKind.ItemMarble1 + 1);
 				}
 			}
 			return str.ToString();

@@ -171,7 +171,7 @@ namespace Match3.Game
 			foreach (var pos in Cells) {
 				var cell = board.GetCell(pos);
 				if (localOnLongboard && !cell.isLongboardExclusive) continue;
-				if (cell.blocked != CellBlock.None || (cell.state != CellState.None && cell.state != CellState.Dying)) return false;
+				if (cell.blocked != CellBlocker.None || (cell.state != CellState.Idle && cell.state != CellState.Dying)) return false;
 			}
 			return true;
 		}

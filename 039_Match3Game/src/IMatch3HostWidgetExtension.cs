@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Match3.Game.Common.Components;
 using Lime;
-using Match3.Scoremeter;
+using static Match3.Game.Scoremeter;
 using Match3.Game.Common.Support;
 using Match3.Game.Mechanics;
 using Match3.Game.Tutorial;

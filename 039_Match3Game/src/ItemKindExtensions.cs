@@ -13,17 +13,17 @@ namespace Match3.Game
 		}
 
 		/// <summary>
-		/// Depends on enum order: marbles run from ItemRedKind to ItemRandom6, with the resource
+		/// Depends on enum order: marbles run from ItemMarble1 to ItemRandom6, with the resource
 		/// marbles (up to ItemOrangeKind) first.
 		/// </summary>
 		public static bool IsMarble(this ItemKind kind)
 		{
-			return kind >= ItemKind.ItemRedKind && kind <= ItemKind.ItemRandom6;
+			return kind >= ItemKind.ItemMarble1 && kind <= ItemKind.ItemRandom6;
 		}
 
 		public static bool IsResourceMarble(this ItemKind kind)
 		{
-			return kind >= ItemKind.ItemRedKind && kind <= ItemKind.ItemOrangeKind;
+			return kind >= ItemKind.ItemMarble1 && kind <= ItemKind.ItemOrangeKind;
 		}
 
 		public static bool IsNotResourceMarble(this ItemKind kind)

@@ -121,7 +121,7 @@ namespace Match3.Game
                     // cells cannot clear it.
                     if (containsDrop && !hasNonBlockedDropInArea)
                     {
-                        hasNonBlockedDropInArea = cell.blocked == BlockLayer.None && cell.Item?.kind == ItemKind.ItemCornerstoneKind;
+                        hasNonBlockedDropInArea = cell.blocked == CellBlocker.None && cell.Item?.kind == ItemKind.ItemCornerstoneKind;
                     }
                 }
             }
@@ -288,13 +288,13 @@ namespace Match3.Game
 
             if (cell.Item is null)
             {
-                if (cell.blocked == BlockLayer.None)
+                if (cell.blocked == CellBlocker.None)
                     valueness += inGoal ? GameConfig.EmptyCellGoalValueness : GameConfig.EmptyCellValueness;
             }
             else if (cell.Item.kind == ItemKind.ItemCornerstoneKind)
             {
                 // A cornerstone is only worth hitting when it lies on the goal path or is frozen.
-                if (inGoal || cell.blocked != BlockLayer.None)
+                if (inGoal || cell.blocked != CellBlocker.None)
                     valueness += GameConfig.FrozenDropValueness;
             }
             else if (cell.Item.IsMarble)
@@ -437,7 +437,7 @@ namespace Match3.Game
             var fromCell = board.GetCell(from);
 
             if (fromCell?.Item?.kind == ItemKind.ItemCornerstoneKind && fromCell.isLongboardExclusive)
-                return (0, fromCell.blocked != BlockLayer.None);
+                return (0, fromCell.blocked != CellBlocker.None);
 
             var result = (-1, false);
 

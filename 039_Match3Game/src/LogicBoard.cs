@@ -7,6 +7,7 @@ using Lime;
 using Match3.Game.Common;
 using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 using Match3.Game.Extensions;
 using Exception = Lime.Exception;
 
@@ -446,7 +447,7 @@ namespace Match3.Game
 			return true;
 		}
 
-		public virtual int NumMatchAroundsHits(bool localOnLongboard, Dictionary<string, int> hitsById)
+		public virtual int NumMatchAroundsHits(bool localOnLongboard = false, Dictionary<string, int> hitsById = null)
 		{
 			int GetTargetCount(string id)
 			{
@@ -478,7 +479,7 @@ namespace Match3.Game
 			return count;
 		}
 
-		public virtual int NumHoodedQuadSlicesHits(bool localOnLongboard, Dictionary<string, int> hitsById)
+		public virtual int NumHoodedQuadSlicesHits(bool localOnLongboard = false, Dictionary<string, int> hitsById = null)
 		{
 			int GetTargetCount(string id)
 			{
@@ -507,7 +508,7 @@ namespace Match3.Game
 			return count;
 		}
 
-		public virtual int NumColorQuadSlicesHits(bool localOnLongboard, Dictionary<string, int> hitsById)
+		public virtual int NumColorQuadSlicesHits(bool localOnLongboard = false, Dictionary<string, int> hitsById = null)
 		{
 			int GetTargetCount(string id)
 			{
@@ -549,8 +550,8 @@ namespace Match3.Game
 				// Only folds whose transition ends closed and starts from a state other than
 				// closed are counted.
 				if (CellExtraFactory.TryGet<CoverFoldExtra>(cell.Extras, out var extra) && 
-					extra.From != CoverState.Closed && 
-					extra.To == CoverState.Closed)
+					extra.From != Direction.Undefined && 
+					extra.To == Direction.Undefined)
 				{
 					count++;
 				}
@@ -1659,7 +1660,7 @@ namespace Match3.Game
 		{
 			bool CanMoveInDirection(IntVector2 from, Direction direction)
 			{
-				return direction != Direction.None && TryGetCell(from + direction.ToIntVector(), out var to) &&
+				return direction != Direction.Undefined && TryGetCell(from + direction.ToIntVector(), out var to) &&
 				       to.blocked != CellBlocker.DeepDesert && !IsWallInDirection(from, direction);
 			}
 			

@@ -17,6 +17,7 @@ using Widget = Lime.Widget;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 using Match3.Game.Tutorial;
@@ -452,9 +453,9 @@ namespace Match3.Game
 			// unless config allows them.
 			if (item == null ||
 				 !(item.kind >= 0 || allowPlaceOverBonuses && HasBonusHere(pos)) ||
-				 item.HaveKey || item.modifier != ItemModifier.None ||
+				 item.HaveKey || item.modifier != ModType.None ||
 				 (!placeOnPreplacedItems && item.predefined) ||
-				 cell.blocked != MechanicState.None ||
+				 cell.blocked != CellBlocker.None ||
 				 cell.blockedByTornado != 0 ||
 				 cell.isLockedByLongboard ||
 				 IsGoalItem(item.kind) ||
@@ -475,8 +476,8 @@ namespace Match3.Game
 			var cell = board.GetCell(pos);
 			var item = cell.Item;
 			return item != null &&
-				(item.kind < 0 || item.HaveKey || item.modifier != ItemModifier.None ||
-				cell.blocked != MechanicState.None || cell.blockedByTornado != 0 ||
+				(item.kind < 0 || item.HaveKey || item.modifier != ModType.None ||
+				cell.blocked != CellBlocker.None || cell.blockedByTornado != 0 ||
 				cell.isLockedByLongboard ||
 				HasBonusNear(pos)
 				|| IsGoalItem(item.kind)
@@ -491,8 +492,8 @@ namespace Match3.Game
 		{
 			var cell = board.GetCell(pos);
 			var item = cell.Item;
-			return (item == null || item != null && item.kind >= 0 && !item.HaveKey && item.modifier == ItemModifier.None) &&
-				cell.blocked == MechanicState.None && cell.blockedByTornado == 0 && !cell.isLockedByLongboard;
+			return (item == null || item != null && item.kind >= 0 && !item.HaveKey && item.modifier == ModType.None) &&
+				cell.blocked == CellBlocker.None && cell.blockedByTornado == 0 && !cell.isLockedByLongboard;
 		}
 
 		/// <summary>
@@ -1148,7 +1149,7 @@ namespace Match3.Game
 		/// Compliments are skipped when no moves are left and goals are unmet, because the loss is
 		/// already coming.
 		/// </summary>
-		protected void OnBoardMulticombo(int comboCounter, bool ignoreBlockVoiceTimer)
+		protected void OnBoardMulticombo(int comboCounter, bool ignoreBlockVoiceTimer = false)
 		{
 			bool allGoalsReached = IsAllGoalsReached();
 
@@ -1867,7 +1868,7 @@ namespace Match3.Game
 			bool haveHardQuadSlices = IsGoalNotAchieved(GoalType.HardQuadSlices);
 			bool haveMarbleDamager = IsGoalNotAchieved(GoalType.MarbleDamager);
 			foreach (var cell in board.EnumerateCells()) {
-				if (!cell.isLockedByLongboard && cell.blocked != MechanicState.None) {
+				if (!cell.isLockedByLongboard && cell.blocked != CellBlocker.None) {
 					if ((!haveObstacleGoal && cell.IsObstacle) ||
 					(!haveGalantineGoal && cell.IsGalantineEgg) ||
 					(!havePlagueGoal && cell.IsPlague) ||
@@ -2646,7 +2647,7 @@ namespace Match3.Game
 			yield return SpecialInGameEvent.Generic;
 		}
 
-		protected bool IsOneTurnOrHammerLeftToWin(bool outputToConsole)
+		protected bool IsOneTurnOrHammerLeftToWin(bool outputToConsole = false)
 		{
 			var analyzer = new BoardAnalyzer(board, powerUpsController, Goals);
 			if (!outputToConsole) {
@@ -2983,9 +2984,9 @@ namespace Match3.Game
 					break;
 			}
 			if (LevelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.Win) {
-				LevelPlaySummary.LevelResult = LevelPlaySummary.CheatsUsed > 0 ? Match3Result.WinWithCheat : Match3Result.Win;
+				LevelPlaySummary.LevelResult = LevelPlaySummary.CheatsUsed > 0 ? Match3Result.WinCheat : Match3Result.Win;
 			} else {
-				LevelPlaySummary.LevelResult = LevelPlaySummary.CheatsUsed > 0 ? Match3Result.LoseWithCheat : Match3Result.Loose;
+				LevelPlaySummary.LevelResult = LevelPlaySummary.CheatsUsed > 0 ? Match3Result.LoseCheat : Match3Result.Lose;
 			}
 
 			var remainingGoals = new StringBuilder();

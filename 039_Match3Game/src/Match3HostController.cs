@@ -9,7 +9,6 @@ using Yuzu;
 using Match3;
 using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core2.Common.Yuzu;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Widgets;
 

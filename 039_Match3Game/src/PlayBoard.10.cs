@@ -4,14 +4,11 @@ using System.Linq;
 using Lime;
 using Yuzu;
 using System.Collections;
-using Match3.Scenes;
 using Match3.Game.AdaptiveHints;
 using Match3.Game.Mechanics;
-using Match3.Rt2Api;
 using Match3.Game.Common;
-using Match3.Extensions;
 using Match3.Game.Extensions;
-using Match3.Serializers.PlayBoard;
+using CellMechanic = Match3.Game.Mechanics.CellMechanic;
 
 namespace Match3.Game
 {
@@ -536,7 +533,7 @@ namespace Match3.Game
 						// layer broke, and the method returns at once, so trash under the ice is
 						// not hit in the same call.
 						cell.blocked--;
-						if (cell.blocked < CellBlocker.Ice1) {
+						if (cell.blocked < CellBlocker.IceCube1) {
 							cell.blocked = CellBlocker.None;
 							RemovedIceCount++;
 							AddScore(x, y, Match3GlobalEnvironment.Instance.Config.RemoveIceCubeBlockerScore, 0,

@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
-using Match3.Common.Game.Item;
-using Match3.Common.Match3.Game.Limitations;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Extensions;
-using Match3.Game.Goals;
 using Match3.Game.Mechanics;
+using CellMechanic = Match3.Game.Mechanics.CellMechanic;
 
 namespace Match3.Game
 {
@@ -330,7 +329,7 @@ namespace Match3.Game
 						{
 							AnimateBlockedDestroy(x, y, new CellMechanic.CellContentHit(damageReason));
 							// Don't use --cell.blocked since it has some special logic inside
-							cell.blocked = cell.blocked == CellBlocker.Ice1 ? CellBlocker.None : cell.blocked - 1;
+							cell.blocked = cell.blocked == CellBlocker.IceCube1 ? CellBlocker.None : cell.blocked - 1;
 							// A non-bonus hit on ice stops here, so the ice absorbs the damage and
 							// neighbours are not broken.
 							return addScore;
@@ -339,7 +338,7 @@ namespace Match3.Game
 					else
 					{
 						// Don't use --cell.blocked since it has some special logic inside
-						cell.blocked = cell.blocked == CellBlocker.Ice1 ? CellBlocker.None : cell.blocked - 1;
+						cell.blocked = cell.blocked == CellBlocker.IceCube1 ? CellBlocker.None : cell.blocked - 1;
 					}
 				}
 				finally

@@ -7,7 +7,6 @@ using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common;
 using Lime;
-using Match3.Common;
 using Match3.Game.AdaptiveHints;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
@@ -64,8 +63,8 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
 
         // Center cell is breaking
         breakType = dir.X == 0
-            ? BreakType.Horizontal_LineBonus
-            : BreakType.Vertical_LineBonus;
+            ? BreakType.LineHorizontalCenter
+            : BreakType.LineVerticalCenter;
         cell.AutoBreak(settings.LineBonusStartCellBreakTime, damageReason, breakType, butter);
 
         if (item != null) {
@@ -552,7 +551,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
             var dir = DirectionHelpers.ToDirection(relativePosition);
             // A wall next to the cell takes an intercellular hit. When hard walls stop bonuses,
             // the cell behind it is spared.
-            if (dir != Direction.None && IsWallInDirection(pos, dir)) {
+            if (dir != Direction.Undefined && IsWallInDirection(pos, dir)) {
                 const float effectDuration = 0.05f;
                 GetCellSafe(pos)
                     ?.AutoBreakIntercellular(effectDuration, damageReason, dir, BreakType.Default);

@@ -4,10 +4,10 @@ using System.Linq;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common;
 using Lime;
-using Match3.Common;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Mechanics;
+using CellMechanic = Match3.Game.Mechanics.CellMechanic;
 using Yuzu;
 
 namespace Match3.Game
@@ -533,7 +533,7 @@ namespace Match3.Game
 						}
 						break;
 					case SwapPriority.SingleBonusFire:
-						if (move.Direction == MoveType.Horizontal)
+						if (move.Direction == MoveType.HorizontalSwap)
 						{
 							if (TryGetCell(move.LeftTop, out var box4))
 							{
@@ -640,7 +640,7 @@ namespace Match3.Game
 
 		bool CanOverrideAnimation(Item item)
 		{
-			return item.modifier == Modifier.None && (item.kind >= 0 || item.kind == ItemKind.Reserved ||
+			return item.modifier == ModType.None && (item.kind >= 0 || item.kind == ItemKind.Reserved ||
 			                                          item.kind == ItemKind.ItemCornerstoneKind);
 		}
 
@@ -717,7 +717,7 @@ namespace Match3.Game
 					var priority = GetComboPriority(cell, nextCell);
 					// Учитывать по одной комбинации, t.е. вертикаль + диско и горизонталь + диско - это только 1 комбинация 
 					if (!possibleMoves.ContainsKey(priority))
-						possibleMoves[priority] = new FoundMove(xy, horizontal ? MoveType.Horizontal : MoveType.Vertical, 0);
+						possibleMoves[priority] = new FoundMove(xy, horizontal ? MoveType.HorizontalSwap : MoveType.VerticalSwap, 0);
 				}
 			}
 			for (int x = 0; x < Width; x++)

@@ -9,7 +9,6 @@ using Match3.Game.Mechanics;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Extra;
-using Match3.Common;
 
 namespace Match3.Game
 {

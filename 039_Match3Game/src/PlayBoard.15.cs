@@ -6,19 +6,12 @@ using Lime;
 using Match3.Game.AdaptiveHints;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
-using Match3.Game.Common.Components.GameModeModifiers;
 using Match3.Game.Common.Components.Mechanics;
-using Match3.Game.Common.Components.TargetRequests;
-using Match3.Game.Common.Extensions;
-using Match3.Game.Common.Managers;
-using Match3.Game.Common.Projectiles;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
-using Match3.Scripts.Match3.Core;
-using Match3.Scripts.Match3.Data;
 using GeometryExtensions = Match3.Game.Extensions.GeometryExtensions;
 using TaskExtensions = Match3.Game.Extensions.TaskExtensions;
-using Utils = Yuzu.Util.Utils;
+using CellMechanic = Match3.Game.Mechanics.CellMechanic;
 
 namespace Match3.Game
 {
@@ -710,7 +703,7 @@ namespace Match3.Game
 				// spawn.
 				if (cell != null &&
 					cell.blocked == 0 && cell.blockedByTornado == 0 && !cell.isLockedByLongboard &&
-					cell.Item != null && cell.state == CellState.Empty &&
+					cell.Item != null && cell.state == CellState.Idle &&
 					(cell.Item.IsMarble || cell.Item.IsBonusOrFlash))
 				{
 					return cellRaceResolver.CanReserve(cell.Coordinate, reserveByCommonSpawnTag);

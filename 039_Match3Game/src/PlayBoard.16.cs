@@ -7,13 +7,11 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common;
-using Pumpkin;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Extensions;
 using Match3.Game.Common.Extra;
 using Match3.Game.Mechanics;
-using Match3.Game.State;
 
 namespace Match3.Game
 {
@@ -516,26 +514,6 @@ namespace Match3.Game
 				: GetDrawingArea();
 
 		private static readonly int[] textShaderGradientIdxs = new int[] { 6, 0, 2 };
-
-		private IntVector2 TryAssignMouseCell(ref Gestures gestures)
-		{
-			if (!IsValidCell(selectedCell) || !gestures.isMouseCellSwappable) {
-				return LogicBoard.InvalidCell;
-			}
-			var cell = Cells[selectedCell.X, selectedCell.Y];
-			var mouse = Cells[mouseCell.X, mouseCell.Y];
-			// A swap is only accepted toward an orthogonal neighbour, and both cells must be in
-			// the normal state. Any other case returns InvalidCell.
-			if (cell.Item != null && cell.state == CellState.Normal && mouse.state == CellState.Normal && cell.blocked == CellBlocked.None) {
-				var diff = mouseCell - selectedCell;
-				foreach (var vec in Toolbox.PrimeDirections) {
-					if (diff == vec) {
-						return vec;
-					}
-				}
-			}
-			return LogicBoard.InvalidCell;
-		}
 
 		private static IEnumerable<FoundMove> MovesByPriority(IEnumerable<FoundMove> foundMoves, int priority)
 		{

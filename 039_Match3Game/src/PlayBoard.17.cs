@@ -4,27 +4,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Cyvinix.Core1.Common.Utils;
-using Citron.Template;
 using Lime;
-using Lime.Compatibility;
-using Lime.GameSystems;
-using Lime.Helpers;
-using Lime.LayoutFramework.Loader;
-using Lime.Profiler;
-using Match3.Common;
-using Match3.Common.Components;
-using Match3.Common.Systems;
-using Match3.Common.Utils;
-using Match3.Content;
 using Match3.Game.Common.Components;
-using Match3.Game.Common.Systems;
-using Match3.Game.Gameplay.BoardDecorations;
-using Match3.Game.Gameplay.Destroyers;
-using Match3.Game.Gameplay.Items.Common;
-using Match3.Game.Gameplay.TutorialEvents.Scenario;
-using Match3.Game.LimitedSpace;
 using Match3.Game.Mechanics;
-using Match3.Game.Utils;
 
 namespace Match3.Game
 {
@@ -42,51 +24,51 @@ namespace Match3.Game
 		IMatch3EventReactionStrategy.IEnvironment
 	{
 		/// <summary>
-		/// Damages the neighbourhood of pos for a blast centred at a.xy. The checks run in order
+		/// Damages the neighbourhood of pos for a blast centred at xy. The checks run in order
 		/// and the first that matches returns, so a later branch never doubles the damage of an
 		/// earlier one.
 		/// </summary>
-		void BreakArea(Lime.IntVector2 pos, ref BreakAreaInfo a)
+		void DamageNeighbour(Lime.IntVector2 pos, DamageReason rootDamageReason, IntVector2 xy, MatchInfo info, bool galantineOnly)
 		{
 			var cellSafe = GetCellSafe(pos);
 			// Skips a cell whose damage is already pending from the same root reason, so
 			// overlapping blasts hit it once.
-			if (cellSafe != null && cellSafe.IsDamagePendingFromRoot(a.damageReason))
+			if (cellSafe != null && cellSafe.IsDamagePendingFromRoot(rootDamageReason))
 				return;
-			if ((DamageReason.IsFromFlash(a.damageReason) || DamageReason.IsFromMarbleDamagerBolt(a.damageReason)) && IsValidCell(a.xy) && (GetCell(a.xy).Item?.IsMarble ?? false)) {
+			if ((DamageReason.IsFromFlash(rootDamageReason) || DamageReason.IsFromMarbleDamagerBolt(rootDamageReason)) && IsValidCell(xy) && (GetCell(xy).Item?.IsMarble ?? false)) {
 				var useBurstDamageForTrash = Match3GlobalEnvironment.Instance.BonusConfig.DiscoBallSettings.IsBurstDamagesTrash;
-				BreakNearby(pos.X, pos.Y, a.damageReason, breakIce: true, breakPlague: true, breakTrash: useBurstDamageForTrash);
+				BreakNearby(pos.X, pos.Y, rootDamageReason, breakIce: true, breakPlague: true, breakTrash: useBurstDamageForTrash);
 				return;
 			}
 			var logicCell = GetCellSafe(pos);
-			var isFromShovel = DamageReason.IsFromShovel(a.damageReason);
-			if ((isFromShovel || DamageReason.IsFromCheat(a.damageReason)) && 
+			var isFromShovel = DamageReason.IsFromShovel(rootDamageReason);
+			if ((isFromShovel || DamageReason.IsFromCheat(rootDamageReason)) && 
 			     IsValidCell(pos) && 
-			     IsValidCell(a.xy) && 
-			     (GetCell(a.xy).Item?.IsMarble ?? false) &&
+			     IsValidCell(xy) && 
+			     (GetCell(xy).Item?.IsMarble ?? false) &&
 			     (logicCell.IsObstacle || logicCell.IsTrash || logicCell.IsCrawlerArea || logicCell.IsMatchAround || logicCell.IsHoodedQuadSlices || logicCell.IsColorQuadSlices || logicCell.IsTrashPack || logicCell.IsTrashInnateLevelOne || logicCell.IsTrashInnateLevelTwo || logicCell.Content.IsPadPack() || logicCell.Content.IsHardTrash() || logicCell.Content.IsCoverFold() || logicCell.Content.IsColorBrick() || logicCell.Content.IsMovingHardTrash() || logicCell.Content.IsInfinityMarbleDamager() || logicCell.Content.IsBubblePack() || logicCell.Content.IsSurpriseBox() || logicCell.Content.IsInfinitySlices() || logicCell.Content.IsLinkedBrick() || logicCell.Content.IsHardQuadSlices() || logicCell.Content.IsSyncLinkedBrick() || logicCell.Content.IsMarbleDamager())) {
 				// A colour brick gets the damage as a match of the marble's kind at the centre, so
 				// it can react to that colour.
-				var damageReason = cellSafe.Content.IsColorBrick() ? DamageReason.FromMatch(GetCell(a.xy).Item.kind, a.damageReason) : a.damageReason;
+				var damageReason = cellSafe.Content.IsColorBrick() ? DamageReason.FromMatch(GetCell(xy).Item.kind, rootDamageReason) : rootDamageReason;
 				BreakNearby(pos.X, pos.Y, damageReason, breakIce: true, breakPlague: true, breakTrash: true);
 				return;
 			}
 			if (isFromShovel && 
 			    IsValidCell(pos) &&
-			    IsValidCell(a.xy) &&
-			    (GetCell(a.xy).Item?.IsMarble ?? false) && 
+			    IsValidCell(xy) &&
+			    (GetCell(xy).Item?.IsMarble ?? false) && 
 			    logicCell.Content.IsWalker()) {
-				var damageReason = new DamageReason("Special", a.damageReason);
+				var damageReason = new DamageReason("Special", rootDamageReason);
 				BreakNearby(pos.X, pos.Y, damageReason, breakIce: true, breakPlague: true, breakTrash: true);
 				return;
 			}
 			var isGalantineCell = IsValidCell(pos) && (cellSafe.IsGalantine || cellSafe.IsGalantineEgg || cellSafe.IsPlague);
-			var isOpenedMysteryBox = isGalantineCell && a.info != null && a.info.OpenedMysteryBoxes.SafeContains(pos);
+			var isOpenedMysteryBox = isGalantineCell && info != null && info.OpenedMysteryBoxes.SafeContains(pos);
 			// Operator precedence makes this (!galantineOnly | isGalantineCell) && ...; in
 			// galantine-only mode, other cells are skipped. Opened mystery boxes and walker-caused
 			// damage never break here.
-			if (!a.galantineOnly | isGalantineCell && !isOpenedMysteryBox && !DamageReason.IsFromWalker(a.damageReason)) {
-				BreakNearby(pos.X, pos.Y, a.damageReason, breakIce: true, breakPlague: true, breakTrash: true);
+			if (!galantineOnly | isGalantineCell && !isOpenedMysteryBox && !DamageReason.IsFromWalker(rootDamageReason)) {
+				BreakNearby(pos.X, pos.Y, rootDamageReason, breakIce: true, breakPlague: true, breakTrash: true);
 			}
 		}
 
@@ -95,9 +77,9 @@ namespace Match3.Game
 		/// counters. The trash flags are read after Die, so the counters depend on the flags still
 		/// being set at that point.
 		/// </summary>
-		void FlashDamageCell(Cell c, ref FlashDamageCellInfo a)
+		void BreakDyingSpiralItem(Cell c, DamageReason spiralFinishDamageReason)
 		{
-			Die(c, a.spiralFinishDamageReason, BreakType.FlashAndFlashFinish);
+			Die(c, spiralFinishDamageReason, BreakType.FlashAndFlashFinish);
 			if (c.IsTrash)
 				RemovedTrashCount++;
 			if (c.IsTrashInnateLevelOne)
@@ -115,11 +97,11 @@ namespace Match3.Game
 		/// Returns the bonus spawn point of the first cell in the match that has one, or null when
 		/// none do.
 		/// </summary>
-		static IntVector2? MatchSpawnsBonus(MatchRec match, ref TryUseMatchesForBonusInfo a)
+		static IntVector2? FindItemSpawnCell(MatchRec match, MatchedCell[,] map)
 		{
 			foreach (var cell in match.Cells)
-				if (a.map[cell.X, cell.Y].spawnsBonus != null)
-					return a.map[cell.X, cell.Y].spawnsBonus;
+				if (map[cell.X, cell.Y].spawnsBonus != null)
+					return map[cell.X, cell.Y].spawnsBonus;
 			return null;
 		}
 
@@ -132,11 +114,11 @@ namespace Match3.Game
 		/// Flags every match that touches any cell in the rectangle, including crossing matches, so
 		/// none of them spawns a second bonus.
 		/// </summary>
-		static void MarkMatchesUsedInBonusSpawn(MatchRec m, ref MarkMatchesUsedInBonusSpawnInfo a)
+		static void RemoveMatchRecFromMap(MatchRec m, List<MatchRec>[,] map)
 		{
 			for (var x = m.lt.X; x <= m.rb.X; x++)
 				for (var y = m.lt.Y; y <= m.rb.Y; y++)
-					a.map[x, y].ForEach(om => om.usedInBonusSpawn = true);
+					map[x, y].ForEach(om => om.usedInBonusSpawn = true);
 		}
 
 		class AdaptiveHint

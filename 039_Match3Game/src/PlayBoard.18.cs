@@ -5,7 +5,6 @@ using Lime;
 using Yuzu;
 using Match3.Game.Mechanics;
 using Match3.Game.Common;
-using Match3.Game.Mechanics.ScheduledMechanics;
 using Match3.Game.Common.Components;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Extensions;

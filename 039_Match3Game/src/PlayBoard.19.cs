@@ -9,6 +9,7 @@ using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 using CollectionExtensions = Match3.Game.Extensions.CollectionExtensions;
 using IntVector2 = Lime.IntVector2;
+using Toolbox = Lime.Toolbox;
 using SpawnKind = Match3.Game.Common.Extra.EntriesDescription.SpawnKind;
 
 namespace Match3.Game {
@@ -18,7 +19,7 @@ namespace Match3.Game {
 		/// of the usedInBonusSpawn flag. The HashSet also counts a cell shared by two orphans only
 		/// once.
 		/// </summary>
-		private void ProcessMatch(MatchRec m, IntVector2 spawnPoint, MatchMapCell[,] matchesMap) {
+		private void BreakAreaForBonusSpawn(MatchRec m, IntVector2 spawnPoint, ref MatchedCell[,] matchesMap) {
 			var cellsCountToCountScoreBy = new HashSet<IntVector2>();
 			foreach (var mCoord in m.Cells) {
 				matchesMap[mCoord.X, mCoord.Y].spawnsBonus = spawnPoint;
@@ -41,7 +42,7 @@ namespace Match3.Game {
 		/// delayIncrementForCol after every row of the rectangle, even a row where nothing was
 		/// marked. Rows are walked from rb.Y up to lt.Y.
 		/// </summary>
-		private void MakeMarblesFlyUpMark(MatchRec match, float delayIncrementForCol, float delayIncrementForRow, DamageReason damageReason, GoalsMarbleFlyingContainer marbleFlyingContainer, IntVector2 ignoredCellForCrossMatch, ref bool isMarbleFlyingContainerUsed) {
+		private void MakeMarblesFlyUpMark(MatchRec match, float delayIncrementForCol, float delayIncrementForRow, DamageReason damageReason, Lime.Widget marbleFlyingContainer, IntVector2 ignoredCellForCrossMatch, ref bool isMarbleFlyingContainerUsed) {
 			var marlbeFlyingToGoalDelay = 0.0f;
 			for (var y = match.rb.Y; y >= match.lt.Y; --y) {
 				for (var x = match.lt.X; x <= match.rb.X; ++x) {
@@ -74,7 +75,7 @@ namespace Match3.Game {
 		/// Same walk as MakeMarblesFlyUpMark, but the delay is carried through the ref parameter,
 		/// so several matches can share one running stagger.
 		/// </summary>
-		private void MakeMarblesFlyUpRow(MatchRec match, float delayIncrement, ref float marbleFlyingToGoalDelay, DamageReason damageReason, GoalsMarbleFlyingContainer marbleFlyingContainer, IntVector2 ignoredCellForCrossMatch, ref bool isMarbleFlyingContainerUsed) {
+		private void MakeMarblesFlyUpRow(MatchRec match, float delayIncrement, ref float marbleFlyingToGoalDelay, DamageReason damageReason, Lime.Widget marbleFlyingContainer, IntVector2 ignoredCellForCrossMatch, ref bool isMarbleFlyingContainerUsed) {
 			for (var y = match.rb.Y; y >= match.lt.Y; --y) {
 				for (var x = match.lt.X; x <= match.rb.X; ++x) {
 					var cell = GetCell(new IntVector2(x, y));
@@ -208,7 +209,7 @@ namespace Match3.Game {
 		private bool IsPriorityCandidate(Cell candidate, IntVector2 sourcePosition, IMechanicPart projectile, Cell sourceCell) {
 			return IsReservableUnderSource(candidate, projectile, sourceCell)
 			       || candidate.Coordinate != sourcePosition
-			       && candidate.blocked == BlockedType.None
+			       && candidate.blocked == CellBlocker.None
 			       && !candidate.isLockedByLongboard
 			       && !candidate.IsGalantine
 			       && !IsLockedFromFallingByDyingMechanics(candidate.Coordinate)
@@ -473,11 +474,11 @@ namespace Match3.Game {
 
 			// While the cell is dying or blocked, the replacement waits in a task. The reservation
 			// stays held until the cell settles, so nothing else claims it in the meantime.
-			if (cell.IsDying || cell.blocked != BlockedType.None) {
+			if (cell.IsDying || cell.blocked != CellBlocker.None) {
 				tasks.Add(Wnd, null);
 
 				IEnumerator<object> Wnd() {
-					while (cell.blocked != BlockedType.None || cell.IsDying) {
+					while (cell.blocked != CellBlocker.None || cell.IsDying) {
 						yield return null;
 					}
 					

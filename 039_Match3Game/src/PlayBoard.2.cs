@@ -1,17 +1,12 @@
 using Lime;
 using Match3;
-using Match3.DB;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Interfaces;
-using Match3.Game.Core.Helpers;
 using Match3.Game.Mechanics;
-using MathCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Walker = Match3.Game.Mechanics.Walker;
 
 namespace Match3.Game
 {
@@ -205,7 +200,7 @@ namespace Match3.Game
 			{
 				for (var y = 0; y < Height; y++)
 				{
-					if (Cells[x, y] != null && Cells[x, y].Item != null && Cells[x, y].state != CellReactionState.Normal)
+					if (Cells[x, y] != null && Cells[x, y].Item != null && Cells[x, y].state != CellState.Idle)
 					{
 						return false;
 					}
@@ -243,7 +238,7 @@ namespace Match3.Game
 					if (cell.lockedFromFallingTimer > 0f || cell.DamagePending || cellRaceResolver.IsReserved(cell.Coordinate) ||
 						(cell.Item != null && (
 						cell.Item.blockerBombCollectedItems != cell.Item.blockerBombProgress ||
-						cell.state != CellReactionState.Normal ||
+						cell.state != CellState.Idle ||
 						cell.Item.autoDestroyTimer > 0f
 						))
 					)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Lime;
-using EmitSettings = Lime.ParticleEmitterSettings;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Extensions;
@@ -15,13 +14,8 @@ using Match3.Game.Common.Components;
 using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
 using Match3.Game.Common.Extra.EntriesDescription;
-using Match3.Game.Emitter;
-using Match3.Game.Footsteps;
-using Match3.Game.Log;
 using Match3.Game.Mechanics;
-using Match3.Game.Movers;
 using Yuzu;
-using Direction = Match3.Game.Common.Direction;
 
 namespace Match3.Game
 {
@@ -103,7 +97,7 @@ namespace Match3.Game
 				{
 					var position = move.LeftTop;
 					var direction = move.Direction;
-					if (direction != Direction.None) {
+					if (direction != Direction.Undefined) {
 						// Determine which of two cells first completes a linear match
 						var match = CheckMatchForTip(move.LeftTop, direction.IsHorizontal(), new HashSet<Item>());
 						if (match.MatchedItems != null && !match.MatchedItems.Exists(item => item.cell.Coordinate == position)) {
@@ -125,7 +119,7 @@ namespace Match3.Game
 						// Hint types come first in the outer loop, then priorities in increasing
 						// order. The first hint that has any matching move wins, and a random move
 						// is taken from the first priority that has matches.
-						for (var priority = SwapPriority.GoalBonusSpawn; priority <= SwapPriority.Probability; priority++)
+						for (var priority = SwapPriority.GoalBonusSpawn; priority <= SwapPriority.Regular; priority++)
 						{
 							var filteredMoves = MovesByPriority(moves, (int)priority).Where(move => MatchesHint(hintType, in move));
 							if (filteredMoves.Any())

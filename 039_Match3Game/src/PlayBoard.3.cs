@@ -4,19 +4,10 @@ using System.Linq;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Match3.Game.Common.Components;
-using Match3.Game.Common.Components.GameLogic;
 using Match3.Game.Common.Components.Mechanics;
-using Match3.Game.Common.Components.Quests;
-using Match3.Game.Common.Components.TurnProcessors;
-using Match3.Game.Common.Extensions;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Hints;
-using Match3.Game.Common.Settings;
-using Match3.Game.Common.Utils;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
-using Match3.TaskAdapters;
-using Match3.Utils;
 
 namespace Match3.Game
 {
@@ -260,7 +251,7 @@ namespace Match3.Game
 				if (MechanicFactory.IsCoverFold(mechanic))
 				{
 					var coverFold = mechanic as ICoverFold;
-					if (coverFold != null && coverFold.To == Direction.None)
+					if (coverFold != null && coverFold.To == Direction.Undefined)
 					{
 						var groupId = coverFoldManager.AddGroup();
 						coverFoldManager.Register(groupId, coverFold);
@@ -277,7 +268,7 @@ namespace Match3.Game
 						// A From pointing at a cell that is not a cover fold means the chain is
 						// broken, and the whole group is dropped. The folds that were already
 						// given newHitStrategy keep it.
-						while (currentFrom != Direction.None)
+						while (currentFrom != Direction.Undefined)
 						{
 							currentCoords += currentFrom.ToIntVector();
 
@@ -746,7 +737,7 @@ namespace Match3.Game
 									break;
 							}
 
-							BoardLayer marlbeLayer = isConsumed ? BoardLayer.ConsumedItems : BoardLayer.DyingItems;
+							BoardLayer marlbeLayer = isConsumed ? BoardLayer.DyingItemsBack : BoardLayer.DyingItems;
 							
 							AnimateItem(cell.Item, GetItemAnimationWidgetId(cell.Item.kind), animationForMarble,
 								marlbeLayer);

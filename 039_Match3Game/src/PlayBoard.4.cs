@@ -4,12 +4,9 @@ using System.Linq;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Match3.Game.Common;
-using Match3.Game.Common.Balancing;
-using Match3.Game.Common.Balancing.Points;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Native;
 using Match3.Game.Mechanics;
-using ResourcesHandler = Match3.Game.Common.ResourcesHandler;
 
 namespace Match3.Game
 {
@@ -252,7 +249,7 @@ namespace Match3.Game
                 var cell = GetCell(mouseCell);
                 // The highlight is drawn only for idle, unblocked cells that hold an item, which
                 // are the cells a tap could act on.
-                if (cell.Item != null && cell.state == CellState.None && cell.blocked == CellBlocker.None)
+                if (cell.Item != null && cell.state == CellState.Idle && cell.blocked == CellBlocker.None)
                 {
                     var pos = LogicBoard.CellSize * (Vector2)mouseCell;
                     // The same vertical offset as the marbles is added so the highlight sits over
@@ -288,7 +285,7 @@ namespace Match3.Game
             // board; otherwise it would have nothing to hit.
             bool HasValidTargets(ItemKind targetKind) => EnumerateOpenedMarblesFromBoard().Any(cell => cell.Item.kind == targetKind);
             
-            return !c.isLockedByLongboard && c.state == CellState.None && c.blocked == CellBlocker.None && c.Item != null &&
+            return !c.isLockedByLongboard && c.state == CellState.Idle && c.blocked == CellBlocker.None && c.Item != null &&
                    (c.Item.IsBonus || 
                     Match3GlobalEnvironment.Instance.BonusConfig.DiscoBallSettings.CanActivateByTap && 
                     c.Item.kind == ItemKind.ItemFlashBombKind && HasValidTargets(c.Item.dyingFlashBonusKind));

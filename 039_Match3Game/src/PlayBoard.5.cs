@@ -182,7 +182,7 @@ namespace Match3.Game
 						if (!stripesCell.isSqueezed &&
 							(stripesCell.blocked == CellBlocker.None || stripesCell.IsChained) &&
 							stripesCell.Item != null && stripesCell.Item.kind >= 0 &&
-							stripesCell.Item.modifier == ItemModifier.None)
+							stripesCell.Item.modifier == ModType.None)
 						{
 							stripesCell.Item.kind = stripesKind;
 
@@ -202,7 +202,7 @@ namespace Match3.Game
 					{
 						Cell cell = GetCell(mouseCell);
 						if (!cell.isSqueezed && (cell.blocked == CellBlocker.None || cell.IsChained)
-							&& cell.Item != null && cell.Item.kind >= 0 && cell.Item.modifier == ItemModifier.None)
+							&& cell.Item != null && cell.Item.kind >= 0 && cell.Item.modifier == ModType.None)
 						{
 							stripesSelectedCell = mouseCell;
 							anims["PaintStripes"].Position = CellCenter(stripesSelectedCell);

@@ -9,7 +9,6 @@ using Lime;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Utils;
 
-using Match3.Common;
 using Match3.Game.Common;
 
 using Yuzu;

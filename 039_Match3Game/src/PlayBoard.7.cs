@@ -2,31 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Cyvinix.Core1.Common.Tasks;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common;
 using Lime;
 using Match3.Game.Common;
-using Match3.Game.Common.Analytics;
 using Match3.Game.Common.Components;
-using Match3.Game.Common.Components.ItemBehaviours;
-using Match3.Game.Common.Components.MechanicBehaviors;
-using Match3.Game.Common.Extensions;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Monitoring.Monitors;
-using Match3.Game.Common.Monitoring.RuntimeStates;
-using Match3.Game.Common.Monitoring.Types;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 using Yuzu;
 
 namespace Match3.Game
 {
-	using Cyvinix.Core2.Common.Algorithms.Pathfinding;
-	using Effects;
-	using Faceting = Faceting;
-	using Match3.Common.GameLevels;
-	using GameplayFrameFacet = GameplayFrameFacet;
 
 	public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, IContextSeeker, IPlagueResolver, IMovingHardTrashResolver,
 		ICellRaceResolver, ILinkedBrickResolver, ISyncLinkedBrickResolver, ISpawnerResolver, IColorDamagerResolver, IGoalsResolver,

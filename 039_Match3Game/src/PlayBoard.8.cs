@@ -4,23 +4,12 @@ using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core2.Common;
-using Cyvinix.Core1.Common.Formats;
 using Match3;
-using Match3.Extensions;
 using Match3.Game.AdaptiveHints;
-using Match3.Game.Banners;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
-using Match3.Game.Common.Components.BonusesContainer;
-using Match3.Game.Common.Components.EnergyChargerSource;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Proxies;
 using Match3.Game.Mechanics;
-using Match3.Game.Common.Components.DragonSpecialEffects;
-using Match3.Game.Menu;
-using Match3.Game.Profile;
-using Game.UI.Tutorial;
-using Match3.Game.Proxies;
 using Match3.Game.Tutorial;
 
 namespace Match3.Game

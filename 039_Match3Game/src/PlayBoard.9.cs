@@ -5,14 +5,9 @@ using System.Runtime.InteropServices;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Match3.Game;
-using Match3.Game.Content;
-using Match3.Game.Desktop.UI;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 using Match3.Game.Mechanics.CellMechanic;
-using Match3.Game.Mechanics.PuzzleDivider;
-using Match3.Game.Mechanics.SquaresBoundaries;
-using Match3.UI;
 using Yuzu;
 
 namespace Match3.Game
@@ -864,20 +859,20 @@ namespace Match3.Game
                             if (crossMatch1.crossMatch != null && crossMatch2.crossMatch != null &&
                                 crossMatch1.crossMatch == crossMatch2 && crossMatch2.crossMatch == crossMatch1 &&
                                 !usedCrossMatches.Contains(crossMatch1) && !usedCrossMatches.Contains(crossMatch2)) {
-                                AddBonusSpawnMarblesToFlyingContainer(crossMatch1, flightDelay, ref flightTime, marbleFlyingContainer, ref isMarbleFlyingContainerUsed, ignoredCellForCrossMatch);
+                                MakeMarblesFlyUpRow(crossMatch1, flightDelay, ref flightTime, damageReason, marbleFlyingContainer, ignoredCellForCrossMatch, ref isMarbleFlyingContainerUsed);
                                 usedCrossMatches.Add(crossMatch1);
                                 TryGetCoordinateToSwapMatch(crossMatch1, out ignoredCellForCrossMatch);
-                                AddBonusSpawnMarblesToFlyingContainer(crossMatch2, flightDelay, ref flightTime, marbleFlyingContainer, ref isMarbleFlyingContainerUsed, ignoredCellForCrossMatch);
+                                MakeMarblesFlyUpRow(crossMatch2, flightDelay, ref flightTime, damageReason, marbleFlyingContainer, ignoredCellForCrossMatch, ref isMarbleFlyingContainerUsed);
                                 usedCrossMatches.Add(crossMatch2);
                             }
                         } else {
-                            AddBonusSpawnMarblesToFlyingContainer(matchRec, flightDelay, ref flightTime, marbleFlyingContainer, ref isMarbleFlyingContainerUsed, ignoredCellForCrossMatch);
+                            MakeMarblesFlyUpRow(matchRec, flightDelay, ref flightTime, damageReason, marbleFlyingContainer, ignoredCellForCrossMatch, ref isMarbleFlyingContainerUsed);
                         }
                     } else {
-                        AddMatchMarblesToFlyingContainer(matchRec,
+                        MakeMarblesFlyUpMark(matchRec,
                             Match3GlobalEnvironment.Instance.Config.GoalMarbleFlightDelayVertical,
                             Match3GlobalEnvironment.Instance.Config.GoalMarbleFlightDelayHorizontal,
-                            marbleFlyingContainer, ref isMarbleFlyingContainerUsed);
+                            damageReason, marbleFlyingContainer, ignoredCellForCrossMatch, ref isMarbleFlyingContainerUsed);
                     }
                     if (!isMarbleFlyingContainerUsed) {
                         marbleFlyingContainer.UnlinkAndDispose();

@@ -467,7 +467,7 @@ namespace Match3.Game
             }
             var ignoreCounting = kind.IsBonus();
             var modifiedDestroyKind = ignoreCounting ? ItemKind.None : kind;
-            var modifiedSpawnKind = ignoreCounting ? kind : ItemKind.FlashBombKind;
+            var modifiedSpawnKind = ignoreCounting ? kind : ItemKind.ItemFlashBombKind;
             if (modifiedDestroyKind != ItemKind.None) {
                 if (runningColorDamagers.Contains(modifiedDestroyKind)) {
                     modifiedDestroyKind = ItemKind.None;

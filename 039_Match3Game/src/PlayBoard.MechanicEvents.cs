@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lime;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Mechanics;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 
@@ -370,7 +369,7 @@ namespace Match3.Game
 		{
 			// A move with no direction, or one already cancelled, is ignored. If no mechanic
 			// matches, the move is cancelled.
-			if (Direction.None == direction || eventArgs.Cancel)
+			if (Direction.Undefined == direction || eventArgs.Cancel)
 			{
 				return;
 			}

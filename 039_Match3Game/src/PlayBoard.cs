@@ -86,7 +86,6 @@ namespace Match3.Game
 
         private PlayBoard.SavedCellState[,] savedCellStates;
         private (int colorId, Lime.Widget widget) colorDamagerShade;
-        public delegate void TimeBonusActivatedCallback(int turnsCount);
         public TimeBonusActivatedCallback OnTimeBonus;
         public Action<bool> OnAllMovesFound;
         public Action<int> OnMulticombo;
@@ -97,9 +96,7 @@ namespace Match3.Game
         public Action<Item, DamageReason> OnFireBonus;
         public Action<Item> OnFireBonusFromFlash;
         public Action<Item, Item> OnFireBonusCombo;
-        public delegate void FireBoardAnimationHandler(Vector2 from, IntVector2 target, string targetName);
         public FireBoardAnimationHandler OnFireBoardAnimation;
-        public delegate void PlayMatchSoundHandler(ItemKind itemKind, bool isRicochet);
         public PlayMatchSoundHandler OnPlayMatchSound;
 
         public Action OnBeginTurn;
@@ -126,7 +123,6 @@ namespace Match3.Game
         public Func<Widget> CreateContainerForFlyingMarble;
         private readonly Stack<IntVector2> kitesWinCascadeTargets = new Stack<IntVector2>();
         private readonly Dictionary<IntVector2, List<KiteFlyData>> flyingKites = new Dictionary<IntVector2, List<KiteFlyData>>();
-        public delegate void CollectedResourceCallback(int resourceIndex, int amount, Lime.Vector2 position);
         public CollectedResourceCallback CollectedResource;
         public Action<Vector2, Widget> CollectedSoupDrop;
         public Func<bool> CanCollectSoupDrop;
@@ -666,7 +662,7 @@ namespace Match3.Game
             softTasks.Add(FlashBombColorizeRoutine);
             OnBonusSpawned += bonus =>
             {
-                if (bonus.kind == BonusKind.FlashBomb)
+                if (bonus.kind == ItemKind.ItemFlashBombKind)
                 {
                     flashBombColorize.Add(new FlashBombColorize((BoardLineAnimated)bonus.gameAnimsFrame.Layers[(int)ItemGameAnimationLayer.FlashBomb]));
                 }

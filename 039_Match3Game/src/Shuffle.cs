@@ -281,7 +281,7 @@ namespace Match3.Game
 				var kind = board[x, y].Item.kind;
 				// Kinds below Kind1 are not ordinary match pieces and are never moved into a
 				// match.
-				if (kind >= ItemKind.Kind1) {
+				if (kind >= ItemKind.ItemMarble1) {
 					List<IntVector2> list;
 					if (!items.TryGetValue(kind, out list)) {
 						list = new List<IntVector2>();
@@ -310,10 +310,10 @@ namespace Match3.Game
 			return board.TryGetCell(cellPos, out cell)
 				&& !cell.reservedForShuffle
 				&& cell.Item != null 
-				&& cell.state == CellState.Normal 
+				&& cell.state == CellState.Idle 
 				&& cell.lockedFromFallingTimer <= 0
 				&& !cell.DamagePending
-				&& cell.blocked == CellLockedType.None
+				&& cell.blocked == CellBlocker.None
 				&& cell.Item.kind != ItemKind.ItemCornerstoneKind
 				&& cell.Item.kind != ItemKind.ItemFlashBombKind
 				&& !cell.IsTrash 

@@ -15,6 +15,7 @@ using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.PlatformInfo;
 using Java.IO;
 using Lime;
+using Exception = System.Exception;
 using Yuzu;
 using File = System.IO.File;
 

@@ -1,5 +1,5 @@
 using Cyvinix.Core1.Common.Components;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core2.Common.GameSystem;
 using Lime;
 using Yuzu;

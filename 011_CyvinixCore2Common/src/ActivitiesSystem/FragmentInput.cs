@@ -1,7 +1,6 @@
 using System;
 using Yuzu;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.DebugCheck;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.States;
 using Cyvinix.Core1.Common.Utils;
@@ -38,7 +37,7 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		[TangerineInspect]
 		[TangerineReadOnly]
 		[TangerineStaticProperty]
-		public string AvailableStates => EnumExtensions.EnumToJoinString<StatesLibrary.TransitionalVisibilityWidgetState>(", ") + ", Missing";
+		public string AvailableStates => EnumExtensions.EnumToJoinString<Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState>(", ") + ", Missing";
 
 		public void Subscribe(out IResultSubscription<string> subscription, System.Action onChanged, IContextSeeker contextSeeker)
 		{
@@ -48,7 +47,7 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 			new DelegatableNaiveResultSubscription<string>(
 				out subscription,
-				holder => provider?.StateChanged.Subscribe(out holder.Subscription, onChanged: onChanged),
+				holder => provider?.StateChanged.Subscribe(ref holder.Subscription, onChanged: onChanged),
 				() => provider?.VisibilityState.ToString() ?? "Missing",
 				holder => holder.Subscription?.Unsubscribe()).Start();
 		}

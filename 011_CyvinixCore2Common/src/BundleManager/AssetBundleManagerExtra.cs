@@ -50,7 +50,7 @@ namespace Cyvinix.Core2.Common.BundleManager
 
 				AssetBundleManager.Instance.BundleChanged.Subscribe(
 					ref bundlesSubscription,
-					valueChangedCallback: _ =>
+					null, _ =>
 					{
 						// Fires on every bundle change. The null check keeps a late callback from
 						// restoring or restarting a second time.

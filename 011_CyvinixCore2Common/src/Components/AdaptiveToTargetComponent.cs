@@ -104,7 +104,7 @@ namespace Cyvinix.Core2.Common.Components
 		{
 			// The reference helper calls FillState, so the owner is aligned right after the target
 			// is set.
-			targetNodeReferenceHelper = new LimeReferenceHelper<Node>(this, String.Empty, ReferenceTargetPathTypeEnum.NodeId, isSettingTargetWidget: true, isMultiplyRefsAllowed: false, null, null, null, FillState);
+			targetNodeReferenceHelper = new LimeReferenceHelper<Node>(this, String.Empty, ReferenceTargetPathTypeEnum.Indexed, true, false, null, null, null, FillState);
 		}
 
 		[Obsolete("Yuzu Only")]

@@ -41,7 +41,7 @@ namespace Cyvinix.Core2.Common.Components
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameRootHierarchy);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 		}
 
 		Vector2? GetSize()
@@ -125,13 +125,13 @@ namespace Cyvinix.Core2.Common.Components
 
 		void OnInGameOwnerChangedPartial()
 		{
-			if (Owner?.IsInGame() ?? false) fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameOwnerHierarchy);
-			else fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameOwnerHierarchy);
+			if (Owner?.IsInGame() ?? false) fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
+			else fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 		}
 
 		void CtorPartial()
 		{
-			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyDependentComponent>(true, false, OnFillState, OnRestartState: OnRestartState);
+			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyDependentComponent>(true, false, OnFillState, onRestartState: OnRestartState);
 		}
 
 		/// <summary>

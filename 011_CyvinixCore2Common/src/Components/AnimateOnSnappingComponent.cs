@@ -43,7 +43,7 @@ namespace Cyvinix.Core2.Common.Components
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameRootHierarchy);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 		}
 
 		protected override void OnPreLateUpdate(float delta)
@@ -129,17 +129,17 @@ namespace Cyvinix.Core2.Common.Components
 			targetWidgetReferenceHelper = new (
 				this,
 				"Target",
-				ReferenceTargetPathTypeEnum.NodeId,
-				isSettingTargetWidget: false,
-				isMultiplyRefsAllowed: false,
+				ReferenceTargetPathTypeEnum.Indexed,
+				false,
+				false,
 				string.Empty
 			);
 			borderWidgetReferenceHelper = new (
 				this,
 				"Border",
-				ReferenceTargetPathTypeEnum.NodeId,
-				isSettingTargetWidget: false,
-				isMultiplyRefsAllowed: false,
+				ReferenceTargetPathTypeEnum.Indexed,
+				false,
+				false,
 				string.Empty
 			);
 			// Snapped maps to the "Include" marker and NotSnapped to "NotInclude" by default
@@ -185,16 +185,16 @@ namespace Cyvinix.Core2.Common.Components
 			
 			// A change in either reference triggers a refill, so the marker follows a retargeted
 			// Target or Border.
-			targetWidgetReferenceHelper.Resetup(ownerBeforeChanged: default, ownerChanged: default, onModelChanged: fillStateHelper.ModelChangedForSubscription);
-			borderWidgetReferenceHelper.Resetup(ownerBeforeChanged: default, ownerChanged: default, onModelChanged: fillStateHelper.ModelChangedForSubscription);
+			targetWidgetReferenceHelper.Resetup(default, default, fillStateHelper.ModelChangedForSubscription);
+			borderWidgetReferenceHelper.Resetup(default, default, fillStateHelper.ModelChangedForSubscription);
 		}
 
 		void OnOwnerChangedPartial(Node oldOwner)
 		{
 			// The owner-hierarchy condition of the fill helper follows the owner; together with
 			// the root condition started in OnBuilt it controls when filling runs.
-			if (Owner != null) fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameOwnerHierarchy);
-			else fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameOwnerHierarchy);
+			if (Owner != null) fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
+			else fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 		}
 	}
 }

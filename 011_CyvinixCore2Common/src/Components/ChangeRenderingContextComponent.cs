@@ -96,17 +96,29 @@ namespace Cyvinix.Core2.Common.Components
         public ChangeRenderingContextComponent()
         {
             renderingContextReferenceHelper = new LimeReferenceHelper<Widget>(
-                ownerCitronComponent: this,
-                firstInstancePath: "",
-                referenceTargetPathType: ReferenceTargetPathTypeEnum.Absolute,
-                instanceTypeForUnique: false,
-                considerDisableReference: false,
-                interfaceFullName: null,
-                onSetSingleReference: null,
-                onSetMultipleReference: null,
-                onRecreateAction: null
+                this,
+                "",
+                ReferenceTargetPathTypeEnum.Relative,
+                false,
+                false,
+                null,
+                null,
+                null,
+                null
             );
             CtorPartial();
+        }
+
+        partial void CtorPartial();
+
+        /// <summary>
+        /// The state is kept from the start: OnFillState itself detaches while the component is
+        /// disabled or out of game.
+        /// </summary>
+        partial void CtorPartial()
+        {
+            presenter = new DestinationPresenter();
+            fillStateHelper = new FillStateHelper(true, true, OnFillState);
         }
 
         /// <summary>

@@ -75,6 +75,14 @@ namespace Cyvinix.Core2.Common.Components
 			}
 		}
 
+		/// <summary>
+		/// The conditions are looked up from the owner, and every change of them refills.
+		/// </summary>
+		private void OnStartState()
+		{
+			CloseConditions.Subscribe(out subscription, () => fillStateHelper.ModelChanged(), new DefaultNodesContextSeeker(Owner));
+		}
+
 		private void OnCleanState()
 		{
 			// Cleanup unsubscribes from the conditions, so they stop being tracked after the

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Yuzu;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Components;
 using Cyvinix.Core1.Common.Conditions;

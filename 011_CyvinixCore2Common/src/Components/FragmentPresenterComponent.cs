@@ -42,11 +42,12 @@ namespace Cyvinix.Core2.Common.Components
 		public FragmentPresenterComponent()
 		{
 			fillStateHelper = new FillStateHelper(
-				forStates: false,
-				fillAfterFirstBuild: true,
-				handleDisableState: false,
-				onStartState: StartState,
-				onCleanState: CleanState
+				false,
+				true,
+				false,
+				null,
+				StartState,
+				CleanState
 			);
 		}
 		
@@ -82,8 +83,9 @@ namespace Cyvinix.Core2.Common.Components
 					ref subscription,
 					new AssetsManager.LoadingDescriptor(
 						FragmentPath, 
-						AssetsManager.CachePolicy.PermanentCache, 
-						AdvancePreloadAssets == AdvancePreloadType.SceneOnly ? AssetsManager.PreloadAssetsType.Nothing : AssetsManager.PreloadAssetsType.AllAtlases));
+						AssetsManager.CachePolicy.Singleton, 
+						AdvancePreloadAssets == AdvancePreloadType.SceneOnly ? AssetsManager.PreloadAssetsType.None : AssetsManager.PreloadAssetsType.Always),
+					_ => { });
 			}
 		}
 		

@@ -2,6 +2,7 @@ using System;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
 using Lime;
 using Yuzu;
@@ -108,10 +109,10 @@ namespace Cyvinix.Core2.Common.Components
 		public NodeIndexationComponent()
 		{
 			fillStateHelper = new FillStateHelper(
-				forStates: false,
-				fillAfterFirstBuild: true,
-				handleDisableState: false,
-				onFillState: FillState);
+				false,
+				true,
+				false,
+				FillState);
 		}
 		
 		/// <summary>
@@ -146,6 +147,73 @@ namespace Cyvinix.Core2.Common.Components
 			fillStateHelper.ModelChanged();
 		}
 		
+		/// <summary>
+		/// The owner is registered under OverrideId, or its own Id when that is empty, while the
+		/// component is enabled, the owner is in game and, if asked, its fragment is in front.
+		/// </summary>
+		private void FillState(bool animated)
+		{
+			var owner = Owner;
+			bool isIndexed = Enabled && owner != null && owner.IsInGame() && IsFrontMostAsRequired(owner);
+			string id = isIndexed ? (string.IsNullOrEmpty(OverrideId) ? owner.Id : OverrideId) : null;
+			if (string.IsNullOrEmpty(id))
+			{
+				id = null;
+			}
+
+			if (id == usedOwnerId && owner == indexedNode)
+			{
+				return;
+			}
+
+			if (usedOwnerId != null)
+			{
+				NodeIndexationRegistry.UnregisterNode(indexedNode, usedOwnerId);
+			}
+
+			usedOwnerId = id;
+			indexedNode = id == null ? null : owner;
+			if (id != null)
+			{
+				NodeIndexationRegistry.RegisterNode(owner, id);
+			}
+		}
+
+		private Node indexedNode;
+
+		private bool IsFrontMostAsRequired(Node owner)
+		{
+			if (OnlyIfFrontMost == OnlyIfFrontMostType.None)
+			{
+				fragmentsSubscription?.Unsubscribe();
+				fragmentsSubscription = null;
+				return true;
+			}
+
+			// The fragment order changes without the owner noticing, so the activity's changes
+			// lead to a refill.
+			if (fragmentsSubscription == null)
+			{
+				ActivityManager.Instance.GetActivity()?.FragmentsChanged.Subscribe(
+					ref fragmentsSubscription, null, () => fillStateHelper.ModelChanged());
+			}
+
+			var fragment = Fragment.FindClosestFragmentFor(owner);
+			switch (OnlyIfFrontMost)
+			{
+				case OnlyIfFrontMostType.InFrontmostUncovered:
+					return fragment?.IsFrontmostUncovered(CheckForIsActive) ?? false;
+				case OnlyIfFrontMostType.InFrontmostIndependent:
+					return fragment?.IsFrontmostIndependent(CheckForIsActive) ?? false;
+				case OnlyIfFrontMostType.InUncoveredDependent:
+					return fragment?.IsUncoveredDependent(CheckForIsActive) ?? false;
+				case OnlyIfFrontMostType.InFrontmostExceptTool:
+					return fragment?.IsFrontmostExceptTool(CheckForIsActive) ?? false;
+				default:
+					return false;
+			}
+		}
+
 		#endregion
 	}
 }

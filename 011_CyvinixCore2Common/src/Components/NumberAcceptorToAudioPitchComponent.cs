@@ -73,14 +73,14 @@ namespace Cyvinix.Core2.Common.Components
 		{
 			// The state is used in two parts: Own starts on build, Hierarchy follows whether an
 			// owner is attached.
-			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(forStates: true, fillAfterFirstBuild: false, onFillState: FillStateInner); 
+			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(true, false, FillStateInner); 
 		}
 		
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
 			
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Own);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -90,11 +90,11 @@ namespace Cyvinix.Core2.Common.Components
 			// Losing the owner stops only the Hierarchy part; Own stays started.
 			if (Owner != null)
 			{
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Hierarchy);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Hierarchy);
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

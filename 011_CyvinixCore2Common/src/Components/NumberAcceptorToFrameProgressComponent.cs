@@ -46,7 +46,7 @@ namespace Cyvinix.Core2.Common.Components
 		{
 			base.OnBuilt();
 			// The first fill is queued as a model change once the component is built.
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.ModelChanged);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -55,11 +55,11 @@ namespace Cyvinix.Core2.Common.Components
 
 			if (Owner != null)
 			{
-				fillStateHelper.Start();
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop();
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

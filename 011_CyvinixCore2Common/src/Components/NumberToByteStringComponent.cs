@@ -40,7 +40,7 @@ namespace Cyvinix.Core2.Common.Components
         {
             base.OnBuilt();
 
-            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Builded);
+            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
         }
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -49,11 +49,11 @@ namespace Cyvinix.Core2.Common.Components
 
 			if (Owner != null)
 			{
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.AddedToParent);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 				return;
 			}
 
-			fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.AddedToParent);
+			fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 		}
 
 		protected override void OnAnimated()

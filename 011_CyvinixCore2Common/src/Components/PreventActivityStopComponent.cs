@@ -35,12 +35,12 @@ namespace Cyvinix.Core2.Common.Components
 		{
 			// Cleaning the state runs the fill with the release branch, so stopping the helper
 			// drops a held lock.
-			fillStateHelper = new FillStateHelper(inGame: false, animationEnd: true, overrideOnBuilt: false
-				, onFillState: FillStateInner
-				, onStartState: null
-				, onCleanState: () => FillStateInner(false)
-				, onRestartState: null
-				, getPriority: null);
+			fillStateHelper = new FillStateHelper(false, true, false
+				, FillStateInner
+				, null
+				, () => FillStateInner(false)
+				, null
+				, null);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -66,7 +66,7 @@ namespace Cyvinix.Core2.Common.Components
 				// repeated fills never stack locks.
 				if (lockInstance?.IsUsed() != true)
 				{
-					ActivityManager.Instance.PreventActivityStopLock.Lock(out lockInstance);
+					ActivityManager.Instance.PreventActivityStopLock.Lock(ref lockInstance);
 				}
 				return;
 			}

@@ -26,13 +26,13 @@ namespace Cyvinix.Core2.Common.Components
 		public StringAcceptorToContentPathComponent()
 		{
 			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(true,
-				animationEnd: false, FillStateInner);
+				false, FillStateInner);
 		}
 
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.ModelChanged);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -41,11 +41,11 @@ namespace Cyvinix.Core2.Common.Components
 
 			if (Owner != null)
 			{
-				fillStateHelper.Start();
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop();
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace Cyvinix.Core2.Common.Components
 			
 			// The asset is loaded synchronously on the fill call. The content is replaced only if
 			// the loaded value is a Frame; anything else is ignored.
-			if (AssetsManager.Instance.GetSimpleSync<Frame>(text).Value is Frame frame)
+			if (AssetsManager.Instance.GetSimpleSync<Frame>(text, AssetsManager.PreloadAssetsType.None).Value is Frame frame)
 			{
 				Owner.ReplaceContent(frame);
 			}

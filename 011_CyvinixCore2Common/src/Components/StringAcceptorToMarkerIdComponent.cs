@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
@@ -39,7 +40,7 @@ namespace Cyvinix.Core2.Common.Components
 		[TangerineStaticProperty]
 		[YuzuMember]
 		[TangerineTooltip("Условия запуска маркера.\n\nMarkers start mode.")]
-		public Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode StartMode { get; [Obsolete("Yuzu Only")] set; } = Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Immediately;
+		public Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode StartMode { get; [Obsolete("Yuzu Only")] set; } = Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Always;
 		
 		[TangerineStaticProperty]
 		[YuzuMember]
@@ -78,7 +79,7 @@ namespace Cyvinix.Core2.Common.Components
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.ModelChanged);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -101,11 +102,11 @@ namespace Cyvinix.Core2.Common.Components
 		{
 			if (Owner != null)
 			{
-				fillStateHelper.Start();
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop();
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

@@ -24,13 +24,13 @@ namespace Cyvinix.Core2.Common.Components
 		public StringAcceptorToTextComponent()
 		{
 			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(true,
-				animationEnd: false, FillStateInner);
+				false, FillStateInner);
 		}
 
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.ModelChanged);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -39,11 +39,11 @@ namespace Cyvinix.Core2.Common.Components
 
 			if (Owner != null)
 			{
-				fillStateHelper.Start();
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop();
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Cyvinix.Core2.Common.Components
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.ModelChanged);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnOwnerChanged(Node oldOwner)
@@ -47,11 +47,11 @@ namespace Cyvinix.Core2.Common.Components
 			
 			if (Owner != null)
 			{
-				fillStateHelper.Start();
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop();
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Cyvinix.Core2.Common.Components
 			
 			public Value()
 			{
-				fillStateHelper = new FillStateHelper(true, true, overrideOnBuilt: false, FillStateInner);
+				fillStateHelper = new FillStateHelper(true, true, false, FillStateInner);
 			}
 
 			/// <summary>

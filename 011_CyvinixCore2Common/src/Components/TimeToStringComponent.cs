@@ -59,7 +59,7 @@ namespace Cyvinix.Core2.Common.Components
         {
             base.OnBuilt();
 
-            FillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Builded);
+            FillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 
             OnBuiltPartial();
         }
@@ -77,11 +77,11 @@ namespace Cyvinix.Core2.Common.Components
 
             if (Owner != null)
             {
-                FillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.AddedToParent);
+                FillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
                 return;
             }
 
-            FillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.AddedToParent);
+            FillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
         }
 
         protected override void OnAnimated()

@@ -1,8 +1,9 @@
 using System;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Common.ActivitiesSystem.Fragment;
+using static Cyvinix.Core2.Common.ActivitiesSystem.Fragment;
 using Lime;
 using Yuzu;
 

@@ -40,14 +40,14 @@ namespace Cyvinix.Core2.Common.Extensions
 		{
 			AssetsManager.LoadingDescriptor loadingDescriptor = new AssetsManager.LoadingDescriptor(
 				path,
-				AssetsManager.CachePolicy.TryLoad,
-				AssetsManager.PreloadAssetsType.Dependencies | (preloadAssets ? AssetsManager.PreloadAssetsType.Content : AssetsManager.PreloadAssetsType.Dependencies),
+				AssetsManager.CachePolicy.Mutable,
+				AssetsManager.PreloadAssetsType.None | (preloadAssets ? AssetsManager.PreloadAssetsType.Always : AssetsManager.PreloadAssetsType.None),
 				factory
 			);
 			// Synchronous path: no transition hold and no timing; onDone runs before returning.
 			if (forceSynchronous)
 			{
-				onDone(AssetsManager.Instance.Get<T>(loadingDescriptor).Value);
+				onDone(AssetsManager.Instance.Get<T>(loadingDescriptor, true).Value);
 				return;
 			}
 			DateTimeOffset startTime = TimeManager.Instance.SystemNow;
@@ -85,7 +85,7 @@ namespace Cyvinix.Core2.Common.Extensions
 					double elapsed = (TimeManager.Instance.SystemNow - startTime).TotalSeconds;
 					if (elapsed > asyncLoadTime)
 					{
-						Done(AssetsManager.Instance.Get<T>(loadingDescriptor, forceSynchronous: true));
+						Done(AssetsManager.Instance.Get<T>(loadingDescriptor, true));
 						yield break;
 					}
 				}

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;

@@ -72,8 +72,8 @@ namespace Cyvinix.Core2.Common.Fragments
 		[Obsolete("For Yuzu only")]
 		public InteractivePhasedFragment()
 		{
-			this.lockersReferenceHelper = new LimeReferenceHelper<IInteractivePhasedLocker>(this, null, ReferenceTargetPathTypeEnum.SOwner, false, true);
-			this.skipWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "Skip", ReferenceTargetPathTypeEnum.SContainer, false, false, string.Empty);
+			this.lockersReferenceHelper = new LimeReferenceHelper<IInteractivePhasedLocker>(this, null, ReferenceTargetPathTypeEnum.Owner, false, true);
+			this.skipWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "Skip", ReferenceTargetPathTypeEnum.Relative, false, false, string.Empty);
 		}
 
 		public InteractivePhasedFragment(int fragmentLayer) : this()

@@ -2,7 +2,7 @@ using Lime;
 
 namespace Cyvinix.Core2.Common.GameSystem
 {
-	public class GameRoot : Cyvinix.Core1.Common.Widgets.CitronWindowWidget
+	public class GameRoot : Cyvinix.Core1.Common.Widgets.CyvinixWindowWidget
 	{
 		public GameRoot(IWindow window) : base(window)
 		{

@@ -25,7 +25,7 @@ namespace Cyvinix.Core2.Common.Gestures
 			Began += ThresholdSubscription;
 		}
 
-		public AdaptiveDragGesture(IMotionStrategy motionStrategy) : this(motionStrategy: motionStrategy)
+		public AdaptiveDragGesture(IMotionStrategy motionStrategy) : this(buttonIndex: 0, motionStrategy: motionStrategy)
 		{
 		}
 

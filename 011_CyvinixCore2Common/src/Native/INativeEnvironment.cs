@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Cyvinix.Core1.Common.Tools.RainbowMenu;
+using static Cyvinix.Core1.Common.Tools.RainbowMenu;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.DevMode.Cheats;
 using Cyvinix.Core2.Common.PlatformInfo;

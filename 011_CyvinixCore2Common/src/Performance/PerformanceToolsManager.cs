@@ -35,8 +35,8 @@ namespace Cyvinix.Core2.Common.Performance
 
 			RealMemoryChanged = new Cyvinix.Core1.Common.Utils.BasicSubscriptionHelper(
 				nameof(RealMemoryChanged) + "@" + nameof(PerformanceToolsManager),
-				updateIntervalMS: 50,
-				onFirstSubscription: () =>
+				50,
+				onSubscriptionStarted: () =>
 				{
 					// Each first subscription gets a new context object; a thread stops once the
 					// shared value no longer matches its own, so unsubscribing ends it.
@@ -72,7 +72,7 @@ namespace Cyvinix.Core2.Common.Performance
 						IsBackground = true,
 					}.Start();
 				},
-				onLastUnsubscription: () =>
+				onSubscriptionEnded: () =>
 				{
 					realMemoryContext = null;
 				});

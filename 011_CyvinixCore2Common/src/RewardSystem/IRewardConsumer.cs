@@ -1,4 +1,3 @@
-using Cyvinix.Core1.Common.DebugCheck;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using Lime;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Tools.RainbowMenu;
+using static Cyvinix.Core1.Common.Tools.RainbowMenu;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Common.DebugCheck;
 
 namespace Cyvinix.Core2.Common.RewardSystem
 {

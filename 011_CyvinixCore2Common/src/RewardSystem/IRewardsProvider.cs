@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.DebugCheck;
 using JetBrains.Annotations;
 
 namespace Cyvinix.Core2.Common.RewardSystem

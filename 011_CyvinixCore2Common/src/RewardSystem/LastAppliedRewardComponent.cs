@@ -51,7 +51,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
     protected override void OnBuilt()
     {
       base.OnBuilt();
-      this.fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.Built);
+      this.fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
     }
 
     protected override void OnInGameOwnerChanged()
@@ -59,9 +59,9 @@ namespace Cyvinix.Core2.Common.RewardSystem
       base.OnInGameOwnerChanged();
       // Filling runs only while the owner is in game; leaving stops it and drops the subscription.
       if (Owner?.IsInGame() == true)
-        this.fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.Hierarchy);
+        this.fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
       else
-        this.fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.Hierarchy);
+        this.fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
     }
 
     protected override void OnAnimated()

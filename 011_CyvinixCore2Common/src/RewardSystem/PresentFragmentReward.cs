@@ -30,6 +30,6 @@ namespace Cyvinix.Core2.Common.RewardSystem
     /// <summary>
     /// A given fragment wins; otherwise the path is loaded, giving null if that fails.
     /// </summary>
-    public override Fragment CreatePresenter() => this.fragment ?? this.fragmentPath.LoadOrDefault<Fragment>((Fragment) null);
+    public override Fragment CreatePresenter() => this.fragment ?? this.fragmentPath.LoadOrDefault<Fragment>();
   }
 }

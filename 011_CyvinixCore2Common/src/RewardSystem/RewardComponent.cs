@@ -62,18 +62,22 @@ namespace Cyvinix.Core2.Common.RewardSystem
 		public RewardComponent(): base()
 		{
 			entitiesListConsumerReferenceHelper = new LimeReferenceHelper<IObjectAcceptor<IEntitiesListProvider>>(
-				anchor: this,
-				originPath: "",
-				targetPathType: ReferenceTargetPathTypeEnum.NodeOrderedNames,
-				setParentIfNotDefined: false,
-				allowOutsideClosedGroups: false,
-				relativeTargetPath: "",
-				setter: null,
-				settingCompletedSetter: null,
-				cleaner: null
+				this,
+				"",
+				ReferenceTargetPathTypeEnum.Relative,
+				false,
+				false,
+				"",
+				null,
+				null,
+				null
 			);
 			CtorPartial();
 		}
+
+		partial void CtorPartial();
+
+		partial void CtorPartial() => fillStateHelper = new FillStateHelper(false, true, false, FillStateInner);
 
 		/// <summary>
 		/// With animated false the marker starts at frame 1 instead of 0, so the state is applied
@@ -96,20 +100,20 @@ namespace Cyvinix.Core2.Common.RewardSystem
 				owner.TryRunAnimation(
 					MissingRewardMarkerId,
 					AnimationByRewardIdName,
-					startMode: AnimationExtensions.StartMode.Safe,
-					animationFrame: animated ? 0 : 1,
-					triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeWithAssociatedMarkerAnimation,
-					searchType: AnimationExtensions.SearchType.WithinAssociatedAnimation
+					startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
+					progress: animated ? 0 : 1,
+					invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways,
+					searchType: AnimationExtensions.SearchType.Direct
 				);
 			else
 			{
 				owner.TryRunAnimation(
 					rewardType.PlaceholderId,
 					AnimationByRewardIdName,
-					startMode: AnimationExtensions.StartMode.Safe,
-					animationFrame: animated ? 0 : 1,
-					triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeWithAssociatedMarkerAnimation,
-					searchType: AnimationExtensions.SearchType.WithinAssociatedAnimation
+					startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
+					progress: animated ? 0 : 1,
+					invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways,
+					searchType: AnimationExtensions.SearchType.Direct
 				);
 
 				// The mode is applied only when a reward type exists; the missing-reward branch

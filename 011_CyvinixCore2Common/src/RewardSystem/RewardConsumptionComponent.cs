@@ -1,7 +1,7 @@
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Common.Utils.LockHelper;
+using static Cyvinix.Core1.Common.Utils.LockHelper;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Lime;
 using System;
@@ -62,6 +62,49 @@ namespace Cyvinix.Core2.Common.RewardSystem
 			base.OnAnimated();
 
 			fillStateHelper.ModelChanged();
+		}
+
+		/// <summary>
+		/// The component is registered as a consumer while it is enabled, its owner is in game and
+		/// its fragment is in front as RequiredFrontmostType asks.
+		/// </summary>
+		private void FillState(bool animated)
+		{
+			if(Enabled && Owner?.IsInGame() == true && IsFrontmostAsRequired())
+			{
+				if(consumerIdLock == null)
+					RewardsManager.Instance.ConsumersRegistry.Lock(this, ref consumerIdLock);
+			}
+			else
+			{
+				consumerIdLock?.Free();
+				consumerIdLock = null;
+			}
+		}
+
+		private bool IsFrontmostAsRequired()
+		{
+			if(RequiredFrontmostType == FrontmostTypeEnum.None)
+				return true;
+
+			// Covering changes with the activity's fragments, which the owner does not notice.
+			if(fragmentsSubscription == null)
+				ActivityManager.Instance.GetActivity()?.FragmentsChanged.Subscribe(ref fragmentsSubscription, null, () => fillStateHelper.ModelChanged());
+
+			var fragment = Fragment.FindClosestFragmentFor(Owner);
+			switch(RequiredFrontmostType)
+			{
+			case FrontmostTypeEnum.InFrontmostUncovered:
+				return fragment?.IsFrontmostUncovered(CheckForIsActive) ?? false;
+			case FrontmostTypeEnum.InFrontmostIndependent:
+				return fragment?.IsFrontmostIndependent(CheckForIsActive) ?? false;
+			case FrontmostTypeEnum.InUncoveredDependent:
+				return fragment?.IsUncoveredDependent(CheckForIsActive) ?? false;
+			case FrontmostTypeEnum.InFrontmostExceptTool:
+				return fragment?.IsFrontmostExceptTool(CheckForIsActive) ?? false;
+			default:
+				return false;
+			}
 		}
 
 		void IRewardConsumer.OnConsumed(Reward consumedReward)

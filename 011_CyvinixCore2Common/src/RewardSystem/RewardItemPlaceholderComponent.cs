@@ -1,3 +1,4 @@
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Extensions;
@@ -64,28 +65,28 @@ namespace Cyvinix.Core2.Common.RewardSystem
 			// Defaults to a node named after Lime.Text, resolved from the component itself and
 			// allowed outside closed groups.
 			suggestedTextWidgetReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(
-				anchor: this,
-				originPath: nameof(Lime.Text),
-				targetPathType: ReferenceTargetPathTypeEnum.Self,
-				setParentIfNotDefined: false,
-				allowOutsideClosedGroups: true,
-				relativeTargetPath: "",
-				setter: null,
-				settingCompletedSetter: null,
-				cleaner: null
+				this,
+				nameof(Lime.Text),
+				ReferenceTargetPathTypeEnum.Relative,
+				false,
+				true,
+				"",
+				null,
+				null,
+				null
 			);
 
 			// Same as the text reference, but defaults to a node named "Number".
 			suggestedNumberWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
-				anchor: this,
-				originPath: "Number",
-				targetPathType: ReferenceTargetPathTypeEnum.Self,
-				setParentIfNotDefined: false,
-				allowOutsideClosedGroups: true,
-				relativeTargetPath: "",
-				setter: null,
-				settingCompletedSetter: null,
-				cleaner: null
+				this,
+				"Number",
+				ReferenceTargetPathTypeEnum.Relative,
+				false,
+				true,
+				"",
+				null,
+				null,
+				null
 			);
 		}
 
@@ -100,9 +101,9 @@ namespace Cyvinix.Core2.Common.RewardSystem
 				owner.TryRunAnimation(
 					NoItemMarkerId,
 					AnimationByItemName,
-					startMode: AnimationExtensions.StartMode.Safe,
-					triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeWithAssociatedMarkerAnimation,
-					searchType: AnimationExtensions.SearchType.WithinAssociatedAnimation
+					startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
+					invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways,
+					searchType: AnimationExtensions.SearchType.Direct
 				);
 			else
 			{
@@ -111,23 +112,23 @@ namespace Cyvinix.Core2.Common.RewardSystem
 				rewardItem.Fill(owner, suggestedNumberWidgetReferenceHelper.EnumerateReferencedInstances(), suggestedTextWidgetReferenceHelper.EnumerateReferencedInstances());
 
 				// The undefined marker is used only when the mode marker failed with
-				// DeclineReason.None; other decline reasons show no fallback.
+				// DeclineReason.MissingContent; other decline reasons show no fallback.
 				if(!owner.TryRunAnimation(
 					rewardItem.GetModeMarkerId(),
 					AnimationByItemName,
-					startMode: AnimationExtensions.StartMode.Safe,
-					animationFrame: 0,
-					triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeWithAssociatedMarkerAnimation,
-					searchType: AnimationExtensions.SearchType.WithinAssociatedAnimation,
+					startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
+					progress: 0,
+					invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways,
+					searchType: AnimationExtensions.SearchType.Direct,
 					0,
 					out var declineReason
-					) && declineReason == AnimationExtensions.DeclineReason.None)
+					) && declineReason == AnimationExtensions.DeclineReason.MissingContent)
 					owner.TryRunAnimation(
 						UndefinedItemMarkerId,
 						AnimationByItemName,
-						startMode: AnimationExtensions.StartMode.Safe,
-						triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.InvokeWithAssociatedMarkerAnimation,
-						searchType: AnimationExtensions.SearchType.WithinAssociatedAnimation
+						startMode: AnimationExtensions.StartMode.IgnoreSameMarker,
+						invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways,
+						searchType: AnimationExtensions.SearchType.Direct
 					);
 			}
 		}

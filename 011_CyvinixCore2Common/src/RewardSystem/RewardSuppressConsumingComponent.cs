@@ -7,6 +7,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
 
 	using Lime;
 
+using Cyvinix.Core1.Common.CitronLifeCycle;
 	using Cyvinix.Core1.Common.CyvinixLifeCycle;
 	using Cyvinix.Core1.Common.Utils;
 
@@ -69,10 +70,10 @@ namespace Cyvinix.Core2.Common.RewardSystem
 				// The null check keeps one lock per component however often FillState runs.
 				if (suppressLock == null)
 				{
-					RewardsManager.Instance.ConsumingSuppressLock.Lock(suppressKeyWithAllowedConsumers, out suppressLock);
+					RewardsManager.Instance.ConsumingSuppressLock.Lock(suppressKeyWithAllowedConsumers, ref suppressLock);
 					// Watchers are told straight away so consumption pauses without waiting for
 					// the next update.
-					RewardsManager.Instance.ForceUpdate(informWatchers: true);
+					RewardsManager.Instance.ForceUpdate(batched: false);
 				}
 			}
 			else
@@ -83,7 +84,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
 					// Cleared before ForceUpdate so a re-entrant FillState can take a fresh lock
 					// rather than free this one twice.
 					suppressLock = null;
-					RewardsManager.Instance.ForceUpdate(informWatchers: true);
+					RewardsManager.Instance.ForceUpdate(batched: false);
 				}
 			}
 		}

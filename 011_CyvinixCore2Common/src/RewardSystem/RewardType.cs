@@ -20,6 +20,13 @@ namespace Cyvinix.Core2.Common.RewardSystem
 		SubscriptionHelper IEntitiesListProvider.Changed { get; }
 		string IListEntity.EntityId => Id;
 
+		public RewardType()
+		{
+			items = new List<IRewardItem>();
+			invisibleItems = new List<IRewardItem>();
+			mode = new EntityModeDescription();
+		}
+
 		RewardType(bool applyAllowed) : this()
 		{
 			this.applyAllowed = applyAllowed;
@@ -182,7 +189,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
 
 		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 		{
-			return IListEntity.AfterType.UnknownOrNotSupported;
+			return IListEntity.AfterType.None;
 		}
 
 		string id;

@@ -1,5 +1,5 @@
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Common.Utils.LockHelper;
+using static Cyvinix.Core1.Common.Utils.LockHelper;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Yuzu;
 
@@ -52,7 +52,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
 				fillStateHelper.Stop(FillStateFlag.Overlapping);
 		}
 
-		private void OnStart() => RewardsManager.Instance.ConsumersRegistry.Lock(this, out consumerIdLock);
+		private void OnStart() => RewardsManager.Instance.ConsumersRegistry.Lock(this, ref consumerIdLock);
 		/// <summary>
 		/// Frees the lock from OnStart and clears it so a later start takes a new one.
 		/// </summary>

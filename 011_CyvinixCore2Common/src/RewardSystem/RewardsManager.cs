@@ -2,12 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Cyvinix.Core1.Common.CyvinixLifeCycle.CyvinixBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Utils.StatesLibrary;
-using Cyvinix.Core2.Common.Utils;
 using Lime;
 
 namespace Cyvinix.Core2.Common.RewardSystem
@@ -19,7 +18,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
             public readonly List<Type> AllowedConsumerIdTypes;
             readonly Func<string> extraInfoProvider;
 
-            public SuppressKeyWithAllowedConsumers(List<Type> allowedConsumerIdTypes, Func<string> extraInfoProvider)
+            public SuppressKeyWithAllowedConsumers(List<Type> allowedConsumerIdTypes, Func<string> extraInfoProvider = null)
             {
                 AllowedConsumerIdTypes = allowedConsumerIdTypes;
                 this.extraInfoProvider = extraInfoProvider;
@@ -29,6 +28,11 @@ namespace Cyvinix.Core2.Common.RewardSystem
                 extraInfoProvider?.Invoke() ?? base.ToString();
         }
 
+
+        /// <summary>
+        /// Stands for the null id of consumers that have none, since a dictionary key cannot be null.
+        /// </summary>
+        class NullConsumerId : IRewardConsumerId { }
 
         public static RewardsManager Instance { get; private set; }
 

@@ -9,7 +9,7 @@ namespace Cyvinix.Core2.Common.Simulators
     public static void Activate()
     {
       Node root = Game.Root;
-      root.Updating += new UpdateHandler(OnGameRootUpdating);
+      root.Updating += OnGameRootUpdating;
     }
 
     private static void OnGameRootUpdating(float delta)

@@ -1,7 +1,6 @@
 using System;
 using Yuzu;
 using JetBrains.Annotations;
-using Cyvinix.Core1.Common.DebugCheck;
 
 namespace Cyvinix.Core2.Common.SoundSystem
 {

@@ -1,4 +1,5 @@
 using System;
+using Cyvinix.Core1.Common.Utils;
 
 namespace Cyvinix.Core2.Common.Time
 {
@@ -9,5 +10,11 @@ namespace Cyvinix.Core2.Common.Time
 		/// minute window.
 		/// </summary>
 		DateTimeOffset? GameTimeManager.IVerifiedDateProvider.VerifiedDate => DateTimeOffset.Now;
+
+		/// <summary>
+		/// The system time needs no verification, so nothing is ever notified.
+		/// </summary>
+		SubscriptionHelper GameTimeManager.IVerifiedDateProvider.Changed { get; } =
+			new BasicSubscriptionHelper("Changed@DummyVerifiedDateProvider");
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cyvinix.Core1.Common.CitronLifeCycle;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Components;
 using Cyvinix.Core1.Common.Extensions;
@@ -269,7 +271,7 @@ namespace Cyvinix.Core2.Common.TransitionalView
 
 		public TransitionalNumberToAnimationComponent()
 		{
-			transitionalFillStateHelper = new FillStateHelper(animationFrequent: false, animationHeavy: true, animationLimiter: false, OnFillState, null, OnCleanState);
+			transitionalFillStateHelper = new FillStateHelper(false, true, false, OnFillState, null, OnCleanState);
 		}
 
 		protected override void OnAnimated()

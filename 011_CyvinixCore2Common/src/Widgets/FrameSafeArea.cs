@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.GameSystem;
@@ -31,7 +32,7 @@ namespace Cyvinix.Core2.Common.Widgets
 
 			public Value()
 			{
-				fillStateHelper = new FillStateHelper(animationFrequent: true, animationHeavy: true, animationLimiter: false, FillStateInner);
+				fillStateHelper = new FillStateHelper(true, true, false, FillStateInner);
 			}
 
 			/// <summary>
@@ -40,13 +41,13 @@ namespace Cyvinix.Core2.Common.Widgets
 			/// </summary>
 			private void FillStateInner(bool animated)
 			{
-				(Owner?.Owner as FrameSafeArea)?.fillStateHelper.ModelChanged(force: false);
+				(Owner?.Owner as FrameSafeArea)?.fillStateHelper.ModelChanged();
 			}
 
 			protected override void OnOwnerChanged(IAnimable previousOwner)
 			{
 				base.OnOwnerChanged(previousOwner);
-				fillStateHelper.ModelChanged(force: false);
+				fillStateHelper.ModelChanged();
 			}
 		}
 
@@ -135,7 +136,7 @@ namespace Cyvinix.Core2.Common.Widgets
 			topSystemInset = true;
 			rightSystemInset = true;
 			bottomSystemInset = true;
-			fillStateHelper = new FillStateHelper(animationFrequent: false, animationHeavy: true, animationLimiter: false, FillStateInner);
+			fillStateHelper = new FillStateHelper(false, true, false, FillStateInner);
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Yuzu;
-using CyvaNex.Common.Persistence.Yuzu;
 
 
 namespace CyvaNex.Common.Analytics

@@ -57,7 +57,7 @@ namespace CyvaNex.Common.Analytics
 		/// </summary>
 		public void Handle()
 		{
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(EventName, Severity, Features.Select(feature => (feature.Key, feature.Value)).ToArray(), ConsumerTags));
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(EventName, Severity, Features.Select(feature => (feature.Key, feature.Value)).ToArray()), ConsumerTags);
 		}
 	}
 }

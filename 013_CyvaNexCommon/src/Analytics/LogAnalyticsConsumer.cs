@@ -3,6 +3,7 @@ using System.Text;
 using Cyvinix.Core1.Common;
 using Quarenia.Analytics;
 using Lime;
+using Log = Cyvinix.Core1.Common.Log;
 
 
 namespace CyvaNex.Common.Analytics
@@ -22,22 +23,22 @@ namespace CyvaNex.Common.Analytics
 		/// Builds one log entry per event, with one line for each feature. Event types other than
 		/// special and custom give an empty message, which is still logged.
 		/// </summary>
-		void IAnalyticsConsumer.TrackEvent(Quarenia.Analytics.AnalyticsEvent @event)
+		void IAnalyticsConsumer.TrackEvent(global::Quarenia.Analytics.AnalyticsEvent @event)
 		{
 			StringBuilder resultMessage = new StringBuilder();
 
 			switch (@event)
 			{
-				case Quarenia.Analytics.SpecialAnalyticsEvent specialEvent:
+				case global::Quarenia.Analytics.SpecialAnalyticsEvent specialEvent:
 					resultMessage.Append($"[AnalyticsManager] processed new special event [{specialEvent.Type}]");
 
-					foreach ((Quarenia.Analytics.AnalyticsEventParameterName parameterName, object parameterValue)
+					foreach ((global::Quarenia.Analytics.AnalyticsEventParameterName parameterName, object parameterValue)
 							in specialEvent.Features)
 					{
 						resultMessage.Append($"\n[AnalyticsManager][{specialEvent.Type}] args: <{parameterName} : {parameterValue}>");
 					}
 					break;
-				case Quarenia.Analytics.CustomAnalyticsEvent customEvent:
+				case global::Quarenia.Analytics.CustomAnalyticsEvent customEvent:
 					resultMessage.Append($"[AnalyticsManager] processed new custom event [{customEvent.Type}][{customEvent.EventName}]");
 
 					foreach ((string parameterName, object parameterValue)

@@ -1,11 +1,8 @@
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Components;
-using Cyvinix.Core1.Common.Contexts;
 using Cyvinix.Core1.Common.Conditions;
-using Cyvinix.Core1.Common.Statuses;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.Extensions;
-using CyvaNex.Common.Persistence.Yuzu;
 using Lime;
 using Yuzu;
 

@@ -94,6 +94,19 @@ namespace CyvaNex.Common.Authorization
 		}
 
 		/// <summary>
+		/// A primary service takes part in State and UserAccount, a secondary one in
+		/// SecondaryAuthState and SecondaryUserAccounts. Every change of the service fills again.
+		/// </summary>
+		public void RegisterAuthorizationService(IAuthorizationService service, bool isPrimary)
+		{
+			ISubscription subscription = null;
+			service.Changed.Subscribe(ref subscription, null, fillStateHelper.ModelChangedForSubscription);
+
+			(isPrimary ? authorizationServices : secondaryAuthorizationServices).Add(new ServiceHolder(service, subscription));
+			fillStateHelper.ModelChanged();
+		}
+
+		/// <summary>
 		/// Compares by reference across both lists, so a service counts once it is in either one.
 		/// </summary>
 		public bool IsAuthorizationServiceRegistered(IAuthorizationService service)

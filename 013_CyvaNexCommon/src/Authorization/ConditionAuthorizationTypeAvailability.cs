@@ -34,7 +34,7 @@ namespace CyvaNex.Common.Authorization
 				{
 					holder.Subscription?.Unsubscribe();
 				},
-				init: null).Start();
+				null).Start();
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using Cyvinix.Core1.Common.Components;
-using Cyvinix.Core1.Common.Contexts;
 using Lime;
 using Yuzu;
 

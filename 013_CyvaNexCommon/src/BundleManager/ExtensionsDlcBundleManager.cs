@@ -10,10 +10,12 @@ using Cyvinix.Core1.Common.StorageManagement;
 using Cyvinix.Core1.Common.Native;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Store;
-using Cyvinix.Core1.Common.BundleManager.AssetBundleManager;
-using Cyvinix.Core1.Common.Yuzu.PersistenceLibrary;
+using static Cyvinix.Core1.Common.BundleManager.AssetBundleManager;
+using static Cyvinix.Core1.Common.Yuzu.PersistenceLibrary;
 using System.IO;
 using Quarenia.Network.RequestActions;
+using Exception = System.Exception;
+using Environment = System.Environment;
 
 namespace CyvaNex.Common.BundleManager
 {
@@ -60,10 +62,9 @@ namespace CyvaNex.Common.BundleManager
 					// Keeps the provider's Changed subscription so the remove callback can
 					// unsubscribe exactly that one. Any change from a provider triggers a full
 					// refill.
-					subscriptionByAttachmentProviderMap[provider] = new ValueHolderClass<ISubscription>()
-					{
-						Value = provider.Changed.Subscribe(animated => attachmentProvidersFillStateHelper.ModelChanged(null, animated), true)
-					};
+					var subscription = new ValueHolderClass<ISubscription>();
+					provider.Changed.Subscribe(ref subscription.Value, null, attachmentProvidersFillStateHelper.ModelChangedForSubscription);
+					subscriptionByAttachmentProviderMap[provider] = subscription;
 				},
 				provider =>
 				{
@@ -227,8 +228,8 @@ namespace CyvaNex.Common.BundleManager
 		}
 
 		/// <summary>
-		/// Priority is Downloading, then Checking, Applying and Updating. With no attached bundles
-		/// the result is UpToDate.
+		/// Priority is Downloading, then Checking, Applying and Pended. With no attached bundles
+		/// the result is None.
 		/// </summary>
 		public BundleCompoundUpdatingState GetCompoundUpdatingState()
 		{
@@ -249,22 +250,22 @@ namespace CyvaNex.Common.BundleManager
 			{
 				return BundleCompoundUpdatingState.Applying;
 			}
-			if (innerStates.Contains(BundleUpdatingState.Updating))
+			if (innerStates.Contains(BundleUpdatingState.Pended))
 			{
-				return BundleCompoundUpdatingState.Updating;
+				return BundleCompoundUpdatingState.Pended;
 			}
-			return BundleCompoundUpdatingState.UpToDate;
+			return BundleCompoundUpdatingState.None;
 		}
 
 		bool IManager.HasCriticalInvalid()
 		{
-			// True when a critical bundle is not Present, whatever its updating state.
-			return bundleItemByBundleNameMap.Values.Any(item => item.BundleDescription.IsCritical && item.BuildBundleItem().PresenceState != BundlePresenceState.Present);
+			// True when a critical bundle is not AttachedPresent, whatever its updating state.
+			return bundleItemByBundleNameMap.Values.Any(item => item.BundleDescription.IsCritical && item.BuildBundleItem().PresenceState != BundlePresenceState.AttachedPresent);
 		}
 
 		bool IManager.HasValidating()
 		{
-			return bundleItemByBundleNameMap.Values.Any(innerItem => innerItem.IsValidating() || innerItem.BundleDescription.IsCritical && innerItem.BuildBundleItem().PresenceState != BundlePresenceState.Present);
+			return bundleItemByBundleNameMap.Values.Any(innerItem => innerItem.IsValidating() || innerItem.BundleDescription.IsCritical && innerItem.BuildBundleItem().PresenceState != BundlePresenceState.AttachedPresent);
 		}
 
 		bool IManager.HasDownloadings()
@@ -413,31 +414,31 @@ namespace CyvaNex.Common.BundleManager
 
 			BundleDescription IBundleItem.BundleDescription => bundleDescription;
 			BundleDescription IInnerItem.BundleDescription => bundleDescription;
-			BundlePresenceState IBundleItem.PresenceState => bundle.IsValid ? BundlePresenceState.Present : BundlePresenceState.Absent;
+			BundlePresenceState IBundleItem.PresenceState => bundle.IsValid ? BundlePresenceState.AttachedPresent : BundlePresenceState.AttachedMissing;
 			BundleUpdatingState IBundleItem.UpdatingState
 			{
 				get
 				{
-					// Maps the bundle state to an updating state. Index means Checking, Current or
-					// Next means Downloading, Loaded means Updating and Installing means Applying.
-					// Any other state is UpToDate.
-					if(bundle.State == BundleStateType.Index)
+					// Maps the bundle state to an updating state. Initializing means Checking,
+					// Downloading means Downloading, WaitForInstall means Pended and Installing means
+					// Applying. Any other state is None.
+					if(bundle.State == BundleStateType.Initializing)
 					{
 						return BundleUpdatingState.Checking;
 					}
-					if(bundle.State == BundleStateType.Current || bundle.State == BundleStateType.Next)
+					if(bundle.State == BundleStateType.Downloading)
 					{
 						return BundleUpdatingState.Downloading;
 					}
-					if(bundle.State == BundleStateType.Loaded)
+					if(bundle.State == BundleStateType.WaitForInstall)
 					{
-						return BundleUpdatingState.Updating;
+						return BundleUpdatingState.Pended;
 					}
 					if(bundle.State == BundleStateType.Installing)
 					{
 						return BundleUpdatingState.Applying;
 					}
-					return BundleUpdatingState.UpToDate;
+					return BundleUpdatingState.None;
 				}
 			}
 			/// <summary>
@@ -466,7 +467,7 @@ namespace CyvaNex.Common.BundleManager
 					CheckBuildIn = true,
 					ReadWriteLock = manager.readWriteLock,
 					InstallPatchesAsync = !bundleDescription.IsLightweight,
-					PatchInstallLogic = bundleDescription.IsLightweight ? PatchInstallMethod.ReplaceAllRequested : PatchInstallMethod.InstallInArrayOrder,
+					PatchInstallLogic = bundleDescription.IsLightweight ? PatchInstallMethod.Force : PatchInstallMethod.WhenDetached,
 					Preoccupation = new StorageToNetworkPreoccupationAdapter(new DlcBundleManagerOccupationReason(bundleDescription.IsCritical)),
 				});
 				// Bundle changes are forwarded to Changed, which the manager relays as
@@ -492,7 +493,7 @@ namespace CyvaNex.Common.BundleManager
 			{
 				// Patches are installed only once they are fully loaded. Any other state ignores
 				// the call.
-				if (bundle.State == BundleStateType.Loaded)
+				if (bundle.State == BundleStateType.WaitForInstall)
 				{
 					bundle.InstallPatches();
 				}
@@ -531,17 +532,17 @@ namespace CyvaNex.Common.BundleManager
 
 			bool IInnerItem.IsChecking()
 			{
-				return bundle.State == BundleStateType.Index;
+				return bundle.State == BundleStateType.Initializing;
 			}
 
 			bool IInnerItem.IsDownloading()
 			{
-				return bundle.State == BundleStateType.Current || bundle.State == BundleStateType.Next;
+				return bundle.State == BundleStateType.Downloading;
 			}
 
 			bool IInnerItem.IsValidating()
 			{
-				var modified = bundle.State != BundleStateType.Modified;
+				var modified = bundle.State != BundleStateType.NeedUpdate;
 			
 
 				return modified && !bundle.HasAnyPipelineError;

@@ -137,14 +137,14 @@ namespace CyvaNex.Common.CascadeEvent
 							.TargetCollectedPresenterFragmentPath
 						: description
 							.TargetCollectedPresenterFragmentPathOverride;
-				path.LoadInGameAssetAsync<Fragment>(
+				WidgetExtensions.LoadInGameAssetAsync<Fragment>(path,
 					(result) => {
 						ActivityManager.Instance.GetActivity().AddFragment(
 							result,
 							Activity.AddMode.Last,
 							Fragment.BehaviourType.Closeable,
 							analyzedObject);
-					});
+					}, false);
 			}
 
 			public IIntent BuildIntent()
@@ -699,7 +699,7 @@ namespace CyvaNex.Common.CascadeEvent
 				
 				return AssetsManager.Instance
 					.GetSimpleSync<Fragment>(manager.description
-						.ScoreRewardFragmentPath).Value;
+						.ScoreRewardFragmentPath, AssetsManager.PreloadAssetsType.None).Value;
 			}
 		}
 
@@ -717,7 +717,7 @@ namespace CyvaNex.Common.CascadeEvent
 			IListEntity.AfterType IListEntity.IsAfterOf(
 				IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Independent;
+				return IListEntity.AfterType.None;
 			}
 
 			string IRewardItem.GetModeMarkerId()
@@ -790,7 +790,7 @@ namespace CyvaNex.Common.CascadeEvent
 				
 				return AssetsManager.Instance
 					.GetSimpleSync<Fragment>(manager.description
-						.SequenceRewardFragmentPath).Value;
+						.SequenceRewardFragmentPath, AssetsManager.PreloadAssetsType.None).Value;
 			}
 		}
 
@@ -820,7 +820,7 @@ namespace CyvaNex.Common.CascadeEvent
 				
 				return AssetsManager.Instance
 					.GetSimpleSync<Fragment>(manager.description
-						.StageRewardFragmentPath).Value;
+						.StageRewardFragmentPath, AssetsManager.PreloadAssetsType.None).Value;
 			}
 		}
 
@@ -847,7 +847,7 @@ namespace CyvaNex.Common.CascadeEvent
 			{
 				return AssetsManager.Instance
 					.GetSimpleSync<Fragment>(manager.description
-						.GreetingsFragmentPath).Value;
+						.GreetingsFragmentPath, AssetsManager.PreloadAssetsType.None).Value;
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
@@ -32,8 +33,7 @@ it can also show the change date of the save, which is in conflict.")]
 		where C : BaseSaveConflictResolveComponent<C>
 	{
 		/// <summary>
-		/// FillStateHelper is not created in this class; it is expected to be set before the owner
-		/// enters the game.
+		/// Created in CtorPartial; it fills through the virtual FillState.
 		/// </summary>
 		protected FillStateHelper FillStateHelper;
 
@@ -80,11 +80,9 @@ Lime-link to the widget, clicking on which will resolve conflict")]
 			// Both helpers must exist before any deserializer call to the setters, which forward
 			// into them.
 			changeDateReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this,
-				"ChangeDate",
-				subscribeToUnhandledReferenceException: false);
+				"ChangeDate");
 			resolveButtonReferenceHelper = new LimeReferenceHelper<Widget>(this,
-				"ResolveButton",
-				subscribeToUnhandledReferenceException: false);
+				"ResolveButton");
 
 			// Runs after the helpers are built, so partial code can rely on them.
 			CtorPartial();

@@ -48,7 +48,7 @@ namespace CyvaNex.Common.CloudSave
 			}
 			
 			public override Cyvinix.Core2.Common.ActivitiesSystem.Fragment CreatePresenter() =>
-				environment.ResolveSaveConflictWindowInfo.Item1.LoadOrDefault(new InteractivePhasedFragment(environment.ResolveSaveConflictWindowInfo.Item2));
+				environment.ResolveSaveConflictWindowInfo.Item1.LoadOrDefault<Cyvinix.Core2.Common.ActivitiesSystem.Fragment>(() => new InteractivePhasedFragment(environment.ResolveSaveConflictWindowInfo.Item2));
 			
 			protected override void OnApplied()
 			{ }
@@ -148,7 +148,7 @@ namespace CyvaNex.Common.CloudSave
 			
 			// Counts as a validation even if the result is unresolved, which stops DataChanged
 			// from downloading again until the interval passes.
-			LocalEncryptedStorage.Change<LocalPartStorage>(member => member.LastServerSaveValidateDate = DateTimeOffset.UtcNow, true);
+			LocalEncryptedStorage.Change<LocalPartStorage>((ref LocalPartStorage member) => member.LastServerSaveValidateDate = DateTimeOffset.UtcNow, true);
 			var resolveResult = AutoResolve(SharedStorage.Instance, downloadedSave);
 			
 			Cyvinix.Core1.Common.Log.Instance.Info($"{nameof(CloudSaveManager)}: Save conflict automatic resolve result {resolveResult}");
@@ -192,7 +192,7 @@ namespace CyvaNex.Common.CloudSave
 
 		public void ProcessCurrentSharedStorageBeforeSend()
 		{
-			SharedStorage.Change<SharedPartStorage>(storage => storage.DeviceId = LocalUserIdManager.Instance.LocalUserId, false);
+			SharedStorage.Change<SharedPartStorage>((ref SharedPartStorage storage) => storage.DeviceId = LocalUserIdManager.Instance.LocalUserId, false);
 		}
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace CyvaNex.Common.CloudSave
 			cloudSaveService.UploadSave(
 				SharedStorage.Instance,
 				() => {
-					SharedStorage.Change<SharedPartStorage>(_ => {
+					SharedStorage.Change<SharedPartStorage>((ref SharedPartStorage _) => {
 						ProcessCurrentSharedStorageBeforeSend();
 						lastSentChangeDate = SharedStorage.Instance.ChangeDate;
 					}, false);
@@ -241,7 +241,7 @@ namespace CyvaNex.Common.CloudSave
 					LastUploadedSave = clone;
 					// Saved only after success, so AutoResolve compares against what the server
 					// actually holds.
-					LocalEncryptedStorage.Change<LocalPartStorage>(storage => storage.LastSentChangeDate = lastSentChangeDate, true);
+					LocalEncryptedStorage.Change<LocalPartStorage>((ref LocalPartStorage storage) => storage.LastSentChangeDate = lastSentChangeDate, true);
 					Changed.Notify();
 				});
 

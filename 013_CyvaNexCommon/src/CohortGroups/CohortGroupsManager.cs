@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Quarenia;
 using Yuzu;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
+using AsyncStorage2 = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>;
 
 namespace CyvaNex.Common.CohortGroups
 {
@@ -62,7 +62,7 @@ namespace CyvaNex.Common.CohortGroups
 
         private void Initialize()
         {
-            cohortGroupTypes = AssetsManager.Instance.GetSimpleSync<CohortGroupTypes>(configurationPath, AssetsManager.PreloadAssetsType.PreloadOnStart).Value;
+            cohortGroupTypes = AssetsManager.Instance.GetSimpleSync<CohortGroupTypes>(configurationPath, AssetsManager.PreloadAssetsType.Always).Value;
 
             foreach(var cohortGroupType in cohortGroupTypes.CohortGroups)
             {

@@ -46,14 +46,14 @@ The cohort with this id must be active")]
 		{
 			var nestedSubscriptionHolderType = new DelegatableNaiveConditionSubscription(
 				out subscription, 
-				subscribeStateMonitor: holder =>
+				holder =>
 				{
 					CohortGroupsManager.Instance.GroupChanged.Subscribe(
-						subscription: ref holder.Subscription,
-						groupId: GroupId,
-						handler: _ => onChanged?.Invoke());
+						ref holder.Subscription,
+						GroupId,
+						_ => onChanged?.Invoke());
 				}, 
-				checkDelegate: (out TimeSpan? time, out int? increment) =>
+				(out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;
 					time = null;
@@ -63,7 +63,7 @@ The cohort with this id must be active")]
 					// active cohort.
 					return !string.IsNullOrEmpty(activeCohortId) && activeCohortId == CohortId;
 				},
-				unsubscribeCustomTimer: holder => holder.Subscription.Unsubscribe()
+				holder => holder.Subscription.Unsubscribe()
 			);
 			// The subscription is returned through the out parameter before Start, so callers hold
 			// it even if Start raises onChanged at once.

@@ -43,14 +43,14 @@ Id of the previous active cohort")]
 		{
 			var nestedSubscriptionHolderType = new DelegatableNaiveConditionSubscription(
 				out subscription,
-				subscribeStateMonitor: holder =>
+				holder =>
 				{
 					CohortGroupsManager.Instance.GroupChanged.Subscribe(
-						subscription: ref holder.Subscription,
-						groupId: GroupId,
-						handler: _ => onChanged?.Invoke());
+						ref holder.Subscription,
+						GroupId,
+						_ => onChanged?.Invoke());
 				},
-				checkDelegate: (out TimeSpan? time, out int? increment) =>
+				(out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;
 					time = null;
@@ -61,7 +61,7 @@ Id of the previous active cohort")]
 					// cohort.
 					return !string.IsNullOrEmpty(activeCohortId) && activeCohortId == CohortId;
 				},
-				unsubscribeCustomTimer: holder => holder.Subscription.Unsubscribe()
+				holder => holder.Subscription.Unsubscribe()
 				);
 			nestedSubscriptionHolderType.Start();
 		}

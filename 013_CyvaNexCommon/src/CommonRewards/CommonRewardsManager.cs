@@ -2,6 +2,7 @@ using Lime;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core2.Common.RewardSystem;
+using Log = Cyvinix.Core1.Common.Log;
 
 namespace CyvaNex.Common.CommonRewards
 {
@@ -37,7 +38,7 @@ namespace CyvaNex.Common.CommonRewards
 
         private void Initialize()
         {
-            commonRewardsDescription = AssetsManager.Instance.GetSimpleSync<CommonRewardsDescription>(descriptionPath, AssetsManager.PreloadAssetsType.PreloadAfterStart).Value;
+            commonRewardsDescription = AssetsManager.Instance.GetSimpleSync<CommonRewardsDescription>(descriptionPath, AssetsManager.PreloadAssetsType.OnlyInBackground).Value;
         }
 
         /// <summary>

@@ -2,8 +2,6 @@ using System;
 using Lime;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.Localization;
-using Cyvinix.Core1.Common.Localization.Models;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
 using Yuzu;
@@ -24,10 +22,10 @@ namespace CyvaNex.Common.Components
 
         public BuildNumberToTextAcceptorComponent()
         {
-            // Looks up text acceptors on a direct child named VersionNumber; the two flags differ
-            // from the version component's reference.
+            // Looks up text acceptors on a descendant named VersionNumber; the include-components
+            // flag differs from the version component's reference.
             textAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "VersionNumber",
-                ReferenceTargetPathTypeEnum.Child, false, true, null, null, null, null);
+                ReferenceTargetPathTypeEnum.Relative, false, true, null, null, null, null);
             CtorPartial();
         }
 

@@ -2,8 +2,6 @@ using System;
 using Lime;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.Localization;
-using Cyvinix.Core1.Common.Localization.Models;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
 using Yuzu;
@@ -24,10 +22,10 @@ namespace CyvaNex.Common.Components
 
         public BuildVersionToTextAcceptorComponent()
         {
-            // Unlike the build number component, this searches any descendant named Version, not
-            // only direct children.
+            // Searches any descendant named Version; unlike the build number component, components
+            // are not included.
             textAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "Version",
-                ReferenceTargetPathTypeEnum.Descendant, false, false, null, null, null, null);
+                ReferenceTargetPathTypeEnum.Relative, false, false, null, null, null, null);
             CtorPartial();
         }
 

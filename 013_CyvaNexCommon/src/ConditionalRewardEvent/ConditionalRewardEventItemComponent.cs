@@ -1,7 +1,6 @@
 using System;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.CitronLifeCycle.Generators;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.RewardSystem;
 using Lime;
@@ -58,7 +57,7 @@ Link to RewardComponent displaying event rewards")]
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.BuildFinished);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -126,7 +125,7 @@ Link to RewardComponent displaying event rewards")]
 		public ConditionalRewardEventItemComponent()
 		{
 			rewardReferenceHelper = new LimeReferenceHelper<IRewardComponent>(
-				this, string.Empty, ReferenceTargetPathTypeEnum.CanBeAnywhere);
+				this, string.Empty, ReferenceTargetPathTypeEnum.Descendants);
 			CtorPartial();
 		}
 

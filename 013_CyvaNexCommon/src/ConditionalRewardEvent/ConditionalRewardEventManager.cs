@@ -13,6 +13,7 @@ using Cyvinix.Core2.Common.RewardSystem;
 using Cyvinix.Core2.Common.SessionsManagement;
 using Lime;
 using Yuzu;
+using Log = Cyvinix.Core1.Common.Log;
 
 namespace CyvaNex.Common.ConditionalRewardEvent
 {
@@ -67,8 +68,8 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 		{
 			description = AssetsManager.Instance.GetSimpleSync<ConditionalRewardEventDescription>(
 				path: descriptionPath,
-				preloadAssetsType: AssetsManager.PreloadAssetsType.DescriptionsOnly,
-				cachePolicy: AssetsManager.CachePolicy.UseForever
+				preloadAssets: AssetsManager.PreloadAssetsType.None,
+				cachePolicy: AssetsManager.CachePolicy.Singleton
 			).Value;
 			
 			eventTypeByIdMap = new Dictionary<string, ConditionalRewardEventType>();
@@ -82,13 +83,13 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 				eventTypeByIdMap.Add(eventType.Id, eventType);
 
 				IConditionsSubscription onceConditionsSubscription = null;
-				eventType.OnceConditions?.Subscribe(ref onceConditionsSubscription, () => fillStateHelper.ModelChanged());
+				eventType.OnceConditions?.Subscribe(out onceConditionsSubscription, () => fillStateHelper.ModelChanged());
 				// A null subscription is stored when an event has no OnceConditions. Readers treat
 				// null as "not passed" for once-conditions.
 				onceConditionsSubscriptionByEventTypeMap.Add(eventType, onceConditionsSubscription);
 
 				IConditionsSubscription immediateConditionsSubscription = null;
-				eventType.ImmediateConditions?.Subscribe(ref immediateConditionsSubscription, () => fillStateHelper.ModelChanged());
+				eventType.ImmediateConditions?.Subscribe(out immediateConditionsSubscription, () => fillStateHelper.ModelChanged());
 				// Null here means no ImmediateConditions. The guaranteed pass treats that as
 				// passing, but the third pass in FillStateInner does not.
 				immediateConditionsSubscriptionByEventTypeMap.Add(eventType, immediateConditionsSubscription);
@@ -321,8 +322,8 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 				}
 				var presenter = AssetsManager.Instance.GetSimpleSync<Fragment>(
 					path: eventType.DefaultPresenterPath,
-					preloadAssetsType: AssetsManager.PreloadAssetsType.DescriptionsWithSprites,
-					cachePolicy: AssetsManager.CachePolicy.UseForever
+					preloadAssets: AssetsManager.PreloadAssetsType.Always,
+					cachePolicy: AssetsManager.CachePolicy.Singleton
 				).Value;
 				var eventConditionalRewardEventItemComponent = presenter?.Components.Get<ConditionalRewardEventItemComponent>();
 				if (eventConditionalRewardEventItemComponent != null)

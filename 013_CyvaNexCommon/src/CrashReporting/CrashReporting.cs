@@ -29,7 +29,7 @@ namespace CyvaNex.Common.CrashReporting
 					if (level == Log.Level.Error || level == Log.Level.Critical)
 					{
 						// A missing provider counts as not allowed.
-						if (setting?.GetValueOrDefault(BasicCrashSetting.IsCrashOnErrorAllowed) ?? false)
+						if (setting?.GetValueOrDefault<bool>(BasicCrashSetting.IsCrashOnErrorAllowed) ?? false)
 						{
 							// Thrown from inside the log handler, so the call to Log.Error itself
 							// fails.

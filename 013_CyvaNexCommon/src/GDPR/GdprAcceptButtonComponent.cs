@@ -8,6 +8,7 @@ using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Widgets;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using static CyvaNex.Common.GDPR.GdprManager;
+using Exception = System.Exception;
 
 namespace CyvaNex.Common.GDPR
 {
@@ -74,7 +75,7 @@ namespace CyvaNex.Common.GDPR
 		/// </summary>
 		public GdprAcceptButtonComponent() : base()
 		{
-			ageNodeReferenceHelper = new LimeReferenceHelper<InputText>(this, "", ReferenceTargetPathTypeEnum.Name);
+			ageNodeReferenceHelper = new LimeReferenceHelper<InputText>(this, "", ReferenceTargetPathTypeEnum.Relative);
 			availabilityAnimationsHelper = new SelectAnimationsHelper<AnimationType>(this.Owner, "AcceptAvailability", (AnimationType.Available, "Available"), (AnimationType.Unavailable, "Unavailable"));
 
 			CtorPartial();
@@ -118,9 +119,9 @@ namespace CyvaNex.Common.GDPR
 			var animationType = IsValidAge(out _) ? AnimationType.Available : AnimationType.Unavailable;
 			availabilityAnimationsHelper.TryRunAnimation(
 				animationType, 
-				AnimationExtensions.StartMode.Restart, 
+				AnimationExtensions.StartMode.Always, 
 				0.0f, 
-				AnimationExtensions.TriggersInvocationMode.Auto, 
+				AnimationExtensions.TriggersInvocationMode.InvokeAlways, 
 				0);
 		}
 
@@ -153,8 +154,7 @@ namespace CyvaNex.Common.GDPR
 		}
 
 		/// <summary>
-		/// fillStateHelper is never assigned in the shown code; it is expected to be set up by
-		/// CtorPartial.
+		/// fillStateHelper is created by CtorPartial.
 		/// </summary>
 		void OnBuiltPartial()
 		{

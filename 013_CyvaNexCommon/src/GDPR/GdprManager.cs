@@ -10,6 +10,7 @@ using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.Fragments;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
+using SharedAsyncStorage = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>;
 
 namespace CyvaNex.Common.GDPR
 {
@@ -50,7 +51,7 @@ namespace CyvaNex.Common.GDPR
 
 			public override Fragment CreatePresenter()
 			{
-				return environment.TermsOfUseWindowInfo.Item1.LoadOrDefault(new InteractivePhasedFragment(environment.TermsOfUseWindowInfo.Item2));
+				return environment.TermsOfUseWindowInfo.Item1.LoadOrDefault<Fragment>(() => new InteractivePhasedFragment(environment.TermsOfUseWindowInfo.Item2));
 			}
 		}
 
@@ -98,10 +99,10 @@ namespace CyvaNex.Common.GDPR
 			State = ManagerState.Disabled;
 			Changed = new BasicSubscriptionHelper("GdprManager", 64);
 			fillStateHelper = new FillStateHelper(
-					fillStateOnAnyChanged: true,
-					fillStateOnCurrentDeviceChanged: true,
-					asynchronousFill: false,
-					onFillState: OnFillStateInner
+					true,
+					true,
+					false,
+					OnFillStateInner
 				);
 		}
 

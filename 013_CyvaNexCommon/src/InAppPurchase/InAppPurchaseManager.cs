@@ -9,7 +9,6 @@ using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Utils;
 using CyvaNex.Common.Quarenia;
 using CyvaNex.Common.Native;
-using CyvaNex.Common.Utils;
 using JetBrains.Annotations;
 using Quarenia.Network;
 using Quarenia.Social;
@@ -76,7 +75,7 @@ namespace CyvaNex.Common.InAppPurchase
             this.environment = environment;
             this.validator = validator;
 
-            environment.InAppPurchaseAvailabilityConditions.Subscribe(ref conditionSubscription, stateHelper.ProcessState);
+            environment.InAppPurchaseAvailabilityConditions.Subscribe(out conditionSubscription, stateHelper.ProcessState);
 
             // PurchaseManager may finish initializing after Activate returns. Re-running the state
             // machine then moves Initializing on to Available or Unavailable.
@@ -715,7 +714,7 @@ namespace CyvaNex.Common.InAppPurchase
                 switch (stateHelper.Value)
                 {
                     case InnerState.Loading:
-                        if (product.State != ProductState.Loading)
+                        if (product.State != ProductState.Initializing)
                         {
                             stateHelper.Value = product.State == ProductState.Unavailable
                                 ? InnerState.Unavailable
@@ -785,16 +784,16 @@ namespace CyvaNex.Common.InAppPurchase
                     case InnerState.InnerConsuming:
                         switch (product.State)
                         {
-                            // A product back in Loaded means the store consume succeeded. The
+                            // A product back in Available means the store consume succeeded. The
                             // recorded purchase is then validated.
-                            case ProductState.Loaded:
+                            case ProductState.Available:
                                 stateHelper.Value = InnerState.Validating;
                                 break;
                             case ProductState.Error:
                                 stateHelper.Value = InnerState.FailedInnerConsuming;
                                 break;
                             default:
-                                goto case InnerState.Unavailable;
+                                return;
                         }
 
                         break;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Cyvinix.Core1.Common.Conditions;
-using Cyvinix.Core1.Common.Conditions.DefaultSectionCache;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;
@@ -22,9 +21,9 @@ namespace CyvaNex.Common.InGameCollectableCards
 			new DelegatableNaiveConditionSubscription(out subscription, holder =>
 			{
 				InGameCollectableCardsManager.Instance.Changed.Subscribe(
-					subscription: ref holder.Subscription,
-					onCancelled: null,
-					onTrigger: onChanged);
+					ref holder.Subscription,
+					null,
+					onChanged);
 			}, (out TimeSpan? leftTime, out int? increment) =>
 			{
 				increment = null;

@@ -156,13 +156,13 @@ namespace CyvaNex.Common.InGameCollectableCards
 		public InGameCollectableCardTypeComponent()
 			: base()
 		{
-			// Default reference targets differ per acceptor (parent, node or local), so scenes
-			// that follow these names need no manual wiring.
-			nameReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "Name", ReferenceTargetPathTypeEnum.Parent, false, true);
-			textDataReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "Content", ReferenceTargetPathTypeEnum.Node, false, true);
-			descriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "", ReferenceTargetPathTypeEnum.Local, false, true, "DescriptionAcceptor");
-			animationMarkerAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "", ReferenceTargetPathTypeEnum.Local, false, true, "MarkerAcceptor");
-			onClickWidgetReferenceHelper = new LimeReferenceHelper<Widget> (this, "Button", ReferenceTargetPathTypeEnum.Node, false, false, null);
+			// Default reference targets differ per acceptor (a named node, or a component on the
+			// owner), so scenes that follow these names need no manual wiring.
+			nameReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "Name", ReferenceTargetPathTypeEnum.Relative, false, true);
+			textDataReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "Content", ReferenceTargetPathTypeEnum.Relative, false, true);
+			descriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "", ReferenceTargetPathTypeEnum.Owner, false, true, "DescriptionAcceptor");
+			animationMarkerAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor> (this, "", ReferenceTargetPathTypeEnum.Owner, false, true, "MarkerAcceptor");
+			onClickWidgetReferenceHelper = new LimeReferenceHelper<Widget> (this, "Button", ReferenceTargetPathTypeEnum.Relative, false, false, null);
 			CtorPartial();
 		}
 

@@ -97,10 +97,10 @@ namespace CyvaNex.Common.InGameCollectableCards
 			cachedSortedOwnedTypesByListId = new Dictionary<string, List<InGameCollectableCardType>>();
 			Changed = new BasicSubscriptionHelper("InGameCollectableCardsManager", 128);
 			cacheFillStateHelper = new FillStateHelper(
-				asyncLoader: false,
-				loadIfNotLoaded: true,
-				loadIfOutdated: false,
-				onFillState: FillStateInner);
+				false,
+				true,
+				false,
+				FillStateInner);
 
 			this.environment = environment;
 		}

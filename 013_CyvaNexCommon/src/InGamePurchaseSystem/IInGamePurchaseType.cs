@@ -16,7 +16,7 @@ namespace CyvaNex.Common.InGamePurchaseSystem
 		string RewardPresenterFragmentPath { get; }
 		AvailabilityConditions AvailableConditions { get; }
 		AvailabilityConditions PurchaseConditions { get; }
-		Core2.Common.RewardSystem.RewardType RewardType { get; }
+		Cyvinix.Core2.Common.RewardSystem.RewardType RewardType { get; }
 		int LegacyPurchaseCount { get; }
 		IInGamePurchaseEvents EventsConsumer { get; }
 	}

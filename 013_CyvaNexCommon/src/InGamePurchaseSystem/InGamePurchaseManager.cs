@@ -6,6 +6,7 @@ using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Lime;
+using Exception = System.Exception;
 
 namespace CyvaNex.Common.InGamePurchaseSystem
 {

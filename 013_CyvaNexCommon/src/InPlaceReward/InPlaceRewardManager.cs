@@ -12,6 +12,7 @@ using Cyvinix.Core2.Common.RewardSystem;
 using CyvaNex.Common.CommonRewards;
 using Lime;
 using Yuzu;
+using Log = Cyvinix.Core1.Common.Log;
 
 namespace CyvaNex.Common.InPlaceReward
 {
@@ -120,7 +121,7 @@ namespace CyvaNex.Common.InPlaceReward
 			{
 				base.OnBuilt();
 				
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.ByBuildOfComponent);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 			}
 
 			protected override void OnInGameOwnerChanged()
@@ -129,11 +130,11 @@ namespace CyvaNex.Common.InPlaceReward
 
 				if (Owner?.IsInGame() == true)
 				{
-					fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InHierarchyDependency);
+					fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 				}
 				else
 				{
-					fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InHierarchyDependency);
+					fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 				}
 			}
 
@@ -178,10 +179,10 @@ namespace CyvaNex.Common.InPlaceReward
 				if (consumerLock == null)
 				{
 					RewardsManager.Instance.RegisterProvider(this, RewardSystemPriority);
-					RewardsManager.Instance.ConsumersRegistry.Lock(this, out consumerLock);
+					RewardsManager.Instance.ConsumersRegistry.Lock(this, ref consumerLock);
 					// Forces RewardsManager to re-evaluate now, so the reward can be granted
 					// without waiting for another update.
-					RewardsManager.Instance.ForceUpdate();
+					RewardsManager.Instance.ForceUpdate(false);
 				}
 			}
 
@@ -322,7 +323,7 @@ namespace CyvaNex.Common.InPlaceReward
 
 				public override Fragment CreatePresenter()
 				{
-					return AssetsManager.Instance.GetSimpleSync<Fragment>(component.ClaimedRewardPresenterPath).Value;
+					return AssetsManager.Instance.GetSimpleSync<Fragment>(component.ClaimedRewardPresenterPath, AssetsManager.PreloadAssetsType.None).Value;
 				}
 			}
 
@@ -349,7 +350,7 @@ namespace CyvaNex.Common.InPlaceReward
 
 				public override Fragment CreatePresenter()
 				{
-					return AssetsManager.Instance.GetSimpleSync<Fragment>(component.RewardPresenterPath).Value;
+					return AssetsManager.Instance.GetSimpleSync<Fragment>(component.RewardPresenterPath, AssetsManager.PreloadAssetsType.None).Value;
 				}
 			}
 			

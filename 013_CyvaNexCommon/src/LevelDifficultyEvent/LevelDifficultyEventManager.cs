@@ -134,7 +134,7 @@ namespace CyvaNex.Common.LevelDifficultyEvent
 			if (difficultyItemForConsuming != null)
 			{
 				Log.Instance.Warning(
-					$"Unconsumed LevelDifficultyItem is overwritten {PersistenceLibrary.ForCommon.WriteToString(difficultyItemForConsuming.DifficultyMeta)}");
+					$"Unconsumed LevelDifficultyItem is overwritten {PersistenceLibrary.ForCommon.WriteToString(difficultyItemForConsuming.DifficultyMeta, Lime.Persistence.Format.Json)}");
 			}
 
 			difficultyItemForConsuming = levelDifficultyItem;

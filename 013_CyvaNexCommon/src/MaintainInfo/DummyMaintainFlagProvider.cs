@@ -13,12 +13,12 @@ namespace CyvaNex.Common.MaintainInfo
 			IsUnderMaintenance
 		}
 
-		private readonly Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider;
+		private readonly Cyvinix.Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider;
 
 		public bool IsUnderMaintenance => settingsProvider.GetValue<bool>(Settings.IsUnderMaintenance);
 		public SubscriptionHelper Changed { get; }
 
-		public DummyMaintainFlagProvider(Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider)
+		public DummyMaintainFlagProvider(Cyvinix.Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider)
 		{
 			this.settingsProvider = settingsProvider;
 			Changed = new BasicSubscriptionHelper("DummyMaintainFlagProvider");

@@ -117,7 +117,7 @@ namespace CyvaNex.Common.MaintainInfo
 
 		public static MaintainInfoManager Instance { get; private set; } = null;
 
-		private MaintainInfoManager(IMaintainFlagProvider maintainFlagProvider, IMaintainInfoEnvironment environment, Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider, int rewardSystemPriority)
+		private MaintainInfoManager(IMaintainFlagProvider maintainFlagProvider, IMaintainInfoEnvironment environment, Cyvinix.Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider, int rewardSystemPriority)
 		{
 
 			this.maintainFlagProvider = maintainFlagProvider;
@@ -133,7 +133,7 @@ namespace CyvaNex.Common.MaintainInfo
 		/// A null consumer type matches any consumer, and only MaintainInfoConsumerId is accepted
 		/// otherwise.
 		/// </summary>
-		Reward Core2.Common.RewardSystem.IRewardsProvider.ConsumeReward(Type rewardConsumerIdType, IEnumerable<IRewardConsumerId> rewardConsumerIds,
+		Reward Cyvinix.Core2.Common.RewardSystem.IRewardsProvider.ConsumeReward(Type rewardConsumerIdType, IEnumerable<IRewardConsumerId> rewardConsumerIds,
 			Type activityType)
 		{
 			if (rewardConsumerIdType != null && rewardConsumerIdType != typeof(MaintainInfoConsumerId))
@@ -153,7 +153,7 @@ namespace CyvaNex.Common.MaintainInfo
 			}
 		}
 
-		Reward Core2.Common.RewardSystem.IRewardsProvider.ConsumeConcurrentReward(Type rewardConsumerIdType, IEnumerable<IRewardConsumerId> rewardConsumerIds, 
+		Reward Cyvinix.Core2.Common.RewardSystem.IRewardsProvider.ConsumeConcurrentReward(Type rewardConsumerIdType, IEnumerable<IRewardConsumerId> rewardConsumerIds, 
 			Type activityType, Reward activeReward)
 		{
 			return null;
@@ -163,7 +163,7 @@ namespace CyvaNex.Common.MaintainInfo
 		{
 			// Falls back to a new Fragment built from Item2 when Item1 cannot be loaded.
 			return this.environment.UnderMaintenanceWindowInfo.Item1.LoadOrDefault<Fragment>(
-				new Fragment(this.environment.UnderMaintenanceWindowInfo.Item2));
+				() => new Fragment(this.environment.UnderMaintenanceWindowInfo.Item2));
 		}
 
 		private void FillStateInner(bool animated)
@@ -186,7 +186,7 @@ namespace CyvaNex.Common.MaintainInfo
 		}
 
 		public static void Activate(IMaintainFlagProvider maintainFlagProvider, IMaintainInfoEnvironment environment, 
-			Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider, int rewardSystemPriority)
+			Cyvinix.Core1.Common.SettingsProvider.SettingsProvider<Settings> settingsProvider, int rewardSystemPriority)
 		{
 			if (Instance != null)
 			{

@@ -66,7 +66,7 @@ namespace CyvaNex.Common.Network
 		private NetworkRequest<IpV6RequestResult> ipV6Request;
 
 		public static NetworkManager Instance { get; private set; } = null;
-		public Quarenia.Network.NetworkManager DirectManager { get { return Quarenia.Network.NetworkManager.Instance; } }
+		public global::Quarenia.Network.NetworkManager DirectManager { get { return global::Quarenia.Network.NetworkManager.Instance; } }
 
 		public NetworkState State { get; private set; } = NetworkState.Undefined;
 		/// <summary>
@@ -129,7 +129,7 @@ namespace CyvaNex.Common.Network
 			NetworkManager.Instance.Initialize();
 		}
 
-		private void OnModelChanged(Quarenia.Network.NetworkManager manager)
+		private void OnModelChanged(global::Quarenia.Network.NetworkManager manager)
 		{
 			fillStateHelper.ModelChangedForSubscription();
 		}

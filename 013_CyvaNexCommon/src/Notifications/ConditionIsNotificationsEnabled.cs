@@ -1,9 +1,6 @@
 using Lime;
 using System;
-using Scene = Lime.Scene;
 using Node = Lime.Node;
-using Command = Lime.Command;
-using StyleSheet = Lime.StyleSheet;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.Utils;
 

@@ -126,7 +126,7 @@ namespace CyvaNex.Common.Notifications
 				{
 					periodicNotification.UpdateTime();
 				}
-				notification.AvailabilityConditions.Subscribe(ref subscription, () => fillStateHelper.ModelChanged(delayed: true));
+				notification.AvailabilityConditions.Subscribe(out subscription, () => fillStateHelper.ModelChanged());
 				subscriptionByNotificationType.Add(notification, subscription);
 			}
 			RewardsManager.Instance.RegisterProvider(this, rewardSystemPriority);
@@ -147,7 +147,7 @@ namespace CyvaNex.Common.Notifications
 		{
 			// The request index subscription is set up in the start state, so ConsumeReward and
 			// OnNotificationRequestPresented depend on the manager having started.
-			description.RequestIndexGenerator.Subscribe(ref indexGeneratorSubscription, () => fillStateHelper.ModelChanged(delayed: true));
+			description.RequestIndexGenerator.Subscribe(out indexGeneratorSubscription, () => fillStateHelper.ModelChanged());
 		}
 
 		/// <summary>
@@ -314,7 +314,7 @@ namespace CyvaNex.Common.Notifications
 			public override Fragment CreatePresenter()
 			{
 				return AssetsManager.Instance.GetSimpleSync<Fragment>(manager.description.NotificationRequestFragmentPath,
-					AssetsManager.PreloadAssetsType.Scene).Value;
+					AssetsManager.PreloadAssetsType.None).Value;
 			}
 		}
 
@@ -322,7 +322,7 @@ namespace CyvaNex.Common.Notifications
 		{
 			string IListEntity.EntityId => null;
 
-			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.NotAfter;
+			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.None;
 
 			string IRewardItem.GetModeMarkerId()
 			{

@@ -1,6 +1,4 @@
 using System;
-using Cyvinix.Core1.Common.Internationalization;
-using Cyvinix.Core1.Common.PlatformAdapters;
 using Lime;
 using Quarenia.LocalNotifications;
 

@@ -108,7 +108,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 		/// example, with cost 100, 80 stored and 30 in transition, the item shows 100 and Progress
 		/// 1.
 		/// </summary>
-		public Item GetItem(bool isForView)
+		public Item GetItem(bool isForView = false)
 		{
 			var storage = AsyncStorage2.Instance.Get<Storage>();
 			var scoresCount = Math.Min(
@@ -141,7 +141,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 			RewardsManager.Instance.RegisterProvider(this, rewardSystemPriority);
 			// If AvailabilityConditions is null, no subscription is made, and FillState then calls
 			// Check on a null eventAvailabilitySubscription.
-			description.AvailabilityConditions?.Subscribe(ref eventAvailabilitySubscription, FillState);
+			description.AvailabilityConditions?.Subscribe(out eventAvailabilitySubscription, FillState);
 			AsyncStorage2.Instance.DataChanged.Subscribe(ref storageSubscription, null, typeof(Storage), type => {
 				FillState();
 			});
@@ -566,7 +566,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 
 			IRewardItem IRewardItem.CloneForMerge()
@@ -630,7 +630,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 
 			IRewardItem IRewardItem.CloneForMerge()

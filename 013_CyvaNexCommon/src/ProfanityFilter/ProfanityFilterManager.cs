@@ -58,8 +58,8 @@ namespace CyvaNex.Common.ProfanityFilter {
 		private void Activate() {
 			// Loads description and settings synchronously, so they are non-null before any trie
 			// load in OnStateChanged reads paths from the description.
-			this.description = AssetsManager.Instance.GetSimpleSync<ProfanityFilterDescription>(this.descriptionPath).Value;
-			this.settings = AssetsManager.Instance.GetSimpleSync<ProfanityFilterSettings>(this.description.SettingsPath).Value;
+			this.description = AssetsManager.Instance.GetSimpleSync<ProfanityFilterDescription>(this.descriptionPath, AssetsManager.PreloadAssetsType.None).Value;
+			this.settings = AssetsManager.Instance.GetSimpleSync<ProfanityFilterSettings>(this.description.SettingsPath, AssetsManager.PreloadAssetsType.None).Value;
 		}
 
 		/// <summary>
@@ -175,15 +175,15 @@ namespace CyvaNex.Common.ProfanityFilter {
 		}
 
 		internal static void LoadPrefixTrieFromAssetBundle([NotNull] string path, [NotNull] Action<PatriciaVoidTrie> onDone) {
-			AssetsManager.LoadingDescriptor descriptor = new AssetsManager.LoadingDescriptor(path, AssetsManager.CachePolicy.Cache,
-				AssetsManager.PreloadAssetsType.Background, null, descr => PatriciaVoidTrie.DeserializeFromAssetBundle(descr.Path), false, true);
+			AssetsManager.LoadingDescriptor descriptor = new AssetsManager.LoadingDescriptor(path, AssetsManager.CachePolicy.Immutable,
+				AssetsManager.PreloadAssetsType.OnlyInBackground, null, descr => PatriciaVoidTrie.DeserializeFromAssetBundle(descr.Path), false, true);
 			Stopwatch stopwatch = Stopwatch.StartNew();
 			ISubscription subscription = null;
 			AssetsManager.Instance.Subscribe(ref subscription, descriptor, (AssetsManager.LoadingDescriptor descr) => {
-				AssetHolder<PatriciaVoidTrie> holder = AssetsManager.Instance.Get<PatriciaVoidTrie>(descr);
+				AssetHolder<PatriciaVoidTrie> holder = AssetsManager.Instance.Get<PatriciaVoidTrie>(descr, false);
 				// The subscription may fire before the asset is ready; those calls are ignored and
 				// the subscription is kept.
-				if (holder.State != BackgroundCachingHelper.DataState.Ready) {
+				if (holder.State != BackgroundCachingHelper.DataState.Loaded) {
 					return;
 				}
 

@@ -45,7 +45,7 @@ namespace CyvaNex.Common.Quarenia
 
 			// Consent follows the conditions: each change re-checks them and writes the result to
 			// the analytics manager.
-			settings.AgreementConditions.Subscribe(ref subscription, () => { AnalyticsManager.Instance.LicenseAgreementsAccepted = subscription.Check(); });
+			settings.AgreementConditions.Subscribe(out subscription, () => { AnalyticsManager.Instance.LicenseAgreementsAccepted = subscription.Check(); });
 		}
 
 		public void Deactivate()

@@ -10,7 +10,7 @@ namespace CyvaNex.Common.Quarenia
 	/// </summary>
 	public class PurchaseCheatsProvider : IDebugInfoProvider
 	{
-		IEnumerable<(string key, string value)> IDebugInfoProvider.OnGetDebugInfos()
+		IEnumerable<(string Caption, string Value)> IDebugInfoProvider.OnGetDebugInfos()
 		{
 			if (PurchaseManager.Instance == null)
 			{
@@ -22,7 +22,7 @@ namespace CyvaNex.Common.Quarenia
 			yield return ("PurchaseManager", $"result {PurchaseManager.Instance.InitializationResult}");
 		}
 
-		public IEnumerable<(string key, DebugInfoValueData)> OnGetValueDebugInfos()
+		public IEnumerable<(string Key, DebugInfoValueData Value)> OnGetValueDebugInfos()
 		{
 			yield break;
 		}

@@ -97,8 +97,8 @@ namespace CyvaNex.Common.RateUs
 
 		public ConditionRateUsAnswersLogged()
 		{
-			answersCountHelper = new ( 0, IntValueRangeHelper.EntryType.DayCounts, 0, IntValueRangeHelper.EntryType.DayCounts );
-			dateRangeHelper = new ( 0, DateTimeOffsetValueRangeHelper.EntryType.Days, 0, DateTimeOffsetValueRangeHelper.EntryType.Days );
+			answersCountHelper = new ( 0, IntValueRangeHelper.EntryType.Infinity, 0, IntValueRangeHelper.EntryType.Infinity );
+			dateRangeHelper = new ( 0, DateTimeOffsetValueRangeHelper.EntryType.Infinity, 0, DateTimeOffsetValueRangeHelper.EntryType.Infinity );
 		}
 	}
 
@@ -194,8 +194,8 @@ namespace CyvaNex.Common.RateUs
 
 		public ConditionRateUsPopupAppearance ()
 		{
-			countRangeHelper = new ( 0, IntValueRangeHelper.EntryType.DayCounts, 0, IntValueRangeHelper.EntryType.DayCounts );
-			dateRangeHelper = new ( 0, DateTimeOffsetValueRangeHelper.EntryType.Days, 0, DateTimeOffsetValueRangeHelper.EntryType.Days );
+			countRangeHelper = new ( 0, IntValueRangeHelper.EntryType.Infinity, 0, IntValueRangeHelper.EntryType.Infinity );
+			dateRangeHelper = new ( 0, DateTimeOffsetValueRangeHelper.EntryType.Infinity, 0, DateTimeOffsetValueRangeHelper.EntryType.Infinity );
 		}
 
 

@@ -20,7 +20,7 @@ namespace CyvaNex.Common.RateUs
 		"When clicking on NeutralOnClickWidgetReference - neutral evaluation"
 	)]
 	#endif
-	public class RateUsAnswerLoggingComponent : CitronComponent<RateUsOpenStoreOnClickComponent>, IPropertyLocker
+	public class RateUsAnswerLoggingComponent : CitronComponent<RateUsAnswerLoggingComponent>, IPropertyLocker
 	{
 		private readonly LimeReferenceHelper<Widget> positiveOnClickWidgetReferenceHelper;
 		private readonly LimeReferenceHelper<Widget> negativeOnClickWidgetReferenceHelper;

@@ -11,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Yuzu;
-using Cyvinix.Core1.Common.Collections;
-using Cyvinix.Core2.Common.ImplantUtils;
 using Cyvinix.Core1.Common.Assets;
 
 namespace CyvaNex.Common.RateUs
@@ -146,10 +144,10 @@ namespace CyvaNex.Common.RateUs
             // FillState runs through this helper, so the condition flags are refreshed only when
             // it decides to fill.
             fillStateHelper = new FillStateHelper(
-                descriptionOrModelSummonRequired: false,
-                explicitCall: true,
-                modelSummonRequired: false,
-                fillState: FillState
+                false,
+                true,
+                false,
+                FillState
             );
         }
 
@@ -168,7 +166,7 @@ namespace CyvaNex.Common.RateUs
                     PlatformInfoManager.Instance?.BuildVersion,
                     TimeManager.Instance.Now,
                     answerType)),
-                saveImmediatly: true
+                true
             );
         }
 
@@ -222,7 +220,7 @@ namespace CyvaNex.Common.RateUs
                     PlatformInfoManager.Instance?.BuildVersion,
                     TimeManager.Instance.Now,
                     popupType)),
-                saveImmediatly: true
+                true
             );
         }
 
@@ -284,7 +282,7 @@ namespace CyvaNex.Common.RateUs
             public override Fragment CreatePresenter()
             {
                 // Loaded synchronously from the path set in the description.
-                return AssetsManager.Instance.GetSimpleSync<Fragment>(manager.description.CustomPopupFragmentPath).Value;
+                return AssetsManager.Instance.GetSimpleSync<Fragment>(manager.description.CustomPopupFragmentPath, AssetsManager.PreloadAssetsType.None).Value;
             }
         }
 

@@ -55,8 +55,8 @@ namespace CyvaNex.Common.RateUs
         private void CtorPartial()
         {
             onClickWidgetWidgetReferenceHelper.Resetup(
-                setup: widget => widget.Clicked += RateUsManager.Instance.OpenStorePage,
-                unsetup: widget => widget.Clicked -= RateUsManager.Instance.OpenStorePage
+                widget => widget.Clicked += RateUsManager.Instance.OpenStorePage,
+                widget => widget.Clicked -= RateUsManager.Instance.OpenStorePage
             );
         }
     }

@@ -116,15 +116,15 @@ without taking into account any transitory transitions of values")]
         /// </summary>
         public SafeEventComponent()
         {
-            buyOnClickReferenceHelper = new LimeReferenceHelper<Widget>(this, "SafeEventBuyButton", ReferenceTargetPathTypeEnum.Standard);
-            showOnClickReference = new LimeReferenceHelper<Widget>(this, "SafeEventShowButton", ReferenceTargetPathTypeEnum.Standard);
-            errorMessageReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "ErrorMessageText", ReferenceTargetPathTypeEnum.Standard, false, doNotSaveOnBuild: true, "");
-            priceReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "SafeEventBuyButton", ReferenceTargetPathTypeEnum.Standard, false, doNotSaveOnBuild: true, "");
-            progressReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "Progress", ReferenceTargetPathTypeEnum.Standard, false, doNotSaveOnBuild: true, "");
-            purchasableSinceScoreReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "PurchasableSinceScoreText", ReferenceTargetPathTypeEnum.Standard, false, doNotSaveOnBuild: true, "");
-            maxScoreReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "MaxScoreText", ReferenceTargetPathTypeEnum.Standard, false, doNotSaveOnBuild: true, "");
+            buyOnClickReferenceHelper = new LimeReferenceHelper<Widget>(this, "SafeEventBuyButton", ReferenceTargetPathTypeEnum.Relative);
+            showOnClickReference = new LimeReferenceHelper<Widget>(this, "SafeEventShowButton", ReferenceTargetPathTypeEnum.Relative);
+            errorMessageReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "ErrorMessageText", ReferenceTargetPathTypeEnum.Relative, false, true, "");
+            priceReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "SafeEventBuyButton", ReferenceTargetPathTypeEnum.Relative, false, true, "");
+            progressReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "Progress", ReferenceTargetPathTypeEnum.Relative, false, true, "");
+            purchasableSinceScoreReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "PurchasableSinceScoreText", ReferenceTargetPathTypeEnum.Relative, false, true, "");
+            maxScoreReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "MaxScoreText", ReferenceTargetPathTypeEnum.Relative, false, true, "");
             // The reward target has no fixed path and is found by coarse search instead.
-            rewardReferenceHelper = new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.CoarseSearch, false, doNotSaveOnBuild: true);
+            rewardReferenceHelper = new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.Descendants, false, true);
 
             CtorPartial();
         }

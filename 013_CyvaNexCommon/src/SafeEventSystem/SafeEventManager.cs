@@ -175,7 +175,7 @@ namespace CyvaNex.Common.SafeEventSystem
 			if (!isItemAvailableByPurchases)
 				state = SafeEventState.Unavailable;
 
-			else if(InAppPurchaseManager.Instance.State == InAppPurchaseManager.StateType.NoPurchases)
+			else if(InAppPurchaseManager.Instance.State == InAppPurchaseManager.StateType.Unavailable)
 				state = SafeEventState.Unavailable;
 
 			else if (InAppPurchaseManager.Instance.State == InAppPurchaseManager.StateType.Initializing)
@@ -687,7 +687,7 @@ namespace CyvaNex.Common.SafeEventSystem
 
 
 			[SuppressMessage("Style", "IDE1006:Стили именования", Justification = "Это не наш код, но нам надо реализовать его")]
-			EntityType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => EntityType.Unknown;
+			EntityType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => EntityType.None;
 
 			IRewardItem IRewardItem.BuildForApplying()
 			{
@@ -752,7 +752,7 @@ namespace CyvaNex.Common.SafeEventSystem
 
 
 			[SuppressMessage("Style", "IDE1006:Стили именования", Justification = "Это не наш код, но нам надо реализовать его")]
-			EntityType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => EntityType.Unknown;
+			EntityType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => EntityType.None;
 
 			IRewardItem IRewardItem.BuildForApplying()
 			{

@@ -17,8 +17,8 @@ namespace CyvaNex.Common.ShopSystem
 			var subscriptions = new List<ISubscription>();
 			new DelegatableNaiveConditionSubscription(
 				out subscription,
-				subscribeDelegate: holder => SubscribeAllBundles(subscriptions, ShopManager.Instance.BundleChanged, id => onChanged?.Invoke()),
-				onCheckDelegate: (out TimeSpan? time, out int? increment) => {
+				onSubscribe: holder => SubscribeAllBundles(subscriptions, ShopManager.Instance.BundleChanged, id => onChanged?.Invoke()),
+				onCheck: (out TimeSpan? time, out int? increment) => {
 					// This availability check carries no increment and no timing, so nothing
 					// triggers a timed recheck.
 					increment = null;
@@ -29,7 +29,7 @@ namespace CyvaNex.Common.ShopSystem
 						},
 						out time);
 				},
-				unsubscribeDelegate: _ => UnsubscribeAllBundles(subscriptions)
+				onUnsubscribe: _ => UnsubscribeAllBundles(subscriptions)
 			).Start();
 		}
 	}

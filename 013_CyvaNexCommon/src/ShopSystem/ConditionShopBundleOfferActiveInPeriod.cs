@@ -69,9 +69,9 @@ namespace CyvaNex.Common.ShopSystem
                             }
                         }
                     },
-                    onPropagate: null,
-                    periodProvider: () => TimeSpan.FromDays(1).TotalSeconds,
-                    subscribeDelegate: (holder, onChangedInner) =>
+                    onShowInfo: null,
+                    onGetWaitTime: () => TimeSpan.FromDays(1).TotalSeconds,
+                    onSubscribe: (holder, onChangedInner) =>
                     {
                         SubscribeAllBundles(subscriptions, ShopManager.Instance.BundleSpecialOfferChanged,
                             _ =>
@@ -82,7 +82,7 @@ namespace CyvaNex.Common.ShopSystem
                                 onChanged?.Invoke();
                             });
                     },
-                    unsubscribeDelegate: (holder, _) =>
+                    onUnsubscribe: (holder, _) =>
                     {
                         UnsubscribeAllBundles(subscriptions);
                     })

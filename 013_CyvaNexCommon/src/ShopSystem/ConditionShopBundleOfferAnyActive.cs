@@ -55,9 +55,9 @@ namespace CyvaNex.Common.ShopSystem
                         // compares to now.
                         return true;
                     },
-                    onPropagate: null,
-                    periodProvider: () => TimeSpan.FromDays(1).TotalSeconds,
-                    subscribeDelegate: (holder, onChangedInner) =>
+                    onShowInfo: null,
+                    onGetWaitTime: () => TimeSpan.FromDays(1).TotalSeconds,
+                    onSubscribe: (holder, onChangedInner) =>
                     {
                         ShopManager.Instance.BundleSpecialOfferChanged.Subscribe(ref holder.Subscription, null,
                             _ =>
@@ -66,7 +66,7 @@ namespace CyvaNex.Common.ShopSystem
                                 onChanged?.Invoke();
                             });
                     },
-                    unsubscribeDelegate: (holder, _) => { holder.Subscription.Unsubscribe(); })
+                    onUnsubscribe: (holder, _) => { holder.Subscription.Unsubscribe(); })
                 .Start();
         }
     }

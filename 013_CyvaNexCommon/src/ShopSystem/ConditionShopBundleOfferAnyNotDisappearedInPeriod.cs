@@ -80,7 +80,7 @@ namespace CyvaNex.Common.ShopSystem
 					// no disappearance date, or which reappeared after their last disappearance.
 					var lastDisappearanceBundle = ShopManager.Instance.GetLastBundleSpecialOfferItem
 					(
-						data => data.AppearanceDate is not null && data.AppearanceDate > pointDate && data.AppearanceDate <= dateNow && (data.DisappearanceDate is null || (data.AppearanceDate > data.DisappearanceDate))
+						data => data.Available is not null && data.Available > pointDate && data.Available <= dateNow && (data.Dismissed is null || (data.Available > data.Dismissed))
 					);
 					leftTime = null;
 					// With no such offer the condition holds, and with no leftTime it waits only
@@ -95,14 +95,14 @@ namespace CyvaNex.Common.ShopSystem
 				},
 				null,
 				() => TimeSpan.FromDays(1).TotalSeconds,
-				subscribe: (holder, onChangedInner) =>
+				onSubscribe: (holder, onChangedInner) =>
 				{
 					// The holder keeps the event subscription so that unsubscribe can release the
 					// same one.
 					ShopManager.Instance.BundleSpecialOfferChanged.Subscribe
 					(
 						ref holder.Subscription,
-						onDispose: null,
+						null,
 						onChanged: _ =>
 						{
 							// The inner callback runs first, so the schedule is re-evaluated
@@ -112,7 +112,7 @@ namespace CyvaNex.Common.ShopSystem
 						}
 					);
 				},
-				unsubscribe: (holder, onChangedInner) =>
+				onUnsubscribe: (holder, onChangedInner) =>
 				{
 					// This releases the subscription that subscribe stored in the holder, so
 					// change events stop reaching this condition.

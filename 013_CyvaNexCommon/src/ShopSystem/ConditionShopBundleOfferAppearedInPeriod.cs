@@ -105,7 +105,7 @@ namespace CyvaNex.Common.ShopSystem
 				},
 				null,
 				() => TimeSpan.FromDays(1).TotalSeconds,
-				subscribe: (_, onChangedInner) =>
+				onSubscribe: (_, onChangedInner) =>
 				{
 					// Subscriptions are added to the shared list so that unsubscribe can release
 					// every one of them.
@@ -122,7 +122,7 @@ namespace CyvaNex.Common.ShopSystem
 						}
 					);
 				},
-				unsubscribe: (_, __) =>
+				onUnsubscribe: (_, __) =>
 				{
 					UnsubscribeAllBundles(subscriptions);
 				}

@@ -108,7 +108,7 @@ namespace CyvaNex.Common.ShopSystem
 				},
 				null,
 				() => TimeSpan.FromDays(1).TotalSeconds,
-				subscribe: (_, onChangedInner) =>
+				onSubscribe: (_, onChangedInner) =>
 				{
 					// Each bundle's subscription goes into the shared list so that unsubscribe can
 					// release all of them.
@@ -125,7 +125,7 @@ namespace CyvaNex.Common.ShopSystem
 						}
 					);
 				},
-				unsubscribe: (_, __) =>
+				onUnsubscribe: (_, __) =>
 				{
 					UnsubscribeAllBundles(subscriptions);
 				}

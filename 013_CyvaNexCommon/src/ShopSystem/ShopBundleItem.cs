@@ -36,7 +36,7 @@ namespace CyvaNex.Common.ShopSystem
 		/// </summary>
 		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 		{
-			return IListEntity.AfterType.Unknown;
+			return IListEntity.AfterType.None;
 		}
 	}
 }

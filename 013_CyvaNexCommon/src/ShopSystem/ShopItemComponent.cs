@@ -18,7 +18,7 @@ namespace CyvaNex.Common.ShopSystem
 	[TangerineRegisterComponent]
 	[TangerineMenuPath("Premium Shop/")]
 	[TangerineTooltip("Компонент необходим для отображения всех возможных параметров ShopManager.\n\nThe component is needed to display all possible ShopManager parameters.")]
-	public class ShopItemComponent : CitronLifeCycle.CitronComponent<ShopItemComponent>, IPropertyLocker, IListEntityComponent
+	public class ShopItemComponent : CitronComponent<ShopItemComponent>, IPropertyLocker, IListEntityComponent
 	{
 		private FillStateHelper<Condition> fillStateHelper;
 		private string subscribedShopBundleId;
@@ -126,15 +126,15 @@ namespace CyvaNex.Common.ShopSystem
 		public ShopItemComponent()
 		{
 			buyWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "ShopBuyButton",
-				ReferenceTargetPathTypeEnum.Descendant, false, false, null, null, null, null);
+				ReferenceTargetPathTypeEnum.Relative, false, false, null, null, null, null);
 			errorMessageReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "ErrorMessageText",
-				ReferenceTargetPathTypeEnum.Descendant, false, true, "", null, null, null);
+				ReferenceTargetPathTypeEnum.Relative, false, true, "", null, null, null);
 			priceReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "ShopBuyButton",
-				ReferenceTargetPathTypeEnum.Descendant, false, true, "", null, null, null);
+				ReferenceTargetPathTypeEnum.Relative, false, true, "", null, null, null);
 			timerReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "TimerText",
-				ReferenceTargetPathTypeEnum.Descendant, false, true, "", null, null, null);
+				ReferenceTargetPathTypeEnum.Relative, false, true, "", null, null, null);
 			showSpecialOfferWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "SpecialOfferButton",
-				ReferenceTargetPathTypeEnum.Descendant, false, false, null, null, null, null);
+				ReferenceTargetPathTypeEnum.Relative, false, false, null, null, null, null);
 			CtorPartial();
 		}
 
@@ -255,8 +255,8 @@ namespace CyvaNex.Common.ShopSystem
 			if (RealShopBundleId != subscribedShopBundleId)
 			{
 				itemSubscription?.Unsubscribe();
-				ShopManager.Instance.BundleChanged.Subscribe(ref itemSubscription, bundleId: RealShopBundleId,
-					callback: _ =>
+				ShopManager.Instance.BundleChanged.Subscribe(ref itemSubscription, RealShopBundleId,
+					_ =>
 					{
 						fillStateHelper.ModelChanged();
 					});

@@ -49,8 +49,8 @@ namespace CyvaNex.Common.ShopSystem
 			{
 				var sbsi = new SubscriptionShopItem(shopItemId);
 				byListBundleSubscriptionItems.Add(sbsi);
-				ShopManager.Instance.BundleChanged.Subscribe(ref sbsi.Subscription, bundleId: shopItemId,
-					callback: _ =>
+				ShopManager.Instance.BundleChanged.Subscribe(ref sbsi.Subscription, shopItemId,
+					_ =>
 					{
 						if (!finished)
 							return;

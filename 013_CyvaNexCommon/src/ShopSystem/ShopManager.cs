@@ -62,16 +62,19 @@ namespace CyvaNex.Common.ShopSystem
 						result = null;
 						if (!bundleIdToTypeMap.TryGetValue(key, out var shop))
 							return;
-						shop.AvailabilityConditions.Subscribe(ref result, () => changed(key));
+						shop.AvailabilityConditions.Subscribe(out result, () => changed(key));
 					},
 					(key, result) => result?.Unsubscribe(),
-					enumerateSubscribe: (out object result, Action<IEnumerable<string>> changed) =>
+					null,
+					(out object result, Action<IEnumerable<string>> changed) =>
 					{
 						result = null;
 						// Key enumeration passes null, so listeners are not given a list of
 						// changed keys from this source.
 						changed(null);
-					}
+					},
+					null,
+					null
 				),
 				new UniversalSubscriptionHelper<string, ISubscription, object>("2@" + nameof(BundleChanged) + "@" + nameof(ShopManager),
 					50,
@@ -83,17 +86,20 @@ namespace CyvaNex.Common.ShopSystem
 						InAppPurchaseManager.Instance.ItemChanged.Subscribe(ref result, null, shop.StoreId, changed);
 					},
 					(key, result) => result?.Unsubscribe(),
-					enumerateSubscribe: (out object result, Action<IEnumerable<string>> changed) =>
+					null,
+					(out object result, Action<IEnumerable<string>> changed) =>
 					{
 						result = null;
 						changed(null);
-					}
+					},
+					null,
+					null
 				),
 				innerBundleVisibilityChanged
 			);
 			// FillState is the refill callback; OnBundleChanged and the storage handlers trigger
 			// it through this helper.
-			fillStateHelper = new FillStateHelper(base64Cache: false, changeAbsent: true, changedUpdate: false, FillState);
+			fillStateHelper = new FillStateHelper(false, true, false, FillState);
 		}
 
 		public IEnumerable<ShopBundleType> EnumerateShopBundleTypes()
@@ -234,7 +240,7 @@ namespace CyvaNex.Common.ShopSystem
 			return new ShopBundleSpecialOfferItem(type, DateTimeOffset.MinValue, DateTimeOffset.MinValue, false, false, 0);
 		}
 
-		public ShopBundleSpecialOfferItem GetLastBundleSpecialOfferItem(Func<(DateTimeOffset lastAppearance, DateTimeOffset? lastDisappearance, DateTimeOffset? otherLastAppearance, DateTimeOffset? otherLastDisappearance, bool asActiveMarked), bool> predicate)
+		public ShopBundleSpecialOfferItem GetLastBundleSpecialOfferItem(Func<(DateTimeOffset Available, DateTimeOffset? Dismissed, DateTimeOffset? otherLastAppearance, DateTimeOffset? Repeated, bool asActiveMarked), bool> predicate)
 		{
 			ShopBundleType lastBundleType = null;
 			StorageSpecialOfferBundleData? lastBundleData = null;
@@ -659,8 +665,8 @@ namespace CyvaNex.Common.ShopSystem
 
 			public override Fragment CreatePresenter()
 			{
-				var purchaseFragment = Instance.environment.GetPurchaseFragmentPath().LoadOrDefault(
-					new InteractivePhasedFragment(Instance.environment.GetPurchaseFragmentLayer())
+				var purchaseFragment = Instance.environment.GetPurchaseFragmentPath().LoadOrDefault<Fragment>(
+					() => new InteractivePhasedFragment(Instance.environment.GetPurchaseFragmentLayer())
 				);
 				var shopItem = purchaseFragment?.Components.Get<ShopItemComponent>();
 				if (shopItem != null)
@@ -692,8 +698,8 @@ namespace CyvaNex.Common.ShopSystem
 
 			public override Fragment CreatePresenter()
 			{
-				var cancelFragment = Instance.environment.GetCancelFragmentPath().LoadOrDefault(
-					new InteractivePhasedFragment(Instance.environment.GetCancelFragmentLayer())
+				var cancelFragment = Instance.environment.GetCancelFragmentPath().LoadOrDefault<Fragment>(
+					() => new InteractivePhasedFragment(Instance.environment.GetCancelFragmentLayer())
 				);
 				var shopItem = cancelFragment?.Components.Get<ShopItemComponent>();
 				if (shopItem != null)
@@ -721,8 +727,8 @@ namespace CyvaNex.Common.ShopSystem
 
 			public override Fragment CreatePresenter()
 			{
-				var errorFragment = Instance.environment.GetErrorFragmentPath().LoadOrDefault(
-					new InteractivePhasedFragment(Instance.environment.GetErrorFragmentLayer())
+				var errorFragment = Instance.environment.GetErrorFragmentPath().LoadOrDefault<Fragment>(
+					() => new InteractivePhasedFragment(Instance.environment.GetErrorFragmentLayer())
 				);
 				var shopItem = errorFragment?.Components.Get<ShopItemComponent>();
 				if (shopItem != null)
@@ -756,8 +762,8 @@ namespace CyvaNex.Common.ShopSystem
 					specialOfferStorageExist ? specialOfferStorage.IsInfoWatchedByPlayer : false
 				);
 				manager.OnSpecialOfferBundleWatched(ShopBundleItem.Type.Id);
-				var specialOfferFragment = Instance.environment.GetSpecialOfferFragmentPath().LoadOrDefault(
-					new InteractivePhasedFragment(Instance.environment.GetSpecialOfferFragmentLayer())
+				var specialOfferFragment = Instance.environment.GetSpecialOfferFragmentPath().LoadOrDefault<Fragment>(
+					() => new InteractivePhasedFragment(Instance.environment.GetSpecialOfferFragmentLayer())
 				);
 				var shopItem = specialOfferFragment?.Components.Get<ShopItemComponent>();
 				if (shopItem != null)

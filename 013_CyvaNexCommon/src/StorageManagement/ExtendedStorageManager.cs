@@ -39,7 +39,7 @@ namespace CyvaNex.Common.StorageManagement
         {
             // The description must be loaded before the provider is registered, because
             // ConsumeReward reads it.
-            description = AssetsManager.Instance.GetSimpleSync<ExtendedStorageManagerDescription>(descriptionPath).Value;
+            description = AssetsManager.Instance.GetSimpleSync<ExtendedStorageManagerDescription>(descriptionPath, AssetsManager.PreloadAssetsType.None).Value;
 
             RewardsManager.Instance.RegisterProvider(this, rewardSystemPriority);
             // Any occupation failure from now on is queued, even when no reaction matches its
@@ -111,7 +111,7 @@ namespace CyvaNex.Common.StorageManagement
             public override Fragment CreatePresenter()
             {
                 // When the presenter asset can't be loaded, the reward shows nothing.
-                var failedPresenter = AssetsManager.Instance.GetSimpleSync<Fragment>(reaction.FailedPresenter).Value;
+                var failedPresenter = AssetsManager.Instance.GetSimpleSync<Fragment>(reaction.FailedPresenter, AssetsManager.PreloadAssetsType.None).Value;
                 if (failedPresenter == null)
                     return null;
 

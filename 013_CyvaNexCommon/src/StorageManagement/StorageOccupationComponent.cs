@@ -1,4 +1,5 @@
 using System;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.StorageManagement;
 using Cyvinix.Core1.Common.Utils;
@@ -21,7 +22,7 @@ namespace CyvaNex.Common.StorageManagement
         /// </summary>
         public StorageOccupationComponent()
         {
-            requiredSpaceReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.Any, false, true, "", null, null, null);
+            requiredSpaceReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.Descendants, false, true, "", null, null, null);
             CtorPartial();
         }
 

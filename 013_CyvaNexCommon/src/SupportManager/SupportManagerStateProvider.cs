@@ -16,13 +16,13 @@ namespace CyvaNex.Common.SupportManager
         {
             new DelegatableNaiveResultSubscription<string>(
                 out subscription,
-                holder => SupportManager.Instance?.Changed.Subscribe(out holder.Subscription, onChanged: onChanged),
+                holder => SupportManager.Instance?.Changed.Subscribe(ref holder.Subscription, onChanged: onChanged),
                 () => (SupportManager.Instance?.State ?? SupportManager.SupportState.Unavailable).ToString("G"),
                 holder => holder.Subscription?.Unsubscribe()
             ).Start();
         }
 
         [TangerineReadOnly, TangerineInspect, TangerineStaticProperty]
-        public string AvailableStates => EnumExtensions.EnumToJoinString<SupportManager.SupportState>();
+        public string AvailableStates => EnumExtensions.EnumToJoinString<SupportManager.SupportState>(", ");
     }
 }

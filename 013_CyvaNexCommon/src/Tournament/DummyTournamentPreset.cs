@@ -1,5 +1,3 @@
-#if TOURNAMENT_EVENT && TANGERINE
-
 using System;
 using JetBrains.Annotations;
 using Lime;
@@ -45,5 +43,3 @@ namespace CyvaNex.Common.Tournament
 		private int summarizingDuration = 60;
 	}
 }
-
-#endif

@@ -1,6 +1,7 @@
 using System.Linq;
 using Lime;
 using Yuzu;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 
@@ -152,7 +153,7 @@ namespace CyvaNex.Common.Tournament
 			timerReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
 				this,
 				"Timer",
-				ReferenceTargetPathTypeEnum.TargetAnimation, 
+				ReferenceTargetPathTypeEnum.Relative, 
 				false,
 				true,
 				"");
@@ -160,7 +161,7 @@ namespace CyvaNex.Common.Tournament
 			levelReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
 				this,
 				"@LevelNumber",
-				ReferenceTargetPathTypeEnum.TargetAnimation, 
+				ReferenceTargetPathTypeEnum.Relative, 
 				false,
 				true,
 				"LevelNumber");
@@ -168,7 +169,7 @@ namespace CyvaNex.Common.Tournament
 			showInfoOnClickReferenceHelper = new LimeReferenceHelper<Widget>(
 				this,
 				"InfoButton",
-				ReferenceTargetPathTypeEnum.TargetAnimation,
+				ReferenceTargetPathTypeEnum.Relative,
 				false,
 				false,
 				null);
@@ -176,7 +177,7 @@ namespace CyvaNex.Common.Tournament
 			showEventScreenOnClickReferenceHelper = new LimeReferenceHelper<Widget>(
 				this,
 				"Button",
-				ReferenceTargetPathTypeEnum.TargetAnimation,
+				ReferenceTargetPathTypeEnum.Relative,
 				false,
 				false,
 				null);
@@ -184,7 +185,7 @@ namespace CyvaNex.Common.Tournament
 			claimRewardOnClickReferenceHelper = new LimeReferenceHelper<Widget>(
 				this,
 				"ClaimRewardButton",
-				ReferenceTargetPathTypeEnum.TargetAnimation,
+				ReferenceTargetPathTypeEnum.Relative,
 				false,
 				false,
 				null);
@@ -192,7 +193,7 @@ namespace CyvaNex.Common.Tournament
 			startLevelOnClickReference = new LimeReferenceHelper<Widget>(
 				this,
 				"PlayButton",
-				ReferenceTargetPathTypeEnum.TargetAnimation,
+				ReferenceTargetPathTypeEnum.Relative,
 				false,
 				false,
 				null);

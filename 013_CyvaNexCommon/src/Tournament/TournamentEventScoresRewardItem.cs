@@ -53,12 +53,12 @@ namespace CyvaNex.Common.Tournament
 
 		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 		{
-			return IListEntity.AfterType.NotAfter;
+			return IListEntity.AfterType.None;
 		}
 
 		IRewardItem IRewardItem.CloneForMerge()
 		{
-			return this.Clone<TournamentEventScoresRewardItem>();
+			return Cloner.Clone(this);
 		}
 
 		[YuzuMember]

@@ -17,7 +17,7 @@ namespace CyvaNex.Common.Tournament
                 out subscription,
                 (holder) =>
                 {
-                    TournamentManager.Instance?.Changed.Subscribe(out holder.Subscription, onChanged: onChanged);
+                    TournamentManager.Instance?.Changed.Subscribe(ref holder.Subscription, onChanged: onChanged);
                 },
                 () => TournamentManager.Instance?.ActiveTournament?.State.ToString("G") ?? "Missing",
                 (holder) =>

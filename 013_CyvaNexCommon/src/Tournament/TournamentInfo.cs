@@ -2,7 +2,6 @@ using System;
 using Cyvinix.Core1.Common.Time;
 using static CyvaNex.Common.Tournament.TournamentManager;
 using Yuzu;
-using CyvaNex.Common.Scores;
 
 namespace CyvaNex.Common.Tournament
 {

@@ -85,7 +85,7 @@ namespace CyvaNex.Common.Tournament
 			this.serviceFactory = serviceFactory;
 			this.rewardSystemPriority = rewardSystemPriority;
 			Changed = new BasicSubscriptionHelper(nameof(TournamentManager));
-			fillStateHelper = new FillStateHelper(checkAfterVisibilityGained: false, initCheck: true, onlyRoot: false, FillState);
+			fillStateHelper = new FillStateHelper(false, true, false, FillState);
 		}
 
 		private void FillState(bool animated)
@@ -645,7 +645,7 @@ namespace CyvaNex.Common.Tournament
 
 			public override Fragment CreatePresenter()
 			{
-				return manager.description.RewardFragmentPath.LoadOrDefault<Fragment>(new InteractivePhasedFragment(manager.environment.GetRewardFragmentLayer()));
+				return manager.description.RewardFragmentPath.LoadOrDefault<Fragment>(() => new InteractivePhasedFragment(manager.environment.GetRewardFragmentLayer()));
 			}
 
 			/// <summary>
@@ -820,7 +820,7 @@ namespace CyvaNex.Common.Tournament
 
 			RewardSystem.IRewardItem RewardSystem.IRewardItem.CloneForMerge()
 			{
-				return this.Clone<ScoresEarnedRewardItem>();
+				return Cloner.Clone(this);
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace CyvaNex.Common.Tournament
 		/// </summary>
 		public IListEntity.AfterType IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 		{
-			return IListEntity.AfterType.NotAfter;
+			return IListEntity.AfterType.None;
 		}
 	}
 }

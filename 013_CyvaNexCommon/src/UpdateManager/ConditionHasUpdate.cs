@@ -1,4 +1,5 @@
 using System;
+using Lime;
 
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.Utils;

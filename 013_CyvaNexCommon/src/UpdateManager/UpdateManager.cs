@@ -11,6 +11,7 @@ using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.Fragments;
 using Cyvinix.Core2.Common.RewardSystem;
 using Yuzu;
+using AsyncStorage2 = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>;
 
 namespace CyvaNex.Common.UpdateManager {
 	/// <summary>
@@ -104,15 +105,15 @@ namespace CyvaNex.Common.UpdateManager {
 		}
 
 		public Fragment? CreatePresenterForActivityForcedUpdate() =>
-			environment.ForcedUpdateWindowInfo.Item1.LoadOrDefault(new Fragment(environment.ForcedUpdateWindowInfo.Item2));
+			environment.ForcedUpdateWindowInfo.Item1.LoadOrDefault<Fragment>(() => new Fragment(environment.ForcedUpdateWindowInfo.Item2));
 
 		private void Initialize() {
 			// Storage changes refresh the state so conditions depending on the last-watched date
 			// are re-evaluated.
 			AsyncStorage2.Instance.DataChanged.Subscribe(ref environmentSubscription, typeof(Storage), _ => { fillStateHelper.ModelChangedForSubscription(); });
 
-			hasUpdateConditions.Subscribe(ref hasUpdateConditionsSubscription);
-			forcedUpdateConditions.Subscribe(ref forcedUpdateConditionsSubscription);
+			hasUpdateConditions.Subscribe(out hasUpdateConditionsSubscription, Changed.Notify);
+			forcedUpdateConditions.Subscribe(out forcedUpdateConditionsSubscription, Changed.Notify);
 
 			// Registration comes last so ConsumeReward never runs before the condition
 			// subscriptions exist.
@@ -156,7 +157,7 @@ namespace CyvaNex.Common.UpdateManager {
 		private class HasUpdateRewardImpl : Reward {
 			private readonly IUpdateManagerEnvironment environment;
 
-			public HasUpdateRewardImpl(IUpdateManagerEnvironment environment) {
+			public HasUpdateRewardImpl(IUpdateManagerEnvironment environment) : base(null) {
 				this.environment = environment;
 			}
 
@@ -166,22 +167,22 @@ namespace CyvaNex.Common.UpdateManager {
 			/// </summary>
 			protected override void OnApplied() {
 				AsyncStorage2.Change<Storage>(
-					storage => { storage.LastWatchedUpdateDate = TimeManager.Instance.Now; });
+					(ref Storage storage) => { storage.LastWatchedUpdateDate = TimeManager.Instance.Now; });
 			}
 
 			public override Fragment? CreatePresenter() =>
-				environment.HasUpdateWindowInfo.Item1.LoadOrDefault(
-					new InteractivePhasedFragment(environment.HasUpdateWindowInfo.Item2));
+				environment.HasUpdateWindowInfo.Item1.LoadOrDefault<Fragment>(
+					() => new InteractivePhasedFragment(environment.HasUpdateWindowInfo.Item2));
 
 			public override void NotifyPresented() {
 				base.NotifyPresented();
 				AsyncStorage2.Change<Storage>(
-					storage => { storage.LastWatchedUpdateDate = TimeManager.Instance.Now; });
+					(ref Storage storage) => { storage.LastWatchedUpdateDate = TimeManager.Instance.Now; });
 			}
 		}
 
 		private class ForcedUpdateReward : Reward {
-			public ForcedUpdateReward() { }
+			public ForcedUpdateReward() : base(null) { }
 
 			protected override void OnApplied() {
 				// No presenter is created; the forced screen comes from the activity itself.

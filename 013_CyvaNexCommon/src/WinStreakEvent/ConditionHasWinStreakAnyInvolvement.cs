@@ -26,7 +26,7 @@ namespace CyvaNex.Common.WinStreakEvent
 			{
 				// Fallback: scan the current activity for an owner. If none is found, the owner
 				// stays null and the condition reports false.
-				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, ref levelConsumptionOwner);
+				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, out levelConsumptionOwner);
 			}
 
 			// No change source is subscribed here, so onChanged is only raised by the subscription
@@ -37,7 +37,7 @@ namespace CyvaNex.Common.WinStreakEvent
 					increment = null;
 					leftTime = null;
 					return levelConsumptionOwner?.HasAnyWinStreakInvolvement ?? false;
-				}).Start();
+				}, null).Start();
 		}
 	}
 }

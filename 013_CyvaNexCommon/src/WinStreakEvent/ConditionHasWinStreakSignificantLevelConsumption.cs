@@ -24,7 +24,7 @@ namespace CyvaNex.Common.WinStreakEvent
 
 			if (levelConsumptionOwner == null)
 			{
-				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, ref levelConsumptionOwner);
+				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, out levelConsumptionOwner);
 			}
 
 			new DelegatableNaiveConditionSubscription(out subscription, (holder) => onChanged?.Invoke(),
@@ -35,7 +35,7 @@ namespace CyvaNex.Common.WinStreakEvent
 					// True only when losing the current match would cost an earned event level; a
 					// null owner yields false.
 					return levelConsumptionOwner?.HasSignificantWinStreakLevelConsumption ?? false;
-				}).Start();
+				}, null).Start();
 		}
 	}
 }

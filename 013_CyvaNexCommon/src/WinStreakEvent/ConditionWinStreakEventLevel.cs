@@ -42,7 +42,7 @@ namespace CyvaNex.Common.WinStreakEvent
 		{
 			// The range helper is created with 0 before any deserialized values are synced into
 			// it.
-			valueRangeHelper = new IntValueRangeHelper(0);
+			valueRangeHelper = new IntValueRangeHelper();
 		}
 
 		public override void Subscribe(out IConditionSubscription subscription, Action onChanged, IContextSeeker contextSeeker = null)

@@ -33,7 +33,7 @@ namespace CyvaNex.Common.WinStreakEvent
 		public WinStreakConsumptionRewardComponent()
 		{
 			rewardReferenceHelper =
-				new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.AncestorNode);
+				new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.Descendants);
 			CtorPartial();
 		}
 
@@ -64,7 +64,7 @@ namespace CyvaNex.Common.WinStreakEvent
 
 			if (levelConsumptionOwner == null)
 			{
-				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, ref levelConsumptionOwner);
+				ContextSeeker.AnalyzeObject(ActivityManager.Instance.GetActivity(), null, null, out levelConsumptionOwner);
 			}
 
 			if (levelConsumptionOwner == null)

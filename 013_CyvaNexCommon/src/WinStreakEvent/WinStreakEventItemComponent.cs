@@ -67,12 +67,11 @@ namespace CyvaNex.Common.WinStreakEvent
 
 		public WinStreakEventItemComponent()
 		{
-			// The timer target is found by visiting the tree for "TimerText". Level and MaxLevel
-			// are resolved from ancestor nodes.
-			timerReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "TimerText", ReferenceTargetPathTypeEnum.VisitingTreeNode, false, true, "");
-			levelReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "Level", ReferenceTargetPathTypeEnum.AncestorNode, false, false);
-			maxLevelReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "MaxLevel", ReferenceTargetPathTypeEnum.AncestorNode, false, false);
-			rewardReferenceHelper = new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.AncestorNode);
+			// The timer, Level and MaxLevel targets are found by name below the owner.
+			timerReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "TimerText", ReferenceTargetPathTypeEnum.Relative, false, true, "");
+			levelReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "Level", ReferenceTargetPathTypeEnum.Relative, false, false);
+			maxLevelReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "MaxLevel", ReferenceTargetPathTypeEnum.Relative, false, false);
+			rewardReferenceHelper = new LimeReferenceHelper<IRewardComponent>(this, null, ReferenceTargetPathTypeEnum.Descendants);
 			CtorPartial();
 		}
 

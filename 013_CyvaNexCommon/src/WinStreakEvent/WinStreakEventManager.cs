@@ -7,8 +7,6 @@ using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Time.DotNetTime;
-using Cyvinix.Core1.Common.StringListProvider;
 
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.RewardSystem;
@@ -133,7 +131,7 @@ namespace CyvaNex.Common.WinStreakEvent
 				return true;
 			}
 
-			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.DontConnected;
+			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.None;
 
 			IRewardItem IRewardItem.CloneForMerge()
 			{
@@ -275,7 +273,7 @@ namespace CyvaNex.Common.WinStreakEvent
 				}
 			}
 
-			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.DontConnected;
+			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred) => IListEntity.AfterType.None;
 
 			IRewardItem IRewardItem.CloneForMerge()
 			{
@@ -375,7 +373,7 @@ namespace CyvaNex.Common.WinStreakEvent
 			fillStateHelper.ModelChanged(null, false);
 		}
 
-		public Item GetItem(bool isForView)
+		public Item GetItem(bool isForView = false)
 		{
 			var storage = AsyncStorage2<SharedStorage>.Instance.Get<Storage>();
 			// Level is clamped to 0..MaxLevel, so ByLevelRewards must hold MaxLevel + 1 entries or

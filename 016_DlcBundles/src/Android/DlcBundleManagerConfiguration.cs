@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Android.Content.PM;
 using Lime;
+using Environment = System.Environment;
 
 namespace DlcBundles.Android
 {

@@ -73,9 +73,9 @@ namespace Quarenia.Analytics.Android.AppsFlyer
 					return;
 				}
 
-				if (specialEvent.Type == AnalyticsEventType.AdRevenue)
+				if (specialEvent.Type == AnalyticsEventType.AppOpened)
 				{
-					// The AdRevenue entry in the map is a format string; Revenue fills its {0},
+					// The AppOpened entry in the map is a format string; Revenue fills its {0},
 					// and a missing key throws.
 					eventName = string.Format(eventName, specialEvent.Features[AnalyticsEventParameterName.Revenue]);
 				}
@@ -90,12 +90,12 @@ namespace Quarenia.Analytics.Android.AppsFlyer
 					}
 
 					// Arguments are taken by position: Currency goes in as contentId, Value as
-					// quantity and PaymentData as originalPurchaseDate, in the order
+					// quantity and Receipt as originalPurchaseDate, in the order
 					// ValidateAndLogInAppPurchase expects.
 					var contentId = specialEvent.Features[AnalyticsEventParameterName.Currency].ToString();
 					var quantity = specialEvent.Features[AnalyticsEventParameterName.Value].ToString();
-					var originalPurchaseDate = specialEvent.Features[AnalyticsEventParameterName.PaymentData].ToString();
-					var transactionId = specialEvent.Features[AnalyticsEventParameterName.TransactionId].ToString();
+					var originalPurchaseDate = specialEvent.Features[AnalyticsEventParameterName.Receipt].ToString();
+					var transactionId = specialEvent.Features[AnalyticsEventParameterName.Transaction].ToString();
 					// Validated purchases return here and are never sent through LogEvent as well.
 					AppsFlyerLib.Instance.ValidateAndLogInAppPurchase(activity.BaseContext, publicKey, transactionId, originalPurchaseDate, quantity, contentId, additions);
 					return;

@@ -106,11 +106,11 @@ namespace Quarenia.Analytics.Android.Evdemex
 						BelviTor.Purchase(specialEvent.Features[AnalyticsEventParameterName.ItemId].ToString(), specialEvent.Features[AnalyticsEventParameterName.Currency].ToString(), (int)specialEvent.Features[AnalyticsEventParameterName.Price], (int)specialEvent.Features[AnalyticsEventParameterName.Quantity]);
 						break;
 
-					case AnalyticsEventType.RewardReceived:
+					case AnalyticsEventType.CurrencyGiven:
 						BelviTor.CurrencyGiven(specialEvent.Features[AnalyticsEventParameterName.Currency].ToString(), (int)specialEvent.Features[AnalyticsEventParameterName.Quantity]);
 						break;
 
-					case AnalyticsEventType.UpdatePlayerFeatures:
+					case AnalyticsEventType.UserUpdate:
 						// AdditionalFeatures must actually be a Dictionary<string, object>,
 						// otherwise the cast throws.
 						foreach (var (key, value) in (Dictionary<string, object>)specialEvent.AdditionalFeatures)

@@ -17,57 +17,57 @@ namespace Quarenia.Analytics.Android.Facebook
 	public class FacebookConsumer : BaseFacebookAnalyticsConsumer
 	{
 		/// <summary>
-		/// Both CompleteRegistration and LogInPlayerId are logged as CompletedRegistration; types
+		/// Both CompleteRegistration and Login are logged as CompletedRegistration; types
 		/// missing from this map are dropped, except Purchase, which has its own path.
 		/// </summary>
 		private static readonly Dictionary<AnalyticsEventType, FacebookAnalyticsEvent> AcceptableSpecialEventTypesMap = new Dictionary<AnalyticsEventType, FacebookAnalyticsEvent>
 		{
-			{AnalyticsEventType.Spending, FacebookAnalyticsEvent.SpentCredits},
+			{AnalyticsEventType.SpentCredits, FacebookAnalyticsEvent.SpentCredits},
 			{AnalyticsEventType.Purchase, FacebookAnalyticsEvent.Purchased},
-			{AnalyticsEventType.Categorisation, FacebookAnalyticsEvent.Rated},
-			{AnalyticsEventType.TutorialComplete, FacebookAnalyticsEvent.CompletedTutorial},
+			{AnalyticsEventType.Rate, FacebookAnalyticsEvent.Rated},
+			{AnalyticsEventType.TutorialCompletion, FacebookAnalyticsEvent.CompletedTutorial},
 			{AnalyticsEventType.StartTrial, FacebookAnalyticsEvent.StartTrial},
 			{AnalyticsEventType.Subscription, FacebookAnalyticsEvent.Subscribe},
-			{AnalyticsEventType.LevelUp, FacebookAnalyticsEvent.Achieved_Level},
-			{AnalyticsEventType.UnlockAchievement, FacebookAnalyticsEvent.UnlockedAchievement},
-			{AnalyticsEventType.ViewContent, FacebookAnalyticsEvent.ViewedContent},
+			{AnalyticsEventType.LevelAchieved, FacebookAnalyticsEvent.AchievedLevel},
+			{AnalyticsEventType.AchievementUnlocked, FacebookAnalyticsEvent.UnlockedAchievement},
+			{AnalyticsEventType.ContentView, FacebookAnalyticsEvent.ViewedContent},
 			{AnalyticsEventType.Search, FacebookAnalyticsEvent.Searched},
 			{AnalyticsEventType.AddToCart, FacebookAnalyticsEvent.AddedToCart},
-			{AnalyticsEventType.InitiateCheckout, FacebookAnalyticsEvent.InitiatedCheckout},
+			{AnalyticsEventType.InitiatedCheckout, FacebookAnalyticsEvent.InitiatedCheckout},
 			{AnalyticsEventType.AddPaymentInfo, FacebookAnalyticsEvent.AddedPaymentInfo},
 			{AnalyticsEventType.AdClick, FacebookAnalyticsEvent.AdClick},
-			{AnalyticsEventType.AdImpression, FacebookAnalyticsEvent.AdImpression},
+			{AnalyticsEventType.AdView, FacebookAnalyticsEvent.AdImpression},
 			{AnalyticsEventType.CompleteRegistration, FacebookAnalyticsEvent.CompletedRegistration},
-			{AnalyticsEventType.LogInPlayerId, FacebookAnalyticsEvent.CompletedRegistration},
+			{AnalyticsEventType.Login, FacebookAnalyticsEvent.CompletedRegistration},
 		};
 
 		/// <summary>
-		/// Several source names share one target (Price and Value become ContentPrice, Level and
-		/// LevelName become Level), so when both are present the later one in Features overwrites
+		/// Several source names share one target (Price and Value become Price, Level and
+		/// LevelId become Level), so when both are present the later one in Features overwrites
 		/// the earlier.
 		/// </summary>
 		private static readonly Dictionary<AnalyticsEventParameterName, FacebookAnalyticsParam> EventParamMap = new Dictionary<AnalyticsEventParameterName, FacebookAnalyticsParam>
 		{
 			{AnalyticsEventParameterName.Location, FacebookAnalyticsParam.LocationId},
-			{AnalyticsEventParameterName.ItemId, FacebookAnalyticsParam.ItemId},
+			{AnalyticsEventParameterName.ItemId, FacebookAnalyticsParam.ContentId},
 			{AnalyticsEventParameterName.ContentId, FacebookAnalyticsParam.ContentId},
 			{AnalyticsEventParameterName.ContentType, FacebookAnalyticsParam.ContentType},
-			{AnalyticsEventParameterName.ValueToSum, FacebookAnalyticsParam.Value},
-			{AnalyticsEventParameterName.Price, FacebookAnalyticsParam.ContentPrice},
-			{AnalyticsEventParameterName.Value, FacebookAnalyticsParam.ContentPrice},
+			{AnalyticsEventParameterName.TotalValue, FacebookAnalyticsParam.TotalValue},
+			{AnalyticsEventParameterName.Price, FacebookAnalyticsParam.Price},
+			{AnalyticsEventParameterName.Value, FacebookAnalyticsParam.Price},
 			{AnalyticsEventParameterName.Currency, FacebookAnalyticsParam.Currency},
 			{AnalyticsEventParameterName.RewardQuantity, FacebookAnalyticsParam.EarnCreditAmount},
 			{AnalyticsEventParameterName.Subscription, FacebookAnalyticsParam.Subscription},
 			{AnalyticsEventParameterName.CurrentLevel, FacebookAnalyticsParam.CurrentLevel},
 			{AnalyticsEventParameterName.Level, FacebookAnalyticsParam.Level},
-			{AnalyticsEventParameterName.LevelName, FacebookAnalyticsParam.Level},
+			{AnalyticsEventParameterName.LevelId, FacebookAnalyticsParam.Level},
 			{AnalyticsEventParameterName.MaxRatingValue, FacebookAnalyticsParam.MaxRatingValue},
 			{AnalyticsEventParameterName.NumItems, FacebookAnalyticsParam.NumItems},
 			{AnalyticsEventParameterName.OrderId, FacebookAnalyticsParam.OrderId},
-			{AnalyticsEventParameterName.PaymentMethod, FacebookAnalyticsParam.PaymentInfoAvailable},
+			{AnalyticsEventParameterName.PaymentInfoAvailable, FacebookAnalyticsParam.PaymentInfoAvailable},
 			{AnalyticsEventParameterName.SearchString, FacebookAnalyticsParam.SearchString},
 			{AnalyticsEventParameterName.Success, FacebookAnalyticsParam.Success},
-			{AnalyticsEventParameterName.SignUpMethod, FacebookAnalyticsParam.RegistrationMethod}
+			{AnalyticsEventParameterName.LoginMethod, FacebookAnalyticsParam.RegistrationMethod}
 		};
 
 		public override void Activate()
@@ -110,7 +110,7 @@ namespace Quarenia.Analytics.Android.Facebook
 				{
 					if (EventParamMap.TryGetValue(key, out var paramName))
 					{
-						if (paramName == FacebookAnalyticsParam.Value)
+						if (paramName == FacebookAnalyticsParam.TotalValue)
 						{
 							// The cast only succeeds if the boxed value is a double; an int or
 							// float throws InvalidCastException.

@@ -19,25 +19,25 @@ namespace Quarenia.Analytics.Android.Firebase
 		/// </summary>
 		private static readonly Dictionary<AnalyticsEventType, string> AcceptableSpecialEventTypesMap = new Dictionary<AnalyticsEventType, string>
 		{
-			{AnalyticsEventType.UnlockAchievement, FirebaseAnalytics.Event.UnlockAchievement},
+			{AnalyticsEventType.AchievementUnlocked, FirebaseAnalytics.Event.UnlockAchievement},
 			{AnalyticsEventType.AddPaymentInfo, FirebaseAnalytics.Event.AddPaymentInfo},
 			{AnalyticsEventType.AddToCart, FirebaseAnalytics.Event.AddToCart},
 			{AnalyticsEventType.CompleteRegistration, "complete_registration"},
-			{AnalyticsEventType.ViewContent, "content_view"},
-			{AnalyticsEventType.InitiateCheckout, FirebaseAnalytics.Event.BeginCheckout},
+			{AnalyticsEventType.ContentView, "content_view"},
+			{AnalyticsEventType.InitiatedCheckout, FirebaseAnalytics.Event.BeginCheckout},
 			{AnalyticsEventType.Invite, "invite"},
-			{AnalyticsEventType.LevelUp, FirebaseAnalytics.Event.LevelUp},
-			{AnalyticsEventType.ViewList, FirebaseAnalytics.Event.ViewItemList},
-			{AnalyticsEventType.LogInPlayerId, FirebaseAnalytics.Event.Login},
-			{AnalyticsEventType.NotificationOpen, "opened_from_push_notification"},
+			{AnalyticsEventType.LevelAchieved, FirebaseAnalytics.Event.LevelUp},
+			{AnalyticsEventType.ListView, FirebaseAnalytics.Event.ViewItemList},
+			{AnalyticsEventType.Login, FirebaseAnalytics.Event.Login},
+			{AnalyticsEventType.OpenedFromPushNotification, "opened_from_push_notification"},
 			{AnalyticsEventType.Purchase, "purchase"},
-			{AnalyticsEventType.Categorisation, "rate"},
+			{AnalyticsEventType.Rate, "rate"},
 			{AnalyticsEventType.Search, FirebaseAnalytics.Event.Search},
 			{AnalyticsEventType.Share, FirebaseAnalytics.Event.Share},
-			{AnalyticsEventType.Spending, FirebaseAnalytics.Event.SpendVirtualCurrency},
+			{AnalyticsEventType.SpentCredits, FirebaseAnalytics.Event.SpendVirtualCurrency},
 			{AnalyticsEventType.StartTrial, "start_trial"},
 			{AnalyticsEventType.Subscription, "subscription"},
-			{AnalyticsEventType.TutorialComplete, FirebaseAnalytics.Event.TutorialComplete},
+			{AnalyticsEventType.TutorialCompletion, FirebaseAnalytics.Event.TutorialComplete},
 			{AnalyticsEventType.SessionStart, FirebaseAnalytics.Event.AppOpen},
 			{AnalyticsEventType.SessionEnd, "app_closed"}
 		};
@@ -56,22 +56,22 @@ namespace Quarenia.Analytics.Android.Firebase
 			{AnalyticsEventParameterName.Currency, FirebaseAnalytics.Param.Currency},
 			{AnalyticsEventParameterName.GroupId, FirebaseAnalytics.Param.GroupId},
 			{AnalyticsEventParameterName.Items, "items"},
-			{AnalyticsEventParameterName.ProductId, FirebaseAnalytics.Param.ItemId},
+			{AnalyticsEventParameterName.ItemId, FirebaseAnalytics.Param.ItemId},
 			{AnalyticsEventParameterName.Level, FirebaseAnalytics.Param.Level},
-			{AnalyticsEventParameterName.LevelName, "level_name"},
+			{AnalyticsEventParameterName.LevelId, "level_name"},
 			{AnalyticsEventParameterName.RegistrationMethod, FirebaseAnalytics.Param.Method},
 			{AnalyticsEventParameterName.Medium, FirebaseAnalytics.Param.Medium},
 			{AnalyticsEventParameterName.Price, FirebaseAnalytics.Param.Price},
 			{AnalyticsEventParameterName.Quantity, FirebaseAnalytics.Param.Quantity},
 			{AnalyticsEventParameterName.Value, FirebaseAnalytics.Param.Price},
-			{AnalyticsEventParameterName.SignUpMethod, FirebaseAnalytics.Param.SignUpMethod},
-			{AnalyticsEventParameterName.Score, FirebaseAnalytics.Param.Score},
+			{AnalyticsEventParameterName.LoginMethod, FirebaseAnalytics.Param.SignUpMethod},
+			{AnalyticsEventParameterName.LevelScore, FirebaseAnalytics.Param.Score},
 			{AnalyticsEventParameterName.SearchString, FirebaseAnalytics.Param.SearchTerm},
 			{AnalyticsEventParameterName.RewardType, FirebaseAnalytics.Param.Method},
 			{AnalyticsEventParameterName.Source, FirebaseAnalytics.Param.Source},
 			{AnalyticsEventParameterName.Success, FirebaseAnalytics.Param.Success},
 			{AnalyticsEventParameterName.Revenue, FirebaseAnalytics.Param.Value},
-			{AnalyticsEventParameterName.VirtualCurrenyType, FirebaseAnalytics.Param.VirtualCurrencyName}
+			{AnalyticsEventParameterName.VirtualCurrencyName, FirebaseAnalytics.Param.VirtualCurrencyName}
 		};
 
 		private FirebaseAnalytics firebaseAnalytics;

@@ -4,7 +4,6 @@ using Yuzu;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core2.Common;
-using Match3.Common.AdaptiveHints;
 
 namespace Match3.Game.AdaptiveHints
 {

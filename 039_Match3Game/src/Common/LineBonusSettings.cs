@@ -1,5 +1,4 @@
 using Match3.Game.Extensions;
-using Match3.Game.Tools;
 using Cyvinix.Core1.Common;
 using System;
 using System.Collections.Generic;

@@ -35,7 +35,7 @@ namespace Match3.Game.Mechanics
 		/// offsets.
 		/// </summary>
 		bool TryWrapAround(IntVector2 offset, IMechanic mechanic);
-		IReadOnlyCollection<(IntVector2 positionOfSelf, IMechanic mechanic)> Unwrap();
+		IReadOnlyCollection<(IntVector2 offset, IMechanic mechanic)> Unwrap();
 		IEnumerable<GoalType> GetGoalParts();
 
 		/// <summary>

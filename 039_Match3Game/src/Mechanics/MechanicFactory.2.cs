@@ -7,7 +7,6 @@ using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics.CellMechanic;
-using Yuzu.Util;
 using static Cyvinix.Core1.Common.Extensions.WidgetExtensions;
 using System;
 using System.Collections;
@@ -72,8 +71,8 @@ namespace Match3.Game.Mechanics
 			public static string GetAnimationId(Direction from, Direction to)
 			{
 				// None stands for the path's start or end, e.g. (None, Left) gives "StartToLeft".
-				var fromPart = from == Direction.None ? "Start" : from.ToString();
-				var toPart = to == Direction.None ? "End" : to.ToString();
+				var fromPart = from == Direction.Undefined ? "Start" : from.ToString();
+				var toPart = to == Direction.Undefined ? "End" : to.ToString();
 				return $"{fromPart}To{toPart}";
 			}
 		}
@@ -85,7 +84,7 @@ namespace Match3.Game.Mechanics
 			public const string End = nameof(End);
 			public const string Finish = nameof(Finish);
 			public const string Show = nameof(Show);
-			public const string ColorN = nameof(Color);
+			public const string ColorN = "Color";
 			public const string Vertical = nameof(Vertical);
 			public const string Horizontal = nameof(Horizontal);
 
@@ -95,7 +94,7 @@ namespace Match3.Game.Mechanics
 			}
 		}
 
-		public static bool IsWalkerTarget(ICellContent content)
+		public static bool IsWalkerTarget(this ICellContent content)
 		{
 			return CheckContent(content, WalkerTarget.Id);
 		}
@@ -124,6 +123,15 @@ namespace Match3.Game.Mechanics
 			protected Blocker(Node container, IMechanicType type, int level, bool dieWithItem = true) : base(container, type, level)
 			{
 				DieWithItem = dieWithItem;
+			}
+
+			public void Hit(DamageReason damage)
+			{
+				// Taken as a hit on the first part, through the same path as a cell hit.
+				var part = Parts.Values.FirstOrDefault();
+				if (part != null) {
+					OnPartHit(part, new CellMechanic.CellContentHit(damage));
+				}
 			}
 
 			protected override void HitParts(CellMechanic.CellContentHit hit, int startLevel, int destinationLevel, out Lime.Animation animation)

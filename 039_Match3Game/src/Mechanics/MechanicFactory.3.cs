@@ -5,7 +5,6 @@ using Lime;
 using Yuzu;
 using Match3.Game.Common;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Mechanics.Properties;
 using Match3.Game.Common.Components.Mechanics;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Extensions;

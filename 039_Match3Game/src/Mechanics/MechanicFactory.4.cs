@@ -756,26 +756,6 @@ namespace Match3.Game.Mechanics
 
 		private partial class Pad : LayeredMechanic, IPad
 		{
-			private class PadHitStrategy : FilterHitStrategy
-			{
-				public PadHitStrategy(IHitStrategy underlying) : base(underlying)
-				{
-				}
-				protected override bool IsApplicableDamage(DamageReason damageReason)
-				{	
-					// Pads accept only swaps, bonuses, power-ups, walkers, linked-brick breaks and
-					// cheats; other damage is filtered out.
-					return DamageReason.IsFromSwap(damageReason) || DamageReason.IsFromBonus(damageReason) ||
-					       DamageReason.IsFromPowerUp(damageReason) || DamageReason.IsFromWalker(damageReason) || 
-					       DamageReason.IsFromLinkedBrickBreak(damageReason) || DamageReason.IsFromCheat(damageReason);
-				}
-			}
-			private class CellContent : GenericCellContent<PadExtra>
-			{
-				public CellContent(IHitStrategy strategy, bool isSolid) : base(Id, strategy, isSolid)
-				{
-				}
-			}
 			
 			public override object KindId => Id;
 			public override BoardLayer BoardLayer => BoardLayer.PadLow;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Cyvinix.Core1.Common;
 using Lime;
 using Match3.Game.Common;
 using Match3.Game.Common.Components.Mechanics;

@@ -20,7 +20,7 @@ namespace Match3.Game.Mechanics
 			{
 				// A wall sits on a cell edge, so it needs a real direction; render offset and
 				// orientation both come from it.
-				if (Anchor == Direction.None)
+				if (Anchor == Direction.Undefined)
 				{
 					throw new ArgumentException("Invalid \"Anchor\" in \"HardWall\"", nameof(Anchor));
 				}

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common;
 using Lime;
-using Match3.Common.Messages.Model;
 using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
-using Match3.Game.Common.Models;
-using Match3.Game.Common.Models.Walkers;
 using Match3.Game.Extensions;
 using IntVector2 = Lime.IntVector2;
 
@@ -25,7 +22,7 @@ namespace Match3.Game.Mechanics
 		/// only while X stays in 0..99. The layer term stays under one cell step of 1000 only for
 		/// layers -5..4.
 		/// </summary>
-		public static int CalcRenderOrder(IntVector2 coordinate, Vector2 offset, int interactionLayer)
+		public static int CalcRenderOrder(IntVector2 coordinate, Vector2 offset, int interactionLayer = 0)
 		{
 			// The pixel offset is scaled down by 85 and added to the cell before rounding. A piece
 			// shifted far enough therefore sorts as if it sat in the neighbouring cell.
@@ -88,7 +85,7 @@ namespace Match3.Game.Mechanics
 			return MechanicNesting.Partial;
 		}
 
-		public static bool IsBubble(ICellContent content)
+		public static bool IsBubble(this ICellContent content)
 		{
 			return CheckContent(content, Bubble.Id);
 		}
@@ -113,7 +110,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsBubblePack(ICellContent content)
+		public static bool IsBubblePack(this ICellContent content)
 		{
 			return CheckContent(content, BubblePack.Id);
 		}
@@ -134,7 +131,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsChain(ICellContent content)
+		public static bool IsChain(this ICellContent content)
 		{
 			return CheckContent(content, Chain.Id);
 		}
@@ -155,7 +152,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsColorBrick(ICellContent content)
+		public static bool IsColorBrick(this ICellContent content)
 		{
 			return CheckContent(content, ColorBrick.Id);
 		}
@@ -176,7 +173,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsColorQuadSlices(ICellContent content)
+		public static bool IsColorQuadSlices(this ICellContent content)
 		{
 			return CheckContent(content, ColorQuadSlices.Id);
 		}
@@ -199,7 +196,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsCoverFold(ICellContent content)
+		public static bool IsCoverFold(this ICellContent content)
 		{
 			return CheckContent(content, CoverFold.Id);
 		}
@@ -220,7 +217,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsCrawler(ICellContent content)
+		public static bool IsCrawler(this ICellContent content)
 		{
 			return CheckContent(content, Crawler.Id);
 		}
@@ -241,7 +238,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsCrawlerArea(ICellContent content)
+		public static bool IsCrawlerArea(this ICellContent content)
 		{
 			return CheckContent(content, CrawlerArea.Id);
 		}
@@ -265,7 +262,7 @@ namespace Match3.Game.Mechanics
 		/// <summary>
 		/// Throws when content is null, like the other checks.
 		/// </summary>
-		public static bool IsEmptyCellMechanic(ICellContent content)
+		public static bool IsEmptyCellMechanic(this ICellContent content)
 		{
 			return CheckContent(content, EmptyCellContent.Id);
 		}
@@ -315,7 +312,7 @@ namespace Match3.Game.Mechanics
 			return new EmptyCellContent();
 		}
 
-		public static bool IsGravityCap(ICellContent content)
+		public static bool IsGravityCap(this ICellContent content)
 		{
 			return CheckContent(content, GravityCap.Id);
 		}
@@ -336,7 +333,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsHardBrick(ICellContent content)
+		public static bool IsHardBrick(this ICellContent content)
 		{
 			return CheckContent(content, HardBrick.Id);
 		}
@@ -358,7 +355,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsHardQuadSlices(ICellContent content)
+		public static bool IsHardQuadSlices(this ICellContent content)
 		{
 			return CheckContent(content, HardQuadSlices.Id);
 		}
@@ -384,7 +381,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, HardTrash.Id);
 		}
 
-		public static bool IsHardTrash(ICellContent content)
+		public static bool IsHardTrash(this ICellContent content)
 		{
 			return CheckContent(content, HardTrash.Id);
 		}
@@ -421,7 +418,7 @@ namespace Match3.Game.Mechanics
 		public static bool TryCreate(Node container, HardWallExtra extraData, out IWall hardWall)
 		{
 			// This case returns false even when the wall type is available.
-			if (extraData.Anchor == AnchorType.None) {
+			if (extraData.Anchor == Direction.Undefined) {
 				hardWall = null;
 				return false;
 			}
@@ -435,7 +432,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsHoodedQuadSlices(ICellContent content)
+		public static bool IsHoodedQuadSlices(this ICellContent content)
 		{
 			return CheckContent(content, HoodedQuadSlices.Id);
 		}
@@ -457,7 +454,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsInfinityMarbleDamager(ICellContent content)
+		public static bool IsInfinityMarbleDamager(this ICellContent content)
 		{
 			return CheckContent(content, InfinityMarbleDamager.Id);
 		}
@@ -479,7 +476,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsInfinitySlices(ICellContent content)
+		public static bool IsInfinitySlices(this ICellContent content)
 		{
 			return CheckContent(content, InfinitySlices.Id);
 		}
@@ -501,7 +498,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsLinkedBrick(ICellContent content)
+		public static bool IsLinkedBrick(this ICellContent content)
 		{
 			return CheckContent(content, LinkedBrick.Id);
 		}
@@ -523,7 +520,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsMarbleDamager(ICellContent content)
+		public static bool IsMarbleDamager(this ICellContent content)
 		{
 			return CheckContent(content, MarbleDamager.Id);
 		}
@@ -545,7 +542,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsMatchAround(ICellContent content)
+		public static bool IsMatchAround(this ICellContent content)
 		{
 			return CheckContent(content, MatchAround.Id);
 		}
@@ -572,7 +569,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, MovingHardTrash.Id);
 		}
 
-		public static bool IsMovingHardTrash(ICellContent content)
+		public static bool IsMovingHardTrash(this ICellContent content)
 		{
 			return CheckContent(content, MovingHardTrash.Id);
 		}
@@ -595,7 +592,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsObstacle(ICellContent content)
+		public static bool IsObstacle(this ICellContent content)
 		{
 			return CheckContent(content, Obstacle.Id);
 		}
@@ -617,7 +614,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsPad(ICellContent content)
+		public static bool IsPad(this ICellContent content)
 		{
 			return CheckContent(content, Pad.Id);
 		}
@@ -639,7 +636,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsPadPack(ICellContent content)
+		public static bool IsPadPack(this ICellContent content)
 		{
 			return CheckContent(content, PadPack.Id);
 		}
@@ -661,7 +658,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsPlague(ICellContent cellContent)
+		public static bool IsPlague(this ICellContent cellContent)
 		{
 			return CheckContent(cellContent, Plague.Id);
 		}
@@ -683,7 +680,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsSpawnerDecorator(ICellContent content)
+		public static bool IsSpawnerDecorator(this ICellContent content)
 		{
 			return CheckContent(content, SpawnerDecorator.Id);
 		}
@@ -703,7 +700,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsSurpriseBox(ICellContent content)
+		public static bool IsSurpriseBox(this ICellContent content)
 		{
 			return CheckContent(content, SurpriseBox.Id);
 		}
@@ -724,7 +721,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsSyncLinkedBrick(ICellContent content)
+		public static bool IsSyncLinkedBrick(this ICellContent content)
 		{
 			return CheckContent(content, SyncLinkedBrick.Id);
 		}
@@ -750,7 +747,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, Trash.Id);
 		}
 
-		public static bool IsTrash(ICellContent content)
+		public static bool IsTrash(this ICellContent content)
 		{
 			return CheckContent(content, Trash.Id);
 		}
@@ -779,7 +776,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, TrashInnateLevelOne.Id);
 		}
 
-		public static bool IsTrashInnateLevelOne(ICellContent content)
+		public static bool IsTrashInnateLevelOne(this ICellContent content)
 		{
 			return CheckContent(content, TrashInnateLevelOne.Id);
 		}
@@ -807,7 +804,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, TrashInnateLevelTwo.Id);
 		}
 
-		public static bool IsTrashInnateLevelTwo(ICellContent content)
+		public static bool IsTrashInnateLevelTwo(this ICellContent content)
 		{
 			return CheckContent(content, TrashInnateLevelTwo.Id);
 		}
@@ -830,7 +827,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsTrashPack(ICellContent content)
+		public static bool IsTrashPack(this ICellContent content)
 		{
 			return CheckContent(content, TrashPack.Id);
 		}
@@ -852,7 +849,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsVoid(ICellContent content)
+		public static bool IsVoid(this ICellContent content)
 		{
 			return CheckContent(content, Void.Id);
 		}
@@ -876,7 +873,7 @@ namespace Match3.Game.Mechanics
 			return false;
 		}
 
-		public static bool IsWalker(ICellContent content)
+		public static bool IsWalker(this ICellContent content)
 		{
 			return CheckContent(content, Walker.Id);
 		}
@@ -902,7 +899,7 @@ namespace Match3.Game.Mechanics
 			return CheckContent(mechanic, WalkerPath.Id);
 		}
 
-		public static bool IsWalkerPath(ICellContent cellContent)
+		public static bool IsWalkerPath(this ICellContent cellContent)
 		{
 			return CheckContent(cellContent, WalkerPath.Id);
 		}

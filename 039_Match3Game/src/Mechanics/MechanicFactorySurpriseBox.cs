@@ -53,7 +53,7 @@ namespace Match3.Game.Mechanics
 									var count = Mathf.RandomInt(entry.MinCount, entry.MaxCount);
 									// The spawn kind is cloned once per entry, so all copies made
 									// from one entry share that clone.
-									var spawnKind = entry.SpawnKind.Clone();
+									var spawnKind = Cloner.Clone(entry.SpawnKind);
 									for (var i = 0; i < count; ++i) {
 										// A new part takes its type component from a clone of the
 										// original part's visual and is added under this box's

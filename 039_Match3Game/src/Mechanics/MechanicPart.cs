@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Lime;
 using Match3.Game.Common.Components.Mechanics;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 
 namespace Match3.Game.Mechanics
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 
 namespace Match3.Game.Mechanics
 {
@@ -39,7 +40,7 @@ namespace Match3.Game.Mechanics
 		/// Counts cached assured drops that match the selector, optionally only from spawners the
 		/// resolver places in the local area; a null selector yields 0.
 		/// </summary>
-		public int GetAssuredSpawnCount(System.Func<EntriesDescription.SpawnKind, bool> selector, bool localArea)
+		public int GetAssuredSpawnCount(System.Func<EntriesDescription.SpawnKind, bool> selector, bool localArea = false)
 		{
 			ThrowIfDisposed();
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Match3.Game.Common.Extra;
+using EntriesDescription = Match3.Game.Common.Extra.EntriesDescription;
 
 namespace Match3.Game.Mechanics
 {

@@ -99,7 +99,7 @@ namespace Match3.Game.Mechanics
 		}
 
 		/// <summary>
-		/// Follows path links from a position until a path ending in Direction.None; returns null
+		/// Follows path links from a position until a path ending in Direction.Undefined; returns null
 		/// if there is no path or the chain breaks. Example: from, then two cells, with the second
 		/// ending gives 2.
 		/// </summary>
@@ -109,9 +109,9 @@ namespace Match3.Game.Mechanics
 				return null;
 			}
 
-			var direction = pathList.FirstOrDefault()?.To ?? Direction.None;
+			var direction = pathList.FirstOrDefault()?.To ?? Direction.Undefined;
 
-			if (direction == Direction.None) {
+			if (direction == Direction.Undefined) {
 				return null;
 			}
 
@@ -129,7 +129,7 @@ namespace Match3.Game.Mechanics
 
 					totalStepCount += 1;
 
-					if (path.To == Direction.None) {
+					if (path.To == Direction.Undefined) {
 						return totalStepCount;
 					}
 
@@ -223,7 +223,7 @@ namespace Match3.Game.Mechanics
 
 						// Only the end path at the next cell is consumed; pass-through paths stay
 						// for later walkers.
-						if (nextPositionPath.From != direction.Inverse() || nextPositionPath.To != Direction.None) {
+						if (nextPositionPath.From != direction.Inverse() || nextPositionPath.To != Direction.Undefined) {
 							continue;
 						}
 

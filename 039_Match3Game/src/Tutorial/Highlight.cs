@@ -20,6 +20,8 @@ namespace Match3.Game.Tutorial
 		FingerToTop,
 		FingerToLeft,
 		FingerDoubleTap,
-		FingerSingleTap
+		FingerSingleTap,
+		WarningFingerToBottom,
+		FillSingleTap
 	}
 }

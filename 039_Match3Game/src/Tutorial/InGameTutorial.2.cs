@@ -2,54 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.Utils.LockHelper;
 using Cyvinix.Core2.Common.DevMode.Cheats;
 using Lime;
-using Match3.Common;
 using Match3.Game.Mechanics;
-using Match3.Game.Common.Models;
 
 namespace Match3.Game.Tutorial
 {
-	public enum SwapPriority
-	{
-		Nothing = -1,
-		InvisibleSwap = 0,
-		Bonus1 = 1,
-		Bonus2,
-		Match4,
-		Rampage,
-		Match5,
-		Jackpot,
-		Bonus3,
-		Bonus4 = 4,
-		Bonus5 = 5,
-		BigMatch,
-		Cake,
-		InvalidSwap,
-		Ant
-	}
-
-	public enum Highlight
-	{
-		None,
-		FingerToLeft,
-		FingerToRight,
-		FingerToTop,
-		FingerToBottom,
-		ForbiddenForLeft,
-		ForbiddenForRight,
-		ForbiddenForTop,
-		ForbiddenForBottom,
-		Simple,
-		FillCrosswise,
-		WarningFingerToLeft,
-		WarningFingerToRight,
-		WarningFingerToTop,
-		WarningFingerToBottom,
-		FillSingleTap,
-	}
-
 	/// <summary>
 	/// Class for showing InGameTutorials.
 	/// </summary>
@@ -482,7 +440,7 @@ namespace Match3.Game.Tutorial
 
 		public bool IsCellBlocked(Cell cell)
 		{
-			return cell != null && cell.blocked != Cell.BlockType.None;
+			return cell != null && cell.blocked != CellBlocker.None;
 		}
 
 		public bool FindMatchToMakeBonus(ItemKind kind, out List<IntVector2> matchCells, out List<IntVector2> swapCells, out FoundMove foundMove, int skipMatches = 0) =>

@@ -13,8 +13,7 @@ namespace Robot.Layer3.Common.Activities
         {
             AddFragment(
                 fragment: WidgetExtensions.LoadOrDefault<Fragment>(
-                    path: "Group_Dev/Master/ExperimentsFragment",
-                    addEmptyResourceScene: default
+                    path: "Group_Dev/Master/ExperimentsFragment"
                 ),
                 addMode: AddMode.Push,
                 behaviour: Fragment.BehaviourType.UI

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Common.Utils.LockHelper;
+using static Cyvinix.Core1.Common.Utils.LockHelper;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.Extensions;
 using Cyvinix.Core2.Common.GameSystem;

@@ -59,7 +59,7 @@ namespace Robot.Layer3.Common.Activities
 			var normalFragment = default(FragmentMatch3Exiting);
 			// A static exit fragment covers the next activity while the level fragments are
 			// restored beneath it.
-			TransitionFragment.Factory<FragmentMatch3Exiting>.ShowNormal(nextActivity, null, out normalFragment, customFragmentPath);
+			TransitionFragment.Factory<FragmentMatch3Exiting>.ShowNormal(nextActivity, null, ref normalFragment, customFragmentPath);
 			ActivityManager.Instance.RestoreAndAddAllFragments<ActivityMatch3>(ActivityManager.RestoreType.ShowOnly);
 			startHiding = () => {
 				normalFragment.RemoveFromActivityImmediately();

@@ -30,18 +30,18 @@ namespace Robot.Layer3.Common.Activities
 		{
 			AddFragment(new Match3MetaManager.FragmentMatch3MetaDirtyConsumer(5), AddMode.Background, Fragment.BehaviourType.Logic);
 			TransitionFragment.Factory<FragmentMatch3Loading>.ShowNormal(this, () => {
-				// Resources and Meta states lead back to the world, and every other state enters
-				// the level.
+				// None and Preview (no level running yet) lead back to the world, and every other
+				// state enters the level.
 				switch (Match3Manager.Instance.CurrentState) {
-					case Match3Manager.State.Resources:
-					case Match3Manager.State.Meta:
+					case Match3Manager.State.None:
+					case Match3Manager.State.Preview:
 						ActivityManager.Instance.ShowActivity<ActivityWorld>();
 						break;
 					default:
 						ActivityManager.Instance.ShowActivity<ActivityMatch3>();
 						break;
 				}
-			}, out survivorFragment, customFragmentPath);
+			}, ref survivorFragment, customFragmentPath);
 		}
 
 		protected override void OnStarted(Activity previousActivity)
@@ -61,7 +61,7 @@ namespace Robot.Layer3.Common.Activities
 				.FragmentMatch3LoadingPath;
 			yield return TransitionFragment
 				.Factory<FragmentMatch3Loading>
-				.ShowFadeIn(previousActivity, out survivorFragment, customFragmentPath);
+				.ShowFadeIn(previousActivity, ref survivorFragment, customFragmentPath);
 		}
 
 		protected override void OnPresentExited(Activity nextActivity, out System.Action startHiding)
@@ -80,7 +80,7 @@ namespace Robot.Layer3.Common.Activities
 				survivorFragment.RemoveFromActivityImmediately();
 				// The survivor is removed before the fade-out replaces it, so both are never shown
 				// at once.
-				TransitionFragment.Factory<FragmentMatch3Loading>.ShowFadeOut(nextActivity, out survivorFragment, customFragmentPath);
+				TransitionFragment.Factory<FragmentMatch3Loading>.ShowFadeOut(nextActivity, ref survivorFragment, customFragmentPath);
 			};
 		}
 

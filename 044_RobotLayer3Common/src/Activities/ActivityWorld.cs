@@ -7,27 +7,23 @@ using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Lime;
-using Robot.Layer3.Common.Async;
 using Robot.Layer3.Common.CutscenesSystem;
 using Robot.Layer3.Common.Fragments;
 using Robot.Layer3.Common.Fragments.Match3;
 using Robot.Layer3.Common.Match3Game;
 using Robot.Layer3.Common.Match3Meta;
-using Robot.Layer3.Common.RewardSystem;
 using Robot.Layer3.Common.Tutorials;
 using Robot.Layer3.Common.World.AiScripts;
 using Robot.Layer3.Common.World.Bubbles;
 using Robot.Layer3.Common.World.Characters;
 using Robot.Layer3.Common.World.InteractionScenes;
 using Robot.Layer3.Common.World.Items;
-using Robot.Layer3.Common.World.NavigationSystem;
 using Robot.Layer3.Common.World.SpeechSystem;
 using Robot.Layer3.Common.World.UserInput;
-using Robot.Layer3.Common.Fragments.Skin;
 using Robot.Layer3.Common.World;
 using Robot.Layer3.Common.Player;
+using Exception = System.Exception;
 
-using Robot.Layer3.Common.CutscenesSystem.InstantPresenting;
 
 namespace Robot.Layer3.Common.Activities {
 	public class ActivityWorld : Activity, IFragmentCutSceneEnvironment, IInteractionSceneEnvironment, IRewardsProvider, IContextSeeker {
@@ -35,6 +31,10 @@ namespace Robot.Layer3.Common.Activities {
 			public static string DesiredCutScene;
 		}
 		private const int ActivityWorldRewardsPriority = 30000;
+		// The world lies on layer 10; the input and logic fragments lie above it, and the
+		// screens they open lie with the other screens on 50.
+		private const int WorldLogicFragmentsLayer = 20;
+		private const int WorldScreensLayer = 50;
 		private const string SelectSkinMarkerPrefix = "Skin";
 		private const string SelectNameMarker = "Name";
 		private const string PreloadFramePath = "Group_World/Master/PreloadWorldFrame";
@@ -99,22 +99,24 @@ namespace Robot.Layer3.Common.Activities {
 				return;
 			}
 
-			fragmentItemInput = new FragmentItemInput();
-			fragmentAiScripts = new FragmentAiScripts(this);
+			fragmentItemInput = new FragmentItemInput(WorldScreensLayer, WorldLogicFragmentsLayer);
+			fragmentUserInputCamera = new FragmentUserInputCamera(WorldManager.Instance.CameraSettings, WorldLogicFragmentsLayer);
+			fragmentAiScripts = new FragmentAiScripts(this, WorldLogicFragmentsLayer);
 			// Cached so the cutscene fragment is reused across world visits; the factory builds it
 			// on first load.
 			fragmentCutScene = AssetsManager.Instance.Get<FragmentCutScene>(new AssetsManager.LoadingDescriptor("Group_Cutscenes/Assets_Fragments/Scenes/FragmentCutScene", AssetsManager.CachePolicy.Cached, AssetsManager.PreloadAssetsType.InBackground, CreateFragmentCutScene)).Value;
 			fragmentWorldMenu = FragmentWorldMenu.Create();
-			fragmentBubbles = new FragmentBubbles();
-			fragmentWorldMenuRetainer = new FragmentWorldMenuRetainer();
+			fragmentBubbles = new FragmentBubbles(WorldLogicFragmentsLayer);
+			fragmentWorldMenuRetainer = new FragmentWorldMenuRetainer(WorldLogicFragmentsLayer);
 			fragmentMatch3MetaDirtyConsumer = new Match3MetaManager.FragmentMatch3MetaDirtyConsumer();
-			fragmentRewardsConsumption = new RewardsConsumptionFragment();
+			fragmentRewardsConsumption = new RewardsConsumptionFragment(WorldLogicFragmentsLayer);
 			AddFragment(fragmentMatch3MetaDirtyConsumer, AddMode.Additive, BehaviourType.SuperBg);
 			AddFragment(fragmentBubbles, AddMode.Superimposed, BehaviourType.ShowHideBg);
 			AddFragment(fragmentAiScripts, AddMode.Superimposed, BehaviourType.SuperBg);
 			AddFragment(fragmentWorldMenu, AddMode.Superimposed, BehaviourType.ShowHideBg);
 			AddFragment(fragmentCutScene, AddMode.Superimposed, BehaviourType.ShowHideBg);
 			AddFragment(fragmentItemInput, AddMode.Superimposed, BehaviourType.SuperBg);
+			AddFragment(fragmentUserInputCamera, AddMode.Superimposed, BehaviourType.SuperBg);
 			AddFragment(fragmentRewardsConsumption, AddMode.Additive, BehaviourType.SuperBg);
 		}
 
@@ -366,7 +368,7 @@ namespace Robot.Layer3.Common.Activities {
 							}
 						} else if (waitingReason.StartsWith(SelectSkinMarkerPrefix)) {
 							if (byCutSceneFragmentItemInput == null) {
-								byCutSceneFragmentItemInput = new FragmentItemInput();
+								byCutSceneFragmentItemInput = new FragmentItemInput(WorldScreensLayer, WorldLogicFragmentsLayer);
 								AddFragment(byCutSceneFragmentItemInput, AddMode.Superimposed, BehaviourType.SuperBg, fragmentCutScene);
 							}
 

@@ -101,23 +101,23 @@ namespace Robot.Layer3.Common.CloudSave
         public SaveConflictResolveComponent()
         {
             softCurrencyReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
-                citronLifeCycleProvider: this,
-                referencePropertyName: "SoftCurrency",
-                pathTargetType: ReferenceTargetPathTypeEnum.Relative
+                lifeCycleProvider: this,
+                targetPath: "SoftCurrency",
+                targetPathType: ReferenceTargetPathTypeEnum.Relative
             );
 
             questCurrencyReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
-                citronLifeCycleProvider: this,
-                referencePropertyName: "QuestCurrency",
-                pathTargetType: ReferenceTargetPathTypeEnum.Relative
+                lifeCycleProvider: this,
+                targetPath: "QuestCurrency",
+                targetPathType: ReferenceTargetPathTypeEnum.Relative
             );
 
             // This property name carries an "@" prefix and the other two do not. Keep each string
             // as it is, since each helper is built with its own name.
             levelNumberReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
-                citronLifeCycleProvider: this,
-                referencePropertyName: "@LevelNumber",
-                pathTargetType: ReferenceTargetPathTypeEnum.Relative
+                lifeCycleProvider: this,
+                targetPath: "@LevelNumber",
+                targetPathType: ReferenceTargetPathTypeEnum.Relative
             );
 
             CtorPartial();

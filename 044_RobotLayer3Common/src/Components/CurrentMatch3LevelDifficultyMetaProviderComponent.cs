@@ -27,10 +27,10 @@ namespace Robot.Layer3.Common.Components
             // Change notifications come from Match3Manager subscriptions, so subscribers hear
             // about any manager change, not only meta changes.
             metaChanged = new LegacySubscriptionHelper(
-                channelName: nameof(NextMatch3LevelDifficultyMetaProviderComponent),
-                subscribersAmount: 64,
-                onSubscribeDel: Match3Manager.Instance.Subscribe,
-                onUnsubscribeDel: Match3Manager.Instance.Unsubscribe
+                nameof(NextMatch3LevelDifficultyMetaProviderComponent),
+                64,
+                Match3Manager.Instance.Subscribe,
+                Match3Manager.Instance.Unsubscribe
             );
         }
     }

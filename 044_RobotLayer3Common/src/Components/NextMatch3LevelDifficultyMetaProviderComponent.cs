@@ -28,10 +28,10 @@ namespace Robot.Layer3.Common.Components
         {
             // Subscriptions are forwarded to Match3MetaManager; up to 64 subscribers are allowed.
             metaChanged = new LegacySubscriptionHelper(
-                channelName: nameof(NextMatch3LevelDifficultyMetaProviderComponent),
-                subscribersAmount: 64,
-                onSubscribeDel: Match3MetaManager.Instance.Subscribe,
-                onUnsubscribeDel: Match3MetaManager.Instance.Unsubscribe
+                nameof(NextMatch3LevelDifficultyMetaProviderComponent),
+                64,
+                Match3MetaManager.Instance.Subscribe,
+                Match3MetaManager.Instance.Unsubscribe
             );
         }
     }

@@ -5,7 +5,7 @@ using Cyvinix.Core1.Common.Camera;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core1.Common.Yuzu.PersistenceLibrary;
+using static Cyvinix.Core1.Common.Yuzu.PersistenceLibrary;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Lime;
 using Yuzu;
@@ -572,9 +572,9 @@ namespace Robot.Layer3.Common.CutscenesSystem
 		}
 
 		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListFadeAnimationIds() => fadeSelectAnimationsHelper.TangerineListAnimationIds();
-		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListFadeMarkerIds() => fadeSelectAnimationsHelper.TangerineListMarkerIds(hasCleanOption: false);
+		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListFadeMarkerIds() => fadeSelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListActivateAnimationIds() => activationSelectAnimationsHelper.TangerineListAnimationIds();
-		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListActivateMarkerIds() => activationSelectAnimationsHelper.TangerineListMarkerIds(hasCleanOption: false);
+		public IEnumerable<(string /*название*/, object/*чем является данное значение*/)> TangerineListActivateMarkerIds() => activationSelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 
 
 		/// <summary>

@@ -1,7 +1,5 @@
 using System.Runtime.CompilerServices;
 using Cyvinix.Core1.Common.Assets;
-using Cyvinix.Core1.Common.Assets.AssetBuildType;
-using Cyvinix.Core1.Common.Attributes;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;

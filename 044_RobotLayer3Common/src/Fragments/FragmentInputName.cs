@@ -343,8 +343,8 @@ namespace Robot.Layer3.Common.Fragments
         {
             // The reference paths are empty here; the real targets come from the Yuzu-loaded
             // properties through SyncSetWith.
-            inputFieldWidgetHelper = new LimeReferenceHelper<InputText>(this, "", optional: false, requireExpectedParent: false);
-            acceptButtonWidgetHelper = new LimeReferenceHelper<Widget>(this, "", optional: false);
+            inputFieldWidgetHelper = new LimeReferenceHelper<InputText>(this, "");
+            acceptButtonWidgetHelper = new LimeReferenceHelper<Widget>(this, "");
             // These pairs map each enum value to its default marker name inside the animation
             // named "Mode".
             selectCustomAnimationsHelper = new SelectAnimationsHelper<InputAnimation>(this, "Mode",

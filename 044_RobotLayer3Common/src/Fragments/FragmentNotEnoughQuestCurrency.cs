@@ -70,7 +70,7 @@ namespace Robot.Layer3.Common.Fragments
 		{
 			// This reference looks for INumberAcceptor nodes by name under "LevelNumber".
 			currentLevelNumberReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, null, ReferenceTargetPathTypeEnum.ByName, false, true, "LevelNumber");
-			currentLevelAnimationReferenceHelper = new LimeReferenceHelper<Node>(this, "@BtnPlay", requireExpectedParent: false);
+			currentLevelAnimationReferenceHelper = new LimeReferenceHelper<Node>(this, "@BtnPlay");
 			
 			CtorPartial();
 		}

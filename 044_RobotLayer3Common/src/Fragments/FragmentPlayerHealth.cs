@@ -52,9 +52,9 @@ namespace Robot.Layer3.Common.Fragments
 		[Obsolete("Yuzu Only")]
 		public FragmentPlayerHealth()
 		{
-			purchaseLivesWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", optional: false, requireExpectedParent: false);
-			livesCountWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", optional: false);
-			livesTimerWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", optional: false);
+			purchaseLivesWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "");
+			livesCountWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "");
+			livesTimerWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "");
 			
 			CtorPartial();
 		}

@@ -46,9 +46,11 @@ public class FragmentStartGame : Cyvinix.Core2.Common.ActivitiesSystem.Fragment
 		// The attach and detach handlers are a pair, so rebinding the reference removes the
 		// Clicked handler from the old widget before adding it to the new one.
 		activityWorldWidgetReferenceHelper.Resetup(
-			(widget) => { widget.Clicked += ActivityManager.Instance.ShowActivity<ActivityWorldLoading>; },
-			(widget) => { widget.Clicked -= ActivityManager.Instance.ShowActivity<ActivityWorldLoading>; });
+			(widget) => { widget.Clicked += ShowWorldLoading; },
+			(widget) => { widget.Clicked -= ShowWorldLoading; });
 	}
+
+	private static void ShowWorldLoading() => ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
 
 	public static FragmentStartGame Create()
 	{

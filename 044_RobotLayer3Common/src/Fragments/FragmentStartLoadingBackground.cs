@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Lime;
 

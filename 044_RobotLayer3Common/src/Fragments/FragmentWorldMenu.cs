@@ -6,7 +6,7 @@ using Robot.Layer3.Common.QuestSystem;
 using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;

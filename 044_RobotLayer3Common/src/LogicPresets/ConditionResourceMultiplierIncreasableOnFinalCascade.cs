@@ -16,7 +16,7 @@ namespace Robot.Layer3.Common.LogicPresets {
 		public override void Subscribe(out IConditionSubscription subscription, Action onChanged, IContextSeeker contextSeeker = null) {
 			var multiplierStrategy =
 				contextSeeker?.FindContext<ResourceMultiplierMatch3EventReactionStrategy>();
-			new DelegatableNaiveConditionSubscription(out subscription, checkConfirmationDelegate: (out TimeSpan? time, out int? increment) => {
+			new DelegatableNaiveConditionSubscription(out subscription, null, (out TimeSpan? time, out int? increment) => {
 					increment = null;
 					time = null;
 					
@@ -29,7 +29,7 @@ namespace Robot.Layer3.Common.LogicPresets {
 					// increasing.
 					return multiplierStrategy.IsOnFinalCascadeAffected &&
 					       multiplierStrategy.IsMultiplierPerLeftTurnIncreasing;
-				})
+				}, null)
 				.Start();
 		}
 	}

@@ -77,7 +77,7 @@ namespace Robot.Layer3.Common.LogicPresets
 				Multiplier = 1;
 				return;
 			}
-			if (environment.BoardState == Match3HostController.State.Final && !IsOnFinalCascadeAffected)
+			if (environment.BoardState == Match3HostController.State.WonCascade && !IsOnFinalCascadeAffected)
 			{
 				Multiplier = 1;
 				return;

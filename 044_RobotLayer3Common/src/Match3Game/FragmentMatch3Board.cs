@@ -10,17 +10,12 @@ namespace Robot.Layer3.Common.Match3Game
     using Cyvinix.Core1.Common.CitronLifeCycle;
     using Cyvinix.Core2.Common.GameSystem;
     using Cyvinix.Core2.Common.ActivitiesSystem;
-    using CyvaNex.Common.Tagged;
     using Match3.Game;
-    using Match3.Game.Utility;
     using Match3.Game.Mechanics;
-    using Match3.Game.Scoremeter;
     using Match3.Game.Common.Components;
-    using Match3.Game.Scoremeter.Server;
     using Match3.Game.Tutorial;
     using Match3.Game.Common;
     using Match3.Game.Common.Support;
-    using Match3.Game.Common.Layer2;
 
     /// <summary>
     /// Host-side adapter for one match-3 level. The board reports events through the extension

@@ -4,9 +4,7 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Common.CitronTangerineViewport;
 using Cyvinix.Core2.Common.RewardSystem;
-using Cyvinix.Core2.Common.Teknologiya;
 using Lime;
 using Yuzu;
 

@@ -1,7 +1,6 @@
 using System;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.RewardSystem;
-using Cyvinix.Core2.Common.Teknologiya;
 using Lime;
 using Match3.Game;
 

@@ -5,10 +5,8 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Common.CitronTangerineViewport;
 using Cyvinix.Core2.Common.Fragments;
 using Cyvinix.Core2.Common.RewardSystem;
-using Cyvinix.Core2.Common.Teknologiya;
 using Lime;
 using Yuzu;
 

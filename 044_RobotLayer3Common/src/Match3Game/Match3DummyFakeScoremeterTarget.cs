@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 using Lime;
-using Match3.Game.Scoremeter;
+using static Match3.Game.Scoremeter;
 
 namespace Robot.Layer3.Common.Match3Game
 {

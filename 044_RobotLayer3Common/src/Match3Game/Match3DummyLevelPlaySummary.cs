@@ -40,7 +40,7 @@ namespace Robot.Layer3.Common.Match3Game
 		} = new Dictionary<string, int>();
 
 
-		public Dictionary<(ItemKind first, ItemKind second), int> UsedBonusesComboCollection
+		public Dictionary<(ItemKind, ItemKind), int> UsedBonusesComboCollection
 		{
 			get;
 			set;
@@ -510,7 +510,7 @@ namespace Robot.Layer3.Common.Match3Game
 		/// <summary>
 		/// The tuple is ordered, so (A, B) and (B, A) are counted separately.
 		/// </summary>
-		public void IncComboBonusTracker((ItemKind first, ItemKind second) comboKey)
+		public void IncComboBonusTracker((ItemKind, ItemKind) comboKey)
 		{
 			if (!UsedBonusesComboCollection.ContainsKey(comboKey))
 			{

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.Collections;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Sound;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Yuzu;
 using Lime;
@@ -212,7 +210,7 @@ namespace Robot.Layer3.Common.Match3Game
 		{
 			// FillState is passed as the last callback so the count is shown again when the number
 			// target becomes available.
-			goalCountReferenceHelper.Resetup(onFinded: null, onLost: null, FillState);
+			goalCountReferenceHelper.Resetup(null, null, FillState);
 		}
 
 		public IEnumerable<(string, object)> TangerineListCustomAnimationIds()

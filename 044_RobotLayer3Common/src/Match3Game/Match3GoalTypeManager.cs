@@ -10,6 +10,7 @@ using Cyvinix.Core1.Common.Yuzu;
 using Lime;
 using Match3.Game;
 using Yuzu;
+using Exception = System.Exception;
 
 namespace Robot.Layer3.Common.Match3Game;
 

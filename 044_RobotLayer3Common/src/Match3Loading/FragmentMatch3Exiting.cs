@@ -1,7 +1,7 @@
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
-using Robot.Layer3.Common.Common.TransitionFragment;
+using static Robot.Layer3.Common.Common.TransitionFragment;
 using Yuzu;
 
 namespace Robot.Layer3.Common.Match3Loading;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
-using Robot.Layer3.Common.Common.TransitionFragment;
+using static Robot.Layer3.Common.Common.TransitionFragment;
 using Robot.Layer3.Common.Match3Meta;
 using Yuzu;
 

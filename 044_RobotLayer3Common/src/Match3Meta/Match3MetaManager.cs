@@ -1,29 +1,18 @@
 using Match3.Game;
 using Match3.Meta;
-using Match3.Meta.Result;
-using Match3.Meta.Result.Ops;
-using Match3.MiniGame;
-using Match3.MiniGame.Ops;
 using Robot.Layer3.Common.Match3Game;
-using Robot.Layer3.Common.Match3Monetization;
 using System;
 using System.Collections.Generic;
-using Robot.Layer3.Common.Advertisements;
-using Cyvinix.Core2.Common.ContentProviderSystem;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Common.KeyValueStorage;
 using Lime;
 using System.Linq;
 using Cyvinix.Core1.Common.Store;
 using Yuzu;
 using System.Text.RegularExpressions;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core2.Common.Converter;
 using Cyvinix.Core2.Common.PlatformInfo;
-using CyvaNex.Common.Result;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core2.Common.RewardSystem;
-using Robot.Layer3.Common.AbTestSystem;
 
 namespace Robot.Layer3.Common.Match3Meta
 {

@@ -1,6 +1,4 @@
-using Robot.Layer3.Common.Launcher.Resource;
 using Robot.Layer3.Common.Match3Game;
-using Robot.Layer3.Common.Match3Inventory;
 using Lime;
 using System;
 using Yuzu;

@@ -1,5 +1,4 @@
 using Robot.Layer3.Common.Match3Game;
-using Robot.Layer3.Common.Utils;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;
 using Lime;

@@ -1,9 +1,7 @@
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.Analytics;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
-using Cyvinix.Core1.Common.Localization;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using System.Collections.Generic;

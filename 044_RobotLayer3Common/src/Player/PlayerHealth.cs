@@ -241,7 +241,7 @@ namespace Robot.Layer3.Common.Player
 			return healthCount < MaxHealth ? ModeType.NotFull : ModeType.Full;
 		}
 		
-		public int CalculateHealth(bool isForView, string applyHealthTransitionId = null)
+		public int CalculateHealth(bool isForView = true, string applyHealthTransitionId = null)
 		{
 			// A null stored count means health has never been written and counts as full.
 			var healthCount = AsyncStorage.Instance.Get<Storage>().HealthCount ?? settings.GetValue<int>(Setting.DefaultMaxHealthCount);

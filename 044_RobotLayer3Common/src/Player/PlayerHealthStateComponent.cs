@@ -33,9 +33,9 @@ namespace Robot.Layer3.Common.Player
 		public PlayerHealthStateComponent()
 		{
 			fillStateHelper = new FillStateHelper(
-				animation: false,
-				animationStation: true,
-				trigger: false,
+				false,
+				true,
+				false,
 				onFillState: FillState
 			);
 		}

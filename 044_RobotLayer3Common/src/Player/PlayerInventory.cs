@@ -815,7 +815,7 @@ namespace Robot.Layer3.Common.Player
 			return CommonSharedStorage.Instance.Get<Storage>().SoftCurrencyShortageBalance;
 		}
 
-		public void Purchase(string itemId, ItemSkinPurchaseInfo skinPurchaseInfo, Action onSucceed, Action onFailed)
+		public void Purchase(string itemId, ItemSkinPurchaseInfo skinPurchaseInfo, Action onSucceed, Action onFailed = null)
 		{
 			// Events and ItemSkinChanged notifications fire on every branch, including failure.
 			eventsConsumer?.OnAnySkinChanging();

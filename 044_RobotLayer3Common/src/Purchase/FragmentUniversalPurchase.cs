@@ -82,60 +82,30 @@ namespace Robot.Layer3.Common.Purchase
 		{
 			prelevelBoosterAmountReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
 				this, "PrelevelBoosterAmount",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: true,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			prelevelBoosterDescriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(
 				this, "PrelevelBoosterDescription",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: true,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			prelevelBoosterNameReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(
 				this, "PrelevelBoosterName",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: true,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			prelevelBoosterImageReferenceHelper = new LimeReferenceHelper<Image>(
 				this, "PrelevelBoosterImage",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: false,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			// The close reference points at a node named BtnDisagreeSmall and the purchase
 			// reference at BtnSoftPurchaseItemMiddle; renaming those nodes in the scene breaks
 			// both references.
 			buttonCloseReferenceHelper = new LimeReferenceHelper<Widget>(
 				this, "BtnDisagreeSmall",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: false,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			buttonPurchaseReferenceHelper = new LimeReferenceHelper<Widget>(
 				this, "BtnSoftPurchaseItemMiddle",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode,
-				isAutoReferenced: false, isPrivateField: false,
-				targetRootAssetNodePath: "",
-				beforeReferenceSetCallback: null,
-				afterReferenceSetCallback: null,
-				afterRemoveReferenceCallback: null);
+				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
 
 			// Runs after all helpers exist, so partial code can rely on them.
 			CtorPartial();

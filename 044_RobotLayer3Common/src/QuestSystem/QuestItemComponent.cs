@@ -57,15 +57,13 @@ namespace Robot.Layer3.Common.QuestSystem
 		{
 			purchasingSelectAnimationsHelper = new SelectAnimationsHelper<PurchaseMarkers>(
 				Owner,
-				markBeforePlaying: true,
-				animationIdsKey: "PurchasingState",
+				"PurchasingState",
 				(PurchaseMarkers.Purchase, "Purchase")
 				);
 
 			purchasedSelectAnimationsHelper = new SelectAnimationsHelper<PurchasedMarkers>(
 				Owner,
-				markBeforePlaying: true,
-				animationIdsKey: "PurchasedState",
+				"PurchasedState",
 				(PurchasedMarkers.Purchased, "Purchased"),
 				(PurchasedMarkers.NotPurchased, "NotPurchased")
 				);
@@ -412,7 +410,7 @@ namespace Robot.Layer3.Common.QuestSystem
 
 		public IEnumerable<(string displayName, object value)> TangerineListMarkerIds()
 		{
-			return purchasingSelectAnimationsHelper.TangerineListMarkerIds(includeNotSetMarker: false);
+			return purchasingSelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 
 		public IEnumerable<(string displayName, object value)> TangerineListPurchasedAnimationIds()
@@ -422,7 +420,7 @@ namespace Robot.Layer3.Common.QuestSystem
 
 		public IEnumerable<(string displayName, object value)> TangerineListPurchasedMarkerIds()
 		{
-			return purchasedSelectAnimationsHelper.TangerineListMarkerIds(includeNotSetMarker: false);
+			return purchasedSelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 		#endregion
 		/// <summary>
@@ -592,7 +590,7 @@ namespace Robot.Layer3.Common.QuestSystem
 			// A missing or unloadable details fragment does nothing. The loaded fragment gets the
 			// same quest id if it carries this component, and is stacked as a modal over the
 			// owner.
-			var detailsFragment = WidgetExtensions.LoadOrDefault<Fragment>(DetailsFragmentPath, null, repeatedTryNecessity: false);
+			var detailsFragment = WidgetExtensions.LoadOrDefault<Fragment>(DetailsFragmentPath, null);
 			if (detailsFragment == null)
 				return;
 			var questItemComponent = detailsFragment.Components.Get<QuestItemComponent>();
@@ -659,8 +657,8 @@ namespace Robot.Layer3.Common.QuestSystem
 		protected override void OnOwnerChanged(Node oldOwner)
 		{
 			base.OnOwnerChanged(oldOwner);
-			purchasingSelectAnimationsHelper.OnOwnerChanged(newOwner: Owner);
-			purchasedSelectAnimationsHelper.OnOwnerChanged(newOwner: Owner);
+			purchasingSelectAnimationsHelper.OnOwnerChanged(Owner);
+			purchasedSelectAnimationsHelper.OnOwnerChanged(Owner);
 		}
 		/// <summary>
 		/// Properties listed here are locked only for external edits; internal edits are never

@@ -782,7 +782,7 @@ To what number to round.")]
       // when reachable, and Unavailable otherwise.
       var activeQuest = this.cachedNotUnavailableQuests.FirstOrDefault(activeQuest => activeQuest.QuestType == questType);
       var questState = Cyvinix.Core1.Common.Store.AsyncStorage2<SharedStorage>.Instance.Get<Storage>().QuestStateById.TryGetValue(questType.Id, out var storageQuestState)
-        ? (storageQuestState.FinishedDate != null ? (storageQuestState.IsFinishWatched ? QuestItem.QuestState.Watched : QuestItem.QuestState.Finished) : QuestItem.QuestState.Purchased)
+        ? (storageQuestState.FinishedDate != null ? (storageQuestState.IsFinishWatched ? QuestItem.QuestState.FinishWatched : QuestItem.QuestState.Finished) : QuestItem.QuestState.Purchased)
         : (activeQuest != null ? (cachedPurchasableQuests.Contains(activeQuest) ? QuestItem.QuestState.Purchasable : QuestItem.QuestState.Available) : QuestItem.QuestState.Unavailable);
       return new QuestItem(questType, questState, activeQuest?.AvailableDate, activeQuest?.FinishedDate);
     }
@@ -1659,7 +1659,7 @@ To what number to round.")]
           if (this.ownedInGameCollectableCards.ContainsKey(memoryType.Id))
           {
             var item = InGameCollectableCardsManager.Instance.GetItem(memoryType);
-            if (item?.State == InGameCollectableCardsManager.ItemState.Available)
+            if (item?.State == InGameCollectableCardsManager.ItemState.Owned)
             {
               return true;
             }

@@ -16,9 +16,9 @@ namespace Robot.Layer3.Common.QuestSystem
         {
             Changed = new LegacySubscriptionHelper(
                 "QuestEntitiesListProvider",
-                capacity: 64,
-                subscribe: QuestManager.Instance.Subscribe,
-                unsubscribe: QuestManager.Instance.Unsubscribe
+                64,
+                QuestManager.Instance.Subscribe,
+                QuestManager.Instance.Unsubscribe
             );
         }
 

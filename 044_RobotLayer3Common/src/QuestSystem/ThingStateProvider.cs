@@ -29,9 +29,9 @@ namespace Robot.Layer3.Common.QuestSystem
             // thing; AvailableStates lists the same set for the editor.
             new DelegatableNaiveResultSubscription<string>(
                 out subscription,
-                subscribe: _ => QuestManager.Instance.Subscribe(onChanged),
-                provideValue: () => QuestManager.Instance.GetThingItem(thingId)?.State.ToString("G") ?? "Absent",
-                unsubscribe: _ => QuestManager.Instance.Unsubscribe(onChanged)
+                _ => QuestManager.Instance.Subscribe(onChanged),
+                () => QuestManager.Instance.GetThingItem(thingId)?.State.ToString("G") ?? "Absent",
+                _ => QuestManager.Instance.Unsubscribe(onChanged)
             ).Start();
         }
 

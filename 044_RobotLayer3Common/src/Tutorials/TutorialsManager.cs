@@ -5,22 +5,17 @@ using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
-using Cyvinix.Core1.Common.Attributes;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.Diagnostics;
-using Cyvinix.Core1.Common.Layout;
 using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Time;
-using Cyvinix.Core1.Common.Timers;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Widgets;
 using Cyvinix.Core1.Common.Yuzu;
 using Cyvinix.Core2.Common;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
-using Cyvinix.Core2.Common.Layout;
 using Cyvinix.Core2.Common.RewardSystem;
 
 namespace Robot.Layer3.Common.Tutorials
@@ -362,7 +357,7 @@ namespace Robot.Layer3.Common.Tutorials
 				signedTutorials = new Dictionary<TutorialType, SignedTutorial>();
 				stateHelper = new StateHelper<State, TriggerFlag>(
 					State.Detached,
-					stateMayBeChanged: ProcessStateInner,
+					onProcessState: ProcessStateInner,
 					onStateChanged: OnStateChangedInner
 				);
 			}
@@ -406,8 +401,8 @@ namespace Robot.Layer3.Common.Tutorials
 									signedTutorials[item.Type] = signedTutorial;
 									// Condition changes re-run the state machine. The seeker
 									// resolves condition nodes relative to this widget.
-									item.Type.CompletionConditions?.Subscribe(ref signedTutorial.CompletionConditionsSubscription, stateHelper.ProcessState, new DefaultNodesContextSeeker(this));
-									item.Type.AppearanceConditions?.Subscribe(ref signedTutorial.AppearanceConditionsSubscription, stateHelper.ProcessState, new DefaultNodesContextSeeker(this));
+									item.Type.CompletionConditions?.Subscribe(out signedTutorial.CompletionConditionsSubscription, stateHelper.ProcessState, new DefaultNodesContextSeeker(this));
+									item.Type.AppearanceConditions?.Subscribe(out signedTutorial.AppearanceConditionsSubscription, stateHelper.ProcessState, new DefaultNodesContextSeeker(this));
 								}
 								TutorialsManager.Instance.Subscribe(stateHelper.ProcessState);
 								overrideableHitTestFrame = TryFind<OverrideableHitTestFrame>(ClicksBlockerFrame);

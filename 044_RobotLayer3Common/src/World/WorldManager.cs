@@ -1,7 +1,6 @@
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Camera;
 using Cyvinix.Core1.Common.NavigationSystem;
-using Cyvinix.Core1.Common.PlayerData;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
@@ -11,6 +10,7 @@ using Robot.Layer3.Common.World.UserInput;
 using System;
 using System.Collections.Generic;
 using Cyvinix.Core1.Common.Extensions;
+using Exception = System.Exception;
 
 namespace Robot.Layer3.Common.World
 {

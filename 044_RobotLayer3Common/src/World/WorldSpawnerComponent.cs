@@ -5,9 +5,6 @@ using Lime;
 using Robot.Layer3.Common.World;
 using System;
 using Cyvinix.Core2.Common.GameSystem;
-using Cyvinix.Core2.Common.Layers;
-using AppActivities;
-using Cyvinix.Core2.Common.ProjectSettings;
 using Yuzu;
 
 namespace Robot.Layer3.Common.World
@@ -37,9 +34,9 @@ namespace Robot.Layer3.Common.World
 
         public WorldSpawnerComponent()
         {
-            // Negated state with the first fill on awake, following the helper's own semantics.
+            // Starts by itself and consumes changes at once.
             // FillState decides add or remove from the current model each time.
-            fillStateHelper = new FillStateHelper(negateState: true, isFirstFillOnAwake: true, allowFastUnfillIfNotFilled: false, FillState);
+            fillStateHelper = new FillStateHelper(true, true, false, FillState);
         }
 
         protected override void OnInGameOwnerChanged()

@@ -17,5 +17,9 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 			Name = name;
 			Action = action;
 		}
+
+		public CheatAction(string section, string name, Action action) : this(new[] { section }, name, action)
+		{
+		}
 	}
 }

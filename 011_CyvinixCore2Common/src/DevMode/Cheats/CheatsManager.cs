@@ -5,10 +5,9 @@ using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Tools;
-using Cyvinix.Core1.Common.Types;
 using Cyvinix.Core1.Common.Utils;
-using Cyvinix.Core2.Common.ExtendedDisplay;
 using Cyvinix.Core2.Common.GameSystem;
+using Cyvinix.Core2.Common.ExtendedDisplay;
 using Cyvinix.Core2.Common.Native;
 using Lime;
 using System;
@@ -210,7 +209,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 				if (condition)
 				{
 					if (fpsLock == null)
-						fpsLock = Game.Instance.LockFps(multiplier: multiplier);
+						fpsLock = Game.Instance.LockFps(deltaMultiplier: multiplier);
 				}
 				else
 				{
@@ -407,7 +406,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 			this.settings = settings;
 			this.renderLayer = renderLayer;
 			this.menuFontName = menuFontName;
-			cheatActionsProviders = new LockHelper<ICheatActionsProvider>();
+			cheatActionsProviders = new LockHelper<ICheatActionsProvider>(null, null);
 		}
 
 		private void Initialize()

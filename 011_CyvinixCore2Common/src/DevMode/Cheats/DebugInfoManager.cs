@@ -270,7 +270,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
                         var elapsedTime = sw.Elapsed;
                         // The sample is added on the main thread because gcTimes is read and
                         // cleared there without a lock.
-                        new Action(() => gcTimes.Add(elapsedTime)).InvokeOnMainThreadDeadlockFree();
+                        ApplicationExtensions.InvokeOnMainThreadDeadlockFree(() => gcTimes.Add(elapsedTime));
                     }
                 })
                 { IsBackground = true }.Start();

@@ -12,7 +12,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
         public readonly float MinValue;
         public readonly float MaxValue;
         
-        public DebugInfoValueData(float? value, bool colored, int historySize, float minValue, float maxValue)
+        public DebugInfoValueData(float? value, bool colored, int historySize, float minValue = 0, float maxValue = 0)
         {
             Value = value;
             Colored = colored;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Cyvinix.Core1.Common.DebugCheck;
 using Cyvinix.Core1.Common.Extensions;
 
 namespace Cyvinix.Core2.Common.DevMode.Cheats
@@ -21,10 +20,10 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 	public interface IDebugInfoProvider
 	{
 		[NotNull, ItemCanBeNull]
-		IEnumerable<(string, string)> OnGetDebugInfos();
+		IEnumerable<(string Caption, string Value)> OnGetDebugInfos();
 	
 		[NotNull, ItemCanBeNull]
-		IEnumerable<(string, DebugInfoValueData)> OnGetValueDebugInfos();
+		IEnumerable<(string Key, DebugInfoValueData Value)> OnGetValueDebugInfos();
 
 		void OnActivated();
 		void OnDeactivated();

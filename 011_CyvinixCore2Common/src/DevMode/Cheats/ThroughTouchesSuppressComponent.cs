@@ -2,6 +2,7 @@ using System;
 using Yuzu;
 using JetBrains.Annotations;
 using Lime;
+using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
@@ -84,7 +85,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 					// Lock at most once per fragment; later fills keep the held lock.
 					if (touchesLock == null)
 					{
-						actualFragment.ThroughTouchesSuppressLock.Lock(out touchesLock);
+						actualFragment.ThroughTouchesSuppressLock.Lock(ref touchesLock);
 						suppressedFragmentRef = new WeakReference<Fragment>(actualFragment);
 					}
 					
@@ -103,7 +104,7 @@ namespace Cyvinix.Core2.Common.DevMode.Cheats
 
 		public ThroughTouchesSuppressComponent()
 		{
-			fillStateHelper = new FillStateHelper(fitSize: false, allowAnimation: true, updateInBackground: false, FillStateInner);
+			fillStateHelper = new FillStateHelper(false, true, false, FillStateInner);
 		}
 	}
 }

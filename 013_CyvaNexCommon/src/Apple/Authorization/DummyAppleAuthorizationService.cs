@@ -4,7 +4,6 @@ using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using CyvaNex.Common.Authorization;
-using CyvaNex.Common.Extensions;
 
 
 namespace CyvaNex.Common.Apple.Authorization

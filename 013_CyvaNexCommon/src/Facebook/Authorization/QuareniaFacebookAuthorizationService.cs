@@ -61,7 +61,7 @@ namespace CyvaNex.Common.Facebook.Authorization
 
 					if (socialManager.IsUserLogged)
 					{
-						UserAccount = new FacebookAccount(socialManager.CurrentUser.Id, socialManager.CurrentUser.Id);
+						UserAccount = new FacebookAccount(socialManager.CurrentUser.Id, socialManager.CurrentUser.Id, null);
 						stateHelper.Value = AuthorizationServiceState.Authorized;
 					}
 					else
@@ -97,7 +97,7 @@ namespace CyvaNex.Common.Facebook.Authorization
 					{
 						if (socialManager.IsUserLogged)
 						{
-							UserAccount = new FacebookAccount(socialManager.CurrentUser.Id, socialManager.CurrentUser.Id);
+							UserAccount = new FacebookAccount(socialManager.CurrentUser.Id, socialManager.CurrentUser.Id, null);
 							stateHelper.Value = AuthorizationServiceState.Authorized;
 						}
 						else

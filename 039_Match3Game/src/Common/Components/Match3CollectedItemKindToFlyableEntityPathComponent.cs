@@ -89,11 +89,11 @@ namespace Match3.Game.Common.Components
             // as soon as it leaves.
             if(Owner?.IsInGame() == true)
             {
-                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnlyInGame);
+                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
             }
             else
             {
-                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnlyInGame);
+                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
             }
         }
 

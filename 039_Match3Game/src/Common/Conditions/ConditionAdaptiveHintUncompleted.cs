@@ -23,7 +23,7 @@ public class ConditionAdaptiveHintUncompleted : AvailabilityConditionBase
 	public override void Subscribe(out IConditionSubscription subscription, Action onChanged, IContextSeeker contextSeeker = null)
 	{
 		new DelegatableNaiveConditionSubscription(out subscription,
-			subscribe: subscription1 =>
+			onSubscribe: subscription1 =>
 			{
 				Match3GlobalEnvironment.Instance.SubscribeOnProgressChanged(onChanged);
 			},
@@ -36,7 +36,7 @@ public class ConditionAdaptiveHintUncompleted : AvailabilityConditionBase
 				// every check.
 				return Match3GlobalEnvironment.Instance.GetComboUsagesCount(adaptiveHintId.ParseEnum<AdaptiveHintTargets>()) <= passTimes;
 			},
-			unsubscribe: subscription1 =>
+			onUnsubscribe: subscription1 =>
 			{
 				Match3GlobalEnvironment.Instance.UnsubscribeOnProgressChanged(onChanged);
 			}).Start();

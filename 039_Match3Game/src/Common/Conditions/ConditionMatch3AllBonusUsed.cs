@@ -18,7 +18,7 @@ public class ConditionMatch3AllBonusUsed : AvailabilityConditionBase
 	public override void Subscribe(out IConditionSubscription subscription, Action onChanged, IContextSeeker contextSeeker = null)
 	{
 		new DelegatableNaiveConditionSubscription(out subscription,
-			subscribe: subscription1 =>
+			onSubscribe: subscription1 =>
 			{
 				storedCount = Match3GlobalEnvironment.Instance.GetAllBonusUsedInLevelCount();
 				Match3GlobalEnvironment.Instance.FinishSubscribed(onChanged);
@@ -38,14 +38,14 @@ public class ConditionMatch3AllBonusUsed : AvailabilityConditionBase
 
 				return valueNumberRangeHelper.Check(count);
 			},
-			unsubscribe: subscription1 => { Match3GlobalEnvironment.Instance.FinishUnsubscribe(onChanged); }).Start();
+			onUnsubscribe: subscription1 => { Match3GlobalEnvironment.Instance.FinishUnsubscribe(onChanged); }).Start();
 	}
 
 	public ConditionMatch3AllBonusUsed()
 	{
 		// Starts unbounded at both ends, so the condition passes for any count until CountRange is
 		// loaded.
-		valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Unbounded, 0, IntValueRangeHelper.EntryType.Unbounded);
+		valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Infinity, 0, IntValueRangeHelper.EntryType.Infinity);
 	}
 
 	/// <summary>

@@ -30,7 +30,7 @@ namespace Match3.Game.Common.Conditions
 			// onChanged fires on subscribe so the snapshot is checked right away; nothing
 			// re-checks it afterwards.
 			new DelegatableNaiveConditionSubscription(out subscription,
-				subscriptions: untilSubscribed => onChanged(),
+				onSubscribe: untilSubscribed => onChanged(),
 				onCheck: (out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;

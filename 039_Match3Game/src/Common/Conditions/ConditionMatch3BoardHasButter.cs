@@ -21,7 +21,7 @@ namespace Match3.Game.Common.Conditions
 			// The only change notification is the one sent on subscribe, so the fixed result is
 			// read once.
 			new DelegatableNaiveConditionSubscription(out subscription,
-				subscriptions: untilSubscribed => onChanged(),
+				onSubscribe: untilSubscribed => onChanged(),
 				onCheck: (out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;

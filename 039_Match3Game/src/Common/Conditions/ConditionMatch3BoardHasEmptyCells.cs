@@ -20,7 +20,7 @@ namespace Match3.Game.Common.Conditions
 			PlayBoard match3Board = contextSeeker?.FindContext<PlayBoard>();
 
 			new DelegatableNaiveConditionSubscription(out subscription,
-				subscriptions: untilSubscribed =>
+				onSubscribe: untilSubscribed =>
 				{
 					if (match3Board != null)
 					{

@@ -22,7 +22,7 @@ namespace Match3.Game.Common.Conditions
 
 			// onChanged fires only on subscribe, so callers read the stored result once.
 			new DelegatableNaiveConditionSubscription(out subscription,
-				subscriptions: untilSubscribed => onChanged(),
+				onSubscribe: untilSubscribed => onChanged(),
 				onCheck: (out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;

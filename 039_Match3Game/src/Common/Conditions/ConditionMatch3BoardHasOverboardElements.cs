@@ -24,7 +24,7 @@ namespace Match3.Game.Common.Conditions
 			bool result = HasOverboardElements(match3Board);
 
 			new DelegatableNaiveConditionSubscription(out subscription,
-				subscriptions: untilSubscribed => onChanged(),
+				onSubscribe: untilSubscribed => onChanged(),
 				onCheck: (out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;

@@ -21,8 +21,8 @@ namespace Match3.Game.Common.Conditions
 
 			new DelegatableNaiveConditionSubscription(
 					out subscription,
-					trigger: _ => onChanged(),
-					onCheckDelegate: delegate (out TimeSpan? time, out int? increment)
+					onSubscribe: _ => onChanged(),
+					onCheck: delegate (out TimeSpan? time, out int? increment)
 					{
 						increment = null;
 						time = null;

@@ -22,7 +22,7 @@ namespace Match3.Game.Common.Conditions
 
 			new DelegatableNaiveConditionSubscription(
 				out subscription,
-				trigger: delegate (NestedSubscriptionHolder handler)
+				onSubscribe: delegate (NestedSubscriptionHolder handler)
 				{
 					// With no host or goal list, no handler is attached, and the check below then
 					// stays false.
@@ -34,7 +34,7 @@ namespace Match3.Game.Common.Conditions
 						}
 					}
 				},
-				onCheckDelegate: delegate (out TimeSpan? time, out int? increment)
+				onCheck: delegate (out TimeSpan? time, out int? increment)
 				{
 					increment = null;
 					time = null;
@@ -43,7 +43,7 @@ namespace Match3.Game.Common.Conditions
 					// follows the live goal state.
 					return match3Host?.IsAllGoalsReached() == true;
 				},
-				unsubscriber: delegate(NestedSubscriptionHolder handler)
+				onUnsubscribe: delegate(NestedSubscriptionHolder handler)
 				{
 
 					// Detaching relies on Goals holding the same goals as when the handlers were

@@ -21,8 +21,8 @@ namespace Match3.Game.Common.Conditions
 			new DelegatableOptimizedNaiveConditionSubscription(
 				out subscription,
 				onChanged,
-				trigger: (conditionSubscription, handler) => match3BoardMonitorContext?.BoardMonitor?.Subscribe(conditionSubscription.NotifyChanged),
-				onCheckDelegate: delegate (out TimeSpan? time, out int? increment)
+				onSubscribe: (conditionSubscription, handler) => match3BoardMonitorContext?.BoardMonitor?.Subscribe(conditionSubscription.NotifyChanged),
+				onCheck: delegate (out TimeSpan? time, out int? increment)
 				{
 					increment = null;
 					time = null;
@@ -30,7 +30,7 @@ namespace Match3.Game.Common.Conditions
 					// monitor. Any other value fails when the monitor is missing.
 					return PhaseNumber == 0 ? true : match3BoardMonitorContext?.BoardMonitor?.BoardPhase == PhaseNumber;
 				},
-				unsubscriber: (conditionSubscription, handler) => match3BoardMonitorContext?.BoardMonitor?.Unsubscribe(conditionSubscription.NotifyChanged))
+				onUnsubscribe: (conditionSubscription, handler) => match3BoardMonitorContext?.BoardMonitor?.Unsubscribe(conditionSubscription.NotifyChanged))
 				.Start();
 		}
 

@@ -21,15 +21,15 @@ namespace Match3.Game.Common.Conditions
 			new DelegatableOptimizedNaiveConditionSubscription(
 				out subscription,
 				onChanged,
-				trigger: (conditionSubscription, handler) => match3HostMonitor?.Subscribe(conditionSubscription.NotifyChanged),
-				onCheckDelegate: delegate (out TimeSpan? timeLeft, out int? incrementLeft)
+				onSubscribe: (conditionSubscription, handler) => match3HostMonitor?.Subscribe(conditionSubscription.NotifyChanged),
+				onCheck: delegate (out TimeSpan? timeLeft, out int? incrementLeft)
 				{
 					timeLeft = null;
 					incrementLeft = null;
 					// Comparing with true makes a missing monitor count as false.
 					return match3HostMonitor?.IsOneHammerUsageToWin() == true;
 				},
-				unsubscriber: (conditionSubscription, handler) => match3HostMonitor?.Unsubscribe(conditionSubscription.NotifyChanged))
+				onUnsubscribe: (conditionSubscription, handler) => match3HostMonitor?.Unsubscribe(conditionSubscription.NotifyChanged))
 				.Start();
 		}
 	}

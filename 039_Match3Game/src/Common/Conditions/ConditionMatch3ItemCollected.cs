@@ -33,7 +33,7 @@ namespace Match3.Game.Common.Conditions
 		{
 			new DelegatableNaiveConditionSubscription(
 				out subscription,
-				trigger: delegate (NestedSubscriptionHolder handler)
+				onSubscribe: delegate (NestedSubscriptionHolder handler)
 				{
 					// The baseline is taken at subscribe time, so the first increment counts only
 					// items collected after subscribing.
@@ -42,7 +42,7 @@ namespace Match3.Game.Common.Conditions
 					Match3GlobalEnvironment.Instance.FinishSubscribed(onChanged);
 				},
 
-				onCheckDelegate: delegate (out TimeSpan? time, out int? increment)
+				onCheck: delegate (out TimeSpan? time, out int? increment)
 				{
 					int currentCount = Match3GlobalEnvironment.Instance.GetCollectedItemTotalCount(ItemKind);
 
@@ -62,7 +62,7 @@ namespace Match3.Game.Common.Conditions
 					return valueNumberRangeHelper.Check(currentCount);
 				},
 				
-				unsubscriber: delegate (NestedSubscriptionHolder handler)
+				onUnsubscribe: delegate (NestedSubscriptionHolder handler)
 				{
 					Match3GlobalEnvironment.Instance.FinishUnsubscribe(onChanged);
 				})

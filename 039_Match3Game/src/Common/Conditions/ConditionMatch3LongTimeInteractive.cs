@@ -27,9 +27,9 @@ namespace Match3.Game.Common.Conditions
 			new DelegatableOptimizedNaiveConditionSubscription(
 				out subscription,
 				onChanged: onChanged,
-				onHandleSubscriptions: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Subscribe(conditionSubscription.NotifyChanged),
+				onSubscribe: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Subscribe(conditionSubscription.NotifyChanged),
 				onCheck: IsConditionSatisfied,
-				onHandleUnsubscriptions: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Unsubscribe(conditionSubscription.NotifyChanged)
+				onUnsubscribe: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Unsubscribe(conditionSubscription.NotifyChanged)
 			).Start();
 
 			// Fails when Target does not parse as an AdaptiveHintTargets name or the monitor has

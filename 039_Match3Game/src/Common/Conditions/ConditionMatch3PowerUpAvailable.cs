@@ -37,7 +37,7 @@ namespace Match3.Game.Common.Conditions
 
 			new DelegatableNaiveConditionSubscription(
 				out subscription,
-				onNotifyChange: _ => onChanged(),
+				onSubscribe: _ => onChanged(),
 				onCheck: (out TimeSpan? time, out int? increment) =>
 				{
 					increment = null;

@@ -28,9 +28,9 @@ namespace Match3.Game.Common.Conditions
 			new DelegatableOptimizedNaiveConditionSubscription(
 				out subscription,
 				onChanged: onChanged,
-				onHandleSubscriptions: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Subscribe(conditionSubscription.NotifyChanged),
+				onSubscribe: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Subscribe(conditionSubscription.NotifyChanged),
 				onCheck: IsConditionSatisfied,
-				onHandleUnsubscriptions: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Unsubscribe(conditionSubscription.NotifyChanged)
+				onUnsubscribe: (conditionSubscription, _) => match3BoardMonitorContext?.BoardMonitor.Unsubscribe(conditionSubscription.NotifyChanged)
 			).Start();
 
 			bool IsConditionSatisfied(out TimeSpan? time, out int? increment)

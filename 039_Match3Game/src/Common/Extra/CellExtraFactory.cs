@@ -14,7 +14,7 @@ namespace Match3.Game.Common.Extra
 	/// </summary>
 	public static class CellExtraFactory
 	{
-		public static bool Contains<T>(List<ICellExtraData> extras) where T : ICellExtraData
+		public static bool Contains<T>(this List<ICellExtraData> extras) where T : ICellExtraData
 		{
 			// Stops at the first match instead of scanning the whole list.
 			return TryGet(extras, out T _);
@@ -38,7 +38,7 @@ namespace Match3.Game.Common.Extra
 		/// <summary>
 		/// Returns the first match in list order; later duplicates are ignored.
 		/// </summary>
-		public static bool TryGet<T>(List<ICellExtraData> extras, out T extra) where T : ICellExtraData
+		public static bool TryGet<T>(this List<ICellExtraData> extras, out T extra) where T : ICellExtraData
 		{
 			foreach (var item in extras)
 			{

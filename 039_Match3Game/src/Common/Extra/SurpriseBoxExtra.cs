@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Lime;
 using Match3.Game.Common.Extra.EntriesDescription;
 using Match3.Game.Mechanics;
-using Yuzu;
 
 using YuzuMemberAttribute = Match3.Game.Common.Yuzu.YuzuMemberAttribute;
 

@@ -2,7 +2,6 @@
 
 using System;
 using Lime;
-using Yuzu;
 
 using YuzuMemberAttribute = Match3.Game.Common.Yuzu.YuzuMemberAttribute;
 

@@ -1,4 +1,3 @@
-using Match3.Presentation.Common.Event;
 
 namespace Match3.Game.Mechanics.CellMechanic
 {

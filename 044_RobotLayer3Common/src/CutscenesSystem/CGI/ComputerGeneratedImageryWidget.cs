@@ -1,9 +1,10 @@
 using Cyvinix.Core1.Common.Camera;
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core1.Common.Extensions;
 using Lime;
 using System;
+using Exception = System.Exception;
 
 namespace Robot.Layer3.Common.CutscenesSystem.CGI
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cyvinix.Core1.Common.Attributes;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;

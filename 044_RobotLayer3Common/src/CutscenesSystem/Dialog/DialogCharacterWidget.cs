@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.Assets;
-using Cyvinix.Core1.Common.Assets.AssetBuildType;
-using Cyvinix.Core1.Common.Attributes;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cyvinix.Core1.Common.Assets;
-using Cyvinix.Core1.Common.Assets.AssetBuildType;
-using Cyvinix.Core1.Common.Attributes;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Lime;
 using Yuzu;

@@ -4,8 +4,6 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
-using Robot.Layer3.Common.Common.Fragments;
-using Robot.Layer3.Common.Common.StatesLibrary;
 
 namespace Robot.Layer3.Common.Fragments.Match3
 {

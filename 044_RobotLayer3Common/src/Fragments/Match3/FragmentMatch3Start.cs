@@ -9,8 +9,6 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
-using Robot.Layer3.Common.Common.Fragments;
-using Robot.Layer3.Common.Common.StatesLibrary;
 
 namespace Robot.Layer3.Common.Fragments.Match3
 {
@@ -70,9 +68,9 @@ namespace Robot.Layer3.Common.Fragments.Match3
 		public FragmentMatch3Start()
 		{
 			selectAnimationHelper = new SelectAnimationsHelper<PopupState>(
-				host: this,
-				markersGroupId: "PopupState",
-				markersAndIds: new (PopupState, string)[]
+				owner: this,
+				animationId: "PopupState",
+				markers: new (PopupState, string)[]
 				{
 					(PopupState.Default, "Default"),
 					(PopupState.Match3, "Match3"),
@@ -205,7 +203,7 @@ namespace Robot.Layer3.Common.Fragments.Match3
 
 		public IEnumerable<(string, object)> TangerineListCustomMarkerIds()
 		{
-			return selectAnimationHelper.TangerineListMarkerIds(allowCustomMarkerIds: false);
+			return selectAnimationHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 
 		/// <summary>

@@ -10,11 +10,9 @@ using Cyvinix.Core1.Common.Time;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Robot.Layer3.Common.World.Characters;
-using Robot.Layer3.Common.World.Common;
 using Robot.Layer3.Common.World.InteractionScenes;
 using Robot.Layer3.Common.World.Items;
 using Robot.Layer3.Common.World.SpeechSystem;
-using Robot.Layer3.Common.World.SpeechSystem.Common;
 using NavigationGraph = Cyvinix.Core1.Common.NavigationSystem.NavigationGraph;
 using NavigationFollower = Cyvinix.Core1.Common.NavigationSystem.NavigationFollower;
 
@@ -280,12 +278,12 @@ namespace Robot.Layer3.Common.World.AiScripts
 			{
 				// When a path was under way, the character is moved to the next waypoint so it
 				// does not freeze mid-segment on detach. This only happens when the follower is
-				// Free and still belongs to the current environment.
+				// Moving and still belongs to the current environment.
 				Vector2? vector = navigationFollower?.GetNextPointPosition();
 				Matrix32 matrix = WorldManager.Instance.CalcGroundToScreenTransform();
 				Vector2? vector2 = ((!vector.HasValue) ? ((Vector2?)null) : new Vector2?(vector.GetValueOrDefault() * matrix));
 				Vector2? vector3 = vector2;
-				if (vector3.HasValue && navigationFollower.State == NavigationFollower.StateType.Free && appliedEnvironmentId == AiScriptsManager.Instance.EnvironmentId)
+				if (vector3.HasValue && navigationFollower.State == NavigationFollower.StateType.Moving && appliedEnvironmentId == AiScriptsManager.Instance.EnvironmentId)
 				{
 					character.Move(new CharacterTransform(vector3.Value, navigationFollower.Rotation), AiScriptsManager.Reason);
 				}
@@ -450,10 +448,10 @@ namespace Robot.Layer3.Common.World.AiScripts
 						{
 							character.Move(new CharacterTransform(navigationFollower.Position * WorldManager.Instance.CalcGroundToScreenTransform(), navigationFollower.Rotation), AiScriptsManager.Reason);
 						}
-						// A Missing follower state ends the walk the same way as reaching the
+						// A Finished follower state ends the walk the same way as reaching the
 						// target. Re-calling ConsumeDesiredItem while walking lets a newly set
 						// item redirect the path mid-walk.
-						if (navigationFollower == null || navigationFollower.State == NavigationFollower.StateType.Missing)
+						if (navigationFollower == null || navigationFollower.State == NavigationFollower.StateType.Finished)
 						{
 							ExitMoveState();
 							stateHelper.Value = StateType.AfterMoving;
@@ -589,7 +587,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 			SetDesiredItem(null);
 			// A still-valid current follower is passed to FindPath, so a redirect continues
 			// smoothly from the current motion.
-			bool fallbackOldNavigationFollower = navigationFollower != null && navigationFollower.State != NavigationFollower.StateType.Missing;
+			bool fallbackOldNavigationFollower = this.navigationFollower != null && this.navigationFollower.State != NavigationFollower.StateType.Finished;
 			Vector2? vector = WorldManager.Instance.GroundConversationHost.CalculatePositionFor(staticItem);
 			if (!vector.HasValue)
 			{

@@ -135,7 +135,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 						continue;
 
 					foreach (IInteractionData interactionData in
-						staticItem.GetInteractions(character.Id, useConditions: true))
+						staticItem.GetInteractions(character.Id, withScene: true))
 					{
 						// An interaction shared by several items at the same point adds its weight
 						// only once, so the point is not favoured merely for holding duplicates.

@@ -1,6 +1,5 @@
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.Tangerine.Utils;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Robot.Layer3.Common.World.SpeechSystem;
@@ -35,7 +34,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 
         #region IBubbleProvider interface
 
-        List<(WeakReference<Widget> widget, Vector2 position)> IBubbleProvider.GetBubbleAnchorPoint(Anchor anchor, Widget requiredTopmostParent)
+        List<(WeakReference<Widget> Character, Vector2 Position)> IBubbleProvider.GetBubbleAnchorPoint(Anchor anchor, Widget requiredTopmostParent)
         {
             if (Owner == null)
             {
@@ -44,7 +43,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 
             // Bubbles belong to one topmost hierarchy; an owner under a different root gives no
             // anchor points.
-            if (requiredTopmostParent != Owner.FindTopmostParentWidget())
+            if (requiredTopmostParent != Owner.AsWidget?.FindTopmostParentWidget())
             {
                 return null;
             }

@@ -54,27 +54,27 @@ namespace Robot.Layer3.Common.World.Bubbles
 		public BubbleContainer()
 		{
 			this.selectModeAnimationsHelper = new SelectAnimationsHelper<ModeMarkerType>(
-				ownerNode: this,
-				abstractAnimationId: "Mode",
+				this,
+				"Mode",
 				new ValueTuple<ModeMarkerType, string>(ModeMarkerType.Show, "Show"),
 				new ValueTuple<ModeMarkerType, string>(ModeMarkerType.Hide, "Hide"),
 				new ValueTuple<ModeMarkerType, string>(ModeMarkerType.Gone, "Gone"));
 
 			this.selectFadeAnimationsHelper = new SelectAnimationsHelper<FadeMarkerType>(
-				ownerNode: this,
-				abstractAnimationId: "Fade",
+				this,
+				"Fade",
 				new ValueTuple<FadeMarkerType, string>(FadeMarkerType.In, "In"),
 				new ValueTuple<FadeMarkerType, string>(FadeMarkerType.Out, "Out"));
 
-			this.textHelper = new LimeReferenceHelper<SimpleText>(provider: this, hostPropertyName: "BubbleMessageText");
+			this.textHelper = new LimeReferenceHelper<SimpleText>(lifeCycleProvider: this, targetPath: "BubbleMessageText");
 
-			this.imageHelper = new LimeReferenceHelper<Image>(provider: this, hostPropertyName: "BubbleMessageImage");
+			this.imageHelper = new LimeReferenceHelper<Image>(lifeCycleProvider: this, targetPath: "BubbleMessageImage");
 
-			this.tailHelper = new LimeReferenceHelper<Widget>(provider: this, hostPropertyName: "BubbleTail");
+			this.tailHelper = new LimeReferenceHelper<Widget>(lifeCycleProvider: this, targetPath: "BubbleTail");
 
-			this.SlidingAreaHelper = new LimeReferenceHelper<Widget>(provider: this, hostPropertyName: "BubbleSlidingArea");
+			this.SlidingAreaHelper = new LimeReferenceHelper<Widget>(lifeCycleProvider: this, targetPath: "BubbleSlidingArea");
 
-			this.bubbleHelper = new LimeReferenceHelper<Widget>(provider: this, hostPropertyName: "Bubble");
+			this.bubbleHelper = new LimeReferenceHelper<Widget>(lifeCycleProvider: this, targetPath: "Bubble");
 		}
 
 		public void Initialize(BubbleDescription bubbleDescription)
@@ -414,7 +414,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 				// If the provider returns null this frame, the last non-null anchor list is kept.
 				// Placement can then go on with the previous points.
 				this.lastSuccessfulAnchorPositions.TryGetValue(anchor, out var previousBubbleAnchorPoints);
-				var currentBubbleAnchorPoints = this.BubbleProvider.GetBubbleAnchorPoint(anchor, rootWidget: this.FindTopmostParentWidget());
+				var currentBubbleAnchorPoints = this.BubbleProvider.GetBubbleAnchorPoint(anchor, requiredTopmostParent: this.FindTopmostParentWidget());
 				this.lastSuccessfulAnchorPositions[anchor] = currentBubbleAnchorPoints ?? previousBubbleAnchorPoints;
 			}
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.Assets;
-using Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
+using static Cyvinix.Core1.Common.CitronLifeCycle.CitronBehaviorComponentLibrary;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Lime;

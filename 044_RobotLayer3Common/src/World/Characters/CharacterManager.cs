@@ -31,7 +31,7 @@ namespace Robot.Layer3.Common.World.Characters
 		/// current environment, so widgets registered later replay it; widgets are told in every
 		/// case.
 		/// </summary>
-		public void Say(string characterId, ReplicaDescription replica, int? environmentId)
+		public void Say(string characterId, ReplicaDescription replica, int? environmentId = null)
 		{
 			if (environmentId == null)
 				environmentId = environment.GetEnvironmentId();
@@ -78,7 +78,7 @@ namespace Robot.Layer3.Common.World.Characters
 
 		public void QuietSafe(string characterId,
 			ReplicaDescription expectedReplica,
-			int? environmentId)
+			int? environmentId = null)
 		{
 			SaySafe(characterId,
 				ReplicaDescription.BuildEmpty(),

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.Animations;
@@ -61,7 +62,7 @@ namespace Robot.Layer3.Common.World.Characters
         int appliedEnvironmentId;
         float characterOutOfViewSeconds;
 
-        List<(WeakReference<Widget>, Vector2)> IBubbleProvider.GetBubbleAnchorPoint(Anchor anchor, Widget requiredTopmostParent)
+        List<(WeakReference<Widget> Character, Vector2 Position)> IBubbleProvider.GetBubbleAnchorPoint(Anchor anchor, Widget requiredTopmostParent)
         {
             var result = new List<(WeakReference<Widget>, Vector2)>();
             var anchorNode = anchor switch {
@@ -118,7 +119,7 @@ namespace Robot.Layer3.Common.World.Characters
             AnimationSyncHelper.OnRegistered(
                 characterId,
                 environmentId,
-                HiddenMode switch { HidingMode.Original => BaseAnimationSyncHelper.HidingMode.Original, HidingMode.Surrogate => BaseAnimationSyncHelper.HidingMode.Surrogate, _ => BaseAnimationSyncHelper.HidingMode.Nasted },
+                HiddenMode switch { HidingMode.Original => BaseAnimationSyncHelper.HidingMode.Original, HidingMode.Surrogate => BaseAnimationSyncHelper.HidingMode.Surrogate, _ => BaseAnimationSyncHelper.HidingMode.Undefined },
                 new[] { DefaultRuntimeAnimationId }
             );
         }
@@ -162,9 +163,9 @@ namespace Robot.Layer3.Common.World.Characters
             
             using (fillStateHelper.BeginTransaction())
             {
-                fillStateHelper.SetField(ref replicaTextByProvider, ref replica.Text);
-                fillStateHelper.SetField(ref replicaSpriteByProvider, ref replica.Sprite);
-                fillStateHelper.SetField(ref replicaIsCinematicByProvider, ref replica.IsCinematic);
+                fillStateHelper.SetField(ref replicaTextByProvider, in replica.Text);
+                fillStateHelper.SetField(ref replicaSpriteByProvider, in replica.Sprite);
+                fillStateHelper.SetField(ref replicaIsCinematicByProvider, in replica.IsCinematic);
             }
         }
 
@@ -208,7 +209,7 @@ namespace Robot.Layer3.Common.World.Characters
 
             // Registration precedes starting the helpers, because their fill callbacks call into
             // CharacterManager using this Id.
-            if (this.IsInGame(byOwnerChain: false))
+            if (this.IsInGame())
             {
                 CharacterManager.Instance.Register(Id, this);
                 fillStateByTanHelper.Start();
@@ -504,7 +505,7 @@ namespace Robot.Layer3.Common.World.Characters
 
         public IEnumerable<(string name, object value)> ListTangerineOnVisibilityAnimationIds() => onVisibilitySelectAnimationsHelper.TangerineListAnimationIds();
 
-        public IEnumerable<(string name, object value)> ListTangerineOnVisibilityMarkerIds() => onVisibilitySelectAnimationsHelper.TangerineListMarkerIds(isTimeline: false);
+        public IEnumerable<(string name, object value)> ListTangerineOnVisibilityMarkerIds() => onVisibilitySelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 
         bool isVisibleByProvider = true;
 
@@ -863,24 +864,24 @@ namespace Robot.Layer3.Common.World.Characters
             // The registry-facing state and the Tangerine-authored replica use separate helpers,
             // so each one fills and cleans on its own; only the first carries the cleanup.
             fillStateHelper = new FillStateHelper(
-                appliedUpdateMode: false,
-                appliedAnimationMode: true,
-                fillMode: false,
+                false,
+                true,
+                false,
                 onFillState: FillStateInner,
                 onStartState: null,
                 onCleanState: CleanStateInner,
                 onRestartState: null,
-                getFrameIndex: Game.Instance.GetFrameIndex
+                batchProvider: Game.Instance.GetFrameIndex
             );
             fillStateByTanHelper = new FillStateHelper(
-                appliedUpdateMode: false,
-                appliedAnimationMode: true,
-                fillMode: false,
+                false,
+                true,
+                false,
                 onFillState: FillStateByTanInner,
                 onStartState: null,
                 onCleanState: null,
                 onRestartState: null,
-                getFrameIndex: Game.Instance.GetFrameIndex
+                batchProvider: Game.Instance.GetFrameIndex
             );
             AnimationSyncHelper = new AnimationSyncHelper<CharacterWidget>(this, CharacterManager.Instance.AnimationSyncManagerHelper);
         }

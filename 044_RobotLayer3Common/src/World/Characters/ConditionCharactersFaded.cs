@@ -1,5 +1,4 @@
 using Cyvinix.Core1.Common.Conditions;
-using Cyvinix.Core1.Common.Tangerine.Utils;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using System;

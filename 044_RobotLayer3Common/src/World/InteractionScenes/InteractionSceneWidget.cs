@@ -3,11 +3,10 @@ namespace Robot.Layer3.Common.World.InteractionScenes {
 	using System.Collections.Generic;
 	using System.Linq;
 	using Cyvinix.Core1.Common.CitronLifeCycle;
-	using Cyvinix.Core1.Common.CommonMessages;
 	using Cyvinix.Core1.Common.IsometricSorting;
 	using Cyvinix.Core1.Common.Utils;
-	using CyvaNex.Common.PingTestMessages;
 	using Lime;
+	using Yuzu;
 	using Robot.Layer3.Common.World.Characters;
 	using Robot.Layer3.Common.World.SpeechSystem;
 	using Exception = Lime.Exception;
@@ -180,7 +179,7 @@ namespace Robot.Layer3.Common.World.InteractionScenes {
 			return this.selectAnimationsHelper.TangerineListAnimationIds();
 		}
 		public IEnumerable<(string DisplayText, object Value)> TangerineListMarkerIds() {
-			return this.selectAnimationsHelper.TangerineListMarkerIds(listContinuousAnimations: false);
+			return this.selectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 	}
 }

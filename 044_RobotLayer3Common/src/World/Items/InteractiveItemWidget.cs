@@ -46,13 +46,13 @@ namespace Robot.Layer3.Common.World.Items
 		public InteractiveItemWidget()
 		{
 			fillStateHelper = new FillStateHelper(
-				allowZeroFillState: false,
-				allowAnimateClean: true,
-				createWidgetListInputIfAbsent: false,
-				fillState: FillStateInner,
-				startState: null,
-				cleanState: CleanStateInner,
-				restartState: null);
+				false,
+				true,
+				false,
+				onFillState: FillStateInner,
+				onStartState: null,
+				onCleanState: CleanStateInner,
+				onRestartState: null);
 
 			Gestures.Add(new LongTapGesture(LongTapDurationSec, RequestCustomization));
 		}

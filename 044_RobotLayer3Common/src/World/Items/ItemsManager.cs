@@ -73,7 +73,7 @@ namespace Robot.Layer3.Common.World.Items
 			var shouldBeVisible = !hiddenItems.TryGetValue(itemId, out var value) || value == 0;
 			itemWidget.ProvideHiddenState(shouldBeVisible);
 			
-			if (itemWidget.ExternalHiddenMode == InteractiveItemHiddenMode.PrimaryWorld)
+			if (itemWidget.ExternalHiddenMode == StaticItemWidget.ExternalHidingMode.Original)
 				PrimaryItemRegistered?.Invoke(itemWidget);
 		}
 
@@ -83,7 +83,7 @@ namespace Robot.Layer3.Common.World.Items
 			
 			item.OnUnregistered();
 			
-			if (item.ExternalHiddenMode == InteractiveItemHiddenMode.PrimaryWorld)
+			if (item.ExternalHiddenMode == StaticItemWidget.ExternalHidingMode.Original)
 				PrimaryItemUnregistered?.Invoke(item);
 		}
 
@@ -156,7 +156,7 @@ namespace Robot.Layer3.Common.World.Items
 		private void RaiseItemTapped(StaticItemWidget itemWidget)
 		{
 			// Only taps on PrimaryWorld items are raised to listeners.
-			if (itemWidget.ExternalHiddenMode == InteractiveItemHiddenMode.PrimaryWorld)
+			if (itemWidget.ExternalHiddenMode == StaticItemWidget.ExternalHidingMode.Original)
 				ItemTapped?.Invoke(itemWidget);
 		}
 

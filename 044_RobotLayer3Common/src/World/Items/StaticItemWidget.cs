@@ -102,7 +102,7 @@ namespace Robot.Layer3.Common.World.Items
 
 		public IEnumerable<(string id, object value)> TangerineListEnabledMarkerIds()
 		{
-			return enabledSelectAnimationsHelper.TangerineListMarkerIds(showBuiltInMarkers: false);
+			return enabledSelectAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 
 		public bool DisableSerialize()

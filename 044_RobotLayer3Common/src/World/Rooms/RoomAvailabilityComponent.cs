@@ -4,8 +4,6 @@ using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;
 using Cyvinix.Core1.Common.Extensions;
-using Lime.Graphics.Platform;
-using PixelFormat = Lime.PixelFormat;
 using Cyvinix.Core1.Common.IsometricSorting;
 
 namespace Robot.Layer3.Common.World.Rooms

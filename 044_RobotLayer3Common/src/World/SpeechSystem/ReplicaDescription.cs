@@ -1,17 +1,10 @@
 using System;
-using AppActivities;
-using Cyvinix.Core1.Common.AccessoriesSystem;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Branding.Common.TextLocalization;
 using Lime;
 
-using Match3GameCitronPlugin;
-using Cyvinix.Core1.Common.CameraEffects;
-using Cyvinix.Core1.Common.GameCommon.ActionProcessors;
-using Cyvinix.Core2.Common.GameSettings;
 
 namespace Robot.Layer3.Common.World.SpeechSystem
 {
@@ -24,7 +17,7 @@ namespace Robot.Layer3.Common.World.SpeechSystem
         public readonly ITexture Sprite;
         public readonly bool IsCinematic;
 
-        public ReplicaDescription(string text, ITexture sprite, bool isCinematic)
+        public ReplicaDescription(string text, ITexture sprite = null, bool isCinematic = false)
         {
             Text = text;
             Sprite = sprite;

@@ -7,6 +7,7 @@ using Cyvinix.Core1.Common.FlyableEntity;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;
+using Match3.Game.Mechanics;
 
 namespace Match3.Game.Common.Components.Mechanics
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Cyvinix.Core1.Common;
 using Lime;
 using Match3.Game.Common.Components.PowerUps.Settings;
-using Match3.Game.Map;
 using Match3.Game.Mechanics;
 
 namespace Match3.Game.Common.Components.PowerUps

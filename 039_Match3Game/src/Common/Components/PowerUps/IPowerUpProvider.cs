@@ -1,4 +1,3 @@
-using Match3.Game.Common.Components.Powerups;
 using Match3.Game.Mechanics;
 using Cyvinix.Core1.Common.Utils;
 using Lime;

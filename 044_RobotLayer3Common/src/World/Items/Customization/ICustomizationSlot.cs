@@ -1,4 +1,3 @@
-using Cyvinix.Core1.Common.Gui.Common;
 
 namespace Robot.Layer3.Common.World.Items.Customization
 {

@@ -6,6 +6,7 @@ namespace Robot.Layer3.Common.World.Items.Customization {
 	using Cyvinix.Core1.Common.Extensions;
 	using Cyvinix.Core1.Common.Utils;
 	using Lime;
+	using Yuzu;
 	using Widget = Lime.Widget;
 
 	/// <summary>
@@ -194,7 +195,7 @@ namespace Robot.Layer3.Common.World.Items.Customization {
 
 		[Obsolete("Tan Only", true)]
 		public IEnumerable<(string DisplayText, object Value)> TangerineListEnabledMarkerIds() {
-			return animationsHelper.TangerineListMarkerIds(listContinuousAnimations: false);
+			return animationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 
 		[Obsolete("Tan Only", true)]
@@ -204,7 +205,7 @@ namespace Robot.Layer3.Common.World.Items.Customization {
 
 		[Obsolete("Tan Only", true)]
 		public IEnumerable<(string DisplayText, object Value)> TangerineListEnabledBubblesMarkerIds() {
-			return bubbleAnimationsHelper.TangerineListMarkerIds(listContinuousAnimations: false);
+			return bubbleAnimationsHelper.TangerineListMarkerIds(includeEmptyMarker: false);
 		}
 
 
@@ -349,9 +350,9 @@ namespace Robot.Layer3.Common.World.Items.Customization {
 		/// </summary>
 		public ItemCustomizationSlot() {
 			buttonWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this);
-			imageWidgetReferenceHelper = new LimeReferenceHelper<Image>(this, expectsNulls: true);
-			bubbleSkinNameWidgetReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, expectsNulls: true);
-			bubbleSkinCostWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, expectsNulls: true);
+			imageWidgetReferenceHelper = new LimeReferenceHelper<Image>(this);
+			bubbleSkinNameWidgetReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this);
+			bubbleSkinCostWidgetReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this);
 			animationsHelper = new SelectAnimationsHelper<AnimationEnum>(this, (AnimationEnum.Select, "Select"), (AnimationEnum.Deselect, "Deselect")) {
 				DisplayAnimationId = "Default"
 			};
@@ -380,11 +381,11 @@ namespace Robot.Layer3.Common.World.Items.Customization {
 				widget => widget.Clicked += TriggerClick, 
 				widget => widget.Clicked -= TriggerClick);
 
-			bubbleSkinNameWidgetReferenceHelper.Resetup(resetupAfterSetInstance: FillState);
-			bubbleSkinCostWidgetReferenceHelper.Resetup(resetupAfterSetInstance: FillState);
+			bubbleSkinNameWidgetReferenceHelper.Resetup(null, null, FillState);
+			bubbleSkinCostWidgetReferenceHelper.Resetup(null, null, FillState);
 
 			imageWidgetReferenceHelper.Resetup(
-				resetupAfterSetInstance: FillState);
+				null, null, FillState);
 		}
 
 		/// <summary>

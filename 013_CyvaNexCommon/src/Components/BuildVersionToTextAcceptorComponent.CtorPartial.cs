@@ -1,0 +1,16 @@
+using Cyvinix.Core1.Common.Utils;
+
+namespace CyvaNex.Common.Components
+{
+    public partial class BuildVersionToTextAcceptorComponent
+    {
+        /// <summary>
+        /// Acceptors found later are filled as they appear.
+        /// </summary>
+        private void CtorPartial()
+        {
+            fillStateHelper = new FillStateHelper(FillState);
+            textAcceptorReferenceHelper.Resetup(null, null, fillStateHelper.ModelChangedForSubscription);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Match3.Game.Mechanics
+{
+	/// <summary>
+	/// A pack of pads spread over several cells.
+	/// </summary>
+	public interface IPadPack : IBlocker
+	{
+	}
+}
