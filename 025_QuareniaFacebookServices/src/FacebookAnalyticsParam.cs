@@ -106,6 +106,14 @@ public enum FacebookAnalyticsParam
     /// </summary>
     TotalValue,
 
+    LocationId,
+
+    EarnCreditAmount,
+
+    Subscription,
+
+    CurrentLevel,
+
 
     /// <summary>
     /// Records any additional information that may be important for app analytics.

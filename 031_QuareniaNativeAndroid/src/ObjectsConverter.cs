@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Quarenia.Native.Android
 {
-    public class ObjectsConverter
+    public static class ObjectsConverter
     {
         /// <summary>
         /// Carries an arbitrary managed object through APIs that accept only Java objects; Java
@@ -24,7 +24,7 @@ namespace Quarenia.Native.Android
         /// long, char and byte, is wrapped in a JavaHolder so the managed value can cross into Java
         /// and be read back.
         /// </summary>
-        public static Java.Lang.Object ConvertToJavaObject(object obj)
+        public static Java.Lang.Object ConvertToJavaObject(this object obj)
         {
             return obj switch
             {
@@ -43,7 +43,7 @@ namespace Quarenia.Native.Android
         /// Converts each entry by its runtime type; nested dictionaries become nested bundles
         /// recursively, so a cyclic dictionary would recurse without end.
         /// </summary>
-        public static Bundle DictionaryToBundle(Dictionary<string, object> @params)
+        public static Bundle DictionaryToBundle(this Dictionary<string, object> @params)
         {
             var bundle = new Bundle();
 
