@@ -45,14 +45,14 @@ namespace Lime
 	}
 
 	/// <summary>A list whose items get the list's owner as their own.</summary>
-	public partial class AnimableList<T> : Animable, IList<T> where T : IAnimable
+	public partial class AnimableList<T> : Animable, IList<T>
 	{
 		private readonly List<T> list = new List<T>();
 		public int Count => list.Count;
 		public bool IsReadOnly => false;
-		public T this[int index] { get => list[index]; set { list[index] = value; value.Owner = this; } }
+		public T this[int index] { get => list[index]; set { list[index] = value; ((IAnimable)value).Owner = this; } }
 		public void Add(T item) => Insert(list.Count, item);
-		public void Insert(int index, T item) { list.Insert(index, item); item.Owner = this; }
+		public void Insert(int index, T item) { list.Insert(index, item); ((IAnimable)item).Owner = this; }
 		public bool Remove(T item) => list.Remove(item);
 		public void RemoveAt(int index) => list.RemoveAt(index);
 		public void Clear() => list.Clear();

@@ -132,11 +132,6 @@ namespace Lime
 		public void Debug(string message) => Console.WriteLine("[Debug] " + message);
 	}
 
-	public static partial class Log
-	{
-		public static Logger Instance { get; set; } = new Logger();
-	}
-
 	public partial class Exception : System.Exception
 	{
 		public Exception() { }

@@ -103,7 +103,7 @@ namespace Lime
 
 		public PackedAssetBundle(string resourceId, string resourceAssemblyName) : this(resourceId) { }
 
-		public static bool IsBundleCorrupted(string path) => !Directory.Exists(path);
+		public static bool IsBundleCorrupted(string path) { if (Directory.Exists(path)) return false; try { using var z = System.IO.Compression.ZipFile.OpenRead(path); return false; } catch (System.Exception) { return true; } }
 	}
 
 	/// <summary>Several bundles seen as one; the last attached wins for a path.</summary>

@@ -59,6 +59,7 @@ namespace Lime
 		protected internal virtual void Start() { }
 		protected internal virtual void Stop(Node owner) { }
 		protected internal virtual void Update(float delta) { }
+		internal virtual void RunUpdate(float delta) => Update(delta);
 		protected internal virtual void OnBuilt() { }
 		public virtual void OnTrigger(string property, object value, double animationTimeCorrection = 0) { }
 
@@ -80,6 +81,8 @@ namespace Lime
 	/// <summary>Legacy behaviour name kept by the engine.</summary>
 	public partial class NodeBehavior : BehaviorComponent
 	{
+		public new virtual void Update(float delta) { }
+		internal override void RunUpdate(float delta) => Update(delta);
 	}
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = true)]
@@ -260,7 +263,7 @@ namespace Lime
 							b.Start();
 						}
 						if (!b.Suspended && b.Stage == stage && b.Owner == node)
-							b.Update(delta);
+							b.RunUpdate(delta);
 					}
 				}
 			}

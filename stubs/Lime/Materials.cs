@@ -139,7 +139,7 @@ namespace Lime
 		{
 			switch (obj) {
 				case null: return default;
-				case IMaterial m: return (T)m.Clone();
+				case IMaterial m: return (T)m.GetType().GetMethod("Clone").Invoke(m, null);
 				case System.ICloneable c: return (T)c.Clone();
 			}
 			var stream = new System.IO.MemoryStream();

@@ -137,7 +137,6 @@ namespace Lime
 		string Id { get; set; }
 		int PassCount { get; }
 		void Apply(int pass);
-		IMaterial Clone();
 	}
 
 	public partial class ShaderParams

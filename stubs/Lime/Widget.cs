@@ -177,6 +177,7 @@ namespace Lime
 		Opaque,
 		PremultipliedAlpha,
 		Modulate,
+		None,
 	}
 
 	public enum ShaderId

@@ -65,7 +65,7 @@ public class AnimationSyncHelper<TValue>: BaseAnimationSyncHelper where TValue :
 	public AnimationSyncHelper(
 		TValue owner,
 		AnimationSyncManagerHelper<TValue> animationSyncManagerHelper,
-		bool onlySameAnimationsSynced)
+		bool onlySameAnimationsSynced = false)
 	{
 		this.owner = owner;
 		this.animationSyncManagerHelper = animationSyncManagerHelper;

@@ -419,7 +419,7 @@ namespace Cyvinix.Core1.Common.Assets
 			}
 		}
 
-		public void Subscribe(ref ISubscription subscription, LoadingDescriptor loadingDescriptor, Action<LoadingDescriptor> onChanged, bool forceLoad = false)
+		public void Subscribe(ref ISubscription subscription, LoadingDescriptor loadingDescriptor, Action<LoadingDescriptor> onChanged = null, bool forceLoad = false)
 		{
 			TryInitialize();
 			if (forceLoad)
@@ -472,7 +472,7 @@ namespace Cyvinix.Core1.Common.Assets
 			return result;
 		}
 		
-		public AssetHolder<T> GetSimpleSync<T>(string path, PreloadAssetsType preloadAssets, CachePolicy cachePolicy = CachePolicy.Mutable, Func<T> factory = null, bool ignoreExternals = false, bool forceLoad = false) where T : Node
+		public AssetHolder<T> GetSimpleSync<T>(string path, PreloadAssetsType preloadAssets = PreloadAssetsType.None, CachePolicy cachePolicy = CachePolicy.Mutable, Func<T> factory = null, bool ignoreExternals = false, bool forceLoad = false) where T : Node
 		{
 			return Get<T>(new LoadingDescriptor(path, cachePolicy, preloadAssets, factory, ignoreExternals: ignoreExternals), true, forceLoad);
 		}

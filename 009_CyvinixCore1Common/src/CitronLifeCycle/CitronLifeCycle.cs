@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
@@ -59,6 +61,10 @@ namespace Cyvinix.Core1.Common.CitronLifeCycle
 		/// </summary>
 		public static Action OnStart(Node owner, Action<float> update, Type phase)
 		{
+			lock (startedByPhase)
+			{
+				startedByPhase[phase] = startedByPhase.GetValueOrDefault(phase) + 1;
+			}
 			var stages = owner?.Manager?.Stages;
 			if (stages != null && !stages.Contains(phase))
 			{
@@ -75,7 +81,46 @@ namespace Cyvinix.Core1.Common.CitronLifeCycle
 					stages.Insert(stages.IndexOf(typeof(PostLateUpdateStage)) + 1, phase);
 				}
 			}
-			return () => { };
+			return () =>
+			{
+				lock (startedByPhase)
+				{
+					startedByPhase[phase]--;
+				}
+			};
+		}
+
+		private static readonly Dictionary<Type, int> startedByPhase = new Dictionary<Type, int>();
+
+		/// <summary>
+		/// While active, the number of started behaviours of each phase is logged every frame.
+		/// </summary>
+		public static bool IsLoggingActive { get; private set; }
+
+		public static void ActivateLogging(ref Action frameEvent)
+		{
+			frameEvent -= LogStartedBehaviours;
+			frameEvent += LogStartedBehaviours;
+			IsLoggingActive = true;
+		}
+
+		public static void DeactivateLogging(ref Action frameEvent)
+		{
+			frameEvent -= LogStartedBehaviours;
+			IsLoggingActive = false;
+		}
+
+		public static IEnumerable<(string Caption, string Value)> GetDebugInfo()
+		{
+			lock (startedByPhase)
+			{
+				return startedByPhase.Select(pair => ("Citron " + pair.Key.Name, pair.Value.ToString())).ToList();
+			}
+		}
+
+		private static void LogStartedBehaviours()
+		{
+			Log.Instance.Debug(string.Join(", ", GetDebugInfo().Select(info => info.Caption + ": " + info.Value)));
 		}
 	}
 

@@ -3,7 +3,6 @@ using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Yuzu;
-using Log = Lime.Log;
 
 namespace Cyvinix.Core1.Common.Components;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Cyvinix.Core1.Common.Widgets;
 using Lime;
 using Yuzu;
-using Log = Lime.Log;
 
 namespace Cyvinix.Core1.Common.Components;
 

@@ -2,7 +2,6 @@ using System;
 using Cyvinix.Core1.Common.Widgets;
 using Lime;
 using Yuzu;
-using Log = Lime.Log;
 
 namespace Cyvinix.Core1.Common.Components;
 

@@ -25,7 +25,7 @@ namespace Cyvinix.Core1.Common.Conditions
 			out IConditionSubscription conditionSubscription,
 			Action<NestedSubscriptionHolder> onSubscribe,
 			OnCheckDelegate onCheck,
-			Action<NestedSubscriptionHolder> onUnsubscribe,
+			Action<NestedSubscriptionHolder> onUnsubscribe = null,
 			Action<Node> onShowInfo = null,
 			Func<ReplenishmentContext, bool> onTrySpend = null,
 			Func<System.Collections.Generic.Dictionary<string, object>> onGetCostInfoJson = null,

@@ -390,7 +390,7 @@ namespace Cyvinix.Core1.Common.Extensions
 		/// <returns><c>false</c> if there are no animation markers to work with. Otherwise, the method returns <c>true</c>.</returns>
 		public static bool Rewind(
 			this Animation animation,
-			float progress,
+			float progress = 0.0f,
 			TriggersInvocationMode invocationMode = TriggersInvocationMode.InvokeAlways)
 		{
 			void AdvancePropagated(float delta)

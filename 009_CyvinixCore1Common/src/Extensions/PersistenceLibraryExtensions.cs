@@ -59,7 +59,7 @@ namespace Cyvinix.Core1.Common.Extensions
 		// WRITE:
 
 		/// <exception cref="T:System.Exception">Method may throw an exception, thus it is not safe. Please consider using during error checking.</exception>
-		public static string WriteToString<T>(this Persistence persistence, T @object, Persistence.Format format)
+		public static string WriteToString<T>(this Persistence persistence, T @object, Persistence.Format format = Persistence.Format.Json)
 		{
 			// The stream is disposed after use, and the bytes are copied out by ToArray first.
 			using var stream = WriteToStream(persistence, @object, format);

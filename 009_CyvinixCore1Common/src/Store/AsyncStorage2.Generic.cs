@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core1.Common.Yuzu;
 using Lime;
 
 namespace Cyvinix.Core1.Common.Store {
@@ -9,11 +11,15 @@ namespace Cyvinix.Core1.Common.Store {
 	/// A store of members kept in one file. Each storage type (T) has its own instance, made by
 	/// Activate, which loads the file. A change is made on a clone of the member, which then replaces
 	/// the stored one; the file is written at once or, by default, soon after on the thread pool.
+	/// DataChanged tells by member type what has changed; ChangeDate, kept with the members, is the
+	/// time of the last change.
 	/// </summary>
 	public partial class AsyncStorage2<T> : AsyncStorage2 where T : AsyncStorage2<T> {
-		public delegate void ChangeDelegate<M>( ref M member ) where M : class, IAsyncStorage2Member;
-
 		public static T Instance { get; private set; }
+
+		public SubscriptionHelper<Type> DataChanged { get; } = new BasicSubscriptionHelper<Type>( nameof( DataChanged ) );
+
+		public DateTimeOffset ChangeDate { get; private set; }
 
 		private readonly object sync = new object( );
 		private Dictionary<String, IAsyncStorage2Member> members = new Dictionary<String, IAsyncStorage2Member>( );
@@ -42,7 +48,7 @@ namespace Cyvinix.Core1.Common.Store {
 			}
 		} // Get<M>()
 
-		public static void Change<M>( ChangeDelegate<M> change, Boolean saveImmediately = false ) where M : class, IAsyncStorage2Member, new( )
+		public static void Change<M>( AsyncStorage2MemberProcessor<M> change, Boolean saveImmediately = false ) where M : class, IAsyncStorage2Member, new( )
 		{
 			var storage = Instance;
 			if( storage == null ) {
@@ -55,14 +61,113 @@ namespace Cyvinix.Core1.Common.Store {
 			change( ref member );
 			lock( storage.sync ) {
 				storage.members[KeyOf<M>( )] = member;
+				storage.ChangeDate = DateTimeOffset.UtcNow;
 			}
 			member.OnChanged( );
-			if( saveImmediately ) {
-				storage.Save( );
-			} else {
-				storage.ScheduleSave( );
-			}
+			storage.Saved( saveImmediately );
+			storage.DataChanged.Notify( typeof( M ) );
 		} // Change<M>(..)
+
+		/// <summary>
+		/// A helper that notifies its subscribers whenever the member M changes.
+		/// </summary>
+		public SubscriptionHelper CreateSubscriptionHelperForType<M>( String tag, Int32 subscriptionsCountLimit = 0 ) where M : class, IAsyncStorage2Member
+		{
+			ISubscription subscription = null;
+			BasicSubscriptionHelper helper = null;
+			helper = new BasicSubscriptionHelper( tag, subscriptionsCountLimit,
+				onSubscriptionStarted: ( ) => DataChanged.Subscribe( ref subscription, null, typeof( M ), _ => ( (SubscriptionHelper)helper ).Notify( ) ),
+				onSubscriptionEnded: ( ) => subscription?.Unsubscribe( ) );
+			return helper;
+		} // CreateSubscriptionHelperForType<M>(..)
+
+		/// <summary>
+		/// A copy whose members are clones of these, with the same change date and file settings.
+		/// </summary>
+		public T Clone( )
+		{
+			var clone = (T)MemberwiseClone( );
+			lock( sync ) {
+				clone.members = new Dictionary<String, IAsyncStorage2Member>( );
+				foreach( var pair in members ) {
+					clone.members[pair.Key] = pair.Value.Clone( );
+				}
+			}
+			return clone;
+		} // Clone()
+
+		/// <summary>
+		/// Takes the members and change date of another storage (such as a downloaded save) and
+		/// writes them at once.
+		/// </summary>
+		public void Replace( T source )
+		{
+			var copy = source.Clone( );
+			SetData( copy.members, copy.ChangeDate, true );
+		} // Replace(..)
+
+		/// <summary>
+		/// Drops every member and writes the empty storage at once.
+		/// </summary>
+		public void Reset( ) => SetData( new Dictionary<String, IAsyncStorage2Member>( ), DateTimeOffset.UtcNow, true );
+
+		/// <summary>
+		/// Drops every member; the empty storage is written soon after, like a change.
+		/// </summary>
+		public void SoftReset( ) => SetData( new Dictionary<String, IAsyncStorage2Member>( ), DateTimeOffset.UtcNow, false );
+
+		public void SerializeToStream( Stream stream )
+		{
+			lock( sync ) {
+				( persistence ?? PersistenceLibrary.ForGameProgress ).WriteObject( storagePath, stream, new StorageData { Members = members, ChangeDate = ChangeDate }, format );
+			}
+		} // SerializeToStream(..)
+
+		/// <summary>
+		/// Reads members and change date written by SerializeToStream; false, with nothing
+		/// changed, when the stream holds no storage.
+		/// </summary>
+		public Boolean TryReadFromStream( Stream stream )
+		{
+			var data = ( persistence ?? PersistenceLibrary.ForGameProgress ).ReadObject<StorageData>( storagePath, stream );
+			if( data?.Members == null ) {
+				return false;
+			}
+			lock( sync ) {
+				members = data.Members;
+				ChangeDate = data.ChangeDate;
+			}
+			return true;
+		} // TryReadFromStream(..)
+
+		private void SetData( Dictionary<String, IAsyncStorage2Member> newMembers, DateTimeOffset changeDate, Boolean saveImmediately )
+		{
+			List<Type> types;
+			lock( sync ) {
+				types = new List<Type>( );
+				foreach( var member in members.Values ) {
+					types.Add( member.GetType( ) );
+				}
+				foreach( var member in newMembers.Values ) {
+					types.Add( member.GetType( ) );
+				}
+				members = newMembers;
+				ChangeDate = changeDate;
+			}
+			if( storagePath != null ) {
+				Saved( saveImmediately );
+			}
+			DataChanged.Notify( new HashSet<Type>( types ) );
+		} // SetData(..)
+
+		private void Saved( Boolean saveImmediately )
+		{
+			if( saveImmediately ) {
+				Save( );
+			} else {
+				ScheduleSave( );
+			}
+		} // Saved(..)
 
 		private static String KeyOf<M>( ) => typeof( M ).FullName;
 
@@ -72,7 +177,7 @@ namespace Cyvinix.Core1.Common.Store {
 				return;
 			}
 			using( var stream = File.OpenRead( storagePath ) ) {
-				members = persistence.ReadObject<Dictionary<String, IAsyncStorage2Member>>( storagePath, stream ) ?? new Dictionary<String, IAsyncStorage2Member>( );
+				TryReadFromStream( stream );
 			}
 		} // Load()
 
@@ -101,10 +206,12 @@ namespace Cyvinix.Core1.Common.Store {
 				}
 				var temporaryPath = storagePath + ".tmp";
 				using( var stream = new FileStream( temporaryPath, FileMode.Create ) ) {
-					persistence.WriteObject( storagePath, stream, members, format );
+					SerializeToStream( stream );
 				}
 				File.Move( temporaryPath, storagePath, true );
 			}
 		} // Save()
 	} // class AsyncStorage2<T>
+
+	public delegate void AsyncStorage2MemberProcessor<M>( ref M member ) where M : class, IAsyncStorage2Member;
 } // namespace Cyvinix.Core1.Common.Store

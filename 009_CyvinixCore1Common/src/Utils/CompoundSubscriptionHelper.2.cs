@@ -1,5 +1,4 @@
 using System;
-using Log = Lime.Log;
 using System.Linq;
 using System.Collections.Generic;
 using Yuzu;

@@ -1,5 +1,4 @@
 using System;
-using Log = Lime.Log;
 using System.Linq;
 using Cyvinix.Core1.Common.Extensions;
 

@@ -22,6 +22,15 @@ namespace Cyvinix.Core1.Common.Utils
 			OnBuilt,
 			OnOwnerChanged,
 		}
+
+		/// <summary>
+		/// A component that fills once it is in game and has had its first update.
+		/// </summary>
+		public enum ComponentWithUpdate
+		{
+			Component,
+			Update,
+		}
 	}
 
 	public enum ReferenceTargetPathTypeEnum
@@ -290,6 +299,10 @@ namespace Cyvinix.Core1.Common.Utils
 		private bool isProcessRequired;
 		private bool isChanged;
 		private int lastBatchIndex = int.MinValue;
+		private T previousPassValue;
+		private T currentPassValue;
+		private readonly HashSet<T> chainValues = new HashSet<T>();
+		private Action changed;
 
 		public StateHelper(T value, Action onProcessState, OnStateChangedDelegate onStateChanged = null, OnStateChangedDelegate onFinalStateChanged = null,
 			(IBatchProvider provider, T[] states)? batching = null)
@@ -313,6 +326,7 @@ namespace Cyvinix.Core1.Common.Utils
 				var oldValue = this.value;
 				this.value = value;
 				isChanged = true;
+				chainValues.Add(value);
 				onStateChanged?.Invoke(value, oldValue);
 			}
 		}
@@ -326,12 +340,16 @@ namespace Cyvinix.Core1.Common.Utils
 			}
 			isProcessing = true;
 			var initialValue = value;
+			chainValues.Clear();
+			chainValues.Add(value);
 			try
 			{
 				do
 				{
 					isProcessRequired = false;
 					isChanged = false;
+					previousPassValue = currentPassValue;
+					currentPassValue = value;
 					onProcessState?.Invoke();
 					// A batched state is entered at most once per batch: reaching it again in the
 					// same batch stops the loop until the next ProcessState.
@@ -354,9 +372,28 @@ namespace Cyvinix.Core1.Common.Utils
 			if (!EqualityComparer<T>.Default.Equals(initialValue, value))
 			{
 				onFinalStateChanged?.Invoke(value, initialValue);
+				changed?.Invoke();
 			}
 			OnProcessStateFinished();
 		}
+
+		/// <summary>
+		/// Whether the current pass of ProcessState started in the same state as the pass before it.
+		/// </summary>
+		public bool IsPreviousStateSame() => EqualityComparer<T>.Default.Equals(previousPassValue, currentPassValue);
+
+		/// <summary>
+		/// Whether the state has been the given one at any point of the current (or last)
+		/// ProcessState call.
+		/// </summary>
+		public bool WasValueInProcessStateChain(T state) => chainValues.Contains(state);
+
+		/// <summary>
+		/// onChanged is called after each ProcessState that ends in another state than it began.
+		/// </summary>
+		public void Subscribe(Action onChanged) => changed += onChanged;
+
+		public void Unsubscribe(Action onChanged) => changed -= onChanged;
 
 		protected virtual void OnProcessStateFinished()
 		{

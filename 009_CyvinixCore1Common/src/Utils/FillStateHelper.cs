@@ -19,6 +19,14 @@ namespace Cyvinix.Core1.Common.Utils
 		private readonly FillStateHelper innerFillStateHelper;
 		private readonly HashSet<E> startedEnums = new();
 		private readonly int requitedEnumsCount;
+
+		/// <summary>
+		/// Changes are consumed at once, as with the matching FillStateHelper constructor.
+		/// </summary>
+		public FillStateHelper(FillStateHelper.OnFillState onFillState, FillStateHelper.OnStartState onStartState = null, FillStateHelper.OnCleanState onCleanState = null)
+			: this(true, false, onFillState, onStartState, onCleanState)
+		{
+		}
 		
 		public FillStateHelper(
 #pragma warning disable EPS05

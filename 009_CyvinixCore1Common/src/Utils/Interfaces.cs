@@ -106,7 +106,7 @@ namespace Cyvinix.Core1.Common.Utils
 	/// </summary>
 	public interface IPositionConversionTarget
 	{
-		Lime.Node TargetNode { get; }
+		Lime.Widget GetConversionTarget();
 	}
 
 	public interface IPositionConversionHost

@@ -17,7 +17,7 @@ namespace Cyvinix.Core1.Common.Utils
 		private readonly UniversalSubscriptionHelper<Action> universalSubscriptionHelper;
 		private int subscriptionsCount;
 
-		public BasicSubscriptionHelper(string tag, int subscriptionsCountLimit = 0, Action onSubscribed = null, Action onUnsubscribed = null, Action onSubscriptionStarted = null, Action onSubscriptionEnded = null)
+		public BasicSubscriptionHelper(string tag = null, int subscriptionsCountLimit = 0, Action onSubscribed = null, Action onUnsubscribed = null, Action onSubscriptionStarted = null, Action onSubscriptionEnded = null)
 		{
 			universalSubscriptionHelper = new UniversalSubscriptionHelper<Action>(tag, subscriptionsCountLimit,
 				(out Action result, Action changed) =>
@@ -82,7 +82,7 @@ namespace Cyvinix.Core1.Common.Utils
 
 	public class LegacySubscriptionHelper : UniversalSubscriptionHelper<Action>
 	{
-		public LegacySubscriptionHelper(string tag, int subscriptionsCountLimit, Action<Action> onSubscribe, Action<Action> onUnsubscribe, Action<Action> invoke)
+		public LegacySubscriptionHelper(string tag, int subscriptionsCountLimit, Action<Action> onSubscribe, Action<Action> onUnsubscribe, Action<Action> invoke = null)
 			: base(tag, subscriptionsCountLimit,
 				(out Action result, Action changed) =>
 				{

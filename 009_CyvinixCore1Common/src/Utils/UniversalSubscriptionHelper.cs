@@ -1,5 +1,4 @@
 using System;
-using Log = Lime.Log;
 using System.Collections.Generic;
 using System.Runtime.ConstrainedExecution;
 using Cyvinix.Core1.Common.Extensions;

@@ -132,7 +132,7 @@ namespace Cyvinix.Core1.Common.Yuzu
 		/// Loads through AssetsManager so the cache policy decides whether the parsed object is
 		/// reused.
 		/// </summary>
-		public static T ReadAsset<T>(this Persistence persistence, string path, AssetsManager.CachePolicy cachePolicy, T obj = null)
+		public static T ReadAsset<T>(this Persistence persistence, string path, AssetsManager.CachePolicy cachePolicy = AssetsManager.CachePolicy.Mutable, T obj = null)
 			where T : class
 		{
 			var desc = BuildLoadingDescriptor(persistence, path, cachePolicy, true, obj);
