@@ -21,12 +21,12 @@ namespace Match3.Game
 		protected const int NumMarbles = (int)ItemKind.ItemMarble16 + 1;
 		private const float transitionTime = 0.5f;
 
-		protected Frame BoardAnimsFrame;
+		protected internal Frame BoardAnimsFrame;
 		protected Frame frame;
 		protected Widget parent;
 		protected Widget anims;
-		protected LayeredContainer widgets;
-		protected Widget overlays;
+		protected internal LayeredContainer widgets;
+		protected internal Widget overlays;
 		protected Widget scoreContainer;
 		protected Widget teleportsContainer;
 		protected Widget mechanicsContainer;
@@ -114,7 +114,7 @@ namespace Match3.Game
 		protected bool playIceCubeAppearAnimations;
 		protected bool allowStonesSpawnEverywhere;
 		protected bool suppressCapsuleTemplpate;
-		protected bool IsNeedCalculatedMesh;
+		protected internal bool IsNeedCalculatedMesh;
 
 		public event Action LongboardPreviewChanged;
 	}

@@ -17,7 +17,7 @@ namespace Match3.Game
 		public string board;
 		public string items = string.Empty;
 		public int turnLimit;
-		public float timeLimit;
+		public int timeLimit;
 		public int scoreGoal;
 		public int scoreMultiplier = 1;
 		public int resource1Goal;

@@ -1224,7 +1224,7 @@ namespace Match3.Game
 			group.AnimationStopped += handler;
 			board.IsLockedByGameScreenAnimation = true;
 			// Pauses the board for 20/15 s, about 1.33 s.
-			board.PauseTimer = 20d / 15;
+			board.PauseTimer = 20f / 15;
 		}
 		#endregion
 

@@ -84,11 +84,11 @@ namespace Match3.Game
 		public static bool IsBonus(this MysteryBagSpawn spawn)
 		{
 			switch (spawn) {
-				case MysteryBagSpawn.Bonus1:
-				case MysteryBagSpawn.Bonus2:
-				case MysteryBagSpawn.Bonus3:
-				case MysteryBagSpawn.Bonus4:
-				case MysteryBagSpawn.Bonus5:
+				case MysteryBagSpawn.VerLineBonus:
+				case MysteryBagSpawn.HorLineBonus:
+				case MysteryBagSpawn.AreaBomb:
+				case MysteryBagSpawn.Kite:
+				case MysteryBagSpawn.Lightning:
 					return true;
 				default:
 					return false;

@@ -119,11 +119,11 @@ namespace Match3.Game
 			// the move. They are swapped back below, and every early return between the two swaps
 			// must be avoided or the board stays altered.
 			SwapItems(cell, secondCell);
-			matchProcessor.FindMatchesForTip(leftTop, horizontal, (m) => {
+			matchProcessor.FindMatchesForTip(leftTop, horizontal, (lt, rb) => {
 				if (matches == null) {
 					matches = new List<MatchRec>();
 				}
-				matches.Add(m);
+				matches.Add(new MatchRec(lt, rb, GetColorSafe(lt)));
 			});
 			MatchRec bonusFireMatch = null;
 			MatchRec kiteBonusMatch = null;

@@ -533,7 +533,7 @@ namespace Match3.Game
 						}
 						break;
 					case SwapPriority.SingleBonusFire:
-						if (move.Direction == MoveType.HorizontalSwap)
+						if (move.Type == MoveType.HorizontalSwap)
 						{
 							if (TryGetCell(move.LeftTop, out var box4))
 							{

@@ -841,7 +841,7 @@ namespace Match3.Game
 					var k = (time / ComboHighlightBrightness).Clamp(0f, 1f);
 					k = 1 - k*k;
 					w.Color = startColor * Color4.FromFloats(1f, 1f, 1f, k);
-					w.Scale = startScale * Lime.NumericExtensions.Lerp(k, 0.5f, 1f);
+					w.Scale = startScale * Mathf.Lerp(k, 0.5f, 1f);
 				}
 				if (time > ComboHighlightBrightness)
 				{

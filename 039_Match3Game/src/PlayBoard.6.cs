@@ -564,7 +564,7 @@ namespace Match3.Game
 								// The horizontal distance of the landed cell from the board centre
 								// is scaled by 20 cell widths and clamped to [-1, 1]; for example,
 								// five cells to the right gives 0.25.
-								somethingLanded = NumericExtensions.Clamp((cp.X - boardCenter.X) / (LogicBoard.CellSize.X * 20), -1, +1);
+								somethingLanded = Mathf.Clamp((cp.X - boardCenter.X) / (LogicBoard.CellSize.X * 20), -1, +1);
 							}
 						}
 						cell.state = CellState.Idle;
@@ -790,14 +790,14 @@ namespace Match3.Game
 				{
 					var loc = pos + d.ToIntVector();
 					if (CheckFallSource(loc, false))
-						priority = NumericExtensions.Min(priority, CalcFallPriority(loc, skipTeleports) + 1);
+						priority = Mathf.Min(priority, CalcFallPriority(loc, skipTeleports) + 1);
 				}
 			}
 			// TeleportFlag bits mark teleports already followed, so mutual teleports cannot
 			// recurse forever; the teleport adds no step to the priority.
 			if (cell.teleportSource != LogicBoard.InvalidCell && (skipTeleports & cell.TeleportFlag) == 0)
 			{
-				priority = NumericExtensions.Min(priority, CalcFallPriority(cell.teleportSource, skipTeleports | cell.TeleportFlag));
+				priority = Mathf.Min(priority, CalcFallPriority(cell.teleportSource, skipTeleports | cell.TeleportFlag));
 			}
 			return priority;
 		}

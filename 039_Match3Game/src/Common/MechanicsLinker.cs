@@ -162,11 +162,11 @@ namespace Match3.Game.Common
 					if (!TryGetGroupIndexByPosition(target, out var targetMechanicIndex)) {
 						return index;
 					}
-					var min = NumericExtensions.Min(index, targetMechanicIndex);
+					var min = Mathf.Min(index, targetMechanicIndex);
 					if (min == -1) {
 						return index;
 					}
-					var max = NumericExtensions.Max(index, targetMechanicIndex);
+					var max = Mathf.Max(index, targetMechanicIndex);
 					for (var y = 0; y < fieldSize.Height; y++) {
 						for (var x = 0; x < fieldSize.Width; x++) {
 							if (mappedGroups[x, y] == min) {

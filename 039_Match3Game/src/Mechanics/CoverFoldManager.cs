@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Lime;
 
 namespace Match3.Game.Mechanics

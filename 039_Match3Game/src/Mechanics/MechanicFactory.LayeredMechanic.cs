@@ -125,7 +125,7 @@ namespace Match3.Game.Mechanics
 				HitCount = type.HitCount;
 				// The level is clamped to 1..HitCount, so a saved level of 0 or less comes back as
 				// 1.
-				Level = NumericExtensions.Clamp(level, 1, type.HitCount);
+				Level = Mathf.Clamp(level, 1, type.HitCount);
 				Size = type.Size;
 				OwnGoalType = type.OwnGoalType?.Type;
 				BreakData = new MechanicBreakData(type.RemoveDelay);
@@ -134,7 +134,7 @@ namespace Match3.Game.Mechanics
 				AdditionalScale = type.AdditionalScale;
 				// For example, HitCount 5 on a 2x1 mechanic gives a capacity of 2 when the type
 				// limits capacity by size.
-				damageCapacity = type.LimitsDamageCapacityBySize ? NumericExtensions.Min(type.HitCount, type.Size.Width * type.Size.Height) : type.HitCount;
+				damageCapacity = type.LimitsDamageCapacityBySize ? Mathf.Min(type.HitCount, type.Size.Width * type.Size.Height) : type.HitCount;
 				isFixedByType = type.IsFixed;
 				isWrapperByType = type.IsWrapper;
 				isSolidByType = type.IsSolid;
@@ -276,7 +276,7 @@ namespace Match3.Game.Mechanics
 			{
 				// The count is this mechanic's remaining level, capped by its capacity, plus what
 				// each nested mechanic reports.
-				var viewableDamageCount = NumericExtensions.Min(Level, damageCapacity);
+				var viewableDamageCount = Mathf.Min(Level, damageCapacity);
 				foreach (var entry in nested)
 				{
 					viewableDamageCount += entry.Mechanic.GetCurrentPossibleDamageCount();

@@ -19,7 +19,7 @@ namespace Match3.Game.Common.Conditions
 		/// <summary>
 		/// Defaults to "&gt;=" so that a fresh condition reads as "at least TurnsCount turns made".
 		/// </summary>
-		private ComparisonFunc comparison = ComparisonFunc.GreaterThanOrEqual;
+		private ComparisonFunc comparison = ComparisonFunc.GreaterOrEquals;
 
 		public override void Subscribe(out IConditionSubscription subscription, Action onChanged, IContextSeeker? contextSeeker = null)
 		{

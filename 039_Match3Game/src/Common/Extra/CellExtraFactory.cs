@@ -118,7 +118,7 @@ namespace Match3.Game.Common.Extra
 			return listExtra.Count > 0;
 		}
 
-		public static int RemoveAll<T>(ICollection<ICellExtraData> extras) where T : ICellExtraData
+		public static int RemoveAll<T>(this ICollection<ICellExtraData> extras) where T : ICellExtraData
 		{
 			var count = 0;
 

@@ -15,10 +15,10 @@ namespace Match3.Game.Common.Components.Mechanics
         [TangerineTooltip("Тип цели.\n\nThe goal type")]
         public GoalType Type
         {
-            // Empty or unrecognised stored text reads back as GoalType.None.
-            get => TypeStored.ParseEnumOrDefault(GoalType.None, false);
+            // Empty or unrecognised stored text reads back as GoalTypeHelper.NonGoal.
+            get => TypeStored.ParseEnumOrDefault(GoalTypeHelper.NonGoal, false);
             [Obsolete("Yuzu Only")]
-            set => TypeStored = value == GoalType.None ? string.Empty : value.ToString();
+            set => TypeStored = value == GoalTypeHelper.NonGoal ? string.Empty : value.ToString();
         }
 
         [YuzuMember("Type")]
