@@ -77,6 +77,7 @@ namespace Lime
 		Stop,
 		Jump,
 		Destroy,
+		None,
 	}
 
 	public partial class Marker
@@ -347,6 +348,7 @@ namespace Lime
 		void ExecuteTrigger(int frame, double animationTimeCorrection);
 		void Apply(double time);
 		IAnimator Clone();
+		IKeyframeList Keys { get; }
 	}
 
 	public partial class Animator<T> : IAnimator

@@ -294,7 +294,7 @@ namespace Lime
 		{
 		}
 
-		public virtual bool PartialHitTest(ref HitTestArgs args) => false;
+		protected internal virtual bool PartialHitTest(ref HitTestArgs args) => false;
 
 		protected internal virtual void OnParentChanged(Node oldParent)
 		{

@@ -119,7 +119,7 @@ namespace Lime
 			return LocalHitTest(ref args);
 		}
 
-		public override bool PartialHitTest(ref HitTestArgs args)
+		protected internal override bool PartialHitTest(ref HitTestArgs args)
 		{
 			foreach (var p in CompoundPresenter)
 				if (p.PartialHitTest(this, ref args))
@@ -178,6 +178,7 @@ namespace Lime
 		PremultipliedAlpha,
 		Modulate,
 		None,
+		Subtract,
 	}
 
 	public enum ShaderId

@@ -36,6 +36,61 @@ public class Core1Tests
 		Assert.True(AssetBundleManager.IsBasicManagerUsageLocked());
 	}
 
+	public class CounterMember : IAsyncStorage2Member
+	{
+		[Yuzu.YuzuMember]
+		public int Value;
+
+		public void OnChanged() { }
+
+		public IAsyncStorage2Member Clone() => (CounterMember)MemberwiseClone();
+	}
+
+	[Fact]
+	public void SharedStorageSaveTravelsWithItsChangeDate()
+	{
+		SharedStorage.Activate(TempFile("cloud.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+		var changedTypes = new List<Type>();
+		ISubscription subscription = null;
+		SharedStorage.Instance.DataChanged.Subscribe(ref subscription, null, types => changedTypes.AddRange(types ?? new Type[0]));
+		SharedStorage.Change((ref CounterMember member) => member.Value = 7, true);
+		Assert.Contains(typeof(CounterMember), changedTypes);
+
+		// A save is uploaded as a stream and read back into a new storage, as the cloud save does.
+		var stream = new MemoryStream();
+		SharedStorage.Instance.Clone().SerializeToStream(stream);
+		stream.Position = 0;
+		var downloaded = new SharedStorage();
+		Assert.True(downloaded.TryReadFromStream(stream));
+		Assert.Equal(SharedStorage.Instance.ChangeDate, downloaded.ChangeDate);
+
+		SharedStorage.Instance.Reset();
+		Assert.Equal(0, SharedStorage.Instance.Get<CounterMember>().Value);
+		SharedStorage.Instance.Replace(downloaded);
+		Assert.Equal(7, SharedStorage.Instance.Get<CounterMember>().Value);
+		subscription.Unsubscribe();
+	}
+
+	public class SumEntity : IMergeableEntity
+	{
+		public int Sum;
+
+		public void MergeWith(IMergeableEntity entity) => Sum += ((SumEntity)entity).Sum;
+	}
+
+	[Fact]
+	public void LaterCollectionsMergeIntoClonesOfEarlierOnes()
+	{
+		var cityEntity = new SumEntity { Sum = 1 };
+		var merged = new List<object>().MergeEntitiesCollections(
+			e => e is SumEntity sum ? new SumEntity { Sum = sum.Sum } : e,
+			new List<object> { cityEntity, "name" }, null, new List<object> { new SumEntity { Sum = 2 } });
+
+		Assert.Equal(2, merged.Count);
+		Assert.Equal(3, ((SumEntity)merged[0]).Sum);
+		Assert.Equal(1, cityEntity.Sum);
+	}
+
 	[Fact]
 	public void ConditionsPassWhenAnyAndGroupPasses()
 	{

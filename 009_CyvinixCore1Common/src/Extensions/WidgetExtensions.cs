@@ -29,14 +29,15 @@ namespace Cyvinix.Core1.Common.Extensions
 		}
 
 		/// <summary>
-		/// The outermost widget above this one, or the widget itself when it has no widget parent.
+		/// The outermost widget above this node, or the node itself when it is a widget with no
+		/// widget above it.
 		/// </summary>
-		public static Widget FindTopmostParentWidget(this Widget widget)
+		public static Widget FindTopmostParentWidget(this Node node)
 		{
-			var result = widget;
-			for (var parent = widget?.ParentWidget; parent != null; parent = parent.ParentWidget)
+			var result = node as Widget;
+			for (var parent = node?.Parent; parent != null; parent = parent.Parent)
 			{
-				result = parent;
+				result = parent as Widget ?? result;
 			}
 			return result;
 		}

@@ -42,6 +42,7 @@ namespace Cyvinix.Core1.Common.Utils
 		Indexed,
 		IndexedLocal,
 		IndexedFirstInContext,
+		Near, Component, DescendantById, OutlinedBorder, SelfInPrevious, ComponentOrWidgetOutsideHierarchy,
 	}
 
 	/// <summary>

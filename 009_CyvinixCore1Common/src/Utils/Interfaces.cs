@@ -77,6 +77,15 @@ namespace Cyvinix.Core1.Common.Utils
 		void Perform();
 	}
 
+	/// <summary>
+	/// Checks a text (such as a name the player typed) and hands back the text to use and whether
+	/// it passed; the answer may come later.
+	/// </summary>
+	public interface ITextFilter
+	{
+		void FilterText(string text, Action<(string result, bool success)> onDone);
+	}
+
 	public interface IBatchProvider
 	{
 		int BatchIndex { get; }
