@@ -82,7 +82,7 @@ namespace Robot.Layer3.Common.Activities
 				);
 			fragmentMatch3Menu = FragmentMatch3Menu.Create(this, meta?.FragmentMatch3MenuPath);
 			fragmentMatch3Prompter = FragmentMatch3Prompter.Create(this);
-			fragmentWorldMenu = Fragments.FragmentWorldMenu.Create();
+			fragmentWorldMenu = Robot.Layer3.Common.Fragments.FragmentWorldMenu.Create();
 			fragmentMatch3Background = FragmentMatch3Background.Create();
 			fragmentMatch3Context = FragmentContextPath.LoadOrDefault<Fragment>(null);
 			if (fragmentMatch3Context != null)

@@ -6,6 +6,7 @@ using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
+using CyvaNex.Common.PlayStreakEvent;
 using Lime;
 using Robot.Layer3.Common.CutscenesSystem;
 using Robot.Layer3.Common.Fragments;
@@ -90,6 +91,16 @@ namespace Robot.Layer3.Common.Activities {
 			WorldInputLock = new LockHelper(WorldInputLockChanged.Notify, WorldInputLockChanged.Notify);
 		}
 
+		/// <summary>
+		/// Clicks on the widgets a cutscene waits for, and the widgets it waits to disappear, both
+		/// refill the state.
+		/// </summary>
+		public ActivityWorld() {
+			fillStateHelper = new FillStateHelper(false, true, false, FillStateInner, onCleanState: CleanStateInner);
+			nodeIndexationClickProcessHelper = new NodeIndexationProcessHelper(OnFillIndexationClickProcessHelper, OnClearIndexationClickProcessHelper, OnEmptyIndexationClickProcessHelper, fillStateHelper.ModelChangedForSubscription);
+			nodeIndexationWhileIndexedProcessHelper = new NodeIndexationProcessHelper(_ => { }, _ => { }, null, fillStateHelper.ModelChangedForSubscription);
+		}
+
 		protected override void OnPreStarting(Activity previousActivity) {
 			Match3Manager.State match3ManagerState = Match3Manager.Instance.CurrentState;
 			// Any Match3 state past Preview means a level is loading or running, so the world
@@ -104,7 +115,7 @@ namespace Robot.Layer3.Common.Activities {
 			fragmentAiScripts = new FragmentAiScripts(this, WorldLogicFragmentsLayer);
 			// Cached so the cutscene fragment is reused across world visits; the factory builds it
 			// on first load.
-			fragmentCutScene = AssetsManager.Instance.Get<FragmentCutScene>(new AssetsManager.LoadingDescriptor("Group_Cutscenes/Assets_Fragments/Scenes/FragmentCutScene", AssetsManager.CachePolicy.Cached, AssetsManager.PreloadAssetsType.InBackground, CreateFragmentCutScene)).Value;
+			fragmentCutScene = AssetsManager.Instance.Get<FragmentCutScene>(new AssetsManager.LoadingDescriptor("Group_Cutscenes/Assets_Fragments/Scenes/FragmentCutScene", AssetsManager.CachePolicy.Singleton, AssetsManager.PreloadAssetsType.OnlyInBackground, CreateFragmentCutScene), true).Value;
 			fragmentWorldMenu = FragmentWorldMenu.Create();
 			fragmentBubbles = new FragmentBubbles(WorldLogicFragmentsLayer);
 			fragmentWorldMenuRetainer = new FragmentWorldMenuRetainer(WorldLogicFragmentsLayer);
@@ -120,6 +131,23 @@ namespace Robot.Layer3.Common.Activities {
 			AddFragment(fragmentRewardsConsumption, AddMode.Additive, BehaviourType.SuperBg);
 		}
 
+		/// <summary>
+		/// Takes what OnStop releases. Without fragments (the world handed over to the loading
+		/// activity) there is nothing to follow.
+		/// </summary>
+		protected override void OnStarted(Activity previousActivity) {
+			if (fragmentCutScene == null) {
+				return;
+			}
+			RewardsManager.Instance.RegisterProvider(this, ActivityWorldRewardsPriority);
+			fragmentCutScene.SubscribeOnInputState(OnCutsceneStateChanged);
+			Match3Manager.Instance.Subscribe(OnMatch3StateChanged);
+			Game.Root.Updating += Updating;
+			fragmentAiScripts.ItemByPlayerSet += fragmentCutScene.FinishShowingPostCutscene;
+			PlayStreakEventManager.Instance?.Changed.Subscribe(ref playStreakEventManagerSubscription, null, fillStateHelper.ModelChangedForSubscription);
+			fillStateHelper.Start();
+		}
+
 		protected override void OnStop(Activity nextActivity) {
 			RewardsManager.Instance.UnregisterProvider(this);
 			cutsceneRewardPresenterFragment?.RemoveFromActivityImmediately();
@@ -129,7 +157,7 @@ namespace Robot.Layer3.Common.Activities {
 			Node node = Game.Root;
 			// Detaches the per-frame hook that forces state refresh; the delegate removal needs
 			// the same method target as the one added.
-			node.Updating = (UpdateHandler)System.Delegate.Remove(node.Updating, new UpdateHandler(Updating));
+			node.Updating -= Updating;
 			fragmentAiScripts.ItemByPlayerSet -= fragmentCutScene.FinishShowingPostCutscene;
 
 			playStreakEventManagerSubscription?.Unsubscribe();
@@ -146,7 +174,7 @@ namespace Robot.Layer3.Common.Activities {
 			fragmentAiScripts.DisableLock.Lock(ref disableLock);
 			// Waits until the AI scripts have suspended and no activity transition runs, holding a
 			// disable lock meanwhile so no script restarts.
-			while (fragmentAiScripts.InputState != InputFragmentState.Suspended || ActivityManager.Instance.HasTransition()) {
+			while (fragmentAiScripts.InputState != InputFragmentState.Pending || ActivityManager.Instance.HasTransition()) {
 				yield return null;
 			}
 			
@@ -192,22 +220,22 @@ namespace Robot.Layer3.Common.Activities {
 			Match3MetaManager.Instance.ConsumeDeclineReasons();
 
 			switch (fragmentCutScene.InputState) {
-				case InputFragmentState.NotCaptured:
+				case InputFragmentState.Idle:
 					FreeCharactersIfNeed();
 					pendingSetAtFrameIndex = -1;
 					aiScriptDisableLock?.Free();
 					aiScriptDisableLock = null;
 					fragmentItemInput.IsEnabledDesired = true;
 					break;
-				case InputFragmentState.Fading:
+				case InputFragmentState.Ready:
 					if (cutsceneRewardPresenterFragment != null) {
 						// The presenter may show the cutscene only after camera, AI scripts and
 						// item input have all reached Suspended and no bubble is active; until
 						// then input stays blocked and the model is marked changed again.
 						if (
-								fragmentUserInputCamera.InputState == InputFragmentState.Suspended
-								&& fragmentAiScripts.InputState == InputFragmentState.Suspended
-								&& fragmentItemInput.InputState == InputFragmentState.Suspended
+								fragmentUserInputCamera.InputState == InputFragmentState.Pending
+								&& fragmentAiScripts.InputState == InputFragmentState.Pending
+								&& fragmentItemInput.InputState == InputFragmentState.Pending
 								&& !fragmentBubbles.HasActiveBubbles()
 								) {
 							pendingSetAtFrameIndex = -1;
@@ -256,7 +284,7 @@ namespace Robot.Layer3.Common.Activities {
 						}
 					}
 					break;
-				case InputFragmentState.Acquired:
+				case InputFragmentState.Working:
 					if (fragmentCutScene.IsUserInputBlocked()) {
 						isTutorialUserInputBlockRequired = true;
 						isInputDisabled = true;
@@ -265,7 +293,7 @@ namespace Robot.Layer3.Common.Activities {
 
 					LockCharactersIfNeed();
 					break;
-				case InputFragmentState.Suspended:
+				case InputFragmentState.Pending:
 					isTutorialUserInputBlockRequired = true;
 					isInputDisabled = true;
 					playstreakBlockInput = false;
@@ -362,7 +390,7 @@ namespace Robot.Layer3.Common.Activities {
 							if (fragmentInputName == null) {
 								fragmentInputName = FragmentInputName.Create();
 								AddFragment(fragmentInputName, AddMode.Additive, BehaviourType.Default, fragmentCutScene);
-							} else if (fragmentInputName.InputState == InputFragmentState.None) {
+							} else if (fragmentInputName.InputState == InputFragmentState.Detached) {
 								fragmentInputName = null;
 								fragmentCutScene.Continue();
 							}
@@ -372,7 +400,7 @@ namespace Robot.Layer3.Common.Activities {
 								AddFragment(byCutSceneFragmentItemInput, AddMode.Superimposed, BehaviourType.SuperBg, fragmentCutScene);
 							}
 
-							if (byCutSceneFragmentItemInput.InputState != InputFragmentState.Acquired) {
+							if (byCutSceneFragmentItemInput.InputState != InputFragmentState.Working) {
 								string targetSkinPostfix = waitingReason.Substring(SelectSkinMarkerPrefix.Length);
 								// Resumes when a customization this fragment started has ended, or
 								// when the player already owns the skin named after the "Skin"
@@ -425,8 +453,8 @@ namespace Robot.Layer3.Common.Activities {
 			// Characters and bubbles stay faded while any default fragment is in front or either
 			// item input fragment holds input.
 			if (GetFrontFragment(null, BehaviourType.Default) == null
-					&& fragmentItemInput.InputState != InputFragmentState.Acquired
-					&& !(byCutSceneFragmentItemInput?.InputState == InputFragmentState.Acquired)
+					&& fragmentItemInput.InputState != InputFragmentState.Working
+					&& !(byCutSceneFragmentItemInput?.InputState == InputFragmentState.Working)
 					) {
 				FreeFadeCharactersIfNeed();
 				FreeFadeBubblesIfNeed();
@@ -574,7 +602,7 @@ namespace Robot.Layer3.Common.Activities {
 				fragmentCutScene.ForceUpdate();
 				// A fading cutscene is queued as a presenter reward; a second presenter while one
 				// exists means the state is inconsistent, hence the exception.
-				if (fragmentCutScene.InputState == InputFragmentState.Fading) {
+				if (fragmentCutScene.InputState == InputFragmentState.Ready) {
 					if (cutsceneRewardPresenterFragment != null) {
 						throw new Exception("Suspicious system state");
 					}

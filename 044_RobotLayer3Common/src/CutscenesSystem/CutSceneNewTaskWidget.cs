@@ -170,7 +170,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
             
             // The animation id is the card count as a string. For example, three descriptions run
             // animation "3", and an empty list runs "0".
-            selectAnimationsHelper.TryRunAnimation(TaskDescriptions.Count.ToString(), AnimationExtensions.StartMode.NoStartAnimation);
+            selectAnimationsHelper.TryRunAnimation(TaskDescriptions.Count.ToString(), AnimationExtensions.StartMode.IgnoreSameMarker);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
 
         private void OnBuiltPartial()
         {
-            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.Built);
+            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
         }
 
         private void CtorPartial()
@@ -268,11 +268,11 @@ namespace Robot.Layer3.Common.CutscenesSystem
         {
             if (IsInGamePattern.IsInGame(this, false))
             {
-                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGame);
+                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
                 return;
             }
 
-            fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGame);
+            fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
         }
 
         [TangerineTooltip("Данные которое нужны, чтобы правильно заполнить \"Карточку\" о квесте.\nThe data that is needed to correctly fill in the \"Card\" about the quest.")]
@@ -383,6 +383,14 @@ namespace Robot.Layer3.Common.CutscenesSystem
             bool ICitronLifeCycleProvider.isOnAnimatedSupported()
             {
                 return false;
+            }
+
+            /// <summary>
+            /// Animated fields are not supported, as isOnAnimatedSupported says.
+            /// </summary>
+            bool ICitronLifeCycleProvider.SetAnimatedField<T>(ref T field, in T newValue)
+            {
+                throw new System.NotSupportedException();
             }
 
             /// <summary>

@@ -85,8 +85,8 @@ namespace Robot.Layer3.Common.CutscenesSystem
             // No cached path matches, so a new descriptor is made that loads every asset and keeps
             // it for good.
             AssetsManager.LoadingDescriptor loadingDescriptor = new AssetsManager.LoadingDescriptor(nextCutscenePath,
-                AssetsManager.CachePolicy.LoadOnceAndKeepForever,
-                AssetsManager.PreloadAssetsType.EveryAsset);
+                AssetsManager.CachePolicy.Singleton,
+                AssetsManager.PreloadAssetsType.Always);
             cachedNextCutsceneLoadingDescriptor = loadingDescriptor;
             if (forUsage)
             {
@@ -133,8 +133,8 @@ namespace Robot.Layer3.Common.CutscenesSystem
             }
             
             cachedPotentialCutsceneLoadingDescriptor = new AssetsManager.LoadingDescriptor(cutscenePath,
-                AssetsManager.CachePolicy.LoadOnceAndKeepForever,
-                AssetsManager.PreloadAssetsType.EveryAsset);
+                AssetsManager.CachePolicy.Singleton,
+                AssetsManager.PreloadAssetsType.Always);
             return cachedPotentialCutsceneLoadingDescriptor;
         }
 

@@ -64,7 +64,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
 
 			//Instances
 			fastSkipChanged = new BasicSubscriptionHelper(nameof(fastSkipChanged) + "@" + nameof(FragmentCutScene));
-			inputStateHelper = new StateHelper<InputFragmentState>(InputFragmentState.Undefined, ProcessInputStateInner);
+			inputStateHelper = new StateHelper<InputFragmentState>(InputFragmentState.Detached, ProcessInputStateInner);
 			// The state machine starts Detached so the first ProcessState after attaching always
 			// passes through Inactive before any scene is consumed.
 			stateHelper = new StateHelper<CutSceneState, StateFlag>(CutSceneState.Detached, ProcessStateInner, OnStateChangedInner);
@@ -422,7 +422,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
 
 		private void ProcessInputStateInner()
 		{
-			inputStateHelper.Value = IsAttached ? GetInputState(stateHelper.Value) : InputFragmentState.Undefined;
+			inputStateHelper.Value = IsAttached ? GetInputState(stateHelper.Value) : InputFragmentState.Detached;
 		}
 
 		private void SkipCutscene()
@@ -452,16 +452,16 @@ namespace Robot.Layer3.Common.CutscenesSystem
 				case CutSceneState.CameraGoesToPosition:
 				case CutSceneState.Showing:
 
-					return InputFragmentState.Locked;
+					return InputFragmentState.Working;
 				case CutSceneState.CanShow:
 
-					return InputFragmentState.Unlocked;
+					return InputFragmentState.Ready;
 				case CutSceneState.Waiting:
 
-					return InputFragmentState.Waiting;
+					return InputFragmentState.Pending;
 				default:
 
-					return InputFragmentState.NotSet;
+					return InputFragmentState.Idle;
 			}
 		}
 

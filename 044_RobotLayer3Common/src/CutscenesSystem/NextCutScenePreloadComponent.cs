@@ -24,7 +24,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.BuiltState);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -33,11 +33,11 @@ namespace Robot.Layer3.Common.CutscenesSystem
 			
 			if (Owner?.IsInGame() == true)
 			{
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameState);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 			}
 			else
 			{
-				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameState);
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 			}
 		}
 

@@ -26,7 +26,8 @@ namespace Robot.Layer3.Common.CutscenesSystem
 		public PotentialCutScenePreloadComponent()
 		{
 			fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyDependentComponent>(
-				isAutoRegistration: true,
+				true,
+				false,
 				onFillState: FillState,
 				onStartState: OnStart,
 				onCleanState: OnStop
@@ -36,7 +37,7 @@ namespace Robot.Layer3.Common.CutscenesSystem
 		protected override void OnBuilt()
 		{
 			base.OnBuilt();
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.Built);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -45,11 +46,11 @@ namespace Robot.Layer3.Common.CutscenesSystem
 
 			if (Owner?.IsInGame() == true)
 			{
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGame);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 				return;
 			}
 			
-			fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGame);
+			fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
 		}
 
 		/// <summary>

@@ -110,7 +110,7 @@ namespace Robot.Layer3.Common.Fragments
         /// detached it does not block input for layers below.
         /// </summary>
         public override InputFragmentState InputState =>
-            IsAttached ? InputFragmentState.NotIntercepted : InputFragmentState.NotBlocked;
+            IsAttached ? InputFragmentState.Idle : InputFragmentState.Detached;
         
         private enum InputAnimation
         {

@@ -1,3 +1,4 @@
+using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
 using Match3.Game;
@@ -87,8 +88,8 @@ namespace Robot.Layer3.Common.LogicPresets
 			// fill.
 			var nextState = accumulatedToIncreaseCount > 0 ? State.Increase : State.None;
 			foreach (var (item, damageReason) in accumulatedDamages) {
-				var isFromMatch = damageReason.IsFromMatch();
-				var isFromAutoMatch = damageReason.IsFromAutoMatch();
+				var isFromMatch = DamageReason.IsFromMatch(damageReason);
+				var isFromAutoMatch = DamageReason.IsFromAutoMatch(damageReason);
 				var isItemAcceptable = IsItemKindAcceptable(item.kind);
 				// Only the first qualifying manual match decides; once Increase is chosen, later
 				// items cannot turn it into Reset. A match on a non-involved kind resets unless a
@@ -107,11 +108,11 @@ namespace Robot.Layer3.Common.LogicPresets
 				if (isFromAutoMatch && isItemAcceptable) {
 					nextState = State.Increase;
 				}
-				var isFromNonHostBonusSwipe = damageReason.IsFromBonusSwipe(true) && !DamageReason.Contains(damageReason, increasingDamageSource);
+				var isFromNonHostBonusSwipe = DamageReason.IsFromBonusSwipe(damageReason, true) && !DamageReason.Contains(damageReason, increasingDamageSource);
 				// Bonus use is only recorded when nothing raised the multiplier, so a swipe that
 				// also matched involved pieces does not reset it.
 				if (nextState != State.Increase) {
-					if (isFromNonHostBonusSwipe || damageReason.IsFromTap(true)) {
+					if (isFromNonHostBonusSwipe || DamageReason.IsFromTap(damageReason, true)) {
 						nextState = State.Bonus;
 					}
 				}
@@ -237,16 +238,16 @@ namespace Robot.Layer3.Common.LogicPresets
 
 		private bool IsDamageReasonAcceptable(DamageReason damageReason)
 		{
-			if (IsMultiplierOnDamageByBonusApplying && damageReason.IsFromBonus()) {
+			if (IsMultiplierOnDamageByBonusApplying && DamageReason.IsFromBonus(damageReason)) {
 				return true;
 			}
-			if (IsMultiplierOnDamageByPowerUpApplying && damageReason.IsFromPowerUp()) {
+			if (IsMultiplierOnDamageByPowerUpApplying && DamageReason.IsFromPowerUp(damageReason)) {
 				return true;
 			}
-			if (IsMultiplierOnDamageByMechanicsApplying && damageReason.IsFromMechanic()) {
+			if (IsMultiplierOnDamageByMechanicsApplying && DamageReason.IsFromMechanic(damageReason)) {
 				return true;
 			}
-			if (IsMultiplierOnDamageByReplacementApplying && damageReason.IsFromReplaceItemKind()) {
+			if (IsMultiplierOnDamageByReplacementApplying && DamageReason.IsFromReplaceItemKind(damageReason)) {
 				return true;
 			}
 			return false;
@@ -305,8 +306,8 @@ namespace Robot.Layer3.Common.LogicPresets
 
 		void IMatch3EventReactionStrategy.OnBoardResourceCollected(Item item, DamageReason damageReason, Func<int, bool> startFlyResourceAction)
 		{
-			var isFromAutoMatch = damageReason.IsFromAutoMatch();
-			var isFromMatch = damageReason.IsFromMatch();
+			var isFromAutoMatch = DamageReason.IsFromAutoMatch(damageReason);
+			var isFromMatch = DamageReason.IsFromMatch(damageReason);
 			TryRegisterDamage(item, damageReason);
 			// Manual matches always use the multiplier; other damage only when its source type is
 			// enabled. Unaffected kinds get 1.
@@ -317,7 +318,7 @@ namespace Robot.Layer3.Common.LogicPresets
 				// multiplier 1 adds 0.
 				environment.IncreaseResource(item.kind, multiplier - 1);
 			}
-			var isResourceMultiplierShowingNeeded = !IsOnBonusLaunchMultiplierShowing || !damageReason.IsFromBonus();
+			var isResourceMultiplierShowingNeeded = !IsOnBonusLaunchMultiplierShowing || !DamageReason.IsFromBonus(damageReason);
 			if (!isFromMatch && !isFromAutoMatch && IsItemKindAffected(item.kind) && multiplier > 1 && isResourceMultiplierShowingNeeded) {
 				ShowResourceMultiplier(item.kind, new IntVector2[] { item.cell.Position }, multiplier);
 			}
@@ -335,7 +336,7 @@ namespace Robot.Layer3.Common.LogicPresets
 		{
 			// Flash damage is not registered, so it can neither count as bonus use nor trigger a
 			// reset.
-			if (!damageReason.IsFromFlash()) {
+			if (!DamageReason.IsFromFlash(damageReason)) {
 				TryRegisterDamage(item, damageReason);
 			}
 

@@ -55,7 +55,7 @@ public class FragmentMatch3Background : Fragment, ActivityManager.IStorableFragm
 		{
 			// StartIfNotRunning keeps a fade that is already playing from restarting on a repeated
 			// restore.
-			selectModeAnimationsHelper.TryRunAnimation(MarkerType.FadeOut, StartMode.StartIfNotRunning);
+			selectModeAnimationsHelper.TryRunAnimation(MarkerType.FadeOut, StartMode.IgnoreSameMarker);
 			this.SubscribeAnimationStopped(selectModeAnimationsHelper.AnimationId, RemoveFromActivityImmediately);
 		}
 	}

@@ -214,7 +214,7 @@ namespace Robot.Layer3.Common.Match3Game
 				// animation is never hidden here.
 				if (currentHiddenConfirmationCondition != null)
 				{
-					fragment.TryRunAnimation(currentHiddenConfirmationCondition.ConfirmationHideMarkerId, currentHiddenConfirmationCondition.ConfirmationAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Play, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Off);
+					fragment.TryRunAnimation(currentHiddenConfirmationCondition.ConfirmationHideMarkerId, currentHiddenConfirmationCondition.ConfirmationAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Always, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Ignore);
 					currentHiddenConfirmationCondition = null;
 				}
 				if (!string.IsNullOrEmpty(confirmationCondition.ConfirmationFragmentPath))
@@ -244,7 +244,7 @@ namespace Robot.Layer3.Common.Match3Game
 				}
 				if (!string.IsNullOrEmpty(confirmationCondition.ConfirmationAnimationId))
 				{
-					fragment.TryRunAnimation(confirmationCondition.ConfirmationShowMarkerId, confirmationCondition.ConfirmationAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Play, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Off);
+					fragment.TryRunAnimation(confirmationCondition.ConfirmationShowMarkerId, confirmationCondition.ConfirmationAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.Always, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Ignore);
 					confirmationByAnimationPresent = true;
 					// Cleared by a repeated PerformCommonExit or by CleanConfirmation.
 					while (confirmationByAnimationPresent)
@@ -303,13 +303,13 @@ namespace Robot.Layer3.Common.Match3Game
 			{
 			case Mode.Goals:
 			case Mode.None:
-				fragment.TryRunAnimation(ModeGoalsMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.KeepAutoStart, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Off);
+				fragment.TryRunAnimation(ModeGoalsMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.IgnoreSameMarker, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Ignore);
 				break;
 			case Mode.Resources:
-				fragment.TryRunAnimation(ModeResourcesMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.KeepAutoStart, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Off);
+				fragment.TryRunAnimation(ModeResourcesMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.IgnoreSameMarker, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Ignore);
 				break;
 			case Mode.GoalsResources:
-				fragment.TryRunAnimation(ModeGoalsResourcesMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.KeepAutoStart, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Off);
+				fragment.TryRunAnimation(ModeGoalsResourcesMarkerId, ModeAnimationId, Cyvinix.Core1.Common.Extensions.AnimationExtensions.StartMode.IgnoreSameMarker, 0f, Cyvinix.Core1.Common.Extensions.AnimationExtensions.TriggersInvocationMode.Ignore);
 				break;
 			}
 		}

@@ -29,7 +29,7 @@ public class Match3GoalTypeManager
             throw new InvalidOperationException("AssetBundle is not initialized");
         }
 
-        goals = PersistenceLibrary.ReadAsset<List<Match3GoalType>>(PersistenceLibrary.ForCommon, goalsTypesPath, AssetsManager.CachePolicy.UseAndUpdate);
+        goals = PersistenceLibrary.ReadAsset<List<Match3GoalType>>(PersistenceLibrary.ForCommon, goalsTypesPath, AssetsManager.CachePolicy.Immutable);
         // ToDictionary throws on a repeated Id, so each type id in the asset must be unique.
         goalById = goals.ToDictionary(goal => goal.Id, goal => goal);
     }

@@ -1,4 +1,5 @@
 using Cyvinix.Core1.Common.Conditions;
+using Cyvinix.Core1.Common.Utils;
 using CyvaNex.Common;
 using Lime;
 using System;
@@ -27,7 +28,7 @@ namespace Robot.Layer3.Common.Match3Meta
 						return false;
 					}
 
-					var meta = preview.FindMetaOrDefault<LevelDifficultyEvent.LevelDifficultyMeta>();
+					var meta = preview.FindMetaOrDefault<CyvaNex.Common.LevelDifficultyEvent.LevelDifficultyMeta>();
 					// Missing meta gives null, and null compared with 1 is false, so such levels
 					// count as not hard.
 					return meta?.Difficulty > 1;

@@ -180,12 +180,12 @@ namespace Robot.Layer3.Common.Match3Meta
 		public ConditionMatch3MetaLevelsLog() : base()
 		{
 			logCountRangeHelper = new IntValueRangeHelper(
-				1, IntValueRangeHelper.EntryType.Mandatory,
-				1, IntValueRangeHelper.EntryType.Mandatory
+				1, IntValueRangeHelper.EntryType.Include,
+				1, IntValueRangeHelper.EntryType.Include
 			);
 			attemptsCountRangeHelper = new IntValueRangeHelper(
-				0, IntValueRangeHelper.EntryType.OptionalOpen,
-				0, IntValueRangeHelper.EntryType.OptionalOpen
+				0, IntValueRangeHelper.EntryType.Infinity,
+				0, IntValueRangeHelper.EntryType.Infinity
 			);
 		}
 	}

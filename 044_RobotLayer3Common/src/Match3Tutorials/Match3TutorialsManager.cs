@@ -116,7 +116,7 @@ namespace Robot.Layer3.Common.Match3Tutorials
 			tutorialTypes = PersistenceLibrary.ReadAsset<List<Match3TutorialType>>(
 				PersistenceLibrary.ForSettings,
 				typesPath,
-				AssetsManager.CachePolicy.Always,
+				AssetsManager.CachePolicy.Immutable,
 				null
 			);
 			tutorialTypeById = tutorialTypes.ToDictionary(type => type.Id);
@@ -127,7 +127,7 @@ namespace Robot.Layer3.Common.Match3Tutorials
 			tutorialTimingById = PersistenceLibrary.ReadAsset<List<Match3TutTiming>>(
 				PersistenceLibrary.ForSettings,
 				timingPath,
-				AssetsManager.CachePolicy.Always,
+				AssetsManager.CachePolicy.Immutable,
 				null
 			).ToDictionary(timing => timing.Id);
 		}

@@ -223,7 +223,7 @@ public partial class Match3PrelevelBoosterItemComponent
 					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Stack, Fragment.BehaviourType.Closable,
 						Owner, null);
 				}
-			}, ignoreDirectories: true);
+			});
 			return;
 		}
 		if (boosterItem.Count <= 0)
@@ -235,7 +235,7 @@ public partial class Match3PrelevelBoosterItemComponent
 					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Stack, Fragment.BehaviourType.Closable,
 						Owner, null);
 				}
-			}, ignoreDirectories: true);
+			});
 			return;
 		}
 		var match3PrelevelBoosterItemsContext = contextSeeker.FindContext<IMatch3PrelevelBoosterItemsContext>();

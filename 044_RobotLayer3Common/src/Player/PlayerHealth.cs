@@ -467,7 +467,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Uncertain;
+				return IListEntity.AfterType.None;
 			}
 
 			IRewardItem IRewardItem.CloneForMerge()
@@ -532,7 +532,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Uncertain;
+				return IListEntity.AfterType.None;
 			}
 
 			IRewardItem IRewardItem.CloneForMerge()

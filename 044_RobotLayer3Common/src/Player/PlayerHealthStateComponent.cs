@@ -88,7 +88,7 @@ namespace Robot.Layer3.Common.Player
 			{
 				// When not animated, jump the HealthMode animation straight to its end and fire
 				// every trigger on the way, so the marker's final state shows at once.
-				contentAnimation.Rewind(1.0f, AnimationExtensions.TriggersInvocationMode.FireAll);
+				contentAnimation.Rewind(1.0f, AnimationExtensions.TriggersInvocationMode.InvokeAlways);
 			}
 		}
 	}

@@ -158,7 +158,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 		}
 
@@ -227,7 +227,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 		}
 
@@ -524,7 +524,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 		}
 
@@ -624,7 +624,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 		}
 
@@ -683,7 +683,7 @@ namespace Robot.Layer3.Common.Player
 
 			IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 			{
-				return IListEntity.AfterType.Undefined;
+				return IListEntity.AfterType.None;
 			}
 		}
 

@@ -54,9 +54,9 @@ namespace Robot.Layer3.Common.QuestSystem
 
 		public ConditionCurrentQuestDayNumber()
 		{
-			// Default range has both bounds at 0 with GreatOrEqual entries, so until configured
-			// every day number from 1 up should satisfy it.
-			this.valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.GreatOrEqual, 0, IntValueRangeHelper.EntryType.GreatOrEqual);
+			// Default range includes 0 and has no upper bound, so until configured every day
+			// number from 1 up satisfies it.
+			this.valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Include, 0, IntValueRangeHelper.EntryType.Infinity);
 		}
 	}
 }

@@ -65,9 +65,9 @@ namespace Robot.Layer3.Common.QuestSystem
 
 		public ConditionGetTotalQuestCurrency()
 		{
-			// Lower bound uses GreatOrEqual and upper bound uses Great, so the two ends of the
-			// range are treated differently.
-			this.valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.GreatOrEqual, 0, IntValueRangeHelper.EntryType.Great);
+			// The lower bound includes 0 and the upper bound is open, so the two ends of the range
+			// are treated differently.
+			this.valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Include, 0, IntValueRangeHelper.EntryType.Infinity);
 		}
 	}
 }

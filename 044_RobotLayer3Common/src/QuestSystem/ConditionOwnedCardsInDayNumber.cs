@@ -35,8 +35,8 @@ namespace Robot.Layer3.Common.QuestSystem
 		{
 			// The range starts as the closed interval 0..0, so until DayRange is deserialized only
 			// index 0 passes.
-			valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Closed, 0,
-				IntValueRangeHelper.EntryType.Closed);
+			valueNumberRangeHelper = new IntValueRangeHelper(0, IntValueRangeHelper.EntryType.Include, 0,
+				IntValueRangeHelper.EntryType.Include);
 		}
 
 		[YuzuMember]

@@ -39,7 +39,7 @@ namespace Robot.Layer3.Common.QuestSystem
 
 			// The build-time state is started here; the in-game state is driven by
 			// OnInGameOwnerChanged.
-			_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.States);
+			_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -50,11 +50,11 @@ namespace Robot.Layer3.Common.QuestSystem
 			// keeps no manager subscription.
 			if (Owner?.IsInGame() == true)
 			{
-				_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Instance);
+				_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				_fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Instance);
+				_fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace Robot.Layer3.Common.QuestSystem
 
 			// Starts the build-time state; the in-game state is started and stopped with the owner
 			// below.
-			_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.States);
+			_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 
 		protected override void OnInGameOwnerChanged()
@@ -47,11 +47,11 @@ namespace Robot.Layer3.Common.QuestSystem
 			// Keeps the manager subscription alive only while the owner is in game.
 			if (Owner?.IsInGame() == true)
 			{
-				_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Instance);
+				_fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				_fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Instance);
+				_fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

@@ -52,11 +52,11 @@ namespace Robot.Layer3.Common.QuestSystem
             // Owner can be null here; a null owner counts as not in game and stops the fill state.
             if (Owner?.IsInGame() == true)
             {
-                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnInGameChanged);
+                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
             }
             else
             {
-                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnInGameChanged);
+                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
             }
         }
 
@@ -92,6 +92,8 @@ namespace Robot.Layer3.Common.QuestSystem
         void CtorPartial()
         {
             fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyIndependentComponent>(
+                true,
+                false,
                 onFillState: FillStateInner,
                 onStartState: OnStartState,
                 onCleanState: OnCleanState);

@@ -206,6 +206,8 @@ namespace Robot.Layer3.Common.QuestSystem
         void CtorPartial()
         {
             fillStateHelper = new FillStateHelper<Flags>(
+                true,
+                false,
                 onFillState: FillStateInner);
 
             positionNumberAcceptorReferenceHelper.Resetup(

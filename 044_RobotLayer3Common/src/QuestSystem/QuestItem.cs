@@ -61,7 +61,7 @@ namespace Robot.Layer3.Common.QuestSystem
             var anotherQuest = anotherEntity as QuestItem;
             if (anotherQuest == null)
             {
-                return IListEntity.AfterType.Unknown;
+                return IListEntity.AfterType.None;
             }
 
             // get the latest state of quest
@@ -74,17 +74,17 @@ namespace Robot.Layer3.Common.QuestSystem
 
             if (!this.IsUnlockedBy(anotherQuest))
             {
-                return IListEntity.AfterType.Unknown;
+                return IListEntity.AfterType.None;
             }
 
             if (this.IsNextPhaseOf(anotherQuest))
             {
-                // NextPhase is checked before After because a next phase is also unlocked by the
-                // same quest.
-                return IListEntity.AfterType.NextPhase;
+                // The next phase is checked before plain ordering because a next phase is also
+                // unlocked by the same quest.
+                return IListEntity.AfterType.InsteadSmooth;
             }
 
-            return IListEntity.AfterType.After;
+            return IListEntity.AfterType.Simple;
         }
     }
 }

@@ -500,9 +500,9 @@ namespace Robot.Layer3.Common.QuestSystem
 				currentQuest.State is QuestItem.QuestState.Purchased or QuestItem.QuestState.Finished or QuestItem.QuestState.FinishWatched
 				? PurchasedMarkers.Purchased
 				: PurchasedMarkers.NotPurchased,
-				AnimationExtensions.StartMode.ForceFromTop,
+				AnimationExtensions.StartMode.Always,
 				animated ? 0f : 1f,
-				triggersInvocationMode: AnimationExtensions.TriggersInvocationMode.PlayOnce
+				invocationMode: AnimationExtensions.TriggersInvocationMode.InvokeAlways
 				);
 
 			// The watched date is stored only for Finished, Available or Purchasable quests that
@@ -559,9 +559,9 @@ namespace Robot.Layer3.Common.QuestSystem
 				QuestManager.Instance.PreparePurchaseQuest(currentQuestItem.Type);
 				purchasingSelectAnimationsHelper.TryRunAnimation(
 					PurchaseMarkers.Purchase,
-					AnimationExtensions.StartMode.Default,
+					AnimationExtensions.StartMode.Always,
 					0,
-					AnimationExtensions.TriggersInvocationMode.PlayOnce,
+					AnimationExtensions.TriggersInvocationMode.InvokeAlways,
 					0
 				);
 				// The purchase is committed only after the purchase animation has stopped, so the

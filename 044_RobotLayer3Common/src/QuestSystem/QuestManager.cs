@@ -290,7 +290,7 @@ Analytics reward tag.")]
 
       IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
       {
-        return IListEntity.AfterType.Unknown;
+        return IListEntity.AfterType.None;
       }
 
       IRewardItem IRewardItem.CloneForMerge()
@@ -398,7 +398,7 @@ To what number to round.")]
 
       IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
       {
-        return IListEntity.AfterType.Unknown;
+        return IListEntity.AfterType.None;
       }
 
       IRewardItem IRewardItem.CloneForMerge()
@@ -459,7 +459,7 @@ To what number to round.")]
 
       IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
       {
-        return IListEntity.AfterType.Unknown;
+        return IListEntity.AfterType.None;
       }
 
       IRewardItem IRewardItem.CloneForMerge()
@@ -1763,7 +1763,7 @@ To what number to round.")]
       public override Fragment CreatePresenter()
       {
         return AssetsManager.Instance.GetSimpleSync<Fragment>(this.fragmentAssetPath,
-          AssetsManager.PreloadAssetsType.AssetsOnly, AssetsManager.CachePolicy.DoNotCache).Value;
+          AssetsManager.PreloadAssetsType.Always, AssetsManager.CachePolicy.Mutable).Value;
       }
     }
 
@@ -1894,7 +1894,7 @@ To what number to round.")]
 
       IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
       {
-        return IListEntity.AfterType.Unknown;
+        return IListEntity.AfterType.None;
       }
     }
     
@@ -1927,7 +1927,7 @@ To what number to round.")]
 
       IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
       {
-        return IListEntity.AfterType.Unknown;
+        return IListEntity.AfterType.None;
       }
     }
   }

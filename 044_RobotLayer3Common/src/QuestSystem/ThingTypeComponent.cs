@@ -298,8 +298,8 @@ namespace Robot.Layer3.Common.QuestSystem
 			Owner.TryRunAnimation(
 				thingItem.State.ToString(),
 				AnimationByThingState,
-				startMode: AnimationExtensions.StartMode.AddToFirst,
-				jump: jump
+				startMode: AnimationExtensions.StartMode.Always,
+				progress: jump
 			);
 		}
 

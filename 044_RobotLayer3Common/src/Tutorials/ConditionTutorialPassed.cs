@@ -3,6 +3,7 @@ using Yuzu;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
+using AsyncStorage = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>;
 
 namespace Robot.Layer3.Common.Tutorials
 {

@@ -17,6 +17,7 @@ using Cyvinix.Core2.Common;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
+using AsyncStorage2 = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>;
 
 namespace Robot.Layer3.Common.Tutorials
 {
@@ -68,7 +69,7 @@ namespace Robot.Layer3.Common.Tutorials
 			this.settings = settings;
 			this.rewardSystemPriority = rewardSystemPriority;
 			this.eventsConsumer = eventsConsumer;
-			var types = PersistenceLibrary.ForSettings.ReadAsset<List<TutorialType>>(tutorialSettingsPath, AssetsManager.CachePolicy.UseAlways);
+			var types = PersistenceLibrary.ForSettings.ReadAsset<List<TutorialType>>(tutorialSettingsPath, AssetsManager.CachePolicy.Immutable);
 			// Tutorial ids must be unique: ToDictionary throws on a duplicate id, so one repeated
 			// entry in the settings file stops activation.
 			tutorialTypeById = types.ToDictionary(type => type.Id, type => type);
@@ -386,15 +387,15 @@ namespace Robot.Layer3.Common.Tutorials
 					case State.Detached: {
 							var animation = Animations.Find(TutorialAnimationId);
 							if (animation == null) {
-								Log.Instance.Write(Log.Level.ERROR, $"Can't find animation named {TutorialAnimationId}");
+								Log.Instance.Write(Log.Level.Error, $"Can't find animation named {TutorialAnimationId}");
 							} else {
 								foreach (var marker in Animations.Find(TutorialAnimationId).Markers) {
 									var item = TutorialsManager.Instance.GetItem(marker.Id);
 									if (item == null) {
-										Log.Instance.Write(Log.Level.ERROR, $"Tutorial with Id: {marker} does not exist in Tutorial Manager");
+										Log.Instance.Write(Log.Level.Error, $"Tutorial with Id: {marker} does not exist in Tutorial Manager");
 										continue;
 									} else if (signedTutorials.ContainsKey(item.Type)) {
-										Log.Instance.Write(Log.Level.ERROR, $"Tutorial with Id: {marker} is already registered");
+										Log.Instance.Write(Log.Level.Error, $"Tutorial with Id: {marker} is already registered");
 										continue;
 									}
 									var signedTutorial = new SignedTutorial(item.Type);

@@ -144,7 +144,7 @@ namespace Robot.Layer3.Common.World
 
         public AssetsManager.LoadingDescriptor GetWorldLoadingDescriptor()
         {
-            return new AssetsManager.LoadingDescriptor(worldPath, AssetsManager.CachePolicy.TryLoadImmediately);
+            return new AssetsManager.LoadingDescriptor(worldPath, AssetsManager.CachePolicy.Singleton, AssetsManager.PreloadAssetsType.None);
         }
 
         private readonly List<WorldProviderRecord> worldProviders = new List<WorldProviderRecord>();
@@ -255,7 +255,7 @@ namespace Robot.Layer3.Common.World
             {
                 // Clears the old scene before loading, so only one world widget is ever a child.
                 Nodes.Clear();
-                WorldWidget = AssetsManager.Instance.GetSimpleSync<WorldWidget>(actualPathWorld, default, AssetsManager.CachePolicy.TryLoadImmediately).Value;
+                WorldWidget = AssetsManager.Instance.GetSimpleSync<WorldWidget>(actualPathWorld, default, AssetsManager.CachePolicy.Singleton).Value;
                 WorldWidget.EnsureNavigationGraph();
                 AddNode(WorldWidget);
 

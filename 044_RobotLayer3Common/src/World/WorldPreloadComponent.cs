@@ -22,13 +22,13 @@ namespace Robot.Layer3.Common.World
         public WorldPreloadComponent()
         {
             fillStateHelper = new FillStateHelper<FillStateHelperPredefinedEnums.HierarchyDependentComponent>(true, false,
-                onStart: OnStart, onStop: OnStop);
+                null, OnStart, OnStop);
         }
 
         protected override void OnBuilt()
         {
             base.OnBuilt();
-            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.NotInGameWorld);
+            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
         }
 
         protected override void OnInGameOwnerChanged()
@@ -36,11 +36,11 @@ namespace Robot.Layer3.Common.World
             base.OnInGameOwnerChanged();
             if (Owner?.IsInGame(false) == true)
             {
-                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameWorld);
+                fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
             }
             else
             {
-                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.InGameWorld);
+                fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnInGame);
             }
         }
 

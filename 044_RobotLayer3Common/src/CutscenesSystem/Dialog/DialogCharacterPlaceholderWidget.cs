@@ -111,7 +111,7 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
 			    !string.IsNullOrEmpty(character.TanPath))
 			{
 				dialogCharacterWidget = new LoadOnceAssetNode<DialogCharacterWidget>(CharacterWidgetTanPath,
-					AssetsManager.PreloadAssetsType.AllNestedAssets);
+					AssetsManager.PreloadAssetsType.Always);
 				if (dialogCharacterWidget.Value != null)
 				{
 					DialogCharacterContainer?.AddNode(dialogCharacterWidget.Value);

@@ -101,14 +101,14 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
 			{
 				firstEmotion = new LoadOnceAssetNode<DialogCharacterEmotionWidget>(
 					characterTanPath,
-					AssetsManager.PreloadAssetsType.AllNestedAssets);
+					AssetsManager.PreloadAssetsType.Always);
 			}
 
 			if (lastEmotion == null)
 			{
 				lastEmotion = new LoadOnceAssetNode<DialogCharacterEmotionWidget>(
 					characterTanPath,
-					AssetsManager.PreloadAssetsType.AllNestedAssets);
+					AssetsManager.PreloadAssetsType.Always);
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
 
 				var placeholder = AssetsManager.Instance.GetSimpleSync<DialogCharacterPlaceholderWidget>(
 					CharacterPlaceholderTanPath,
-					AssetsManager.PreloadAssetsType.AllNestedAssets).Value;
+					AssetsManager.PreloadAssetsType.Always).Value;
 				if (placeholder == null) return;
 
 				placeholder.Initialize(characters[index], true);

@@ -570,7 +570,7 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
 
 			DialogCharacterEmotionWidget emotionWidget =
 				AssetsManager.Instance.GetSimpleSync<DialogCharacterEmotionWidget>(
-					dialogCharacters[characterIndex].TanPath, AssetsManager.PreloadAssetsType.AssetsInstance).Value;
+					dialogCharacters[characterIndex].TanPath, AssetsManager.PreloadAssetsType.Always).Value;
 			if (emotionWidget == null)
 			{
 				yield break;

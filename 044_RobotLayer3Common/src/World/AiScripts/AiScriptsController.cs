@@ -206,7 +206,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 		protected override void OnInGameChanged()
 		{
 			base.OnInGameChanged();
-			if (IsInGame())
+			if (this.IsInGame())
 			{
 				AiScriptsManager.Instance.EnvironmentIdChanged.Subscribe(ref environmentIdSubscription, null, stateHelper.ProcessState);
 				Camera camera = interactionSceneEnvironment.GetCamera();
@@ -338,7 +338,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 					{
 						interactionSceneWidget.RunDefaultAnimation(InteractionSceneWidget.MarkerType.Exit);
 					}
-					interactionSceneWidget.RewindAnimation(interactionSceneWidget.DefaultRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.OnRewind);
+					interactionSceneWidget.RewindAnimation(interactionSceneWidget.DefaultRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.InvokeAlways);
 				}
 				// The stopped callback drives the state machine forward; without it the exit state
 				// would be re-checked only on the next update.
@@ -550,7 +550,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 					{
 						// Rewinding to the end makes a forced exit complete within this call
 						// rather than play out.
-						interactionSceneWidget.RewindAnimation(interactionSceneWidget.DefaultRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.OnRewind);
+						interactionSceneWidget.RewindAnimation(interactionSceneWidget.DefaultRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.InvokeAlways);
 					}
 					if (!interactionSceneWidget.IsAnimationRunning())
 					{
@@ -607,7 +607,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 			InteractionSceneWidget interactionSceneWidget = null;
 			if (!string.IsNullOrEmpty(scene))
 			{
-				interactionSceneWidget = AssetsManager.Instance.Get<InteractionSceneWidget>(new AssetsManager.LoadingDescriptor(scene, AssetsManager.CachePolicy.Forever)).Value;
+				interactionSceneWidget = AssetsManager.Instance.Get<InteractionSceneWidget>(new AssetsManager.LoadingDescriptor(scene, AssetsManager.CachePolicy.Singleton, AssetsManager.PreloadAssetsType.None), true).Value;
 				if (interactionSceneWidget != null && !interactionSceneWidget.UniversalScene && interactionSceneWidget.TryGetStartCharacterRotation(character.Id, ref startCharacterRotation))
 				{
 					calculateExitRotation = startCharacterRotation;
@@ -663,7 +663,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 				OnStoppingPattern.RaiseStoppingRecursive(interactionSceneWidget);
 				interactionSceneWidget.Unlink();
 				// This re-subscribes ProcessState on the unlinked widget. Cached widgets
-				// (CachePolicy.Forever) may be reused later.
+				// (CachePolicy.Singleton) may be reused later.
 				interactionSceneWidget.SubscribeAnimationStopped(interactionSceneWidget.DefaultRuntimeAnimationId, stateHelper.ProcessState);
 			}
 			interactionSceneWidget = null;

@@ -31,11 +31,11 @@ namespace Robot.Layer3.Common.World.AiScripts
 				switch (this.stateHelper.Value)
 				{
 					case FragmentAiScripts.State.Detached:
-						return InputFragmentState.TrulyDetached;
+						return InputFragmentState.Detached;
 					case FragmentAiScripts.State.Working:
-						return InputFragmentState.FullyAttached;
+						return InputFragmentState.Working;
 					default:
-						return InputFragmentState.BusyAttached;
+						return InputFragmentState.Pending;
 				}
 			}
 		}

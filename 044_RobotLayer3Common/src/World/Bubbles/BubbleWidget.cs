@@ -175,7 +175,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 					// line already differs, so the bubble can start hiding sooner.
 					if (this.stateHelper.ConsumeFlag(StateFlag.ImmediateShowEnabled) && !this.ActiveContainer.CompliesWith(this.preferredReplica))
 					{
-						this.ActiveContainer.RewindAnimation(this.ActiveContainer.ModeRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.None);
+						this.ActiveContainer.RewindAnimation(this.ActiveContainer.ModeRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.Ignore);
 					}
 
 					if (!this.ActiveContainer.IsAnimationRunning(this.ActiveContainer.ModeRuntimeAnimationId))
@@ -206,7 +206,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 
 					if (this.stateHelper.ConsumeFlag(StateFlag.ImmediateHideEnabled))
 					{
-						this.ActiveContainer.RewindAnimation(this.ActiveContainer.ModeRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.None);
+						this.ActiveContainer.RewindAnimation(this.ActiveContainer.ModeRuntimeAnimationId, 1f, AnimationExtensions.TriggersInvocationMode.Ignore);
 					}
 
 					if (!this.ActiveContainer.IsAnimationRunning(this.ActiveContainer.ModeRuntimeAnimationId))

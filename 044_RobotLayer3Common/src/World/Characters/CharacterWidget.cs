@@ -427,7 +427,7 @@ namespace Robot.Layer3.Common.World.Characters
                 // While a navigation path animation drives the Position, the rotation is taken
                 // from the path at the current animation time; otherwise the stored rotation plus
                 // its correction is used.
-                if (Parent != null && Parent.TryFindAnimation(pathValuesHelper.AnimationId, AnimationExtensions.SearchType.Self, out var animation) && pathValuesHelper.TryGetSelfRotation(animation.Time, out var rotation))
+                if (Parent != null && Parent.TryFindAnimation(pathValuesHelper.AnimationId, AnimationExtensions.SearchType.Direct, out var animation) && pathValuesHelper.TryGetSelfRotation(animation.Time, out var rotation))
                     return rotation;
                 else
                     return ModelRotation + ModelRotationCorrection;
@@ -557,9 +557,9 @@ namespace Robot.Layer3.Common.World.Characters
 
                     onVisibilitySelectAnimationsHelper.TryRunAnimation(
                         Visible ? OnVisibilityMarker.Visible : OnVisibilityMarker.Invisible,
-                        animated ? AnimationExtensions.StartMode.OnVisibilityChange : AnimationExtensions.StartMode.FastForward,
-                        speedMultiplier: animated ? 0 : 1,
-                        AnimationExtensions.TriggersInvocationMode.PresentImmidiately
+                        animated ? AnimationExtensions.StartMode.IgnoreSameMarker : AnimationExtensions.StartMode.Always,
+                        progress: animated ? 0 : 1,
+                        AnimationExtensions.TriggersInvocationMode.Ignore
                     );
                     // A character that has just become visible advances its animations so that it
                     // does not show a stale frame.

@@ -105,7 +105,7 @@ namespace Robot.Layer3.Common.World.Items
 				case InputFragmentState.Idle:
 					if (!IsEnabledDesired)
 					{
-						stateHelper.Value = InputFragmentState.Disabled;
+						stateHelper.Value = InputFragmentState.Pending;
 						return;
 					}
 	
@@ -116,7 +116,7 @@ namespace Robot.Layer3.Common.World.Items
 						activeFragment = CreateCustomizationFragment(currentData.Data);
 						Context.AddFragment(activeFragment, default, default, this);
 						InteractiveItemsManager.Instance.StartCustomization(currentData.Data.ItemId);
-						stateHelper.Value = InputFragmentState.Acting;
+						stateHelper.Value = InputFragmentState.Working;
 						break;
 					}
 
@@ -125,7 +125,7 @@ namespace Robot.Layer3.Common.World.Items
 					tappedItem = null;
 					break;
 				
-				case InputFragmentState.Acting:
+				case InputFragmentState.Working:
 					// The screen closing returns to Idle, or to Disabled if input was switched off
 					// meanwhile.
 					if (!activeFragment.IsActive)
@@ -133,7 +133,7 @@ namespace Robot.Layer3.Common.World.Items
 						currentData = default;
 						stateHelper.Value = IsEnabledDesired 
 							? InputFragmentState.Idle 
-							: InputFragmentState.Disabled;
+							: InputFragmentState.Pending;
 						break;
 					}
 					
@@ -157,7 +157,7 @@ namespace Robot.Layer3.Common.World.Items
 					tappedItem = null;
 					break;
 				
-				case InputFragmentState.Disabled:
+				case InputFragmentState.Pending:
 					if (IsEnabledDesired) 
 						stateHelper.Value = InputFragmentState.Idle;
 					break;

@@ -54,7 +54,7 @@ namespace Robot.Layer3.Common.World.Items
 
 			// Each key in the asset becomes a group name, and its value becomes that group's
 			// lines.
-			var replicaGroups = PersistenceLibrary.ReadAsset<Dictionary<string, List<InteractionBaseData>>>(PersistenceLibrary.ForSettings, ReplicaGroupFilePath, AssetsManager.CachePolicy.Full, null);
+			var replicaGroups = PersistenceLibrary.ReadAsset<Dictionary<string, List<InteractionBaseData>>>(PersistenceLibrary.ForSettings, ReplicaGroupFilePath, AssetsManager.CachePolicy.Immutable, null);
 
 			foreach (var replicasObj in replicaGroups)
 			{

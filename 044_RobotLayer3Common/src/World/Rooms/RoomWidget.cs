@@ -106,7 +106,7 @@ namespace Robot.Layer3.Common.World.Rooms
                         {
                             animated = false;
                         }
-                        selectModeAnimationsHelper.TryRunAnimation(RoomAvailability.Unavailable, StartMode.Finish, animated ? 0 : 1);
+                        selectModeAnimationsHelper.TryRunAnimation(RoomAvailability.Unavailable, StartMode.Always, animated ? 0 : 1);
                         SetEnable(false);
                         break;
                     case RoomAvailability.Available:
@@ -114,7 +114,7 @@ namespace Robot.Layer3.Common.World.Rooms
                         {
                             animated = false;
                         }
-                        selectModeAnimationsHelper.TryRunAnimation(RoomAvailability.Available, StartMode.Finish, animated ? 0 : 1);
+                        selectModeAnimationsHelper.TryRunAnimation(RoomAvailability.Available, StartMode.Always, animated ? 0 : 1);
                         SetEnable(true);
                         break;
                     default:

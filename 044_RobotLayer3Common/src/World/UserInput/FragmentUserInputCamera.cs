@@ -73,10 +73,10 @@ namespace Robot.Layer3.Common.World.UserInput
 			switch (stateHelper.Value) {
 				case InputFragmentState.Idle:
 					if (!IsEnabledDesired) {
-						stateHelper.Value = InputFragmentState.Disabled;
+						stateHelper.Value = InputFragmentState.Pending;
 					}
 					break;
-				case InputFragmentState.Disabled:
+				case InputFragmentState.Pending:
 					if (IsEnabledDesired) {
 						stateHelper.Value = InputFragmentState.Idle;
 					}
