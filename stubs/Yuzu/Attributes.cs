@@ -10,7 +10,7 @@ namespace Yuzu
 		protected YuzuSerializeItemAttribute(string alias) { Alias = alias; }
 	}
 
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Parameter)]
 	public partial class YuzuRequired : YuzuSerializeItemAttribute
 	{
 		public YuzuRequired(string alias = null) : base(alias) { }

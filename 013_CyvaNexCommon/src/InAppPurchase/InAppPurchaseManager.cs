@@ -578,7 +578,7 @@ namespace CyvaNex.Common.InAppPurchase
                 };
                 // Storage changes can add or remove the waiting entries that drive Available,
                 // Validating and Consuming, so every change re-runs the state machine.
-                AsyncStorage2<SharedStorage>.Instance.NumerousDataChanged.Subscribe(ref storageSubscription, null, typeof(Storage), _ =>
+                AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref storageSubscription, null, typeof(Storage), _ =>
                 {
                     stateHelper.ProcessState();
                 });

@@ -67,9 +67,9 @@ namespace CyvaNex.Common.MaintainInfo
 
 				this.fragmentUnderMaintenance?.RemoveFromActivity();
 
-				// With no fragment the null check is always unequal to Invisible, so this loop
+				// With no fragment the null check is always unequal to Hidden, so this loop
 				// never ends.
-				while (this.fragmentUnderMaintenance?.VisibilityState != VisibilityState.Invisible)
+				while (this.fragmentUnderMaintenance?.VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.Hidden)
 				{
 					yield return null;
 				}

@@ -1,6 +1,7 @@
 using Lime;
 using System;
 using Yuzu;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using INumberAcceptor = Cyvinix.Core1.Common.Utils.INumberAcceptor;

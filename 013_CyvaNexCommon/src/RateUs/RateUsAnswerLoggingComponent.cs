@@ -1,3 +1,4 @@
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Lime; 
 using System; 

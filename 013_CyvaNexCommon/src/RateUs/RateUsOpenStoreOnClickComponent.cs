@@ -1,3 +1,4 @@
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Lime;

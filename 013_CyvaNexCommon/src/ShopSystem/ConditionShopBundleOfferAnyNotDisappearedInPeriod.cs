@@ -80,7 +80,7 @@ namespace CyvaNex.Common.ShopSystem
 					// no disappearance date, or which reappeared after their last disappearance.
 					var lastDisappearanceBundle = ShopManager.Instance.GetLastBundleSpecialOfferItem
 					(
-						data => data.Available is not null && data.Available > pointDate && data.Available <= dateNow && (data.Dismissed is null || (data.Available > data.Dismissed))
+						data => data.Available > pointDate && data.Available <= dateNow && (data.Dismissed is null || (data.Available > data.Dismissed))
 					);
 					leftTime = null;
 					// With no such offer the condition holds, and with no leftTime it waits only

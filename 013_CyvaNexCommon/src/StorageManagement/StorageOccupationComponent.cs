@@ -1,4 +1,5 @@
 using System;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.StorageManagement;

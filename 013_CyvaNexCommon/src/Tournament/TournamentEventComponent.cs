@@ -1,6 +1,7 @@
 using System.Linq;
 using Lime;
 using Yuzu;
+using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Task = System.Threading.Tasks.Task;
+using Cyvinix.Core1.Common.Conditions;
+using Cyvinix.Core1.Common.EntitiesLists;
+using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core2.Common.GameSystem;
+using Cyvinix.Core2.Common.RewardSystem;
+using Cyvinix.Core2.Common.TransitionalView;
+using CyvaNex.Common.InAppPurchase;
+using CyvaNex.Common.ShopSystem;
+using CyvaNex.Common.WinStreakEvent;
+using Lime;
+using Quarenia.Network;
+using Quarenia.Purchasing;
+using Xunit;
+using QuareniaModules = Quarenia.Common.Initializer.QuareniaInitializer;
+
+[Collection("Game")]
+public class CyvaNexBTests
+{
+	/// <summary>
+	/// The device as the shop sees it: store-backed purchasing through the billing stand-in,
+	/// which answers unpaid; nothing else of the device is used.
+	/// </summary>
+	private class Device : CyvaNex.Common.Native.INativeEnvironment
+	{
+		public bool IsInAppPurchaseDummy() => false;
+
+		public void InitializeQuareniaPurchaseManager()
+		{
+			QuareniaModules.Instance.RegisterModule(NetworkManager.QuareniaInitializerTag,
+				() => NetworkManager.Initialize(new NetworkEnvironment(), new CommonNetworkConnectionChecker(), new SimpleRuntimeCacheStrategy()));
+			QuareniaModules.Instance.Purchasing(new InAppPurchasingPluginImplementation());
+		}
+
+		public void OnInitializing() { }
+		public CyvaNex.Common.Apple.Authorization.IAppleAuthorizationService BuildAppleAuthorizationService(CyvaNex.Common.Apple.Authorization.IAuthorizationServiceEnvironment environment) => null;
+		public CyvaNex.Common.Facebook.Authorization.IFacebookAuthorizationService BuildFacebookAuthorizationService(CyvaNex.Common.Facebook.Authorization.IFacebookAuthorizationServiceEnvironment environment) => null;
+		public CyvaNex.Common.Google.Authorization.IGoogleAuthorizationService BuildGoogleAuthorizationService(CyvaNex.Common.Google.Authorization.IGoogleAuthorizationServiceEnvironment environment) => null;
+		public CyvaNex.Common.Google.PlayGames.IPlayGamesServices BuildPlayGamesServices() => null;
+		public void InitializeQuareniaBuildInfo() { }
+		public void InitializeQuareniaDeviceInfo() { }
+		public void InitializeQuareniaNetworkManager() { }
+		public Quarenia.TelmeRia.ITelmeRiaNativeService BuildTelmeRiaNativeService() => null;
+		public string GetTelmeRiaPlatformId() => null;
+		public void QuareniaInitializerUseFacebook() { }
+		public void QuareniaInitializerUsePlayGamesServices(string settingsPath) { }
+		public void QuareniaInitializerUseGoogle(string settingsPath) { }
+		public void InitializeQuareniaRateAppManager() { }
+		public Quarenia.Social.ISocialNetworkManager QuareniaInitializerBuildNativeFacebookSocialManager() => null;
+		public void InitializeQuareniaNotifications() { }
+	}
+
+	/// <summary>
+	/// The purchase system knows the shop's bundles, as the game's environment tells it.
+	/// </summary>
+	private class Store : IInAppPurchaseEnvironment, InAppPurchaseManager.IValidator
+	{
+		public SubscriptionHelper KnownInAppPurchaseTypeIdsChanged => ShopManager.BundleTypesChanged;
+		public AvailabilityConditions InAppPurchaseAvailabilityConditions { get; } = new AvailabilityConditions();
+
+		public Store()
+		{
+			InAppPurchaseAvailabilityConditions.OrConditions.Add(new AvailabilityConditions.AndConditions());
+			InAppPurchaseAvailabilityConditions.AddConditionToDefaultList(new ConditionAlways());
+		}
+
+		public IEnumerable<(string TypeId, int MaxPurchaseCount)> GetKnownInAppPurchaseTypes() =>
+			ShopManager.Instance?.EnumerateShopBundleTypes().Select(type => (type.StoreId, type.Valueness)) ?? Enumerable.Empty<(string, int)>();
+
+		void InAppPurchaseManager.IValidator.OnStart() { }
+		void InAppPurchaseManager.IValidator.Validate(InAppPurchaseManager.IValidatableItem item) => item.OnResult(false, "refused");
+	}
+
+	private class Shop : IShopManagerEnvironment, ShopManager.IEventsConsumer
+	{
+		public int GetShopFragmentLayer() => 0;
+		public int GetPurchaseFragmentLayer() => 0;
+		public int GetErrorFragmentLayer() => 0;
+		public int GetCancelFragmentLayer() => 0;
+		public int GetSpecialOfferFragmentLayer() => 0;
+		public string GetErrorFragmentPath() => null;
+		public string GetCancelFragmentPath() => null;
+		public string GetPurchaseFragmentPath() => null;
+		public string GetSpecialOfferFragmentPath() => null;
+		public List<string> GetSpecialOfferListIds() => new List<string>();
+		public void OnInfoPresenting(string bundleId, bool byPlayer) { }
+	}
+
+	private class Gem : IRewardItem
+	{
+		public int Applied;
+		string IListEntity.EntityId => "gem";
+		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity another, bool updatePreferred) => IListEntity.AfterType.None;
+		string IRewardItem.GetModeMarkerId() => "Gem";
+		void IRewardItem.Fill(Widget placeholder, IEnumerable<INumberAcceptor> numbers, IEnumerable<ITextAcceptor> texts) { }
+		void IRewardItem.Apply() => Applied++;
+		IRewardItem IRewardItem.BuildForApplying() => this;
+		bool IRewardItem.TryMergeWith(IRewardItem another) => false;
+		IRewardItem IRewardItem.CloneForMerge() => this;
+	}
+
+	/// <summary>
+	/// The shared test game with the part's Data folder added to its assets and the transitions
+	/// the events read; the events are activated once, as the game does.
+	/// </summary>
+	static CyvaNexBTests()
+	{
+		TestGame.Ensure();
+		var data = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!Directory.Exists(Path.Combine(data.FullName, "013_CyvaNexCommon", "Data")))
+			data = data.Parent;
+		AssetBundle.Current = new AggregateAssetBundle(AssetBundle.Current, new UnpackedAssetBundle(Path.Combine(data.FullName, "013_CyvaNexCommon", "Data")));
+		if (TransitionalNumberManager.Instance == null)
+			TransitionalNumberManager.Activate(Game.Root);
+		WinStreakEventManager.Activate("Group_EventWinStreak/Master/WinStreakEventDescription", 10);
+		if (CyvaNex.Common.Native.NativeEnvironment.Instance == null)
+			CyvaNex.Common.Native.NativeEnvironment.Initialize(new Device());
+		ShopManager.Activate("Group_Shop/Master/ShopBundles", new Shop(), new Shop(), 10);
+		var store = new Store();
+		InAppPurchaseManager.Instance.Activate(store, store);
+	}
+
+	private static async Task Until(Func<bool> condition)
+	{
+		for (var i = 0; i < 100 && !condition(); i++) {
+			TestGame.Frame();
+			await Task.Delay(20);
+		}
+		Assert.True(condition());
+	}
+
+	private static int WinStreakLevel => WinStreakEventManager.Instance.GetItem().Level;
+
+	[Fact]
+	public void WinStreakLevelsAdvanceUpToTheCapAndConsumingTakesThemBackOnce()
+	{
+		Assert.Equal(WinStreakEventManager.WinStreakState.Available, WinStreakEventManager.Instance.GetItem().State);
+		new WinStreakEventManager.WinStreakLevelRewardItem { Count = 2 }.Apply();
+		Assert.Equal(2, WinStreakLevel);
+		// The description allows levels 0 to 3, so the extra levels are lost.
+		new WinStreakEventManager.WinStreakLevelRewardItem { Count = 5 }.Apply();
+		Assert.Equal(3, WinStreakLevel);
+
+		var consumption = WinStreakEventManager.Instance.ConsumeLevels();
+		Assert.Equal(0, WinStreakLevel);
+		Assert.True(consumption.IsSignificant());
+
+		consumption.Return();
+		consumption.Return();
+		Assert.Equal(3, WinStreakLevel);
+		Assert.False(consumption.IsSignificant());
+		Assert.Throws<ArgumentException>(() => new WinStreakEventManager.WinStreakLevelRewardItem { Count = -1 }.Apply());
+	}
+
+	[Fact]
+	public async Task AShopPurchaseTheStoreLeavesUnpaidGrantsNothing()
+	{
+		var gem = new Gem();
+		var starterPack = ShopManager.Instance.EnumerateShopBundleTypes().Single();
+		starterPack.Reward.Items.Add(gem);
+		ShopManager.ShopBundleState State() => ShopManager.Instance.GetBundleItem(starterPack).State;
+		await Until(() => State() == ShopManager.ShopBundleState.Available);
+
+		ShopManager.Instance.Purchase(starterPack);
+		await Until(() => State() is ShopManager.ShopBundleState.Error or ShopManager.ShopBundleState.Canceled);
+
+		// The failure is shown to the player; applying it consumes the store item, so the bundle
+		// can be bought again, and nothing is granted or recorded.
+		IRewardsProvider provider = ShopManager.Instance;
+		provider.ConsumeReward(typeof(ShopManager.ShopPurchaseConsumerId), null, null).Apply();
+		await Until(() => State() == ShopManager.ShopBundleState.Available);
+		Assert.Equal(0, gem.Applied);
+		Assert.Empty(ShopManager.Instance.GetBundlePurchasingItem(starterPack).PurchaseDates);
+	}
+}
