@@ -146,7 +146,7 @@ namespace Match3.Game
 			ExplosionStrategy CreateStrategy(PlayBoard d, IntVector2 i, int r)
 			{
 				var bonusConfig = Match3GlobalEnvironment.Instance.BonusConfig;
-				switch (bonusConfig.BombSettings.ExplosionPattern) {
+				switch ((Match3.Game.Match3GlobalEnvironment.BombExplosionPattern)bonusConfig.BombSettings.ExplosionPattern) {
 					case Match3.Game.Match3GlobalEnvironment.BombExplosionPattern.Circle:
 						return new CircleExplosion(d, i, r);
 					case Match3.Game.Match3GlobalEnvironment.BombExplosionPattern.Square:

@@ -97,7 +97,7 @@ namespace Match3.Game
 				// Order matters: the crawler is moved from the source to the target decorator
 				// before its extra follows it. Any failure stops the search without moving the
 				// extra.
-				if (!TryGetCell(pos, out var sourceCell) || !TryGetCell(target, out var targetCell) || !TryRemoveDecorator(pos, crawler, skipErrors: false) || !TrySetupDecorator(target, crawler, null)) {
+				if (!TryGetCell(pos, out var sourceCell) || !TryGetCell(target, out var targetCell) || !TryRemoveDecorator(pos, crawler) || !TrySetupDecorator(target, crawler, null)) {
 					break;
 				}
 				CellExtraFactory.TryPop<CrawlerExtra>(sourceCell.Extras, out var crawlerExtra);
@@ -692,7 +692,7 @@ namespace Match3.Game
 			}
 		}
 
-		public IntVector2 GetPosForTornado(bool clear)
+		public IntVector2 GetPosForTornado(bool clear = true)
 		{
 			var q = TornadoCandidates(clear);
 			// InvalidCell is returned when no candidate exists. The candidate sequence is

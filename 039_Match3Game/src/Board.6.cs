@@ -409,6 +409,8 @@ namespace Match3.Game
 			return true;
 		}
 
+		protected bool TryRemoveDecorator(IntVector2 position, IMechanic mechanic, bool disposeImmediately = true) => TryRemoveDecorator(position, m => m == mechanic, disposeImmediately);
+
 		protected bool TryRemoveDecorator(IntVector2 position, Func<IMechanic, bool> selector, bool disposeImmediately = true)
 		{
 			if (!decoratorsByPosition.TryGetValue(position, out var list))

@@ -171,6 +171,8 @@ namespace Match3.Game
 		/// Removes only the first mechanic the selector accepts (null accepts any), and drops the
 		/// position's entry once its list is empty.
 		/// </summary>
+		protected bool TryRemoveUnderlay(IntVector2 position, IMechanic mechanic, bool disposeImmediately = true) => TryRemoveUnderlay(position, m => m == mechanic, disposeImmediately);
+
 		protected bool TryRemoveUnderlay(IntVector2 position, Func<IMechanic, bool> selector, bool disposeImmediately = true)
 		{
 			if (!underlays.TryGetValue(position, out var underlayList)) {
@@ -245,14 +247,14 @@ namespace Match3.Game
 			new WeakReference<RenderTexture>(null),
 			new WeakReference<RenderTexture>(null) };
 
-		private bool IsDesertInDirection(IntVector2 from, Direction direction)
+		private bool CanSpreadDesert(IntVector2 from, Direction direction)
 		{
 			IntVector2 pos = from + DirectionHelpers.ToIntVector(direction);
 			return IsValidCell(pos) && GetCell(pos).blocked == CellBlocker.Desert
 				&& !IsWallInDirection(from, direction);
 		}
 
-		private bool IsFlaggedInDirection(IntVector2 from, Direction direction)
+		private bool CanIgniteDesert(IntVector2 from, Direction direction)
 		{
 			IntVector2 pos = from + DirectionHelpers.ToIntVector(direction);
 			return IsValidCell(pos) && GetCell(pos).flag && !IsWallInDirection(from, direction);

@@ -97,7 +97,7 @@ namespace Match3.Game
 		private readonly Dictionary<IIntercellular, IntercellularDescription> intercellularDescriptions = new Dictionary<IIntercellular, IntercellularDescription>();
 		private readonly List<IntercellularDescription> pendingIntercellulars = new List<IntercellularDescription>();
 		private readonly Dictionary<GoalType, int> stashedGoalsCount = new Dictionary<GoalType, int>();
-		private readonly Dictionary<int, SpawnerGroup> spawnerGroups = new Dictionary<int, SpawnerGroup>();
+		protected readonly Dictionary<int, SpawnerGroup> spawnerGroups = new Dictionary<int, SpawnerGroup>();
 		protected Cell[] cellsFromTopToBottom;
 		protected int[,] cellVariations;
 

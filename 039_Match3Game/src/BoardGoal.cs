@@ -372,21 +372,21 @@ namespace Match3.Game
 
 				goalLeftHelper = new LimeReferenceHelper<INumberAcceptor>(
 					new OnceCitronLifeCycleProvider(view_GoalGroup),
-					string.Empty, ReferenceTargetPathTypeEnum.Near,
+					string.Empty, ReferenceTargetPathTypeEnum.Descendants,
 					false, true, "GoalLeft");
 				foreach (var accessor in goalLeftHelper.EnumerateReferencedInstances()) {
 					accessor.Number = (Target - (goalLeft - suspendedCount));
 				}
 				goalCurrentHelper = new LimeReferenceHelper<INumberAcceptor>(
 					new OnceCitronLifeCycleProvider(view_GoalGroup),
-					string.Empty, ReferenceTargetPathTypeEnum.Near,
+					string.Empty, ReferenceTargetPathTypeEnum.Descendants,
 					false, true, "GoalCurrent");
 				foreach (var accessor in goalCurrentHelper.EnumerateReferencedInstances()) {
 					accessor.Number = (goalLeft - suspendedCount);
 				}
 				goalTargetHelper = new LimeReferenceHelper<INumberAcceptor>(
 					new OnceCitronLifeCycleProvider(view_GoalGroup),
-					string.Empty, ReferenceTargetPathTypeEnum.Near,
+					string.Empty, ReferenceTargetPathTypeEnum.Descendants,
 					false, true, "GoalTarget");
 				foreach (var accessor in goalTargetHelper.EnumerateReferencedInstances()) {
 					accessor.Number = Target;

@@ -859,7 +859,7 @@ namespace Match3.Game
 			}
 		}
 
-		protected Widget RemoveBonusWidget(Item item, string markerId, Action onStartFalling = null, Action onMarkerPlayed = null)
+		protected Widget RemoveBonusWidget(Item item, string markerId = null, Action onStartFalling = null, Action onMarkerPlayed = null)
 		{
 			var bonusWidget = item.bonusWidget;
 			if (bonusWidget == null) {
@@ -884,7 +884,7 @@ namespace Match3.Game
 					} else {
 						// A given onMarkerPlayed replaces the default dispose. With an empty
 						// action, as in RenderCellBonus, the widget is not disposed here.
-						bonusWidget.DefaultAnimation.ScheduleAssuredStopped(onMarkerPlayed ?? bonusWidget.UnlinkAndDispose, wholeCycle: true);
+						bonusWidget.DefaultAnimation.ScheduleAssuredStopped(onMarkerPlayed ?? bonusWidget.UnlinkAndDispose, true);
 					}
 				}
 				return bonusWidget;

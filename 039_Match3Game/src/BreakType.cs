@@ -37,5 +37,6 @@ namespace Match3.Game
 		MarbleDamager,
 		AreaBomb,
 		KiteTakeOff,
+		TrashRemovedByHiddenObject,
 	}
 }

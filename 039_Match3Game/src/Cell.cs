@@ -333,7 +333,7 @@ namespace Match3.Game
 		public bool isTargetTeleportVisible = true;
 		public bool isSourceTeleportVisible = true;
 		public bool isLongboardExclusive = true;
-		public void LockFromFalling(float time)
+		public void LockFromFalling(float time = float.MaxValue)
 		{
 			// Never shortens an existing lock; the longer timer wins.
 			lockedFromFallingTimer = Mathf.Max(lockedFromFallingTimer, time);

@@ -487,7 +487,7 @@ namespace Match3.Game
 				// && binds tighter than ||, so this is true for the orthogonal neighbours of the
 				// just-added cell, or for any cell with 2 or more orthogonal desert neighbours, or
 				// any desert diagonal.
-				return (here != justAddedCell.Value && (here - justAddedCell.Value).Length <= 1 || neighbours >= 2) || thirdNeighbour;
+				return (here != justAddedCell.Value && (here - justAddedCell.Value).Length() <= 1 || neighbours >= 2) || thirdNeighbour;
 			}
 			return neighbours >= 2 || thirdNeighbour;
 		}

@@ -23,7 +23,7 @@ namespace Match3.Game
 
 		public static bool IsResourceMarble(this ItemKind kind)
 		{
-			return kind >= ItemKind.ItemMarble1 && kind <= ItemKind.ItemOrangeKind;
+			return kind >= ItemKind.ItemMarble1 && kind <= ItemKind.ItemMarble3;
 		}
 
 		public static bool IsNotResourceMarble(this ItemKind kind)

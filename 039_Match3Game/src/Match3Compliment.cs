@@ -46,14 +46,14 @@ namespace Match3.Game
       Widget visual = null;
       var isLoaded = false;
 
-      complimentWidgetPath.LoadInGameAssetAsync<Widget>(
+      Cyvinix.Core2.Common.Extensions.WidgetExtensions.LoadInGameAssetAsync<Widget>(complimentWidgetPath,
         loadedAsset =>
         {
           // The null check inside the callback throws, so a null asset never sets isLoaded and the
           // loop keeps waiting.
           visual = loadedAsset ?? throw new ArgumentNullException(nameof(loadedAsset));
           isLoaded = true;
-        });
+        }, false);
 
       // Polls once per frame until the asynchronous load callback runs.
       while (!isLoaded)
@@ -81,10 +81,10 @@ namespace Match3.Game
     {
       var loadingDescriptor = new AssetsManager.LoadingDescriptor(
         complimentWidgetPath,
-        AssetsManager.CachePolicy.NeverDiscard,
-        AssetsManager.PreloadAssetsType.HighPriority);
+        AssetsManager.CachePolicy.Singleton,
+        AssetsManager.PreloadAssetsType.Always);
       // Blocks until the asset is available, unlike ShowRoutine.
-      var visual = AssetsManager.Instance.Get<Widget>(loadingDescriptor).Value;
+      var visual = AssetsManager.Instance.Get<Widget>(loadingDescriptor, true).Value;
       if (visual == null)
       {
         return;

@@ -30,6 +30,13 @@ namespace Match3.Game
 		/// </summary>
 		public static readonly Match3GlobalEnvironment Instance = new Match3GlobalEnvironment();
 
+		public enum BombExplosionPattern
+		{
+			Diamond,
+			Circle,
+			Square,
+		}
+
 		public GameConfiguration Config => ExtensionProvider.Config;
 		public TutorialsConfiguration TutorialsConfig => ExtensionProvider.TutorialsConfig;
 		public DirectorConfiguration DirectorConfig => ExtensionProvider.DirectorConfig;
@@ -130,7 +137,7 @@ namespace Match3.Game
 			return ExtensionProvider.GetMysteryBagSpawnWeight(mysteryBagSpawn);
 		}
 
-		public void IncCollectedSoupDrops(int count)
+		public void IncCollectedSoupDrops(int count = 1)
 		{
 			ExtensionProvider.IncCollectedSoupDrops(count);
 		}

@@ -294,7 +294,7 @@ namespace Match3.Game
 		/// Returns the first goal of the type. Completed goals are skipped unless includeCompleted
 		/// is set.
 		/// </summary>
-		internal bool TryGetGoal(GoalType type, out BoardGoal boardGoal, bool includeCompleted)
+		internal bool TryGetGoal(GoalType type, out BoardGoal boardGoal, bool includeCompleted = false)
 		{
 			foreach (var goal in Goals) {
 				if (goal.Type == type && (includeCompleted || !goal.IsCompleted)) {
@@ -2236,7 +2236,7 @@ namespace Match3.Game
 						cell.Item.widget?.Unlink();
 						cell.Item.bonusWidget?.Unlink();
 						cell.Item.DropCapsule?.Unlink();
-						cell.Item = board.GenerateRandomItem(true, allowTrailerIndicators: true);
+						cell.Item = board.GenerateRandomItem(true);
 					}
 					board.ProcessTurnByCheatAction();
 					hadChanges = true;
@@ -2499,7 +2499,7 @@ namespace Match3.Game
 
 		protected void UpdateLevelInfoIcon()
 		{
-			var strategy = directorBase.Strategy == global::Match3.Game.Director.DirectorStrategy.Disabled ? "Disabled" : directorBase.LiverScenario.ToString();
+			var strategy = directorBase.Strategy == global::Match3.Game.DirectorStrategy.None ? "Disabled" : directorBase.LiverScenario.ToString();
 			var tier = Info.IsKbLevel ? "" : $" | Tier: {Tier + 1}";
 			string s = $"Level: {levelTitle} {tier} | Strategy: {strategy} | Attempt: {LevelPlaySummary.Attempt}";
 			extension.OnUpdateLevelInfoIcon(s);
@@ -2924,7 +2924,7 @@ namespace Match3.Game
 			LevelPlaySummary.CornerstoneScore = GetDeliveredStones();
 			LevelPlaySummary.BoardState = board.SaveToString();
 			LevelPlaySummary.LackOfMovesCount = board.LackOfMovesCount;
-			LevelPlaySummary.DirectorStrategy = directorBase.Strategy == global::Match3.Game.Director.DirectorStrategy.Disabled ? "Off" : "On";
+			LevelPlaySummary.DirectorStrategy = directorBase.Strategy == global::Match3.Game.DirectorStrategy.None ? "Off" : "On";
 			LevelPlaySummary.DirectorScenario = directorBase.LiverScenario.ToString();
 			LevelPlaySummary.HasSalt = HasSaltOnStart;
 			LevelPlaySummary.IsHard = Info.IsHard;

@@ -23,7 +23,7 @@ namespace Match3.Game
 
         public void Initialize()
         {
-            var worldCake = AssetsManager.Instance.GetSimpleSync<Widget>(complimentWidgetPath, AssetsManager.PreloadAssetsType.OnlyLocaleNotActual).Value;
+            var worldCake = AssetsManager.Instance.GetSimpleSync<Widget>(complimentWidgetPath).Value;
 
             if (worldCake != null)
             {

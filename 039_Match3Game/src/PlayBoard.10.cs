@@ -57,6 +57,11 @@ namespace Match3.Game
 			}
 		}
 
+		/// <summary>
+		/// A merging widget is done once it has left the board or its animation has stopped.
+		/// </summary>
+		static bool IsSpawningAnimationFinished(Widget widget) => widget.Parent == null || !widget.DefaultAnimation.IsRunning;
+
 		IEnumerator<object> ResetSpawningBonusTask(Item item, List<Widget> dependency)
 		{
 			var isCellUnlocked = false;

@@ -66,7 +66,7 @@ namespace Match3.Game
 				TryBreakWallHelper(position, direction, reason, ref score);
 				if (score > 0)
 				{
-					var bbsType = DirectionHelpers.IsHorizontal(direction) ? CellScoreType.BobberBombHorizontalBorder : CellScoreType.BobberBombVerticalBorder;
+					var bbsType = DirectionHelpers.IsHorizontal(direction) ? CellScoreType.VerticalWall : CellScoreType.HorizontalWall;
 					AddScore(position.X, position.Y, score, 0, ItemKind.None, bbsType);
 				}
 			}

@@ -101,7 +101,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
                     false,
                     true,
                     string.Empty,
-                    v => { v.Target.FireProjectionStartSound(); },
+                    null,
                     null,
                     null
                 );
@@ -121,6 +121,9 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
             }
         }
         BreakSingle(center);
+
+        // The center cell is broken at once with the line's damage.
+        void BreakSingle(IntVector2 position) => Cells[position.X, position.Y].AutoBreak(0, damageReason, breakType, butter);
     }
 
     private void FixLineBonusFrontPlane(Widget widget) {
@@ -207,7 +210,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
                     ? GetRandomMarbleKindFromBoard(false)
                     : item.dyingFlashBonusKind;
 
-            FireFlashBonus(cell, targetKind, reason, center);
+            FireFlashBonus(cell, targetKind, reason, center, LogicBoard.InvalidCell, null);
         }
         // Mystery Box
         else if (modifier == ModType.MysteryBag) {
@@ -428,7 +431,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
         return result;
     }
 
-    void FireKite(IntVector2 center, DamageReason reason, ItemKind withBonus, bool forceButter, KiteBonusSettings.TakeoffSettings takeoffSettings) {
+    void FireKite(IntVector2 center, DamageReason reason, ItemKind withBonus, bool forceButter, KiteBonusSettings.TakeoffSettings takeoffSettings = null) {
         bool butter = forceButter || CanPeekButterFrom(GetCell(center));
 
         if (!TryPopNextKiteTarget(center, withBonus, butter, out _, out IntVector2 targetFirst, out bool isTargetFirstSpecial)) {

@@ -488,7 +488,7 @@ namespace Match3.Game
 			return AvailableMovesCount(withoutExclusions) > 0;
 		}
 
-		private int AvailableMovesCount(bool withoutExclusions)
+		private int AvailableMovesCount(bool withoutExclusions = false)
 		{
 			return withoutExclusions ? FindAllMoves().Count : AvailableMovesCountWithExclusions(FindAllMoves());
 		}

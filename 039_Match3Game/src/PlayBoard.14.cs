@@ -198,7 +198,7 @@ namespace Match3.Game
 				widget.DefaultAnimation.ScheduleAssuredStopped(() =>
 				{
 					UnAnimateItem(capturedItem);
-				}, discard: true);
+				}, true);
 			}
 		}
 
@@ -507,12 +507,12 @@ namespace Match3.Game
 			return false;
 		}
 
-		public bool FindMatch3(ScrollDirection direction, ItemKind? kind = null)
+		public bool FindMatch3(ScrollDirection? direction = null, ItemKind? kind = null)
 		{
 			return FindMatch3(direction, out _, out _, out _, kind);
 		}
 
-		public bool FindMatch3(ScrollDirection direction, out List<IntVector2> matchCells, out List<IntVector2> swapCells, out FoundMove foundMove, ItemKind? kind = null)
+		public bool FindMatch3(ScrollDirection? direction, out List<IntVector2> matchCells, out List<IntVector2> swapCells, out FoundMove foundMove, ItemKind? kind = null)
 		{
 			List<IntVector2> cells = new List<IntVector2>();
 			var matchItems = new HashSet<Item>();
@@ -721,7 +721,7 @@ namespace Match3.Game
 			// change kind to other
 			else
 			{
-				cell.Item = GenerateRandomItem(generateBonus: true, withMarbleKinds: ItemKind.None, noCombos: true);
+				cell.Item = GenerateRandomItem(true);
 			}
 		}
 

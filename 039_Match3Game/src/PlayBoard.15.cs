@@ -7,6 +7,8 @@ using Match3.Game.AdaptiveHints;
 using Match3.Game.Common;
 using Match3.Game.Common.Components;
 using Match3.Game.Common.Components.Mechanics;
+using Match3.Game.Common.Extra;
+using Match3.Game.Common.Extra.EntriesDescription;
 using Match3.Game.Extensions;
 using Match3.Game.Mechanics;
 using GeometryExtensions = Match3.Game.Extensions.GeometryExtensions;
@@ -46,8 +48,8 @@ namespace Match3.Game
 				// underlay needs the lock. Such cells are skipped entirely.
 				if (TryFindBlocker(cell.Coordinate, out _, out var existedBlocker) &&
 					(existedBlocker.InteractionLayer > 2 ||
-					(existedBlocker.LockedOnCellState &&
-					(!Underlays.TryGetValue(cell.Coordinate, out var list) || list.Any(i=> i.RequireLockOnCell)))))
+					(existedBlocker.DieWithItem &&
+					(!Underlays.TryGetValue(cell.Coordinate, out var list) || list.OfType<IBlockerTarget>().Any(i=> i.DieWithItem)))))
 				{
 					return true;
 				}
@@ -55,7 +57,7 @@ namespace Match3.Game
 			}
 			bool IsGoalBlocker(IMechanic mechanic)
 			{
-				return ContainsGoal(BoardGoal.GetGoalType(mechanic));
+				return IsGoalMechanic(mechanic);
 			}
 			foreach (var targetPosition in spawnTargets)
 			{
@@ -236,9 +238,9 @@ namespace Match3.Game
 							continue;
 						}
 					}
-					else if (cell.content != MechanicType.None &&
+					else if (cell.Item != null &&
 						(isSpawnKindWrapper &&
-						!MechanicTypesManager.Instance.IsWrapper(cell.Item, spawnKindItemInteractionLayer, out _)))
+						(cell.IsChained || cell.IsGravityCap || !cell.Item.IsMarble && !cell.Item.IsBonusOrFlash)))
 					{
 						continue;
 					}
@@ -327,9 +329,8 @@ namespace Match3.Game
 					HandleBubblePackPart(mechanic, part);
 				}
 
-				partFlyStartHandler = (projectile, target, callback) =>
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.BubblePack, callback);
-				partFlyEndHandler = (target) => sceneView.ProjectileEvents.Add(new ProjEventTypePack(target.Coordinate, ProjEventTypePack.EventType.Net));
+				partFlyStartHandler = UnstashBubbleGoal;
+				partFlyEndHandler = HandleSpawnKindResult;
 			}
 			else if (MechanicFactory.IsPadPack(mechanic))
 			{
@@ -341,9 +342,8 @@ namespace Match3.Game
 					HandlePadPackPart(mechanic, part, visitedCells);
 				}
 
-				partFlyStartHandler = (projectile, target, callback) =>
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.SpawnerPack, callback);
-				partFlyEndHandler = target => sceneView.ProjectileEvents.Add(new ProjEventTypePack(target.Coordinate, ProjEventTypePack.EventType.Spawner));
+				partFlyStartHandler = UnstashPadGoal;
+				partFlyEndHandler = HandlePadResult;
 			}
 			else if (MechanicFactory.IsTrashPack(mechanic))
 			{
@@ -352,9 +352,8 @@ namespace Match3.Game
 					HandleTrashPackPart(mechanic, part);
 				}
 
-				partFlyStartHandler = ((projectile, target, callback) =>
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.TrashPack, callback));
-				partFlyEndHandler = (target) => sceneView.ProjectileEvents.Add(new ProjEventTypePack(target.Coordinate, ProjEventTypePack.EventType.Trash));
+				partFlyStartHandler = null;
+				partFlyEndHandler = HandleTrashResult;
 			}
 			else if (MechanicFactory.IsSurpriseBox(mechanic))
 			{
@@ -363,48 +362,32 @@ namespace Match3.Game
 					HandleSurpriseBoxPart(mechanic, part);
 				}
 
-				partFlyStartHandler = (projectile, target, callback) =>
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.BubblePack, callback);
-				partFlyEndHandler = target => sceneView.ProjectileEvents.Add(new ProjEventTypePack(target.Coordinate, ProjEventTypePack.EventType.SurpriseBox));
+				partFlyStartHandler = CountSpawnKindFlyEnd;
+				partFlyEndHandler = HandleSpawnKindResult;
 			}
 			else if (MechanicFactory.IsInfinitySlices(mechanic))
 			{
-				partFlyStartHandler = delegate(IMechanicPart projectile, Cell target, SoundCallback callback)
-				{
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.Projection, callback);
-				};
+				partFlyStartHandler = CountCollectedInfinitySlices;
 				partFlyEndHandler = null;
 			}
 			else if (MechanicFactory.IsTrash(mechanic))
 			{
-				partFlyStartHandler = delegate (IMechanicPart projectile, Cell target, SoundCallback callback)
-				{
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.Trash, callback);
-				};
+				partFlyStartHandler = CountRemovedTrash;
 				partFlyEndHandler = null;
 			}
 			else if (MechanicFactory.IsTrashInnateLevelOne(mechanic))
 			{
-				partFlyStartHandler = delegate (IMechanicPart projectile, Cell target, SoundCallback callback)
-				{
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.TrashIL1, callback);
-				};
+				partFlyStartHandler = CountRemovedTrashInnateLevelOne;
 				partFlyEndHandler = null;
 			}
 			else if (MechanicFactory.IsTrashInnateLevelTwo(mechanic))
 			{
-				partFlyStartHandler = delegate (IMechanicPart projectile, Cell target, SoundCallback callback)
-				{
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.TrashIL2, callback);
-				};
+				partFlyStartHandler = CountRemovedTrashInnateLevelTwo;
 				partFlyEndHandler = null;
 			}
 			else if (MechanicFactory.IsHardTrash(mechanic))
 			{
-				partFlyStartHandler = delegate (IMechanicPart projectile, Cell target, SoundCallback callback)
-				{
-					sceneView.FlyProjectile(projectile, target, AbstractProjectile.ProjectileType.HardTrash, callback);
-				};
+				partFlyStartHandler = CountRemovedHardTrash;
 				partFlyEndHandler = null;
 			}
 			else
@@ -421,6 +404,82 @@ namespace Match3.Game
 				projectile.IsThrownIntoFly = true;
 			}
 		}	
+
+		/// <summary>
+		/// Hands a part to its flying visual, which pops the part's target and raises FlyStart and
+		/// FlyEnd. A part without such a visual starts and ends its flight at once.
+		/// </summary>
+		void TryPerformHit(IMechanicPart part, PartFlyStartHandler onFlyStart, PartFlyEndHandler onFlyEnd)
+		{
+			if (onFlyStart != null)
+			{
+				part.FlyStart += onFlyStart;
+			}
+			if (onFlyEnd != null)
+			{
+				part.FlyEnd += onFlyEnd;
+			}
+			var entity = part.Visual?.Components.OfType<IMechanicPartEntity>().FirstOrDefault();
+			if (entity != null)
+			{
+				entity.ProvideType(part);
+				return;
+			}
+			var isNonspawning = !part.TryPopTargetPosition(out var target);
+			part.RaiseFlyStart(isNonspawning, part.GoalType.HasValue && ContainsGoal(part.GoalType.Value));
+			part.RaiseFlyEnd(target);
+		}
+
+		/// <summary>
+		/// Places what the part carries on its target cell: an item kind replaces the item, a
+		/// bubble goes under the cell, other mechanics are set up as blockers or chips.
+		/// </summary>
+		private void HandleSpawnKindResult(IntVector2? cellPosition, SpawnKind spawnKind)
+		{
+			if (cellPosition == null || !TryGetCell(cellPosition.Value, out var cell))
+			{
+				return;
+			}
+			cellRaceResolver.Free(cell.Coordinate, reserveByCommonSpawnTag);
+			if (spawnKind == null)
+			{
+				return;
+			}
+			if (spawnKind.TryGetItem(out ItemKind kind))
+			{
+				if (!kind.IsRandomGroup() || randomGroupReplacements.TryGetValue(kind, out kind))
+				{
+					ReplaceItemKind(cell, kind);
+				}
+				return;
+			}
+			if (!spawnKind.TryCreateExtra(out var extra))
+			{
+				return;
+			}
+			var extras = new List<ICellExtraData> { extra };
+			if (extra is BubbleExtra bubbleExtra)
+			{
+				if (MechanicFactory.TryCreate(mechanicsContainer, bubbleExtra, out IMechanic bubble) && TrySetupUnderlay(cell.Coordinate, bubble))
+				{
+					cell.Extras.Add(extra);
+				}
+			}
+			else if (TryCreateBlockers(cell.Coordinate, extras, out var blockerDescriptions))
+			{
+				if (TrySetupBlocker(blockerDescriptions[0]))
+				{
+					cell.Extras.Add(blockerDescriptions[0].ExtraData);
+				}
+			}
+			else if (TryCreateChips(cell.Coordinate, extras, out var chipDescriptions))
+			{
+				if (TrySetupChip(chipDescriptions[0]))
+				{
+					cell.Extras.Add(chipDescriptions[0].ExtraData);
+				}
+			}
+		}
 
 		IEnumerator<object> UpdateBoardMonitorTimeRoutine()
 		{

@@ -160,7 +160,7 @@ namespace Match3.Game
 			cell.ClearPendingDamage();
 			// Pending damage on the cell is cleared before the color routine starts, so it is not
 			// applied twice.
-			tasks.Add(MarbleColorDamagerRoutine(sender, cell.Coordinate, selectedColor, itemKindToAvoid: ItemKind.None, cell.hasButter, sender.CreateDamage()));
+			tasks.Add(MarbleColorDamagerRoutine(sender, cell.Coordinate, selectedColor, ItemKind.None, cell.hasButter, sender.CreateDamage()));
 		}
 
 		bool IColorDamagerResolver.IsFieldStatic()
@@ -326,7 +326,7 @@ namespace Match3.Game
 				return;
 			}
 			// The cell entry is dropped once its last kite is removed.
-			flyingKites.TryRemoveFromValueCollection(kiteFlyData.Target, kiteFlyData, removeRedundantTargetIfLastValueRemoved: true);
+			flyingKites.TryRemoveFromValueCollection(kiteFlyData.Target, kiteFlyData, keepEmptyValue: false);
 			if (TryFindEffect(BuildKiteTargetEffectId(kiteFlyData.Target), out var effect)) {
 				effect.RunAnimationAndDie("Hide");
 			}
@@ -353,7 +353,7 @@ namespace Match3.Game
 			if (kiteProjectile == null) {
 				kiteProjectile = BoardAnimsFrame[Board.GetBonusWidgetId(ItemKind.Kite)].Clone<Widget>();
 			}
-			new LimeReferenceHelper<INumberAcceptor>(new OnceCitronLifeCycleProvider(kiteProjectile), string.Empty, ReferenceTargetPathTypeEnum.DescendantById, false, true, "AudioSourceWithPitch", s => s.Number = withBonus.IsLineBonus() ? 1 : 0, null, null);
+			new LimeReferenceHelper<INumberAcceptor>(new OnceCitronLifeCycleProvider(kiteProjectile), string.Empty, ReferenceTargetPathTypeEnum.Descendants, false, true, "AudioSourceWithPitch", s => s.Number = withBonus.IsLineBonus() ? 1 : 0, null, null);
 			var animName = "Takeoff";
 			string stopAni = "Hide";
 			if (withBonus == ItemKind.AreaBomb) {
@@ -470,7 +470,7 @@ namespace Match3.Game
 					// The kite is removed from its current target before asking for a new one, so
 					// its own reservation does not count as a busy cell. It is re-added right
 					// after, so a failed or rejected pick leaves the mapping as it was.
-					flyingKites.TryRemoveFromValueCollection(flyData.Target, flyData, removeRedundantTargetIfLastValueRemoved: true);
+					flyingKites.TryRemoveFromValueCollection(flyData.Target, flyData, keepEmptyValue: false);
 					var isSuccessful = TryPopNextKiteTarget(flyData.Source, flyData.WithBonus, flyData.WithButter,
 						out var busyCells, out var target, out var isSpecialKite);
 					flyingKites.AppendValueCollectionOrCreate(flyData.Target, flyData);
@@ -486,7 +486,7 @@ namespace Match3.Game
 					// highlight is hidden. SelectCellKiteTarget then highlights the new one after
 					// RebuildSpline.
 					UnselectCellKiteTarget(flyData);
-					flyData.RebuildSpline(frame, drawingRect, target, curvePosition: Vector2.Zero, secondVertexPosition);
+					flyData.RebuildSpline(frame, drawingRect, target, Vector2.Zero, secondVertexPosition);
 					SelectCellKiteTarget(flyData, secondVertexPosition);
 					// Only kites that are not special stay eligible for later retargeting.
 					flyData.CanRetarget = !isSpecialKite;
@@ -508,7 +508,7 @@ namespace Match3.Game
 			return $"KiteTargetAt_{target.X}_{target.Y}";
 		}
 
-		private IntRectangle CorrectedDrawingArea() =>
+		private IntRectangle GetActiveRegion() =>
 			CalcBoardMaxMins(out var min, out var max)
 				? new IntRectangle(min, max + IntVector2.One)
 				: GetDrawingArea();

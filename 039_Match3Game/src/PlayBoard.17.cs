@@ -37,7 +37,7 @@ namespace Match3.Game
 				return;
 			if ((DamageReason.IsFromFlash(rootDamageReason) || DamageReason.IsFromMarbleDamagerBolt(rootDamageReason)) && IsValidCell(xy) && (GetCell(xy).Item?.IsMarble ?? false)) {
 				var useBurstDamageForTrash = Match3GlobalEnvironment.Instance.BonusConfig.DiscoBallSettings.IsBurstDamagesTrash;
-				BreakNearby(pos.X, pos.Y, rootDamageReason, breakIce: true, breakPlague: true, breakTrash: useBurstDamageForTrash);
+				BreakNearby(pos.X, pos.Y, rootDamageReason, hitMatchAround: true, hitGalantine: true, hitTrash: useBurstDamageForTrash);
 				return;
 			}
 			var logicCell = GetCellSafe(pos);
@@ -50,7 +50,7 @@ namespace Match3.Game
 				// A colour brick gets the damage as a match of the marble's kind at the centre, so
 				// it can react to that colour.
 				var damageReason = cellSafe.Content.IsColorBrick() ? DamageReason.FromMatch(GetCell(xy).Item.kind, rootDamageReason) : rootDamageReason;
-				BreakNearby(pos.X, pos.Y, damageReason, breakIce: true, breakPlague: true, breakTrash: true);
+				BreakNearby(pos.X, pos.Y, damageReason, hitMatchAround: true, hitGalantine: true, hitTrash: true);
 				return;
 			}
 			if (isFromShovel && 
@@ -59,7 +59,7 @@ namespace Match3.Game
 			    (GetCell(xy).Item?.IsMarble ?? false) && 
 			    logicCell.Content.IsWalker()) {
 				var damageReason = new DamageReason("Special", rootDamageReason);
-				BreakNearby(pos.X, pos.Y, damageReason, breakIce: true, breakPlague: true, breakTrash: true);
+				BreakNearby(pos.X, pos.Y, damageReason, hitMatchAround: true, hitGalantine: true, hitTrash: true);
 				return;
 			}
 			var isGalantineCell = IsValidCell(pos) && (cellSafe.IsGalantine || cellSafe.IsGalantineEgg || cellSafe.IsPlague);
@@ -68,7 +68,7 @@ namespace Match3.Game
 			// galantine-only mode, other cells are skipped. Opened mystery boxes and walker-caused
 			// damage never break here.
 			if (!galantineOnly | isGalantineCell && !isOpenedMysteryBox && !DamageReason.IsFromWalker(rootDamageReason)) {
-				BreakNearby(pos.X, pos.Y, rootDamageReason, breakIce: true, breakPlague: true, breakTrash: true);
+				BreakNearby(pos.X, pos.Y, rootDamageReason, hitMatchAround: true, hitGalantine: true, hitTrash: true);
 			}
 		}
 
@@ -531,8 +531,8 @@ namespace Match3.Game
 
 		IEnumerable<(IntVector2 coord, IMechanic mechanicOnThisCoord)> EnumerateMechanicsOnCellBorders2()
 		{
-			foreach (var (coord, mechanicContainer) in mechanicsOnCellBorders) {
-				yield return (coord, mechanicContainer.Head);
+			foreach (var (coord, mechanicContainer) in Intercellulars) {
+				yield return (coord, mechanicContainer.FirstOrDefault());
 			}
 		}
 

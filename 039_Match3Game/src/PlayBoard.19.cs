@@ -125,7 +125,7 @@ namespace Match3.Game {
 		/// pass in which nothing was handled. With semiSmart, each kind is fired once in that order
 		/// and the loop never repeats.
 		/// </summary>
-		private IEnumerator<object> FireRemainingBonuses(bool skipWaiting = false, bool semiSmart = false) {
+		public IEnumerator<object> HandleBonusesSmart(bool semiSmart = false, bool skipWaiting = false) {
 			var isBonusesHandled = false;
 			while (true) {
 				yield return FireRemainingFlashBonuses(() => isBonusesHandled = true, skipWaiting);

@@ -89,7 +89,7 @@ namespace Match3.Game
 		/// blocker bomb, then trash, then a plain marble that may carry a time bonus or mystery
 		/// bag. Each special returns early, so at most one is produced per call.
 		/// </summary>
-		public Item GenerateRandomItem(bool noSpecials, ItemKind ignoreMarbleKind = ItemKind.None, bool allowCornersone = true)
+		public Item GenerateRandomItem(bool noSpecials = true, ItemKind ignoreMarbleKind = ItemKind.None, bool allowCornersone = true)
 		{
 			if (isTestMode)
 			{
@@ -268,15 +268,15 @@ namespace Match3.Game
 			for (; changedSomething && maxIterationCount > 0; maxIterationCount--)
 			{
 				int[,] map = null;
-				if (FillControl == FillControl.Restrict_2_0 || (FillControl == FillControl.Restrict_fromGame && maxIterationCount > 15))
+				if (FillControl == FillControl.Restrict_2_0 || (FillControl == FillControl.Default && maxIterationCount > 15))
 				{
 					map = map20;
 				}
-				else if (FillControl == FillControl.Restrict_1_5 || (FillControl == FillControl.Restrict_fromGame && maxIterationCount > ItemScore))
+				else if (FillControl == FillControl.Restrict_1_5 || (FillControl == FillControl.Default && maxIterationCount > ItemScore))
 				{
 					map = map15;
 				}
-				else if (FillControl == FillControl.Restrict_1_0 || (FillControl == FillControl.Restrict_fromGame && maxIterationCount > 5))
+				else if (FillControl == FillControl.Restrict_1_0 || (FillControl == FillControl.Default && maxIterationCount > 5))
 				{
 					map = map10;
 				}

@@ -23,11 +23,17 @@ namespace Match3.Game
 		ISyncLinkedBrickResolver, ISpawnerResolver, IColorDamagerResolver, IGoalsResolver, IMatch3EventReactionStrategy.IEnvironment
 	{
 		/// <summary>
+		/// Called when a hint's conditions change. AdaptiveHintsRoutine checks both conditions
+		/// itself each frame it looks for a hint, so nothing more is needed here.
+		/// </summary>
+		private void CheckToShowAdaptiveHint() { }
+
+		/// <summary>
 		/// Coroutine that drives idle hints until the final cascade starts. Adaptive hints are
 		/// tried first; otherwise a standard swap tip appears after hintDelay, stays for
 		/// hintDuration, then returns after MatchTipAgainTimer.
 		/// </summary>
-		private IEnumerator<object> DoTipsCoroutine()
+		private IEnumerator<object> AdaptiveHintsRoutine()
 		{
 			var hintDuration = 0f;
 			var hintDelay = DefaultMatchTipTimer;

@@ -744,7 +744,7 @@ namespace Match3.Game
 						}
 						else if (cell.Item.kind == ItemKind.ItemFlashBombKind && DamageReason.IsFromFlash(damageReason))
 						{
-							RemoveBonusWidget(cell.Item, "Hide", onAnimationStopped: () => { });
+							RemoveBonusWidget(cell.Item, "Hide", onMarkerPlayed: () => { });
 						}
 						else if (isConsumed && cell.Item.IsBonusOrFlash)
 						{
@@ -758,7 +758,7 @@ namespace Match3.Game
 							if (cell.Item.IsMarble || cell.Item.IsLineBonus)
 							{
 								softTasks.Add(
-									DelayedBreakNearbyTask(cell.Coordinate, damageReason, 0.1f, info: info));
+									DamageNeighboursAfterDelay(damageReason, cell.Coordinate, info, false, 0.1f));
 							}
 						}
 					}

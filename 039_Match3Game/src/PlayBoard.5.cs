@@ -127,11 +127,11 @@ namespace Match3.Game
 								float fallDelay = 0.27f + (endBoardY - y) * 0.05f;
 								if (cell.IsMatchAround || cell.IsHoodedQuadSlices || cell.IsColorQuadSlices)
 								{
-									cell.AutoBreak(fallDelay, reason, honorPiggyBanks: false);
+									cell.AutoBreak(fallDelay, reason);
 								}
 								else
 								{
-									cell.SetAutoBreakTimer(fallDelay, reason, breakType: BreakType.Waterfall, honorPiggyBanks: false);
+									cell.SetAutoBreakTimer(fallDelay, reason, type: BreakType.Waterfall);
 								}
 								// The falling lock lasts as long as the longest break delay scaled
 								// by the area height, so nothing drops into the column while it is
@@ -260,7 +260,7 @@ namespace Match3.Game
 								var cell1 = GetCell(mouseCell);
 								if (isAvailableToDamage(cell1))
 								{
-									cell1.SetAutoBreakTimer(d * 0.25f, reason, breakType: BreakType.Earthquake, honorPiggyBanks: false);
+									cell1.SetAutoBreakTimer(d * 0.25f, reason, type: BreakType.Earthquake);
 									cell1.lockedFromFallingTimer = 1;
 									isValidUse = true;
 								}

@@ -389,7 +389,7 @@ namespace Match3.Game
 
 				// When the covered item is a bonus the handlers are crossed, so each item follows
 				// the other handler's track.
-				var firstItemConcluded = ConcludeChip(capturedFirstItem, secondEndPoint, coveredItemIsBonus ? firstHandler : secondHandler,
+				var firstItemConcluded = CaptureItem(capturedFirstItem, secondEndPoint, coveredItemIsBonus ? firstHandler : secondHandler,
 					out var originalFirstItemVisual, out var concludedFirstItemVisual);
 
 				// A concluded item is drawn by the animation clone, so the original widget is
@@ -403,7 +403,7 @@ namespace Match3.Game
 
 				var capturedSecondItem = secondCell.Item;
 
-				var secondItemConcluded = ConcludeChip(capturedSecondItem, firstEndPoint, coveredItemIsBonus ? secondHandler : firstHandler,
+				var secondItemConcluded = CaptureItem(capturedSecondItem, firstEndPoint, coveredItemIsBonus ? secondHandler : firstHandler,
 					out var originalSecondItemVisual, out var concludedSecondItemVisual);
 
 				if (secondItemConcluded)
@@ -454,6 +454,38 @@ namespace Match3.Game
 				return false;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The item's own widget leaves the board while its clone in the swap container is shown.
+		/// </summary>
+		void DisposeItemWidget(Item item) => item.widget?.Unlink();
+
+		/// <summary>
+		/// The item takes its cell again and its widget goes back onto the board, where setup
+		/// places it.
+		/// </summary>
+		void RespawnItemDynamic(Item item, Action<Widget> setup)
+		{
+			item.cell.Item = item;
+			var widget = GetItemWidget(item);
+			if (widget == null) {
+				return;
+			}
+			if (widget.Parent == null) {
+				widgets.AddNode(widget);
+			}
+			setup(widget);
+		}
+
+		/// <summary>
+		/// The swap has already carried the item from its start to its end point, so the widget is
+		/// placed at the end and keeps no velocity of its own.
+		/// </summary>
+		static void MakeDynamicWidget(Widget widget, Vector2 from, Vector2 to, out Vector2 velocity)
+		{
+			widget.Position = to;
+			velocity = Vector2.Zero;
 		}
 
 		protected override bool TryMoveMechanicDirectly(Cell sourceCell, Cell targetCell)

@@ -590,7 +590,7 @@ namespace Match3.Game
 								item = cell.Item;
 							}
 						} else if (Chips.TryGetValue(cell.Coordinate, out var chip)) {
-							(chip as IMovingHardTrash)?.Let(f => movingHardTrashManager?.Register(f));
+							if (chip is IMovingHardTrash movingHardTrash) movingHardTrashManager?.Register(movingHardTrash);
 						}
 
 						item.spawnedByCustomSpawner = !cell.teleportSpawner;

@@ -25,6 +25,21 @@ namespace Match3.Game
 		IGoalsResolver,
 		IMatch3EventReactionStrategy.IEnvironment
 	{
+		/// <summary>
+		/// Names of the line and bomb combo effect, its animations and its markers.
+		/// </summary>
+		private static class AnimationConstants
+		{
+			public const string LineBombCombo = nameof(LineBombCombo);
+			public const string LineOrientations = nameof(LineOrientations);
+			public const string Horizontal = nameof(Horizontal);
+			public const string Vertical = nameof(Vertical);
+			public const string HorizontalSwipe = nameof(HorizontalSwipe);
+			public const string VerticalSwipe = nameof(VerticalSwipe);
+			public const string Start = nameof(Start);
+			public const string Fire = nameof(Fire);
+		}
+
 		bool CheckSwap(IntVector2 p1, IntVector2 p2, HashSet<TurnEvent> events, SwapData swapData)
 		{
 			var c1 = GetCell(p1);
@@ -38,7 +53,7 @@ namespace Match3.Game
 				{
 					var middleCell = c1 == bonusCell ? c2 : c1;
 					swapData.swipeBonusActivation = DamageReason.FromBonusSwipe(bonusCell.Coordinate - middleCell.Coordinate);
-					FireBonusItem(bonusCell, swapData.swipeBonusActivation);
+					FireBonus(bonusCell.Coordinate, reason: swapData.swipeBonusActivation);
 				}
 				return true;
 			}
@@ -241,7 +256,7 @@ namespace Match3.Game
 				c2.lockedFromFallingTimer = markerTime;
 				AddScore(center, Match3GlobalEnvironment.Instance.Config.FireDoubleFlashBombScore);
 				Result = true;
-				var task = useSpirals ? FlashAndFlashTask(affectedCells, effectCenter) :
+				var task = useSpirals ? new Task(FlashAndFlashTask(affectedCells, effectCenter)) :
 					Task.Delay(explosionTime, () => { });
 				tasks.Add(task);
 				ExplodedLightningBombs += 2;
@@ -264,7 +279,7 @@ namespace Match3.Game
 				damageReason.AccumulatedScore = 0;
 				var animator = ComboDieWithAnimation(centerCell, "Transform", "LineCombo", damageReason, () =>
 				{
-					FireBonusItem(centerCell, damageReason);
+					FireBonus(centerCell.Coordinate, reason: damageReason);
 				});
 				FixLineBonusFrontPlane(animator);
 				animator.DefaultAnimation.ScheduleAssuredStopped(animator.Unlink);
@@ -345,7 +360,6 @@ namespace Match3.Game
 				if (swipeAnimation?.TryRun(nameof(AnimationConstants.Start)) == true &&
 					swipeAnimation.Markers.TryFind(nameof(AnimationConstants.Fire), out Marker fireMarker))
 				{
-					fireMarker.CustomAction += Marker.FireHandler;
 					delay = (float)fireMarker.Time;
 					// The five lines (center plus four neighbours) fire 0.55 s after the Fire
 					// marker of the swipe animation.
@@ -358,11 +372,30 @@ namespace Match3.Game
 				}
 				else
 				{
-					FireLineBombCombo(Direction.Right);
-					FireLineBombCombo(Direction.Down);
+					FireLineBonus(center, IntVector2.Right, butter, damageReason);
+					FireLineBonus(center, IntVector2.Down, butter, damageReason);
 				}
 				GetCellSafe(center)?.SetAutoBreakTimer(delay, damageReason, BreakType.Default, butter);
 				swipeAnimation?.ScheduleAssuredStopped(DestroyAnimationHandler);
+
+				// A neighbour above or below fires a horizontal line, one to the side a vertical
+				// line, and the center fires both, so the combo clears a cross three cells wide.
+				void FireLineBombCombo(IntVector2 position, float timerTime)
+				{
+					softTasks.Add(Task.Delay(timerTime, () => {
+						if (!IsValidCell(position)) {
+							return;
+						}
+						if (position.X == center.X) {
+							FireLineBonus(position, IntVector2.Right, butter, damageReason);
+						}
+						if (position.Y == center.Y) {
+							FireLineBonus(position, IntVector2.Down, butter, damageReason);
+						}
+					}));
+				}
+
+				void DestroyAnimationHandler() => lineAnimation.UnlinkAndDispose();
 				AddScore(center, Match3GlobalEnvironment.Instance.Config.FireLineAnd3x3BombScore);
 				ExplodedLineBombs++;
 				ExplodedAreaBombs++;
@@ -381,7 +414,7 @@ namespace Match3.Game
 				ComboDieImmediately(c2, damageReason);
 				if (butter)
 					AnimateButterShowing(centerCell, DirectionHelpers.ToDirection(center - side));
-				FireKiteTakeoffExplosion(center, false, settings: null, butter);
+				FireKiteTakeoffExplosion(center, false, null, butter);
 				FireKite(center, damageReason, spawnedItemKind, butter);
 				AddScore(center, Match3GlobalEnvironment.Instance.Config.FireKiteAndOtherBonusScore);
 				comboOpportunities = 0;
@@ -395,7 +428,7 @@ namespace Match3.Game
 				if (butter)
 					AnimateButterShowing(centerCell, DirectionHelpers.ToDirection(center - side));
 				var takeoffSettings = Match3GlobalEnvironment.Instance.BonusConfig.KiteSettings.DoubleKiteTakeoff;
-				FireKiteTakeoffExplosion(center, true, settings: null, butter);
+				FireKiteTakeoffExplosion(center, true, null, butter);
 				// Double kite launches one plain kite for each configured takeoff entry. An empty
 				// list launches none.
 				foreach (var settings in takeoffSettings)
@@ -408,7 +441,7 @@ namespace Match3.Game
 				var bonusCell = c1.Item.IsBonus ? c1 : c2;
 				var middleCell = c1 == bonusCell ? c2 : c1;
 				swapData.swipeBonusActivation = DamageReason.FromBonusSwipe(bonusCell.Coordinate - middleCell.Coordinate);
-				FireBonusItem(bonusCell, swapData.swipeBonusActivation);
+				FireBonus(bonusCell.Coordinate, reason: swapData.swipeBonusActivation);
 			}
 			// -1 makes the next counted reaction start the chain at zero.
 			if (Result)
@@ -468,7 +501,7 @@ namespace Match3.Game
 		void RunBigAreaBombExplosion(IntVector2 center, DamageReason reason, bool butter)
 		{
 			int score = Match3GlobalEnvironment.Instance.Config.FireDouble3x3BombScore;
-			Explode(center, ItemKind.AreaBomb, butter: butter, reason);
+			Explode(center, ItemKind.AreaBomb, butter: butter, reason, false);
 			AddScore(center, score, 0, GetColorSafe(center));
 		}
 

@@ -325,7 +325,7 @@ namespace Match3.Game
                                     }
                                     AnimateItem(item, GetItemAnimationWidgetId(item.kind), suffix, BoardLayer.Items);
                                     if (item.widget != null) {
-                                        item.widget.DefaultAnimation.ScheduleAssuredStopped(() => SetRegularAnimation(item), true);
+                                        item.widget.DefaultAnimation.ScheduleAssuredStopped(() => UnAnimateItem(item), true);
                                     }
                                 }
                             }
@@ -604,9 +604,9 @@ namespace Match3.Game
             List<IntVector2> cellsWithEffectBonuses = null;
             List<MatchRec> matches = null;
             matchProcessor.FindMatches(
-                (debugStages, foundMatchInfo, foundMatches) =>
+                (lt, rb) =>
                 {
-                    matches = foundMatches;
+                    AddMatch(ref matches, lt, rb);
                 },
                 false
             );
@@ -1015,11 +1015,11 @@ namespace Match3.Game
                             var isHorizontal = DirectionHelpers.IsHorizontal(cell.direction.ToDirection());
                             if (cell.swapTarget) {
                                 var direction = isHorizontal ? Direction.Right : Direction.Down;
-                                TryAnimateSwap(direction, cell2, cell);
+                                TryAnimateSwap(direction, cell2, cell, false);
                             }
                             else {
                                 var direction = isHorizontal ? Direction.Left : Direction.Up;
-                                TryAnimateSwap(direction, cell, cell2);
+                                TryAnimateSwap(direction, cell, cell2, false);
                             }
                         }
                         else {

@@ -94,6 +94,12 @@ namespace Match3.Game
             }
         }
 
+        // Cells are swept line by line along the primary direction: moving left or right steps
+        // from column to column, moving up or down from row to row.
+        private static int GetLinePrimaryIndexFromCoordinate(IntVector2 coordinate, Direction primaryDirection) {
+            return primaryDirection.IsHorizontal() ? coordinate.X : coordinate.Y;
+        }
+
         private ItemKind GetColorSafe(IntVector2 center) {
             var centerCell = IsValidCell(center) ? GetCell(center) : null;
             return centerCell?.Item?.kind ?? ItemKind.None;
@@ -186,7 +192,7 @@ namespace Match3.Game
             cellRaceResolver.TryReserve(sourceCoordinate, reserveByColorDamagerTag);
             // A collection of items that we'll participate in the lightning game
             var targets = new Dictionary<IntVector2, (Widget, Item)> { { sourceCoordinate, (null, null) } };
-            yield return CatchColorDamagerTargetsRoutine(sourceCoordinate, destroyKind, spawnKind, true, commonSettings, targets);
+            yield return SpreadColorDamagerBeams(destroyKind, commonSettings, sourceCoordinate, true, targets, spawnKind);
             HideColorDamagerShade(commonSettings);
             yield return commonSettings.DelayBeforeDie;
             sourceWidget?.RunAnimationAndDie(commonSettings.BonusDieMarkerId);
@@ -260,7 +266,7 @@ namespace Match3.Game
             cellRaceResolver.TryReserve(sourceCoordinate, reserveByColorDamagerTag);
             // A collection of items that we'll participate in the lightning game
             var targets = new Dictionary<IntVector2, (Widget, Item)> { { sourceCoordinate, (null, null) } };
-            yield return CatchColorDamagerTargetsRoutine(sourceCoordinate, destroyKind, ItemKind.None, false, commonSettings, targets);
+            yield return SpreadColorDamagerBeams(destroyKind, commonSettings, sourceCoordinate, false, targets, ItemKind.None);
             yield return commonSettings.DelayBeforeDie;
             sourceWidget?.RunAnimationAndDie(commonSettings.BonusDieMarkerId);
             yield return commonSettings.DelayAfterDie;
@@ -278,7 +284,7 @@ namespace Match3.Game
             // A collection of items that we'll participate in the lightning game
             var targets = new Dictionary<IntVector2, (Widget, Item)>();
             ShowColorDamagerShade(commonSettings);
-            yield return CatchColorDamagerTargetsRoutine(sourceCoordinate, destroyKind, spawnKind, true, commonSettings, targets);
+            yield return SpreadColorDamagerBeams(destroyKind, commonSettings, sourceCoordinate, true, targets, spawnKind);
             HideColorDamagerShade(commonSettings);
             colorDamager?.StopSpawnColor();
             yield return commonSettings.DelayAfterDie;
@@ -421,40 +427,6 @@ namespace Match3.Game
                 shadeWidget.RunAnimationAndDie(colorDamagerSettings.FadeEffectHideMarkerId);
             }
             colorDamagerShade = (stackCounter, shadeWidget);
-        }
-
-        private IEnumerator<object> DelayedBreakNearbyTask(IntVector2 xy, DamageReason damageReason, float delay = 0.1f, bool galantineOnly = false, MatchInfo info = null) {
-            yield return delay;
-            var config = Match3GlobalEnvironment.Instance.ScoreConfig;
-            foreach (var i in new Run2(xy.X - 1, xy.X + 1, xy.Y - 1, xy.Y + 1)) {
-                var c = GetCell(i);
-                if (!CanCellBeDamaged(c, c.state)) {
-                    continue;
-                }
-                var resolvers = IterateNeighbourResolve(c, i);
-                foreach (var resolver in resolvers) {
-                    if (resolver.Prompt(galantineOnly: galantineOnly)) {
-                        int? accumulatedScore = null;
-                        if (info != null) {
-                            int score = 0;
-                            foreach (var deadCellInfo in info.deadCellInfos) {
-                                score += deadCellInfo.item.kind.GetSpawnScore(config)?.Total ?? 0;
-                            }
-                            score += config.GetScore(resolver.Item.kind);
-                            accumulatedScore = AddScore(i, score);
-                            info.score += score;
-                            info.nearbyScoreSum += score;
-                            var nearby = new MatchInfo.PieceData(resolver.Item.kind);
-                            info.nearbyDeadCellInfos.Add(nearby);
-                        }
-                        resolver.OnDeath(damageReason with {
-                            AccumulatedScore = accumulatedScore
-                        });
-                        resolver.ApplyResult();
-                        break;
-                    }
-                }
-            }
         }
 
         private void FireFlashBonus(Cell cell, ItemKind kind, DamageReason reason, IntVector2 center, IntVector2 swapPair, SwapData swapData) {

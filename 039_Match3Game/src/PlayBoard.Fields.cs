@@ -16,6 +16,10 @@ namespace Match3.Game
 		/// Turns made when the flash bombs were last recoloured.
 		/// </summary>
 		private int prevTurnCount;
+		/// <summary>
+		/// Every this many turns a flash bomb takes a new colour.
+		/// </summary>
+		private int colorizePerTurns;
 		public bool DoubleKiteBoosterActive;
 		private ShakeEffect ShakeEffectForWaffles;
 

@@ -24,7 +24,7 @@ namespace Match3.Game
 					{
 						cell.Item ??= GenerateRandomItem();
 						var chains = spawn == MysteryBagSpawn.DoubleChain ? 2 : 1;
-						var extra = new ChainExtra(chains);
+						var extra = new ChainExtra(chains, false);
 						if (!MechanicFactory.TryCreate(mechanicsContainer, extra, out var mechanic))
 						{
 							break;

@@ -152,6 +152,7 @@ namespace Match3.Game
         public bool IsSkipCompliments = false;
 
         public bool IsSqueezed { get; private set; } = false;
+        public List<PowerUpType> AllowedBonusesInSqueeze { get; set; }
 
         public int LackOfMovesCount { get; private set; }
 
@@ -609,10 +610,10 @@ namespace Match3.Game
                 // Each hint listens to both its appearance and availability conditions; the
                 // subscriptions are stored so LightDetach can undo them.
                 adaptiveHint.AppearanceConditions.Subscribe(
-                    ref subscribedHint.appearanceSubscription, CheckToShowAdaptiveHint, this);
+                    out subscribedHint.appearanceSubscription, CheckToShowAdaptiveHint, this);
 
                 adaptiveHint.AvailabilityConditions.Subscribe(
-                    ref subscribedHint.availabilitySubscription, CheckToShowAdaptiveHint, this);
+                    out subscribedHint.availabilitySubscription, CheckToShowAdaptiveHint, this);
             }
 
             // Board routines are grouped by tag so LightDetach can stop them all at once; both
@@ -659,57 +660,15 @@ namespace Match3.Game
         }
 
         private void SetupFlashBombColorize(int colorizePerTurns) {
-            softTasks.Add(FlashBombColorizeRoutine);
-            OnBonusSpawned += bonus =>
-            {
-                if (bonus.kind == ItemKind.ItemFlashBombKind)
-                {
-                    flashBombColorize.Add(new FlashBombColorize((BoardLineAnimated)bonus.gameAnimsFrame.Layers[(int)ItemGameAnimationLayer.FlashBomb]));
-                }
-            };
-
-            // prevTurnCount captures the turn count at end of the last real turn, so dummy turns
-            // can pause the effect by the turns counted since then.
-            int prevTurnCount = TurnsMade;
-            OnEndDummyTurn += () => {
-                foreach (var item in flashBombColorize) {
-                    item.PauseEffect(TurnLimitCounter - (TurnsMade - prevTurnCount));
-                }
-            };
+            // Flash bombs already on the board and each one spawned later are tracked; after
+            // every real turn they age and are recoloured when due.
+            this.colorizePerTurns = colorizePerTurns;
+            softTasks.Add(TryFlashBombColorize);
+            OnBonusSpawned += TryAddFlashBombColorize;
             OnEndTurn += () => {
-                foreach (var item in flashBombColorize) {
-                    item.NewTurn(TurnLimitCounter);
-                }
-                prevTurnCount = TurnsMade;
+                IncrementFlashBombColorizeTurns();
+                UpdateFlashBombColorize();
             };
-            OnEndTurn += CheckSweetDecept;
-
-            // Colorizing pauses while any SweetDecept item is on the board and is rechecked after
-            // each turn and each area change.
-            void CheckSweetDecept() {
-                int sweetDecept = 0;
-                foreach (var item in EnumerateItems()) {
-                    if (item.kind == ItemKind.SweetDecept) {
-                        sweetDecept++;
-                    }
-                }
-
-                foreach (var item in flashBombColorize) {
-                    item.Paused = sweetDecept > 0;
-                }
-            }
-            OnAreaChanged += CheckSweetDecept;
-
-            // Runs forever on softTasks, colorizing all tracked flash bombs once per configured
-            // delta.
-            IEnumerator<object> FlashBombColorizeRoutine() {
-                while (true) {
-                    foreach (var item in flashBombColorize) {
-                        item.Colorize();
-                    }
-                    yield return Match3GlobalEnvironment.Instance.Config.FlashBombColorizeDelta;
-                }
-            }
         }
 
         /// <summary>

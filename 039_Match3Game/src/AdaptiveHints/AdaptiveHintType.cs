@@ -85,7 +85,7 @@ namespace Match3.Game.AdaptiveHints
 			if (TryGetBonusTarget(bonus1, out target1) && TryGetBonusTarget(bonus2, out target2))
 			{
 				target = (target1 == target2) ?
-					target1 | AdaptiveHintTargets.Duplicate :
+					target1 | AdaptiveHintTargets.Double :
 					(target1 | target2);
 				return true;
 			}

@@ -84,9 +84,9 @@ namespace Match3.Game.Common
 
 		    // The flags passed here set how conditions start and stop, deciding when OnStart and
 		    // OnStop run.
-		    fillStateHelper = new FillStateHelper<Condition>(true, false,
-			    onStart: OnStart,
-			    onStop: OnStop);
+		    fillStateHelper = new FillStateHelper<Condition>(true, false, null,
+			    onStartState: OnStart,
+			    onCleanState: OnStop);
 	    }
 
 	    public bool TryGetPositionInSpaceOf(Widget space, out Vector2 position)

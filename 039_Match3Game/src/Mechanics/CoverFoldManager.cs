@@ -64,6 +64,21 @@ namespace Match3.Game.Mechanics
 			return coverFoldsInGroup != null;
 		}
 
+		/// <summary>
+		/// Finds the group whose folds hold the mechanic; false when it is in none.
+		/// </summary>
+		public bool TryGetGroup(IMechanic mechanic, out int group)
+		{
+			foreach (var (key, description) in coverFoldGroups) {
+				if (description.CoverFolds.Any(fold => fold.Equals(mechanic))) {
+					group = key;
+					return true;
+				}
+			}
+			group = -1;
+			return false;
+		}
+
 		protected override void PerformDispose()
 		{
 			MechanicFactory.MechanicBroken -= OnMechanicBroken;

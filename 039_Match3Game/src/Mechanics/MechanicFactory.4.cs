@@ -100,7 +100,7 @@ namespace Match3.Game.Mechanics
 				var animationId = Animations.GetAnimationId(fromLevel, toLevel);
 				// The transition animation starts at its "Start" marker. The result is false when
 				// the visual lacks the animation, and the out animation may then be null.
-				return Animations.TryRunOrDefault(Visual, animationId, start: "Start", out animation);
+				return Animations.TryRunOrDefault(Visual, animationId, "Start", out animation);
 			}
 			protected virtual void PrepareForRender(ILayeredRenderer renderer, Vector2 cellPosition, Vector2 cellOffset, Vector2 cellSize, Vector2 scaleFactor, Color4 color)
 			{
@@ -534,7 +534,7 @@ namespace Match3.Game.Mechanics
 
 			protected override void StopSpawning()
 			{
-				Animations.TryRunOrDefault(Visual, Animations.GetAnimationId(activationLevel, 0), start: "StopSpawn", animation: out var animation);
+				Animations.TryRunOrDefault(Visual, Animations.GetAnimationId(activationLevel, 0), "StopSpawn", out var animation);
 				BreakMechanic(activationLevel, animation);
 			}
 			

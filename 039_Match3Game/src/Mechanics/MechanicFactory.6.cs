@@ -71,7 +71,7 @@ namespace Match3.Game.Mechanics
                     TryRunChargeState(isCharging: true);
                 }
 
-                RaisePartHit(consecutiveDamage: null);
+                RaisePartHit(new MechanicHitData());
                 animation = null;
                 hit.Consume();
             }
@@ -91,8 +91,29 @@ namespace Match3.Game.Mechanics
                 var playerThrown = base.GetRenderJob(squeakCoordinate, offset, stencilValue);
                 // One below the order computed with a negative offset sign, so the moving walker
                 // sorts just behind content at the cell it enters.
-                playerThrown.Priority = CalcRenderOrder(squeakCoordinate, offset, offsetSign: -1) - 1;
+                playerThrown.Priority = CalcRenderOrder(squeakCoordinate, offset, -1) - 1;
                 return playerThrown;
+            }
+
+            /// <summary>
+            /// Every part takes walker damage through its own content; the order tells walkers
+            /// apart and goes into each damage the walker creates.
+            /// </summary>
+            public Walker(Node container, IMechanicType type, WalkerExtra extra)
+                : base(container, type, extra.Level, true)
+            {
+                order = extra.Order;
+                content = Visual.TryFind<Widget>("Content") ?? new Widget();
+                moveDirection = Direction.Undefined;
+                State = WalkerState.Idle;
+
+                for (var y = 0; y < Size.Height; y++)
+                {
+                    for (var x = 0; x < Size.Width; x++)
+                    {
+                        RegisterPart(new CellContent(type.HitStrategy.Clone(), IsSolid), new IntVector2(x, y));
+                    }
+                }
             }
 
             protected override void BreakMechanic(int fromLevel, Animation animation) { }
@@ -175,7 +196,7 @@ namespace Match3.Game.Mechanics
         private class WalkerPath : LayeredMechanic, IWalkerPath
         {
             public static readonly object Id = new object();
-            private static readonly MechanicBreakData EmptyBreakData = new MechanicBreakData(dissapersTime: 0);
+            private static readonly MechanicBreakData EmptyBreakData = new MechanicBreakData(0);
 
             public override object KindId => Id;
 
@@ -228,7 +249,7 @@ namespace Match3.Game.Mechanics
                 }
                 else
                 {
-                    Animations.TryRunOrDefault(Visual, animationId, nameof(Animations.Start));
+                    Animations.TryRunOrDefault(Visual, animationId, Markers.Start);
                 }
             }
 
@@ -251,7 +272,7 @@ namespace Match3.Game.Mechanics
             {
                 MechanicBreak?.Invoke(this, EmptyBreakData);
 
-                if (Animations.TryRunOrDefault(Visual, animationId, nameof(Animations.Start), out var breakAnimation, nameof(Animations.Default)))
+                if (Animations.TryRunOrDefault(Visual, animationId, Markers.Start, out var breakAnimation, nameof(Animations.Default)))
                 {
                     breakAnimation.SubscribeStopped(RaiseBroken);
                 }

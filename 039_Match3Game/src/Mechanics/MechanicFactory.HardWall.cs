@@ -43,8 +43,12 @@ namespace Match3.Game.Mechanics
 
 			public override void ResetDamage() => part.ResetDamage();
 
-			public override bool TryRemoveExtraData(ICollection<ICellExtraData> extras, out ICellExtraData removedExtra) =>
-				this.TryRemoveExtraData<HardWallExtra>(extras, out removedExtra);
+			public override bool TryRemoveExtraData(ICollection<ICellExtraData> extras, out ICellExtraData removedExtra)
+			{
+				var removed = CellExtraFactory.TryPop(extras, out HardWallExtra removedTyped);
+				removedExtra = removedTyped;
+				return removed;
+			}
 
 			protected override void HitParts(CellMechanic.CellContentHit hit, int startLevel, int destinationLevel,
 				out Animation animation)

@@ -520,7 +520,7 @@ namespace Match3.Game.Tutorial
 				{
 					continue;
 				}
-				IContextualLock<(string, string), (bool processingTurn, bool isTopMostGameScreen, bool isGameScreenStatic, bool isBoardStatic, bool isBoardInSlowMotion)> controllerLock = null;
+				Cyvinix.Core1.Common.Utils.LockHelper.IContextualLock<(string, string), (bool processingTurn, bool isTopMostGameScreen, bool isGameScreenStatic, bool isBoardStatic, bool isBoardInSlowMotion)> controllerLock = null;
 				// Each pass re-checks every wait condition, so the tutorial starts only on a frame
 				// where the turn is finished, this screen is topmost, screen and field are static
 				// and speed is exactly 1. Requiring normal speed keeps a new lesson from starting

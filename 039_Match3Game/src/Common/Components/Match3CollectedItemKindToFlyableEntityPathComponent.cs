@@ -55,7 +55,7 @@ namespace Match3.Game.Common.Components
             targetingComponentReferenceHelper = new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(
                 this,
                 "Targeting",
-                ReferenceTargetPathTypeEnum.Component,
+                ReferenceTargetPathTypeEnum.Relative,
                 false,
                 true,
                 string.Empty,
@@ -100,7 +100,7 @@ namespace Match3.Game.Common.Components
         protected override void OnBuilt()
         {
             base.OnBuilt();
-            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnlyOutGame);
+            fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyDependentComponent.OnBuilt);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Match3.Game.Common.Components
             rewardPointsAcceptorReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
                 this,
                 "RewardPoints",
-                ReferenceTargetPathTypeEnum.ComponentOrWidgetOutsideHierarchy,
+                ReferenceTargetPathTypeEnum.Relative,
                 false,
                 true,
                 string.Empty,
@@ -72,6 +72,39 @@ namespace Match3.Game.Common.Components
                 null);
 
             CtorPartial();
+        }
+
+        /// <summary>
+        /// The summary is looked up from the owner each fill; every change of its runtime state
+        /// refills, so the acceptor always shows the current reward points.
+        /// </summary>
+        private void CtorPartial()
+        {
+            fillStateHelper = new FillStateHelper(true, true, FillState);
+        }
+
+        private void FillState(bool animated)
+        {
+            subscription?.Unsubscribe();
+            subscription = null;
+            playSummary = null;
+            if (!enabled || Owner == null)
+            {
+                return;
+            }
+
+            contextSeeker = new DefaultNodesContextSeeker(Owner);
+            playSummary = contextSeeker.FindContext<ILevelPlaySummary>();
+            if (playSummary == null)
+            {
+                return;
+            }
+
+            playSummary.RuntimeChanged.Subscribe(ref subscription, () => fillStateHelper.ModelChanged());
+            foreach (var acceptor in rewardPointsAcceptorReferenceHelper.EnumerateReferencedInstances())
+            {
+                acceptor.Number = playSummary.RewardPoints;
+            }
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Match3.Game.Common.Conditions
 					return (ChoiceType == Type.All && Coordinates.All(coordinate => match3Board.GetCellSafe(coordinate)?.Item == null)) ||
 						   (ChoiceType == Type.Any && Coordinates.Any(coordinate => match3Board.GetCellSafe(coordinate)?.Item == null));
 				},
-				unsubscriptions: untilUnsubscribed =>
+				onUnsubscribe: untilUnsubscribed =>
 				{
 					// Mirrors the subscribe step; a null board was never hooked, so there is
 					// nothing to remove.

@@ -55,7 +55,7 @@ namespace Match3.Game.Common.Extra
 			var result = PersistenceLibrary.ForAlterFormattedSettings.TryWrite(
 				new CellExtrasData(position, extras),
 				Persistence.Format.Json,
-				out var content
+				out string content
 			);
 
 			if (!result)

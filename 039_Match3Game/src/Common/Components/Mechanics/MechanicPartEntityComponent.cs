@@ -113,7 +113,7 @@ namespace Match3.Game.Common.Components.Mechanics
 					if (goalFlyImage != null)
 					{
 						flyableEntityTarget = new NodeFlyableEntityTarget(goalFlyImage.Parent.Id,
-							ReferenceTargetPathTypeEnum.SelfInPrevious, true);
+							ReferenceTargetPathTypeEnum.Relative, true);
 					}
 				}
 				else
@@ -299,7 +299,7 @@ namespace Match3.Game.Common.Components.Mechanics
 					(ModeType.End, "End")
 				});
 			targetFlyableEntityPathReferenceHelper =
-				new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(this, "Path", classNamespaceFilter: string.Empty);
+				new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(this, "Path");
 		}
 		
 		protected override void OnOwnerChanged(Node oldOwner)

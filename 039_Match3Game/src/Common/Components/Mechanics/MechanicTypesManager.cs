@@ -76,7 +76,7 @@ namespace Match3.Game.Common.Components.Mechanics
 				var referenceType = AssetsManager.Instance.GetSimpleSync<Frame>(
 					reference.AssetPath,
 					AssetsManager.PreloadAssetsType.None,
-					AssetsManager.CachePolicy.Cache,
+					AssetsManager.CachePolicy.Immutable,
 					null,
 					false,
 					false).Value;
@@ -113,7 +113,7 @@ namespace Match3.Game.Common.Components.Mechanics
 			var types = AssetsManager.Instance.GetSimpleSync<MechanicTypesReferences>(
 				reference,
 				AssetsManager.PreloadAssetsType.None,
-				AssetsManager.CachePolicy.Default,
+				AssetsManager.CachePolicy.Mutable,
 				null,
 				false,
 				true).Value;

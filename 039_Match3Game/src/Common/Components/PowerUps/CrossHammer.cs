@@ -76,7 +76,7 @@ namespace Match3.Game.Common.Components.PowerUps
 
             if(!string.IsNullOrEmpty(uniqueSettings.BoardEffectId))
             {
-                Provider.FireBoardEffect(uniqueSettings.BoardEffectId, playOnlyOnce: false);
+                Provider.FireBoardEffect(uniqueSettings.BoardEffectId);
             }
 
             if(!animation.Markers.TryFind(uniqueSettings.HitMarkerId, out var hitMarker))
@@ -248,7 +248,7 @@ namespace Match3.Game.Common.Components.PowerUps
 
                     // When hard walls stop bonuses, a hard-wall intercellular ends the line after
                     // it is broken.
-                    if(!walkThrough && intercellular.IsHardWall())
+                    if(!walkThrough && MechanicFactory.IsHardWall(intercellular))
                     {
                         intercellularIsAHardWall = true;
                         break;
@@ -362,7 +362,7 @@ namespace Match3.Game.Common.Components.PowerUps
                 return Enumerable.Empty<System.Action>();
             }
 
-            time = projectile.GetDurations();
+            time = projectile.GetDurations(false);
             return actions;
         }
 

@@ -98,7 +98,7 @@ namespace Match3.Game.Common.Components.PowerUps
 
             if(!string.IsNullOrEmpty(uniqueSettings.BoardEffectId))
             {
-                Provider.FireBoardEffect(uniqueSettings.BoardEffectId, playOnlyOnce: false);
+                Provider.FireBoardEffect(uniqueSettings.BoardEffectId);
             }
 
             if(!animation.Markers.TryFind(uniqueSettings.HitMarkerId, out var hitMarker))

@@ -180,7 +180,7 @@ namespace Match3.Game.Common.Components.PowerUps
 			{
 				new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(new OnceCitronLifeCycleProvider(effect),
 					uniqueSettings.PathId,
-					ReferenceTargetPathTypeEnum.OutlinedBorder, false, true, string.Empty,
+					ReferenceTargetPathTypeEnum.Relative, false, true, string.Empty,
 					acceptor =>
 					{
 						// The path runs from the start cell to the end cell and is set through the
@@ -252,7 +252,7 @@ namespace Match3.Game.Common.Components.PowerUps
 			{
 				selectionEffect?.UnlinkAndDispose();
 				selectionEffect = null;
-			}, autoHandleWakeUp: true);
+			}, true);
 		}
 	}
 }
