@@ -349,6 +349,7 @@ namespace Lime
 		void Apply(double time);
 		IAnimator Clone();
 		IKeyframeList Keys { get; }
+		IEnumerable<IKeyframe> ReadonlyKeys { get; }
 	}
 
 	public partial class Animator<T> : IAnimator
@@ -358,6 +359,7 @@ namespace Lime
 		public string AnimationId { get; set; }
 		public List<Keyframe<T>> ReadonlyKeys { get; } = new List<Keyframe<T>>();
 		public List<Keyframe<T>> Keys => ReadonlyKeys;
+		IEnumerable<IKeyframe> IAnimator.ReadonlyKeys => ReadonlyKeys;
 		public Type ValueType => typeof(T);
 		public int Duration => ReadonlyKeys.Count == 0 ? 0 : ReadonlyKeys[ReadonlyKeys.Count - 1].Frame;
 		public bool IsTriggerable => Target is BehaviorComponent

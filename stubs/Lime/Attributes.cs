@@ -135,4 +135,12 @@ namespace Lime
 
 	[AttributeUsage(AttributeTargets.All)]
 	public partial class RemoveOnAssetCookAttribute : Attribute { }
+
+	/// <summary>
+	/// Tells the editor which properties the object sets itself.
+	/// </summary>
+	public interface IPropertyLocker
+	{
+		bool IsPropertyLocked(string propertyName, bool isExternal);
+	}
 }

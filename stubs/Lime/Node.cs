@@ -226,8 +226,8 @@ namespace Lime
 			NodeManager.UpdateSubtree(this, delta);
 		}
 
-		/// <summary>Moves the animations of this node and all descendants forward.</summary>
-		public void AdvanceAnimationsRecursive(float delta)
+		/// <summary>Moves the animations of this node and all descendants forward; with no delta it only applies their current frames.</summary>
+		public void AdvanceAnimationsRecursive(float delta = 0)
 		{
 			foreach (var a in Animations.ToList())
 				a.Advance(delta * AnimationSpeed);

@@ -375,7 +375,7 @@ namespace Cyvinix.Core1.Common.Extensions
 		public static bool RewindAnimation(
 			this Node node,
 			string animationId,
-			float progress,
+			float progress = 0.0f,
 			TriggersInvocationMode invocationMode = TriggersInvocationMode.InvokeAlways,
 			SearchType searchType = SearchType.Direct)
 		{

@@ -38,5 +38,10 @@ namespace Cyvinix.Core1.Common.Extensions
 		{
 			return (uint)Math.Clamp(value, 0, int.MaxValue);
 		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
 	}
 }

@@ -43,6 +43,27 @@ namespace Cyvinix.Core1.Common.Extensions
 		}
 
 		/// <summary>
+		/// Finds a descendant of type T by id, going only through the nodes that pass the predicate:
+		/// a node that fails it is left out together with its subtree.
+		/// </summary>
+		public static T TryFind<T>(this Node node, string id, Func<Node, bool> predicate) where T : Node
+		{
+			foreach (var child in node.Nodes)
+			{
+				if (!predicate(child))
+				{
+					continue;
+				}
+				var found = child.Id == id ? child as T : null;
+				if ((found ??= child.TryFind<T>(id, predicate)) != null)
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Loads the scene at the path, through the assets cache unless cache is false; a missing
 		/// path or a scene that can't be loaded gives null and a warning.
 		/// </summary>

@@ -42,7 +42,6 @@ namespace Cyvinix.Core1.Common.Utils
 		Indexed,
 		IndexedLocal,
 		IndexedFirstInContext,
-		Near, Component, DescendantById, OutlinedBorder, SelfInPrevious, ComponentOrWidgetOutsideHierarchy,
 	}
 
 	/// <summary>

@@ -97,17 +97,6 @@ namespace Cyvinix.Core1.Common.Utils
 	}
 }
 
-namespace Cyvinix.Core1.Common
-{
-	/// <summary>
-	/// Tells the editor which properties the object sets itself.
-	/// </summary>
-	public interface IPropertyLocker
-	{
-		bool IsPropertyLocked(string propertyName, bool isExternal);
-	}
-}
-
 namespace Cyvinix.Core1.Common.Utils
 {
 	/// <summary>

@@ -1,6 +1,4 @@
-using Cyvinix.Core1.Common.Utils;
-
-namespace Cyvinix.Core1.Common.InteractivePhased
+namespace Cyvinix.Core1.Common.Utils
 {
 	/// <summary>
 	/// A context that asks the phased animations under it to skip fast; Changed tells that

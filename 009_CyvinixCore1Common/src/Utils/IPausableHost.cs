@@ -1,6 +1,4 @@
-using Cyvinix.Core1.Common.Utils;
-
-namespace Cyvinix.Core1.Common.Widgets
+namespace Cyvinix.Core1.Common.Utils
 {
 	/// <summary>
 	/// A context that pauses the sounds under it; Changed tells that IsPaused may have changed.
