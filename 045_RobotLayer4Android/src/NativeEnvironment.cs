@@ -23,7 +23,7 @@ namespace Robot.Layer4.Android
 
 		void INativeEnvironment.OnLoadFonts() { }
 
-		IEnumerable<(IAnalyticsConsumer, string[])> INativeEnvironment.GetAnalyticConsumers() =>
+		IEnumerable<(IAnalyticsConsumer consumer, string[] tags)> INativeEnvironment.GetAnalyticConsumers() =>
 			SolvelixAnalytics.GetSolvelixAnalyticConsumers();
 
 		/// <summary>

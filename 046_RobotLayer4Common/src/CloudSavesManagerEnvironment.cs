@@ -14,7 +14,7 @@ namespace Robot.Layer4.Common
             ServerConfig,
         }
 
-        (string dialogPath, int dialogLayerId) ICloudSaveEnvironment.ResolveSaveConflictWindowInfo => resolveSaveConflictWindowInfo;
+        (string ConfigName, int Fallback) ICloudSaveEnvironment.ResolveSaveConflictWindowInfo => resolveSaveConflictWindowInfo;
         private readonly (string dialogPath, int dialogLayerId) resolveSaveConflictWindowInfo;
 
         /// <summary>

@@ -4,7 +4,7 @@ using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
 using CyvaNex.Common.SafeEventSystem;
 using CyvaNex.Common.WinStreakEvent;
-using Robot.Layer3.Common.Activities.ActivityWorld;
+using static Robot.Layer3.Common.Activities.ActivityWorld;
 using Robot.Layer3.Common.CutscenesSystem;
 using Robot.Layer3.Common.QuestSystem;
 using Yuzu;
@@ -84,7 +84,7 @@ namespace Robot.Layer4.Common
 
             if (settings.GetValueOrDefault<string>(Settings.WinStreakEventCutScenePath) is not null)
             {
-                WinStreakEventItem winStreakEvent = WinStreakEventManager.Instance.GetItem(true);
+                WinStreakEventManager.Item winStreakEvent = WinStreakEventManager.Instance.GetItem(true);
 
                 // The win-streak cutscene is shown only after the final streak is done.
                 if (winStreakEvent.State == WinStreakEventManager.WinStreakState.FinalStreakDone)

@@ -26,8 +26,6 @@ using AdditionalContent_LevelDifficultyEvent=CyvaNex.Common.LevelDifficultyEvent
 using Cyvinix.Core2.Common.IntentSystem;
 using Cyvinix.Core2.Common.TransitionalView;
 using static Cyvinix.Core2.Common.TransitionalView.TransitionalNumberManager;
-using CyvaNex.Common.DailyStreakEvent;
-using Robot.Layer3.Common.Inventory;
 using Cyvinix.Core1.Common.SettingsProvider;
 using Yuzu;
 using System;
@@ -329,7 +327,7 @@ namespace Robot.Layer4.Common
 			}
 
 			// The argument is true when no significant life was spent on this level.
-			PlayStreakEventManager.Instance.TryEarnEventProgression(true, wonWithLifeConsumption: lifeConsumption == null || !lifeConsumption.IsSignificant());
+			PlayStreakEventManager.Instance.TryEarnEventProgression(true, lifeConsumption == null || !lifeConsumption.IsSignificant());
 			SolvelixAnalytics.Instance.AddLevelsWon();
 		}
 
@@ -363,7 +361,7 @@ namespace Robot.Layer4.Common
 			}
 			else if(reason == Match3FailReason.TimeLimit)
 			{
-				PlayStreakEventManager.Instance.TryEarnEventProgression(false, wonWithLifeConsumption: lifeConsumption == null || !lifeConsumption.IsSignificant());
+				PlayStreakEventManager.Instance.TryEarnEventProgression(false, lifeConsumption == null || !lifeConsumption.IsSignificant());
 			}
 
 			OnAnySignificantFinish();
@@ -377,7 +375,7 @@ namespace Robot.Layer4.Common
 		{
 			// Applies the win-streak reward for the no-win state before the level's rewards are
 			// cached.
-			WinStreakEventManager.Instance.GetItem(win: false).CurrentReward?.BuildForApplying().TryApply();
+			WinStreakEventManager.Instance.GetItem(false).CurrentReward?.BuildForApplying().TryApply();
 			InitializeRewards();
 		}
 

@@ -1,30 +1,14 @@
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.EventManager;
-using Cyvinix.Core1.Common.Localization;
 using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core2.Common.IntentSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Cyvinix.Core2.Common.TransitionalView;
-using CyvaNex.Common.AppToAppSystem;
 using CyvaNex.Common.Authorization;
-using CyvaNex.Common.BaseNetworkRequest;
-using CyvaNex.Common.ExtraRewards;
-using CyvaNex.Common.FriendList;
-using CyvaNex.Common.GameProfileSystem;
 using CyvaNex.Common.GDPR;
-using CyvaNex.Common.LeaderBoards;
-using CyvaNex.Common.ProfileFrameSystem;
-using CyvaNex.Common.Profiles;
-using CyvaNex.Common.ServerStorage;
-using CyvaNex.Common.TaypermSystem;
 using CyvaNex.Common.WinStreakEvent;
 using Robot.Layer3.Common;
-using Robot.Layer3.Common.Analytics;
-using Robot.Layer3.Common.Inventory;
 using Robot.Layer3.Common.LogicPresets;
 using Robot.Layer3.Common.Match3Meta;
-using Robot.Layer3.Common.Match3Player;
-using Robot.Layer3.Common.Match3Player.Addon;
 using Robot.Layer3.Common.Player;
 using static Cyvinix.Core2.Common.IntentSystem.IntentManager;
 
@@ -39,7 +23,7 @@ namespace Robot.Layer4.Common
 		/// <summary>
 		/// A window path paired with its display layer. Both are fixed when the object is built.
 		/// </summary>
-		public (string termsOfUseWindowPath, int termsOfUseWindowLayer) TermsOfUseWindowInfo { get; }
+		public (string ConfigName, int Fallback) TermsOfUseWindowInfo { get; }
 
 		public GdprManagerEnvironment(string termsOfUseWindowPath, int termsOfUseWindowLayer)
 		{

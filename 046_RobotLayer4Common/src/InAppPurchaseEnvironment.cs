@@ -29,7 +29,7 @@ namespace Robot.Layer4.Common
                 SafeEventManager.StoreDataChanged );
         }
 
-        IEnumerable<(string Id, int Valueness)> IInAppPurchaseEnvironment.GetKnownInAppPurchaseTypes()
+        IEnumerable<(string TypeId, int MaxPurchaseCount)> IInAppPurchaseEnvironment.GetKnownInAppPurchaseTypes()
         {
             // Either manager may not exist yet; a missing one contributes no ids instead of
             // throwing.

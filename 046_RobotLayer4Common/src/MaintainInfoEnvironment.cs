@@ -9,7 +9,7 @@ namespace Robot.Layer4.Common
     /// </summary>
     public class MaintainInfoEnvironment : IMaintainInfoEnvironment
     {
-        public (string Name, int Priority) UnderMaintenanceWindowInfo { get; }
+        public (string ConfigName, int Fallback) UnderMaintenanceWindowInfo { get; }
 
         public MaintainInfoEnvironment()
         {

@@ -184,50 +184,50 @@ namespace Robot.Layer4.Common
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.AdaptiveHints,
-					new List<AdaptiveHintType>(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache));
+					AssetsManager.CachePolicy.Immutable,
+					new List<AdaptiveHintType>()));
 
 			bonusConfig.LineSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.LineBonusSettings,
-					new LineBonusSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new LineBonusSettings());
 
 			bonusConfig.BombSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.BombBonusSettings,
-					new BombBonusSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new BombBonusSettings());
 
 			bonusConfig.KiteSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.KiteBonusSettings,
-					new KiteBonusSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new KiteBonusSettings());
 
 			bonusConfig.DiscoBallSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.DiscoBallBonusSettings,
-					new ColorDamagerSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new ColorDamagerSettings());
 
 			mechanicsConfig.MarbleColorDamagerSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.MarbleColorDamagerSettings,
-					new ColorDamagerSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new ColorDamagerSettings());
 
 			powerUpsConfig.PowerUpsSettings =
 				PersistenceLibrary.ReadAsset(
 					PersistenceLibrary.ForSettings,
 					pathsConfig.PowerUpsSettings,
-					new PowerUpsSettings(),
-					AssetsManager.CachePolicy.RefreshOnceAndCache);
+					AssetsManager.CachePolicy.Immutable,
+					new PowerUpsSettings());
 
 			// Unlike the assets above, this is loaded synchronously through AssetsManager and has
 			// no fallback value passed in.
@@ -235,7 +235,7 @@ namespace Robot.Layer4.Common
 				AssetsManager.Instance.GetSimpleSync<FinalCascadeSettings>(
 					pathsConfig.FinalCascadeSettings,
 					AssetsManager.PreloadAssetsType.None,
-					AssetsManager.CachePolicy.RefreshOnceAndCache).Value;
+					AssetsManager.CachePolicy.Immutable).Value;
 
 			// Set last so that a throw part-way through leaves the flag false.
 			isInitialized = true;
@@ -579,12 +579,12 @@ namespace Robot.Layer4.Common
 			return null;
 		}
 
-		void Match3GlobalEnvironment.IExtensionProvider.ResumeMusic((string MusicName, Sound Music) savedMusic)
+		void Match3GlobalEnvironment.IExtensionProvider.ResumeMusic((string musicName, Sound sound) savedMusic)
 		{
 			SoundManager.Instance.ResumeMusic(savedMusic);
 		}
 
-		(string MusicName, Sound Music) Match3GlobalEnvironment.IExtensionProvider.StopMusic(float fadeoutTime)
+		(string name, Sound sound) Match3GlobalEnvironment.IExtensionProvider.StopMusic(float fadeoutTime)
 		{
 			return SoundManager.Instance.StopMusic(fadeoutTime);
 		}

@@ -1,5 +1,5 @@
 using System;
-using CyvaNex.Common.Network.NetworkManager;
+using static CyvaNex.Common.Network.NetworkManager;
 using Cyvinix.Solvelix.Common.Network;
 using Quarenia.Network;
 using Quarenia.Solvelix.Server.Requests;

@@ -74,7 +74,6 @@ using Quarenia.Solvelix.Server;
 using Lime;
 using Match3.Game;
 using Match3.Game.Common.Components.Mechanics;
-using Match3.Game.PowerUps;
 using Match3.Game.Tutorial;
 using Robot.Layer2.Common;
 using Robot.Layer3.Common;
@@ -118,14 +117,14 @@ namespace Robot.Layer4.Common {
 				var freeCountDelta = this.wasFreeCount - RobotGame.GetFreeCoinsBalance();
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase.Boosts",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("type", purchaseType.Id),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase." + purchaseType.Id,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -151,7 +150,7 @@ namespace Robot.Layer4.Common {
 				var freeCountDelta = this.wasFreeCount - RobotGame.GetFreeCoinsBalance();
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase.LivesRefill",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -175,14 +174,14 @@ namespace Robot.Layer4.Common {
 				var freeCountDelta = this.wasFreeCount - RobotGame.GetFreeCoinsBalance();
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase.Boosts",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("type", purchaseType.Id),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase." + purchaseType.Id,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -215,7 +214,7 @@ namespace Robot.Layer4.Common {
 				var extraTurnsApplicationCount = currentMatch3GameProvider.LevelPlaySummary.ExtraTurnsApplicationCount;
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Purchase.Moves",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("number", extraTurnsApplicationCount),
 					("real_purchase", realCountDelta > 0 ? 1 : 0)),
@@ -231,7 +230,7 @@ namespace Robot.Layer4.Common {
 				var isNew = Robot.Layer3.Common.QuestSystem.QuestManager.Instance.GetThingItem(id).State == QuestManager.ThingItem.ThingState.Received;
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Inventory.ItemChoose",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("item_id", id),
 					("is_new", isNew ? 1 : 0),
 					("level", RobotGame.GetPlayerLevel()),
@@ -246,7 +245,7 @@ namespace Robot.Layer4.Common {
 				var isNew = InGameCollectableCardsManager.Instance.GetItem(id).State == InGameCollectableCardsManager.ItemState.Received;
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Memories.MemoryChoose",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("memory_id", id),
 					("is_new", isNew ? 1 : 0),
 					("level", RobotGame.GetPlayerLevel()),
@@ -379,7 +378,7 @@ namespace Robot.Layer4.Common {
 			// Analytics
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Lives.StartGame",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("number", PlayerHealth.Instance.CalculateHealth(true)),
 				("max_lives", PlayerHealth.Instance.MaxHealth)),
 				SolvelixAnalytics.AnalyticsCommonTag);
@@ -389,13 +388,13 @@ namespace Robot.Layer4.Common {
 			// Analytics
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Lives.EndGame",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("number", PlayerHealth.Instance.CalculateHealth(true)),
 				("max_lives", PlayerHealth.Instance.MaxHealth)),
 				SolvelixAnalytics.AnalyticsCommonTag);
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"App.Deactivated",
-				PrivacyRegulationsSeverity.Standard),
+				PrivacyRegulationsSeverity.NonViolating),
 				SolvelixAnalytics.AnalyticsCommonTag);
 		}
 		#endregion
@@ -421,7 +420,7 @@ namespace Robot.Layer4.Common {
 			
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Design.RedesignDone",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("choice", skinPurchaseInfo.Id),
 					("item_id", itemId),
 					("coins_balance", Robot.Layer3.Common.Player.PlayerInventory.Instance.SoftCurrency),
@@ -470,7 +469,7 @@ namespace Robot.Layer4.Common {
 				}, true);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "RealBoost." + reasonParam + "." + id),
 					(AnalyticsEventParameterName.Progress02, "RealBoostIn"),
 					(AnalyticsEventParameterName.Progress03, count),
@@ -478,14 +477,14 @@ namespace Robot.Layer4.Common {
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.IndicatorEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress02, "RealBoostOut"),
 					(AnalyticsEventParameterName.Progress04, count)),
 					SolvelixAnalytics.AnalyticsCommonTag);
 			} else {
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "Boost." + reasonParam + "." + id),
 					(AnalyticsEventParameterName.Progress02, "BoostIn"),
 					(AnalyticsEventParameterName.Progress03, count),
@@ -493,7 +492,7 @@ namespace Robot.Layer4.Common {
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.IndicatorEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress02, "BoostOut"),
 					(AnalyticsEventParameterName.Progress04, count)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -516,7 +515,7 @@ namespace Robot.Layer4.Common {
 				}, true);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "RealBoost.main." + id),
 					(AnalyticsEventParameterName.Progress02, "RealBoostOut"),
 					(AnalyticsEventParameterName.Progress03, 1),
@@ -526,7 +525,7 @@ namespace Robot.Layer4.Common {
 			else {
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "Boost.main." + id),
 					(AnalyticsEventParameterName.Progress02, "BoostOut"),
 					(AnalyticsEventParameterName.Progress03, 1),
@@ -538,7 +537,7 @@ namespace Robot.Layer4.Common {
 		void QuestManager.IEventsConsumer.OnQuestCurrencyEarned(int count, string reasonTag) {
 			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 				AnalyticsEventType.ProgressEvent,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				(AnalyticsEventParameterName.Progress01, "ResourceIn.Battery." + reasonTag),
 				(AnalyticsEventParameterName.Progress02, "ResourceIn"),
 				(AnalyticsEventParameterName.Progress03, count),
@@ -546,7 +545,7 @@ namespace Robot.Layer4.Common {
 				SolvelixAnalytics.AnalyticsCommonTag);
 			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 				AnalyticsEventType.IndicatorEvent,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				(AnalyticsEventParameterName.Progress02, "ResourceOut"),
 				(AnalyticsEventParameterName.Progress04, count)),
 				SolvelixAnalytics.AnalyticsCommonTag);
@@ -556,7 +555,7 @@ namespace Robot.Layer4.Common {
 		void QuestManager.IEventsConsumer.OnQuestCurrencySpent(int count, string reasonTag) {
 			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 				AnalyticsEventType.ProgressEvent,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				(AnalyticsEventParameterName.Progress01, "ResourceOut.Battery." + reasonTag),
 				(AnalyticsEventParameterName.Progress02, "ResourceOut"),
 				(AnalyticsEventParameterName.Progress03, count),
@@ -576,7 +575,7 @@ namespace Robot.Layer4.Common {
 		void QuestManager.IEventsConsumer.OnQuestCompleted(QuestType questType, QuestDay currentQuestDay) {
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Quests.Day.QuestId.Complete",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("coins_balance", Robot.Layer3.Common.Player.PlayerInventory.Instance.SoftCurrency),
 				("level", RobotGame.GetPlayerLevel()),
 				("batteries", Robot.Layer3.Common.QuestSystem.QuestManager.Instance.QuestCurrency),
@@ -588,7 +587,7 @@ namespace Robot.Layer4.Common {
 		void QuestManager.IEventsConsumer.OnQuestAppeared(QuestType questType, QuestDay currentQuestDay) {
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Quests.Day.QuestId.Get",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("coins_balance", Robot.Layer3.Common.Player.PlayerInventory.Instance.SoftCurrency),
 				("level", RobotGame.GetPlayerLevel()),
 				("batteries", Robot.Layer3.Common.QuestSystem.QuestManager.Instance.QuestCurrency),
@@ -612,7 +611,7 @@ namespace Robot.Layer4.Common {
 			var levelEarnedCoins = analyticsStorage.CurrentDayEarnLevelSoftCurrency;
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Quests.Day.Complete",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("session_count", sessions),
 				("time", seconds),
 				("days_played", days),
@@ -654,7 +653,7 @@ namespace Robot.Layer4.Common {
 			var result = new List<IIntent> {
 				new CustomAnalyticsIntent(
 					"Activity.ExitLevel",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					new[] {
 						SolvelixAnalytics.AnalyticsCommonTag
 					},
@@ -787,7 +786,7 @@ namespace Robot.Layer4.Common {
 			}
 			result.Add(new CustomAnalyticsIntent(
 				eventName,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				new[] {
 					SolvelixAnalytics.AnalyticsCommonTag
 				},
@@ -797,7 +796,7 @@ namespace Robot.Layer4.Common {
 			if (levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.LevelPassed) {
 				result.Add(new SpecialAnalyticsIntent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					new[] {
 						SolvelixAnalytics.AnalyticsCommonTag
 					},
@@ -813,7 +812,7 @@ namespace Robot.Layer4.Common {
 		void GameProvider.IEventsConsumer.OnLevelStarting(string levelName) {
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 				"Activity.StartLevel",
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				("level", levelName),
 				("build_version", PlatformInfoManager.Instance.BuildVersion)),
 				SolvelixAnalytics.AnalyticsCommonTag);
@@ -827,7 +826,7 @@ namespace Robot.Layer4.Common {
 		void PlayerHealth.IEventsConsumer.OnInfinityHealthTimeAdded(double seconds, string reasonTag) {
 			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 				AnalyticsEventType.ProgressEvent,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				(AnalyticsEventParameterName.Progress01, "UnlimitedLivesIn." + reasonTag),
 				(AnalyticsEventParameterName.Progress02, "UnlimitedLivesIn"),
 				(AnalyticsEventParameterName.Progress03, (int)seconds),
@@ -839,7 +838,7 @@ namespace Robot.Layer4.Common {
 			void TryCallAnalyticsEventCoinsIn(int amountCount, string reason) {
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "Coins." + reason),
 					(AnalyticsEventParameterName.Progress02, "CoinsIn"),
 					(AnalyticsEventParameterName.Progress03, amountCount),
@@ -847,7 +846,7 @@ namespace Robot.Layer4.Common {
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.IndicatorEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress02, "CoinsOut"),
 					(AnalyticsEventParameterName.Progress04, amountCount)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -855,7 +854,7 @@ namespace Robot.Layer4.Common {
 			void TryCallAnalyticsEventRealCoinsIn(int amountCount, string reason) {
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "RealCoins." + reason),
 					(AnalyticsEventParameterName.Progress02, "RealCoinsIn"),
 					(AnalyticsEventParameterName.Progress03, amountCount),
@@ -863,7 +862,7 @@ namespace Robot.Layer4.Common {
 					SolvelixAnalytics.AnalyticsCommonTag);
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.IndicatorEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress02, "RealCoinsOut"),
 					(AnalyticsEventParameterName.Progress04, amountCount)),
 					SolvelixAnalytics.AnalyticsCommonTag);
@@ -962,7 +961,7 @@ namespace Robot.Layer4.Common {
 				}
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Lives.Changed",
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					("number", livesCount),
 					("max_lives", PlayerHealth.Instance.MaxHealth),
 					("lives_difference", (livesCount - oldLivesCount).ToString("+#;-#;0"))),
@@ -975,7 +974,7 @@ namespace Robot.Layer4.Common {
 				if (livesCount == 0 && !SharedStorage.Instance.Get<AnalyticsStorage>().IsFirstAllLivesLostNotified) {
 					AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 						"Lives.FirstAllLivesLost",
-						PrivacyRegulationsSeverity.Standard,
+						PrivacyRegulationsSeverity.NonViolating,
 						("level", GetPlayerLevel())),
 						SolvelixAnalytics.AnalyticsCommonTag);
 					SharedStorage.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => {
@@ -1096,7 +1095,7 @@ namespace Robot.Layer4.Common {
 			
 			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 				AnalyticsEventType.ProgressEvent,
-				PrivacyRegulationsSeverity.Standard,
+				PrivacyRegulationsSeverity.NonViolating,
 				(AnalyticsEventParameterName.Progress01, "Coins." + eventName),
 				(AnalyticsEventParameterName.Progress02, "CoinsOut"),
 				(AnalyticsEventParameterName.Progress03, countDelta),
@@ -1105,7 +1104,7 @@ namespace Robot.Layer4.Common {
 			if (realCountDelta != 0) {
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
 					AnalyticsEventType.ProgressEvent,
-					PrivacyRegulationsSeverity.Standard,
+					PrivacyRegulationsSeverity.NonViolating,
 					(AnalyticsEventParameterName.Progress01, "RealCoins." + eventName),
 					(AnalyticsEventParameterName.Progress02, "RealCoinsOut"),
 					(AnalyticsEventParameterName.Progress03, countDelta - freeCountDelta),
@@ -1327,7 +1326,7 @@ namespace Robot.Layer4.Common {
 			SolvelixAuthorization.Activate(solvelixAuthorizationEnvironment);
 			InAppPurchaseManager.Instance.Activate(new InAppPurchaseEnvironment(new SettingsProvider<InAppPurchaseEnvironment.Settings>("Master/GameSettings.json", PersistenceLibrary.ForSettings, true)), new SolvelixInAppPurchaseValidation());
 			yield return null;
-			GdprManager.Activate(new GdprManagerEnvironment(termsOfUseFragmentPath: "Assets_Fragments/Scenes/FragmentTermsOfUseHandler", activityPriority: 50), GdprManagerPriority);
+			GdprManager.Activate(new GdprManagerEnvironment("Assets_Fragments/Scenes/FragmentTermsOfUseHandler", 50), GdprManagerPriority);
 			UpdateManagerEx.Activate(new UpdateManagerEnvironment(), new SettingsProvider<UpdateManagerEx.Settings>("Master/UpdateSettings.json", PersistenceLibrary.ForSettings, true), UpdateManagerPriority);
 			MaintainInfoManager.Activate(new DummyMaintainFlagProvider(new SettingsProvider<DummyMaintainFlagProvider.Settings>("Master/UpdateSettings.json", PersistenceLibrary.ForSettings, true)), new MaintainInfoEnvironment(), new SettingsProvider<MaintainInfoManager.Settings>("Master/UpdateSettings.json", PersistenceLibrary.ForSettings, true) , MaintainInfoManagerPriority);
 			yield return null;

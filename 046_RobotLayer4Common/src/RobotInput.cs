@@ -1,6 +1,6 @@
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.GameSystem;
-using Cyvinix.Core2.Common.GameSystem.GameInput;
+using static Cyvinix.Core2.Common.GameSystem.GameInput;
 using Lime;
 
 namespace Robot.Layer4.Common
@@ -30,9 +30,9 @@ namespace Robot.Layer4.Common
 		float IExtension.GetInchesThresholdValue(ThresholdType thresholdType)
 		{
 			switch (thresholdType) {
-				case ThresholdType.typeA: return 0.2f;
-				case ThresholdType.typeB: return 0.4f;
-				case ThresholdType.typeC: return 0.6f;
+				case ThresholdType.Normal: return 0.2f;
+				case ThresholdType.Big: return 0.4f;
+				case ThresholdType.Huge: return 0.6f;
 				default: return 0;
 			}
 		}

@@ -34,6 +34,15 @@ namespace Robot.Layer4.Common
 			roomLegacySubscriptionHelperAdapter = new LegacySubscriptionHelperAdapter<string>(roomChanged);
 		}
 
+		/// <summary>
+		/// Rooms open with quest progress, so every quest change is passed on to all room
+		/// subscribers; the quest manager must be active.
+		/// </summary>
+		public void Activate()
+		{
+			QuestManager.Instance.Subscribe(roomChanged.NotifyAll);
+		}
+
 		public RoomAvailability GetRoomAvailability(string roomId)
 		{
 			// IsAllAvailable overrides quest progress; otherwise a room is open only when the

@@ -1,6 +1,6 @@
 using Cyvinix.Core2.Common.RewardSystem;
 using CyvaNex.Common.SafeEventSystem;
-using Robot.Layer3.Common.Player.PlayerInventory;
+using static Robot.Layer3.Common.Player.PlayerInventory;
 
 namespace Robot.Layer4.Common
 {

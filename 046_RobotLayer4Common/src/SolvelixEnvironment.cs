@@ -3,7 +3,6 @@ using CyvaNex.Common.CloudSave;
 using Cyvinix.Solvelix.Common.CloudSave;
 using Lime;
 using Robot.Layer3.Common.Match3Meta;
-using Robot.Layer3.Common.Match3Meta.History;
 using Robot.Layer3.Common.Player;
 using Robot.Layer3.Common.QuestSystem;
 

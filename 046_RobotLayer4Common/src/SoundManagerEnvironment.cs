@@ -2,6 +2,7 @@ using System;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.SoundSystem;
+using AsyncStorage = Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.LocalUnsafeStorage>;
 
 namespace Robot.Layer4.Common
 {

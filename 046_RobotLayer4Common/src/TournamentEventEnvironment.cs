@@ -1,15 +1,10 @@
 using System;
 using Cyvinix.Core1.Common.SettingsProvider;
-using Cyvinix.Core2.Common.QuestionMarkSystem;
-using CyvaNex.Common.GameEvent.LevelEvent;
 using CyvaNex.Common.Tournament;
-using CyvaNex.Common.Tournament.MainSystem;
-using Cyvinix.Solvelix.Common.Profile;
 using Lime;
 using Robot.Layer3.Common.Match3Game;
 using Robot.Layer3.Common.Match3Meta;
 using Robot.Layer3.Common.Player;
-using TournamentEvent2 = CyvaNex.Common.Tournament.TournamentEvent2;
 
 namespace Robot.Layer4.Common
 {

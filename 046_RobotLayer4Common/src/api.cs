@@ -115,7 +115,7 @@ namespace Robot.Layer4.Common
 				// shortfall is handled below by resetting the used pool.
 				if (
 					!levelsByDifficulty.TryGetValue(difficulty, out var candidates) ||
-					!Cyvinix.Core1.Common.Extensions.CollectionsExtensions.TryPopRandom<int>(candidates, ref levelOrder, random)
+					!Cyvinix.Core1.Common.Extensions.CollectionsExtensions.TryPopRandom<int>(candidates, out levelOrder, random)
 				) {
 					break;
 				}
@@ -400,7 +400,7 @@ namespace Robot.Layer4.Common.StateProviders
 		void Cyvinix.Core1.Common.States.IStateProvider.Subscribe(out Cyvinix.Core1.Common.Utils.IResultSubscription<string> subscription, System.Action onChanged, Cyvinix.Core1.Common.Utils.IContextSeeker contextSeeker) {
 			subscription = null;
 			new Cyvinix.Core1.Common.Utils.DelegatableNaiveResultSubscription<string>(
-				ref subscription,
+				out subscription,
 				_ => { },
 				() => GetState(contextSeeker),
 				_ => { }

@@ -14,7 +14,6 @@ using Cyvinix.Solvelix.Common.Native;
 using Quarenia.Common.Initializer;
 using Quarenia.Native.Android;
 using Lime;
-using Plugin.StoreReview;
 using Robot.Layer2.Android;
 using Robot.Layer2.Common.Native;
 using Robot.Layer3.Android;
@@ -25,6 +24,7 @@ using Robot.Layer4.Common.Native;
 using Match3.Game.Common;
 using Match3.Game.Common.Native;
 using Match3.Game.Mobile;
+using Activity = Android.App.Activity;
 
 namespace Robot.Android
 {

@@ -1,10 +1,7 @@
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.FrameNavigation;
-using Cyvinix.Core1.Common.Screens;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Solvelix.Common.Analytics;
 using Quarenia.Analytics;
-using Quarenia.YuzuSerialization;
 using Lime;
 using Robot.Layer3.Common.QuestSystem;
 using System.Linq;
@@ -44,15 +41,15 @@ namespace Robot.Layer4.Common.Analytics
 		{
 			// With applyOnStart true and no fill callback, only the start callback runs, so one
 			// event is sent per start.
-			fillStateHelper = new FillStateHelper(setGuaranteedFill: false, applyOnStart: true, autoActualize: false, null, () =>
+			fillStateHelper = new FillStateHelper(false, true, false, null, () =>
 			{
 				var hasPurchasableQuests = QuestManager.Instance.HasPurchasableQuests();
 				// Reports 1 if any owned thing is still in the New state.
 				var hasNewItem = QuestManager.Instance.EnumerateOwnedThings().Any(thing => thing.State == QuestManager.ThingItem.ThingState.New);
 
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
-					name: "Inventory.Open",
-					privacyRegulationsSeverity: PrivacyRegulationsSeverity.None,
+					"Inventory.Open",
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("quest_available", (hasPurchasableQuests ? 1 : 0)),
 					("new_item_available", (hasNewItem ? 1 : 0))),

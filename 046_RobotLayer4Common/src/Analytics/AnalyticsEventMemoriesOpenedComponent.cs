@@ -1,10 +1,7 @@
 using Cyvinix.Core1.Common.CitronLifeCycle;
-using Cyvinix.Core1.Common.FrameNavigation;
-using Cyvinix.Core1.Common.Screens;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Solvelix.Common.Analytics;
 using Quarenia.Analytics;
-using Quarenia.YuzuSerialization;
 using Lime;
 using Robot.Layer3.Common.QuestSystem;
 using System;
@@ -46,7 +43,7 @@ namespace Robot.Layer4.Common.Analytics
 		{
 			// The event is built at start time, so the flags reflect the state at the moment the
 			// window opens.
-			fillStateHelper = new FillStateHelper(setGuaranteedFill: false, applyOnStart: true, autoActualize: false, null, () =>
+			fillStateHelper = new FillStateHelper(false, true, false, null, () =>
 			{
 				var hasPurchasableQuests = QuestManager.Instance.HasPurchasableQuests();
 				// Only cards of the "Memory" list are checked; any card still in the New state
@@ -56,8 +53,8 @@ namespace Robot.Layer4.Common.Analytics
 					.Any(memory => memory.State == InGameCollectableCardsManager.ItemState.New);
 
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
-					name: "Memories.Open",
-					privacyRegulationsSeverity: PrivacyRegulationsSeverity.None,
+					"Memories.Open",
+					PrivacyRegulationsSeverity.NonViolating,
 					("level", RobotGame.GetPlayerLevel()),
 					("quest_available", (hasPurchasableQuests ? 1 : 0)),
 					("new_memory_available", (hasNewMemory ? 1 : 0))),

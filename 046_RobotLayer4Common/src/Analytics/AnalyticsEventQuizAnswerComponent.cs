@@ -112,7 +112,7 @@ namespace Robot.Layer4.Common.Analytics
 						// Seconds since the dialog was shown, e.g. shown at 10:00:00.00 and
 						// clicked at 10:00:07.46 gives 7.46, sent as "7.5" by the F1 format.
 						var answerTime = (TimeManager.Instance.Now - dialogShownTime).TotalSeconds;
-						var analyticsEvent = new CustomAnalyticsEvent("Cutscenes.Quiz.FinishQuiz", PrivacyRegulationsSeverity.Major, new (string, object)[]
+						var analyticsEvent = new CustomAnalyticsEvent("Cutscenes.Quiz.FinishQuiz", PrivacyRegulationsSeverity.Violating, new (string, object)[]
 						{
 							("variant_number", indexProvider() + 1),
 							("day_id", QuestManager.Instance.GetDayNumber()),

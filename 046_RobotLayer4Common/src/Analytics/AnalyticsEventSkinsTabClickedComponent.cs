@@ -19,7 +19,7 @@ namespace Robot.Layer4.Common.Analytics
 			// True when any quest can be purchased; sent as a boolean here, unlike the 0/1 integer
 			// used by the memory event.
 			var questHasUnlockedByUserSkins = QuestManager.Instance.HasPurchasableQuests();
-			var analyticsEvent = new CustomAnalyticsEvent("Skins.Tap", PrivacyRegulationsSeverity.Major, new (string, object)[]
+			var analyticsEvent = new CustomAnalyticsEvent("Skins.Tap", PrivacyRegulationsSeverity.Violating, new (string, object)[]
 			{
 				("level", RobotGame.GetPlayerLevel()),
 				("quest_available", questHasUnlockedByUserSkins),

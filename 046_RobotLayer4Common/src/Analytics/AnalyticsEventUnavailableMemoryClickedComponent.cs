@@ -27,7 +27,7 @@ namespace Robot.Layer4.Common.Analytics
 				return;
 			}
 			var questHasUnlockedByUserSkins = QuestManager.Instance.HasPurchasableQuests();
-			var analyticsEvent = new CustomAnalyticsEvent("Memories.MemoryChoose", PrivacyRegulationsSeverity.Major, new (string, object)[]
+			var analyticsEvent = new CustomAnalyticsEvent("Memories.MemoryChoose", PrivacyRegulationsSeverity.Violating, new (string, object)[]
 			{
 				("memory_id", memoryId),
 				("is_new", 0),

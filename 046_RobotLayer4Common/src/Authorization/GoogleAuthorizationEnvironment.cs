@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.Debugging;
-using Cyvinix.Core1.Common.Avatar;
-using Cyvinix.Core1.Common.Authorization;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.SettingsProvider;
 using CyvaNex.Common.Google.Authorization;

@@ -3,18 +3,9 @@ using Yuzu;
 using Quarenia.Network;
 using Quarenia.Analytics;
 using Quarenia.CrashReporting;
-using Quarenia.AudioManagement;
-using Quarenia.StateManagement;
-using Quarenia.YuzuSerialization;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.Flowset;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.InGame;
-using Cyvinix.Core1.Common.Authorization;
-using Cyvinix.Core1.Common.Resources;
-using Cyvinix.Core1.Common.Screens;
-using Cyvinix.Core1.Common.Tutorial;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Solvelix.Common.Analytics;
 using Match3.Meta;
@@ -56,13 +47,13 @@ namespace Robot.Layer4.Common.CodeTemplates
 
 		public CT0006MVCBindingScatteredV1() : base()
 		{
-			fillStateHelper = new FillStateHelper(setGuaranteedFill: false, applyOnStart: true, autoActualize: false, FillState, null,
+			fillStateHelper = new FillStateHelper(false, true, false, FillState, null,
 				CleanState);
 		}
 
 		public CT0006MVCBindingScatteredV1(Vector2 position) : base(position)
 		{
-			fillStateHelper = new FillStateHelper(setGuaranteedFill: false, applyOnStart: true, autoActualize: false, FillState, null,
+			fillStateHelper = new FillStateHelper(false, true, false, FillState, null,
 				CleanState);
 		}
 

@@ -4,18 +4,9 @@ using Yuzu;
 using Quarenia.Network;
 using Quarenia.Analytics;
 using Quarenia.CrashReporting;
-using Quarenia.AudioManagement;
-using Quarenia.StateManagement;
-using Quarenia.YuzuSerialization;
 using Cyvinix.Core1.Common;
-using Cyvinix.Core1.Common.Flowset;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Extensions;
-using Cyvinix.Core1.Common.InGame;
-using Cyvinix.Core1.Common.Authorization;
-using Cyvinix.Core1.Common.Resources;
-using Cyvinix.Core1.Common.Screens;
-using Cyvinix.Core1.Common.Tutorial;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Solvelix.Common.Analytics;
 using Match3.Meta;
@@ -66,24 +57,24 @@ namespace Robot.Layer4.Common.CodeTemplates
 		{
 			base.OnBuilt();
 
-			// Marks the component as built; the Frame key is added or removed separately as the
+			// Marks the component as built; the OnOwnerChanged key is added or removed separately as the
 			// owner changes.
-			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Component);
+			fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnBuilt);
 		}
 		
 		protected override void OnOwnerChanged(Node oldOwner)
 		{
 			base.OnOwnerChanged(oldOwner);
 
-			// Attaching to an owner starts the Frame key and detaching stops only that key,
-			// leaving the Component key as it was.
+			// Attaching to an owner starts the OnOwnerChanged key and detaching stops only that key,
+			// leaving the OnBuilt key as it was.
 			if (Owner != null)
 			{
-				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Frame);
+				fillStateHelper.Start(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 			else
 			{
-				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.Frame);
+				fillStateHelper.Stop(FillStateHelperPredefinedEnums.HierarchyIndependentComponent.OnOwnerChanged);
 			}
 		}
 

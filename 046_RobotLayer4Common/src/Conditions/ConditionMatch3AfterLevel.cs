@@ -51,7 +51,7 @@ namespace Robot.Layer4.Common.Conditions
 					new LimeReferenceHelper<INumberAcceptor>(
 						new OnceCitronLifeCycleProvider(skinnedNode),
 						LevelsLeftWidgetId,
-						ReferenceTargetPathTypeEnum.TargetWidget,
+						ReferenceTargetPathTypeEnum.Descendants,
 						false,
 						true,
 						LevelsLeftComponentId,
@@ -65,7 +65,7 @@ namespace Robot.Layer4.Common.Conditions
 					new LimeReferenceHelper<INumberAcceptor>(
 						new OnceCitronLifeCycleProvider(skinnedNode),
 						LevelRequiredWidgetId,
-						ReferenceTargetPathTypeEnum.TargetWidget,
+						ReferenceTargetPathTypeEnum.Descendants,
 						false,
 						true,
 						LevelRequiredComponentId,
@@ -80,7 +80,7 @@ namespace Robot.Layer4.Common.Conditions
 					new LimeReferenceHelper<IObjectAcceptor<ConditionMatch3AfterLevel>>(
 						new OnceCitronLifeCycleProvider(skinnedNode),
 						null,
-						ReferenceTargetPathTypeEnum.ElementWhichWeAreSkinning,
+						ReferenceTargetPathTypeEnum.Owner,
 						false,
 						true,
 						null,

@@ -6,7 +6,7 @@ using Cyvinix.Core2.Common.RewardSystem;
 using Lime;
 using Match3.Game;
 using Robot.Layer3.Common.Match3Game;
-using Robot.Layer3.Common.Match3Game.Match3StartParameters;
+using static Robot.Layer3.Common.Match3Game.Match3StartParameters;
 using Yuzu;
 
 namespace Robot.Layer4.Common.RewardSystem
@@ -129,7 +129,7 @@ namespace Robot.Layer4.Common.RewardSystem
 		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity anotherEntity, bool updatePreferred)
 		{
 			// Never ordered after another entity, so list ordering doesn't move it.
-			return IListEntity.AfterType.NotAfter;
+			return IListEntity.AfterType.None;
 		}
 
 		IRewardItem IRewardItem.CloneForMerge()
