@@ -203,9 +203,96 @@ namespace Lime
 		public override int GetHashCode() => HashCode.Combine(U, V, T);
 	}
 
+	/// <summary>Affine 3D transform for row vectors (v * M): rows 1-3 are the axes, row 4 the translation.</summary>
 	public partial struct Matrix44
 	{
-		public static readonly Matrix44 Identity = new Matrix44();
+		public float M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44;
+		public static readonly Matrix44 Identity = new Matrix44 { M11 = 1, M22 = 1, M33 = 1, M44 = 1 };
+
+		public Vector3 Translation => new Vector3(M41, M42, M43);
+
+		public static explicit operator Matrix44(Matrix32 m) =>
+			new Matrix44 { M11 = m.U.X, M12 = m.U.Y, M21 = m.V.X, M22 = m.V.Y, M33 = 1, M41 = m.T.X, M42 = m.T.Y, M44 = 1 };
+
+		public static Matrix44 operator *(Matrix44 a, Matrix44 b) => new Matrix44 {
+			M11 = a.M11 * b.M11 + a.M12 * b.M21 + a.M13 * b.M31 + a.M14 * b.M41,
+			M12 = a.M11 * b.M12 + a.M12 * b.M22 + a.M13 * b.M32 + a.M14 * b.M42,
+			M13 = a.M11 * b.M13 + a.M12 * b.M23 + a.M13 * b.M33 + a.M14 * b.M43,
+			M14 = a.M11 * b.M14 + a.M12 * b.M24 + a.M13 * b.M34 + a.M14 * b.M44,
+			M21 = a.M21 * b.M11 + a.M22 * b.M21 + a.M23 * b.M31 + a.M24 * b.M41,
+			M22 = a.M21 * b.M12 + a.M22 * b.M22 + a.M23 * b.M32 + a.M24 * b.M42,
+			M23 = a.M21 * b.M13 + a.M22 * b.M23 + a.M23 * b.M33 + a.M24 * b.M43,
+			M24 = a.M21 * b.M14 + a.M22 * b.M24 + a.M23 * b.M34 + a.M24 * b.M44,
+			M31 = a.M31 * b.M11 + a.M32 * b.M21 + a.M33 * b.M31 + a.M34 * b.M41,
+			M32 = a.M31 * b.M12 + a.M32 * b.M22 + a.M33 * b.M32 + a.M34 * b.M42,
+			M33 = a.M31 * b.M13 + a.M32 * b.M23 + a.M33 * b.M33 + a.M34 * b.M43,
+			M34 = a.M31 * b.M14 + a.M32 * b.M24 + a.M33 * b.M34 + a.M34 * b.M44,
+			M41 = a.M41 * b.M11 + a.M42 * b.M21 + a.M43 * b.M31 + a.M44 * b.M41,
+			M42 = a.M41 * b.M12 + a.M42 * b.M22 + a.M43 * b.M32 + a.M44 * b.M42,
+			M43 = a.M41 * b.M13 + a.M42 * b.M23 + a.M43 * b.M33 + a.M44 * b.M43,
+			M44 = a.M41 * b.M14 + a.M42 * b.M24 + a.M43 * b.M34 + a.M44 * b.M44,
+		};
+
+		public Vector3 TransformVector(Vector3 v) => new Vector3(
+			v.X * M11 + v.Y * M21 + v.Z * M31 + M41,
+			v.X * M12 + v.Y * M22 + v.Z * M32 + M42,
+			v.X * M13 + v.Y * M23 + v.Z * M33 + M43);
+
+		/// <summary>The rotation part, with the scale of each axis taken out.</summary>
+		public Quaternion Rotation
+		{
+			get {
+				float Len(float x, float y, float z) { var l = MathF.Sqrt(x * x + y * y + z * z); return l == 0 ? 1 : l; }
+				float l1 = Len(M11, M12, M13), l2 = Len(M21, M22, M23), l3 = Len(M31, M32, M33);
+				float a11 = M11 / l1, a12 = M12 / l1, a13 = M13 / l1, a21 = M21 / l2, a22 = M22 / l2, a23 = M23 / l2, a31 = M31 / l3, a32 = M32 / l3, a33 = M33 / l3;
+				var trace = a11 + a22 + a33;
+				if (trace > 0) {
+					var s = MathF.Sqrt(trace + 1) * 2;
+					return new Quaternion((a23 - a32) / s, (a31 - a13) / s, (a12 - a21) / s, s / 4);
+				}
+				if (a11 > a22 && a11 > a33) {
+					var s = MathF.Sqrt(1 + a11 - a22 - a33) * 2;
+					return new Quaternion(s / 4, (a21 + a12) / s, (a31 + a13) / s, (a23 - a32) / s);
+				}
+				if (a22 > a33) {
+					var s = MathF.Sqrt(1 + a22 - a11 - a33) * 2;
+					return new Quaternion((a21 + a12) / s, s / 4, (a32 + a23) / s, (a31 - a13) / s);
+				}
+				var t = MathF.Sqrt(1 + a33 - a11 - a22) * 2;
+				return new Quaternion((a31 + a13) / t, (a32 + a23) / t, t / 4, (a12 - a21) / t);
+			}
+		}
+
+		/// <summary>Scale, then rotate, then move.</summary>
+		internal static Matrix44 Transformation(Vector3 scale, Quaternion r, Vector3 translation) => new Matrix44 {
+			M11 = scale.X * (1 - 2 * (r.Y * r.Y + r.Z * r.Z)), M12 = scale.X * 2 * (r.X * r.Y + r.Z * r.W), M13 = scale.X * 2 * (r.X * r.Z - r.Y * r.W),
+			M21 = scale.Y * 2 * (r.X * r.Y - r.Z * r.W), M22 = scale.Y * (1 - 2 * (r.X * r.X + r.Z * r.Z)), M23 = scale.Y * 2 * (r.Y * r.Z + r.X * r.W),
+			M31 = scale.Z * 2 * (r.X * r.Z + r.Y * r.W), M32 = scale.Z * 2 * (r.Y * r.Z - r.X * r.W), M33 = scale.Z * (1 - 2 * (r.X * r.X + r.Y * r.Y)),
+			M41 = translation.X, M42 = translation.Y, M43 = translation.Z, M44 = 1,
+		};
+
+		/// <summary>Inverse of an affine transform; a singular one gives Identity.</summary>
+		internal Matrix44 CalcInvertedAffine()
+		{
+			var c11 = M22 * M33 - M23 * M32;
+			var c12 = M13 * M32 - M12 * M33;
+			var c13 = M12 * M23 - M13 * M22;
+			var det = M11 * c11 + M21 * c12 + M31 * c13;
+			if (det == 0)
+				return Identity;
+			var k = 1 / det;
+			var r = new Matrix44 {
+				M11 = c11 * k, M12 = c12 * k, M13 = c13 * k,
+				M21 = (M23 * M31 - M21 * M33) * k, M22 = (M11 * M33 - M13 * M31) * k, M23 = (M13 * M21 - M11 * M23) * k,
+				M31 = (M21 * M32 - M22 * M31) * k, M32 = (M12 * M31 - M11 * M32) * k, M33 = (M11 * M22 - M12 * M21) * k,
+				M44 = 1,
+			};
+			var t = r.TransformVector(Vector3.Zero - Translation);
+			r.M41 = t.X;
+			r.M42 = t.Y;
+			r.M43 = t.Z;
+			return r;
+		}
 	}
 
 	public partial struct Transform2

@@ -446,6 +446,11 @@ namespace Lime
 		public Vector3 Scale { get; set; } = Vector3.One;
 		public bool Visible { get; set; } = true;
 		public Color4 Color { get; set; } = Color4.White;
+		public Matrix44 LocalTransform => Matrix44.Transformation(Scale, Rotation, Position);
+		/// <summary>Local transform times those of the 3D parents, up to the viewport.</summary>
+		public Matrix44 GlobalTransform => Parent is Node3D p ? LocalTransform * p.GlobalTransform : LocalTransform;
+		public Matrix44 GlobalTransformInverse => GlobalTransform.CalcInvertedAffine();
+		public Viewport3D Viewport => Ancestors.OfType<Viewport3D>().FirstOrDefault();
 	}
 
 	public partial class Mesh3D : Node3D
@@ -465,5 +470,7 @@ namespace Lime
 
 	public partial class Viewport3D : Widget
 	{
+		/// <summary>No camera stands here: the projection is orthographic, 3D X and Y being the viewport's local space.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 point) => new Vector3(LocalToWorldTransform.TransformVector((Vector2)point), point.Z);
 	}
 }

@@ -413,7 +413,7 @@ namespace Lime
 		public int ButtonIndex { get; }
 		public DragDirection Direction { get; }
 		public bool Exclusive { get; }
-		public float DragThreshold { get; }
+		public float DragThreshold { get; set; }
 		public DragGesture(int buttonIndex = 0, DragDirection direction = DragDirection.Any, bool exclusive = false, float dragThreshold = 5)
 		{
 			ButtonIndex = buttonIndex;

@@ -43,6 +43,45 @@ namespace Cyvinix.Core1.Common.Extensions
 		}
 
 		/// <summary>
+		/// Whether a point can be carried into the space of this widget or 3D node: its transform to
+		/// the world must be invertible (no axis scaled to zero).
+		/// </summary>
+		public static bool IsTransitionToThisSpaceCalculatabe(this Node node)
+		{
+			if (node is Widget widget)
+			{
+				return widget.LocalToWorldTransform.CalcDeterminant() != 0;
+			}
+			if (node is Node3D node3D)
+			{
+				var m = node3D.GlobalTransform;
+				return m.M11 * (m.M22 * m.M33 - m.M23 * m.M32) - m.M12 * (m.M21 * m.M33 - m.M23 * m.M31)
+					+ m.M13 * (m.M21 * m.M32 - m.M22 * m.M31) != 0;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The transform from the widget's space to that of space; false when space can't be entered.
+		/// </summary>
+		public static bool TryCalcTransitionToSpaceOf(this Widget widget, Widget space, out Matrix32 transition)
+		{
+			var ok = space != null && space.IsTransitionToThisSpaceCalculatabe();
+			transition = ok ? widget.CalcTransitionToSpaceOf(space) : Matrix32.Identity;
+			return ok;
+		}
+
+		/// <summary>
+		/// The widget's position in the space of parent; false when that space can't be entered.
+		/// </summary>
+		public static bool TryCalcPositionInSpaceOf(this Widget widget, Widget parent, out Vector2 position)
+		{
+			var ok = parent != null && parent.IsTransitionToThisSpaceCalculatabe();
+			position = ok ? widget.CalcPositionInSpaceOf(parent) : Vector2.Zero;
+			return ok;
+		}
+
+		/// <summary>
 		/// Finds a descendant of type T by id, going only through the nodes that pass the predicate:
 		/// a node that fails it is left out together with its subtree.
 		/// </summary>
