@@ -8,9 +8,7 @@ using Java.Lang.Reflect;
 using Double = System.Double;
 using Exception = Java.Lang.Exception;
 using File = Java.IO.File;
-using InputStreamReader = Java.IO.InputStreamReader;
 using String = Java.Lang.String;
-using Thread = Java.Lang.Thread;
 
 namespace Cyvinix.Core1.Android
 {

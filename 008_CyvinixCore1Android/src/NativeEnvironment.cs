@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.OS;
 using Android.Util;
-using Android.Views.InputMethods;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Native;
 using Lime;
