@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Cyvinix.Core1.Common.Yuzu.PersistenceLibrary;
+using Cyvinix.Core1.Common.Yuzu;
 using Lime;
 using Match3.Game;
 using Yuzu;

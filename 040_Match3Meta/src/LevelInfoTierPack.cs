@@ -7,7 +7,6 @@ using System.Text;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.Yuzu;
 using Match3.Game;
-using Resources = Match3.Game.Resources;
 
 namespace Match3.Meta
 {

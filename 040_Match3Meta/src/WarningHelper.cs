@@ -90,9 +90,9 @@ namespace Match3.Meta
 				LevelInfoTierPack levelInfoTierPack2;
 				try
 				{
-					levelInfoTierPack2 = CityConfig.LoadTierPackFromDisk(levelDescription.Identifier, levelDescription.Order - 1, isLegacyBrand: false, asPreview: true);
+					levelInfoTierPack2 = CityConfig.LoadTierPackFromDisk(levelDescription.Identifier, levelDescription.Order - 1, isKB: false);
 				}
-				catch (Exception)
+				catch (System.Exception)
 				{
 					levelInfoTierPack = null;
 					continue;
@@ -363,7 +363,7 @@ namespace Match3.Meta
 			LogicBoard board = Match3GlobalEnvironment.Instance.BoardProvider.GetBoard<LogicBoard>(levelInfo, 1);
 			foreach (Cell item in board.EnumerateCells())
 			{
-				if (!(item.teleportTarget == LogicBoard.InvalidCell) && board.GetCell(item.teleportTarget).blocked == BlockKind.DeepDesert)
+				if (!(item.teleportTarget == LogicBoard.InvalidCell) && board.GetCell(item.teleportTarget).blocked == CellBlocker.DeepDesert)
 				{
 					warnings.Add(new LevelWarningDescription
 					{
@@ -379,7 +379,7 @@ namespace Match3.Meta
 		{
 			LogicBoard board = Match3GlobalEnvironment.Instance.BoardProvider.GetBoard<LogicBoard>(levelInfo, 1);
 			// Source search runs only when the level has a stone goal and still needs more stones.
-			if (BoardGoal.GetGoals(levelInfo, Match3GlobalEnvironment.Instance.Config.MaximumGoalCount).Any((BoardGoal goal) => goal.Type == GoalType.Stone) && board.SpawnMoreStones > 0)
+			if (BoardGoal.GetGoals(levelInfo, Match3GlobalEnvironment.Instance.Config.MaximumGoalCount).Any((BoardGoal goal) => goal.Type == GoalType.Drop) && board.SpawnMoreStones > 0)
 			{
 				bool flag = false;
 				bool flag2 = false;
@@ -394,7 +394,7 @@ namespace Match3.Meta
 						// Entries whose spawn kind is not an item are treated like cornerstone
 						// entries. An advanced one-shot entry only counts as a finite source; any
 						// other entry is an infinite source and ends the search.
-						if (!entry.SpawnKind.TryGetItem(out var item2) || item2 == ItemKind.CornerStone)
+						if (!entry.SpawnKind.TryGetItem(out var item2) || item2 == ItemKind.ItemCornerstoneKind)
 						{
 							if (entry.IsAdvanced && entry.IsOnce)
 							{
@@ -462,12 +462,11 @@ namespace Match3.Meta
 				{
 					AddWarning("Spawner contains entry(-ies) with zero-weight at " + message);
 				}
-				// Spawning cornerstones is flagged only when the board starts with none, excluding
-				// cones.
-				if (board.NumCornerstones(includeCones: false) == 0 && entries.Exists(delegate(SpawnerData entry)
+				// Spawning cornerstones is flagged only when the board starts with none.
+				if (board.NumCornerstones(false) == 0 && entries.Exists(delegate(SpawnerData entry)
 				{
 					ItemKind item2;
-					return entry.SpawnKind.TryGetItem(out item2) && item2 == ItemKind.CornerStone;
+					return entry.SpawnKind.TryGetItem(out item2) && item2 == ItemKind.ItemCornerstoneKind;
 				}))
 				{
 					AddWarning("Spawner contains Cornerstone at " + message);

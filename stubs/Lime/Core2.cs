@@ -408,4 +408,11 @@ namespace Lime
 			}
 		}
 	}
+
+	/// <summary>There is no audio device: a played sound is only its handle.</summary>
+	public static partial class AudioSystem
+	{
+		public static Sound Play(SerializableSample sample, AudioChannelGroup group, bool looping = false, float priority = 0.5f,
+			float fadeinTime = 0, bool paused = false, float volume = 1, float pan = 0, float pitch = 1) => new Sound();
+	}
 }

@@ -1,4 +1,4 @@
-// Test helper: a host provider for the match-3 game that hands out default settings and no window, sound or scene.
+// Test helper: a host provider for the match-3 game that hands out default settings and the level board provider, and no window, sound or scene.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,6 +10,8 @@ namespace Match3.Tests
 	public class TestEnvironment : DispatchProxy
 	{
 		private readonly Dictionary<Type, object> settings = new Dictionary<Type, object>();
+
+		private readonly LevelInfoEnsureBoardProvider boardProvider = new LevelInfoEnsureBoardProvider();
 
 		private static bool installed;
 
@@ -26,6 +28,9 @@ namespace Match3.Tests
 			var type = method.ReturnType;
 			if (type == typeof(void)) {
 				return null;
+			}
+			if (type == typeof(Match3GlobalEnvironment.IBoardProvider)) {
+				return boardProvider;
 			}
 			if (type == typeof(string)) {
 				return string.Empty;
