@@ -79,4 +79,85 @@ public class ActivitiesTests
 		TestGame.Frame();
 		Assert.Contains("first stopped", log);
 	}
+
+	private class StoredFragment : Fragment, ActivityManager.IStorableFragment
+	{
+		public StoredFragment() : base(3) { }
+		void ActivityManager.IStorableFragment.OnStored(Activity fromActivity) => log.Add("stored from " + fromActivity.GetType().Name);
+		void ActivityManager.IStorableFragment.OnRestored(ActivityManager.RestoreType state) => log.Add("restored " + state);
+	}
+
+	private class LevelActivity : Activity
+	{
+		public readonly StoredFragment Kept = new StoredFragment();
+		protected override void OnPreStarting(Activity previous) => AddFragmentImmediately(Kept);
+		protected override void OnStopping(Activity next) => ActivityManager.Instance.StoreFragmentForTransition(Kept);
+	}
+
+	private class LoadingActivity : Activity
+	{
+		protected override int GetEnteringPriority() => 10;
+		protected override int GetExitingPriority() => 10;
+		protected override IEnumerator<object> OnPresentEntering(Activity previous)
+		{
+			log.Add("entering over " + previous.GetType().Name);
+			yield return null;
+		}
+		protected override void OnPreStarting(Activity previous)
+		{
+			log.Add("loading prestarting");
+			ActivityManager.Instance.RestoreAndAddAllFragments<LevelActivity>(ActivityManager.RestoreType.ShowOnly);
+		}
+		protected override void OnStopping(Activity next) => ActivityManager.Instance.StoreAllFragments();
+		protected override void OnPresentExited(Activity next, out System.Action startHiding)
+		{
+			log.Add("exited to " + next.GetType().Name);
+			startHiding = () => log.Add("hiding");
+		}
+	}
+
+	[Fact]
+	public void PrioritiesChooseWhoPresentsTheSwitchAndStoredFragmentsCarryOver()
+	{
+		TestGame.Ensure();
+		var level = ActivityManager.Instance.ShowActivity<LevelActivity>();
+		TestGame.Frame();
+		log.Clear();
+		var loading = ActivityManager.Instance.ShowActivity<LoadingActivity>();
+		Assert.Same(level, ActivityManager.Instance.GetActivity());
+		Assert.True(ActivityManager.Instance.HasTransition());
+		TestGame.Frame();
+		Assert.Same(loading, ActivityManager.Instance.GetActivity());
+		Assert.Same(loading, level.Kept.Context);
+
+		ActivityManager.Instance.ShowActivity<SecondActivity>();
+		TestGame.Frame();
+		Assert.Null(level.Kept.Context);
+		Assert.Equal(new[] {
+			"entering over LevelActivity", "stored from LevelActivity", "loading prestarting", "restored ShowOnly",
+			"stored from LoadingActivity", "second prestarting", "second started", "exited to SecondActivity", "hiding",
+		}, log);
+	}
+
+	[Fact]
+	public void TheBackButtonEscapesTheFrontIndependentFragmentUnlessSuppressed()
+	{
+		TestGame.Ensure();
+		var activity = ActivityManager.Instance.ShowActivity<SecondActivity>();
+		var tool = new TestFragment(2);
+		var popup = new TestFragment(1) { EscapeType = Fragment.EscapeTypeEnum.Immediately };
+		activity.AddFragmentImmediately(popup);
+		activity.AddFragmentImmediately(tool, behaviour: Fragment.BehaviourType.Tool);
+		Cyvinix.Core1.Common.Utils.LockHelper.ILock suppress = null;
+		popup.BackButtonSuppressLock.Lock(ref suppress);
+		var eventArgs = new BackButtonEventArgs();
+		ActivityManager.Instance.OnBackButtonPressed(eventArgs);
+		Assert.True(eventArgs.Handled);
+		Assert.True(popup.IsAttached);
+
+		suppress.Free();
+		ActivityManager.Instance.OnBackButtonPressed(new BackButtonEventArgs());
+		Assert.False(popup.IsAttached);
+		Assert.True(tool.IsAttached);
+	}
 }

@@ -52,6 +52,44 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		protected virtual void OnStop(Activity nextActivity) { }
 
 		/// <summary>
+		/// Called when another activity is asked for, before it pre-starts.
+		/// </summary>
+		protected virtual void OnStopping(Activity nextActivity) { }
+
+		protected virtual void OnFragmentsChanged() { }
+
+		/// <summary>
+		/// A frame whose assets are loaded before the activity pre-starts, and kept while it runs.
+		/// </summary>
+		protected virtual Frame GetPreloadFrame() => null;
+
+		/// <summary>
+		/// Of the entering and the exiting activity, the one with the higher priority presents the
+		/// switch: the entering one through OnPresentEntering (ties go to it), the exiting one
+		/// through OnPresentExited.
+		/// </summary>
+		protected virtual int GetEnteringPriority() => 0;
+
+		protected virtual int GetExitingPriority() => 0;
+
+		/// <summary>
+		/// Runs over the previous activity before this one pre-starts.
+		/// </summary>
+		protected virtual IEnumerator<object> OnPresentEntering(Activity previousActivity)
+		{
+			yield break;
+		}
+
+		/// <summary>
+		/// Called once the next activity started; startHiding, if set, is called once this
+		/// activity is stopped.
+		/// </summary>
+		protected virtual void OnPresentExited(Activity nextActivity, out Action startHiding)
+		{
+			startHiding = null;
+		}
+
+		/// <summary>
 		/// The activity is stopped once this routine ends.
 		/// </summary>
 		protected virtual IEnumerator<object> OnWillBecomeStopped(Activity nextActivity)
@@ -61,7 +99,21 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		protected virtual void OnBackButtonPressed(BackButtonEventArgs eventArgs) { }
 
+		internal Frame PreloadFrame { get; set; }
+
 		internal void PreStart(Activity previousActivity) => OnPreStarting(previousActivity);
+
+		internal void Stopping(Activity nextActivity) => OnStopping(nextActivity);
+
+		internal Frame PreloadFrameInner() => GetPreloadFrame();
+
+		internal int EnteringPriority => GetEnteringPriority();
+
+		internal int ExitingPriority => GetExitingPriority();
+
+		internal IEnumerator<object> PresentEntering(Activity previousActivity) => OnPresentEntering(previousActivity);
+
+		internal void PresentExited(Activity nextActivity, out Action startHiding) => OnPresentExited(nextActivity, out startHiding);
 
 		internal void Started(Activity previousActivity) => OnStarted(previousActivity);
 
@@ -106,9 +158,11 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		private void Insert(Fragment fragment, Fragment.BehaviourType behaviour, object source, Node contextToCloseFragmentsWith)
 		{
+			// A fragment handed over from another activity, or added again, leaves its place first.
+			fragment.Context?.RemoveFragmentImmediately(fragment);
 			fragment.Attach(this, behaviour, source, contextToCloseFragmentsWith);
 			// Stable by layer: a fragment goes after every fragment of its layer or lower.
-			int index = fragments.FindLastIndex(f => f.FragmentLayer <= fragment.FragmentLayer) + 1;
+			int index = fragments.FindLastIndex(f => f.Layer <= fragment.Layer) + 1;
 			fragments.Insert(index, fragment);
 			// The container holds only this activity's fragments; its first node is drawn on top.
 			Container?.Nodes.Insert(fragments.Count - 1 - index, fragment);
@@ -192,6 +246,7 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 				fragment.FragmentsChangedInner();
 			}
 
+			OnFragmentsChanged();
 			FragmentsChanged.Notify();
 		}
 	}

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Cyvinix.Core1.Common.CyvinixLifeCycle;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Utils.StatesLibrary;
 using Lime;
+using Yuzu;
 
 namespace Cyvinix.Core2.Common.ActivitiesSystem
 {
@@ -18,6 +20,35 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 			Independent,
 			Dependent,
 			Tool,
+		}
+
+		/// <summary>
+		/// The behaviour set in the fragment's scene: Default keeps the one it was added with;
+		/// CarefulHideRestore makes it a Tool, so it covers none of the fragments behind it and
+		/// they keep their state while it is shown and after it is gone.
+		/// </summary>
+		public enum TanBehaviourType
+		{
+			Default,
+			CarefulHideRestore,
+		}
+
+		/// <summary>
+		/// How OnEscape leaves the activity: Normal plays the close animation, Immediately does not.
+		/// </summary>
+		public enum EscapeTypeEnum
+		{
+			Normal,
+			Immediately,
+		}
+
+		/// <summary>
+		/// AddToCollection keeps the fragment's own size; AlwaysFull stretches it over the activity.
+		/// </summary>
+		public enum PresentationMode
+		{
+			AddToCollection,
+			AlwaysFull,
 		}
 
 		/// <summary>
@@ -45,6 +76,7 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		private TransitionalVisibilityWidgetState visibilityState = TransitionalVisibilityWidgetState.Hidden;
 		private Node contextToCloseWith;
+		private IEnumerator<object> animation;
 
 		public readonly SubscriptionHelper StateChanged =
 			new BasicSubscriptionHelper("StateChanged@Fragment", 64);
@@ -53,6 +85,18 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		/// While it is locked the fragment takes the touches, so none reaches what lies behind it.
 		/// </summary>
 		public readonly LockHelper ThroughTouchesSuppressLock;
+
+		/// <summary>
+		/// While it is locked the back button stops at this fragment and does nothing.
+		/// </summary>
+		public readonly LockHelper BackButtonSuppressLock = new LockHelper(null, null);
+
+		[YuzuMember]
+		public TanBehaviourType BehaviourByTan { get; set; }
+
+		public EscapeTypeEnum EscapeType { get; set; }
+
+		public PresentationMode Mode { get; set; }
 
 		public int FragmentLayer { get; private set; }
 
@@ -66,6 +110,13 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		public object Source { get; private set; }
 
 		public TransitionalVisibilityWidgetState VisibilityState => visibilityState;
+
+		public bool IsAttached => Context != null;
+
+		/// <summary>
+		/// True once the fragment started to disappear or is not shown at all.
+		/// </summary>
+		public bool IsClosed => !IsActive;
 
 		/// <summary>
 		/// True while the fragment is appearing or shown, false once it starts to disappear.
@@ -90,6 +141,30 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 			FragmentLayer = fragmentLayer;
 		}
 
+		/// <summary>
+		/// The layer the fragment takes when it is next added to an activity.
+		/// </summary>
+		public void SetDefaultLayer(int fragmentLayer) => FragmentLayer = fragmentLayer;
+
+		protected virtual int OnGetLayer() => FragmentLayer;
+
+		internal int Layer => OnGetLayer();
+
+		public bool IsBehaviour(BehaviourType behaviour) => Behaviour == behaviour;
+
+		/// <summary>
+		/// The context found on the fragment itself, then on its activity.
+		/// </summary>
+		protected C BaseFindContext<C>(Func<C, bool> predicate, HashSet<object> analyzedObjects) where C : class
+		{
+			if (this is C self && (predicate == null || predicate(self)))
+			{
+				return self;
+			}
+
+			return ContextSeeker.AnalyzeObject(Context, predicate, analyzedObjects, out C result) ? result : null;
+		}
+
 		public static Fragment FindClosestFragmentFor(Node node)
 		{
 			for (var current = node; current != null; current = current.Parent)
@@ -105,7 +180,12 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		public void RemoveFromActivity() => Context?.RemoveFragment(this);
 
-		public bool IsFrontmostUncovered(bool checkForIsActive) =>
+		/// <summary>
+		/// Leaves the activity at once, without the close animation.
+		/// </summary>
+		public void RemoveFromActivityImmediately() => Context?.RemoveFragmentImmediately(this);
+
+		public bool IsFrontmostUncovered(bool checkForIsActive = false) =>
 			IsFrontmost(checkForIsActive, _ => true);
 
 		public bool IsFrontmostIndependent(bool checkForIsActive) =>
@@ -136,7 +216,14 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 				.Any(f => covers(f) && (!checkForIsActive || f.IsActive));
 		}
 
+		protected virtual void OnWillAppear() { }
+
 		protected virtual void OnAppeared() { }
+
+		/// <summary>
+		/// Called once the show animation has ended, after OnAppeared.
+		/// </summary>
+		protected virtual void OnDidAppear() { }
 
 		protected virtual void OnWillDisappear() { }
 
@@ -144,12 +231,67 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		protected virtual void OnFragmentsChanged() { }
 
-		protected virtual void OnBackButtonPressed(BackButtonEventArgs eventArgs) { }
+		/// <summary>
+		/// The back button, or a call of the fragment itself, asks it to leave.
+		/// </summary>
+		protected virtual void OnEscape()
+		{
+			if (EscapeType == EscapeTypeEnum.Immediately)
+			{
+				RemoveFromActivityImmediately();
+			}
+			else
+			{
+				RemoveFromActivity();
+			}
+		}
+
+		/// <summary>
+		/// An active Independent fragment escapes on the back button; the others let it pass.
+		/// </summary>
+		protected virtual void OnBackButtonPressed(BackButtonEventArgs eventArgs)
+		{
+			if (Behaviour == BehaviourType.Independent && IsActive)
+			{
+				eventArgs.Handled = true;
+				OnEscape();
+			}
+		}
+
+		/// <summary>
+		/// (close marker, show marker) of the fragment's animation.
+		/// </summary>
+		protected virtual (string, string) OnGetShowAnimationName() => ("Hide", "Show");
+
+		/// <summary>
+		/// Runs while the fragment appears; the holder lets the routine move the fragment to
+		/// another state before it ends.
+		/// </summary>
+		protected virtual IEnumerator<object> OnStartShowAnimation(
+			ValueHolderClass<Func<TransitionalVisibilityWidgetState, bool>> tryGotoStateActionHolder = null) =>
+			PlayAnimation(OnGetShowAnimationName().Item2);
+
+		protected virtual IEnumerator<object> OnStartCloseAnimation(
+			ValueHolderClass<Func<TransitionalVisibilityWidgetState, bool>> tryGotoStateActionHolder = null) =>
+			PlayAnimation(OnGetShowAnimationName().Item1);
+
+		private IEnumerator<object> PlayAnimation(string markerId)
+		{
+			if (!TryRunAnimation(markerId) || !Animations.TryFind(null, out var played))
+			{
+				yield break;
+			}
+
+			while (played.IsRunning)
+			{
+				yield return null;
+			}
+		}
 
 		internal void Attach(Activity activity, BehaviourType behaviour, object source, Node contextToCloseFragmentsWith)
 		{
 			Context = activity;
-			Behaviour = behaviour;
+			Behaviour = BehaviourByTan == TanBehaviourType.CarefulHideRestore ? BehaviourType.Tool : behaviour;
 			Source = source;
 			contextToCloseWith = contextToCloseFragmentsWith;
 		}
@@ -159,16 +301,29 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 			Unlink();
 			Context = null;
 			contextToCloseWith = null;
+			animation = null;
 			SetState(TransitionalVisibilityWidgetState.Hidden);
 			OnDisappeared();
 		}
 
-		internal void BeginShow() => SetState(TransitionalVisibilityWidgetState.IsShowing);
+		internal void BeginShow()
+		{
+			if (Mode == PresentationMode.AlwaysFull)
+			{
+				ExpandToContainer();
+			}
+
+			SetState(TransitionalVisibilityWidgetState.IsShowing);
+			OnWillAppear();
+			animation = OnStartShowAnimation(MakeTryGotoStateHolder());
+		}
 
 		internal void FinishShow()
 		{
+			animation = null;
 			SetState(TransitionalVisibilityWidgetState.ToBeShown);
 			OnAppeared();
+			OnDidAppear();
 		}
 
 		internal void BeginHide()
@@ -180,14 +335,46 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 			SetState(TransitionalVisibilityWidgetState.IsHiding);
 			OnWillDisappear();
+			animation = OnStartCloseAnimation(MakeTryGotoStateHolder());
+		}
+
+		/// <summary>
+		/// The routine may end the appearing (ToBeShown) or the disappearing (Hidden) early.
+		/// </summary>
+		private ValueHolderClass<Func<TransitionalVisibilityWidgetState, bool>> MakeTryGotoStateHolder()
+		{
+			var holder = new ValueHolderClass<Func<TransitionalVisibilityWidgetState, bool>>();
+			holder.Value = state =>
+			{
+				if (state == TransitionalVisibilityWidgetState.ToBeShown && visibilityState == TransitionalVisibilityWidgetState.IsShowing)
+				{
+					FinishShow();
+					return true;
+				}
+
+				if (state == TransitionalVisibilityWidgetState.Hidden && visibilityState == TransitionalVisibilityWidgetState.IsHiding)
+				{
+					RemoveFromActivityImmediately();
+					return true;
+				}
+
+				return false;
+			};
+			return holder;
 		}
 
 		/// <summary>
 		/// Called once a frame: an appearing fragment becomes shown, a disappearing one leaves the
-		/// activity, and a fragment whose closing context left the game starts to disappear.
+		/// activity, each once its animation ended, and a fragment whose closing context left the
+		/// game starts to disappear.
 		/// </summary>
 		internal void UpdateVisibility()
 		{
+			if (animation != null && StepRoutine(animation))
+			{
+				return;
+			}
+
 			switch (visibilityState)
 			{
 				case TransitionalVisibilityWidgetState.IsShowing:
@@ -215,9 +402,31 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 			return current is GameSystem.GameRoot;
 		}
 
+		/// <summary>
+		/// Steps a routine that may yield nested routines; true while it is not over.
+		/// </summary>
+		internal static bool StepRoutine(IEnumerator<object> routine)
+		{
+			if (routine.Current is IEnumerator<object> nested && StepRoutine(nested))
+			{
+				return true;
+			}
+
+			return routine.MoveNext();
+		}
+
 		internal void FragmentsChangedInner() => OnFragmentsChanged();
 
-		internal void BackButtonPressed(BackButtonEventArgs eventArgs) => OnBackButtonPressed(eventArgs);
+		internal void BackButtonPressed(BackButtonEventArgs eventArgs)
+		{
+			if (BackButtonSuppressLock.IsLocked())
+			{
+				eventArgs.Handled = true;
+				return;
+			}
+
+			OnBackButtonPressed(eventArgs);
+		}
 
 		private void SetState(TransitionalVisibilityWidgetState state)
 		{

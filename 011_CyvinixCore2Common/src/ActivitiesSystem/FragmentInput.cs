@@ -4,6 +4,7 @@ using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.States;
 using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core2.Common.Extensions;
 using Lime;
 using Color = Lime.Color4;
 
@@ -30,6 +31,12 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		[Obsolete("For Yuzu only")]
 		public FragmentInput() { }
+
+		/// <summary>
+		/// Fast-forwards the game by delta for the node and its ancestors only.
+		/// </summary>
+		protected void FastForward(float delta, Node node, System.Action onPrepare = null, System.Action onDone = null) =>
+			Cyvinix.Core2.Common.GameSystem.Game.Instance.FastForward(delta, node, onPrepare, onDone);
 	}
 
 	public class FragmentStateProvider : IStateProvider

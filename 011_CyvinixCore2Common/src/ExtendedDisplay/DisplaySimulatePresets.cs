@@ -1,4 +1,5 @@
 using System;
+using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core2.Common.GameSystem;
 using Lime;
 
@@ -42,6 +43,8 @@ namespace Cyvinix.Core2.Common.ExtendedDisplay
 
 		private readonly GameWindow window;
 		private readonly DisplayPreset[] presets;
+		private readonly RenderChain renderChain = new RenderChain();
+		private Widget overlay;
 		private int presetIndex;
 		private bool isPortrait;
 
@@ -76,12 +79,32 @@ namespace Cyvinix.Core2.Common.ExtendedDisplay
 			Apply();
 		}
 
+		/// <summary>
+		/// Draws the outline of the simulated display over the rendered game.
+		/// </summary>
+		public void OnFrameRendered()
+		{
+			if (overlay == null)
+			{
+				return;
+			}
+
+			overlay.AddToRenderChain(renderChain);
+			RendererWrapper.Current.DrawRenderChain(renderChain);
+			renderChain.Clear();
+		}
+
 		private void Apply()
 		{
 			var size = CurrentPreset.Size;
 			window.DirectWindow.ClientSize = isPortrait
 				? new Vector2(Math.Min(size.Width, size.Height), Math.Max(size.Width, size.Height))
 				: new Vector2(Math.Max(size.Width, size.Height), Math.Min(size.Width, size.Height));
+			overlay = (isPortrait ? CurrentPreset.PortraitOverlayPath : CurrentPreset.LandscapeOverlayPath).LoadOrDefault<Widget>();
+			if (overlay != null)
+			{
+				overlay.Size = window.DirectWindow.ClientSize;
+			}
 		}
 	}
 }

@@ -21,9 +21,9 @@ namespace Cyvinix.Core2.Common.Extensions
 		private static readonly HashSet<ValueHolderClass<ISubscription>> SubscriptionsHolder = new HashSet<ValueHolderClass<ISubscription>>();
 
 		public static void LoadInGameAssetAsync<T>(
-			string path,
+			this string path,
 			Action<T> onDone,
-			bool preloadAssets,
+			bool preloadAssets = true,
 			bool forceSynchronous = false,
 			Func<T> factory = null,
 			double loadTime = 0.2) where T : Node => LoadInGameAssetAsync(null, path, onDone, preloadAssets, forceSynchronous, factory, loadTime);
@@ -32,7 +32,7 @@ namespace Cyvinix.Core2.Common.Extensions
 			this Node contextNode,
 			string path,
 			Action<T> onDone,
-			bool preloadAssets,
+			bool preloadAssets = true,
 			bool forceSynchronous = false,
 			Func<T> factory = null,
 			double asyncLoadTime = 0.2)

@@ -31,6 +31,8 @@ namespace Cyvinix.Core2.Common.GameSystem
 
 		public static string ApplicationName => config.Title;
 
+		public static int ApplicationVersion => config.LastVersion;
+
 		public static string LocalizationDictionaryPath => config.LocalizationTextPath;
 
 		/// <summary>

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Lime;
 
 namespace Cyvinix.Core2.Common.GameSystem
@@ -9,6 +11,8 @@ namespace Cyvinix.Core2.Common.GameSystem
 	public class GameWindow
 	{
 		private bool isLetterboxing;
+		private bool? wasPortrait;
+		private readonly List<Action> orientationChanged = new List<Action>();
 
 		public Window DirectWindow { get; }
 
@@ -30,6 +34,30 @@ namespace Cyvinix.Core2.Common.GameSystem
 		public void SetIsLetterboxing(bool value) => isLetterboxing = value;
 
 		public bool IsOrientationPortrait() => DirectWindow.ClientSize.Y > DirectWindow.ClientSize.X;
+
+		/// <summary>
+		/// The action is called each time the window's orientation changes.
+		/// </summary>
+		public void Subscribe(Action onOrientationChanged) => orientationChanged.Add(onOrientationChanged);
+
+		public void Unsubscribe(Action onOrientationChanged) => orientationChanged.Remove(onOrientationChanged);
+
+		/// <summary>
+		/// Called once a frame.
+		/// </summary>
+		internal void CheckOrientation()
+		{
+			bool portrait = IsOrientationPortrait();
+			bool changed = wasPortrait.HasValue && wasPortrait != portrait;
+			wasPortrait = portrait;
+			if (changed)
+			{
+				foreach (var action in orientationChanged.ToArray())
+				{
+					action();
+				}
+			}
+		}
 
 		/// <summary>
 		/// The window's size in pixels.

@@ -34,6 +34,7 @@ namespace Cyvinix.Core2.Common.GameSystem
 
 		private void Coordinate()
 		{
+			window.CheckOrientation();
 			var viewport = window.GetLetterboxingViewport();
 			var viewportSize = viewport.HasValue
 				? new Vector2(viewport.Value.Width, viewport.Value.Height) / window.DirectWindow.PixelScale
