@@ -34,6 +34,9 @@ namespace Quarenia.Analytics
         
         CurrencyGiven,
         UserUpdate,
+        Marketing,
+        ProgressEvent,
+        IndicatorEvent,
 
         CustomEvent
     }
@@ -64,6 +67,10 @@ namespace Quarenia.Analytics
         OrderId,
         PaymentInfoAvailable,
         Price,
+        Progress01,
+        Progress02,
+        Progress03,
+        Progress04,
         Quantity,
         RatingValue,
         RegistrationMethod,
