@@ -5,6 +5,6 @@ namespace Match3.Game
 	/// </summary>
 	public enum DataDirectoryType
 	{
-		Documents, Library, Cache
+		Documents, Library, Cache, Temporary
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -70,7 +71,14 @@ namespace Match3.Game
 		public bool DesertGoal { get; set; }
 		public bool PlagueGoal { get; set; }
 
-		public Guid StatisticsKey { get; }
+		public virtual Guid StatisticsKey { get; set; }
+
+		public bool IsBranchLevel { get; set; }
+
+		/// <summary>
+		/// The level file this level was read from.
+		/// </summary>
+		public string FileName { get; set; }
 
 		/// <summary>
 		/// Identifies the level's content, so a cached board is reused only for the same level.
@@ -118,6 +126,63 @@ namespace Match3.Game
 			}
 		}
 
+		/// <summary>
+		/// Writes the values that differ from a new level, then the board, in the form LoadLevel
+		/// reads, ending with an empty line.
+		/// </summary>
+		public void SaveLevel(TextWriter writer)
+		{
+			OnSave();
+			var defaults = new LevelInfo();
+			foreach (var member in typeof(LevelInfo).GetMembers(BindingFlags.Public | BindingFlags.Instance)) {
+				var field = member as FieldInfo;
+				var property = member as PropertyInfo;
+				var type = field?.FieldType ?? property?.PropertyType;
+				if (type == null || member.Name == nameof(board) || member.Name == nameof(FileName) || (property != null && property.SetMethod?.IsPublic != true) ||
+					!(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Guid))) {
+					continue;
+				}
+				var value = field != null ? field.GetValue(this) : property.GetValue(this);
+				if (value != null && !value.Equals(field != null ? field.GetValue(defaults) : property.GetValue(defaults))) {
+					writer.WriteLine($"{member.Name} = {Convert.ToString(value, CultureInfo.InvariantCulture)}");
+				}
+			}
+			if (board != null) {
+				writer.WriteLine($"{nameof(board)} =");
+				foreach (var line in board.Split('\n', StringSplitOptions.RemoveEmptyEntries)) {
+					writer.WriteLine(line);
+				}
+			}
+			writer.WriteLine();
+		}
+
+		/// <summary>
+		/// Called before the level is written; subclasses save their own data here.
+		/// </summary>
+		public virtual void OnSave()
+		{
+		}
+
+		/// <summary>
+		/// Marble kinds the level spawns, read from its items: digits 1 to 9 and 'à', 'á', 'â' for
+		/// marbles 9 to 11, as the board reads them.
+		/// </summary>
+		public List<ItemKind> GetAllowedItems()
+		{
+			return items.Select(c => c switch {
+				'à' => ItemKind.ItemMarble9,
+				'á' => ItemKind.ItemMarble10,
+				'â' => ItemKind.ItemMarble11,
+				_ when c >= '0' && c <= '9' => ItemKind.ItemMarble1 + (Math.Clamp(c - '0', 1, 11) - 1),
+				_ => throw new Lime.Exception($"Can't convert char \"{c}\" to ItemKind."),
+			}).ToList();
+		}
+
+		/// <summary>
+		/// What limits the level: turns, time or both.
+		/// </summary>
+		public (bool Turns, bool Time) GetLevelType() => (turnLimit > 0, timeLimit > 0);
+
 		public void OnLoad()
 		{
 			using var sha = SHA1.Create();
@@ -131,7 +196,7 @@ namespace Match3.Game
 			var field = GetType().GetField(name, flags);
 			var property = field == null ? GetType().GetProperty(name, flags) : null;
 			var type = field?.FieldType ?? property?.PropertyType ?? throw new Lime.Exception("Unknown level value: {0}", name);
-			var parsed = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+			var parsed = type.IsEnum ? Enum.Parse(type, value) : type == typeof(Guid) ? Guid.Parse(value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 			if (field != null) {
 				field.SetValue(this, parsed);
 			} else {

@@ -124,7 +124,7 @@ namespace Match3.Meta
             }
 
             // The node name embeds Hash, which must be current before lookup.
-            Changed(); // recalc Hash
+            OnLoad(); // recalc Hash
             var node = xml.Root.Element(GetXmlNodeName());
 
             var result = new LevelMetadata();
@@ -240,7 +240,7 @@ namespace Match3.Meta
 
         string GetXmlNodeName()
         {
-            Changed(); // recalc Hash
+            OnLoad(); // recalc Hash
             return string.Format("level-{0}", Hash);
         }
 

@@ -301,7 +301,7 @@ namespace Match3.Meta
 
 		private static bool CompareByMarbles(LevelInfo previousLevelInfo, LevelInfo currentLevelInfo)
 		{
-			return previousLevelInfo.GetMarbleTypes().SequenceEqual(currentLevelInfo.GetMarbleTypes());
+			return previousLevelInfo.GetAllowedItems().SequenceEqual(currentLevelInfo.GetAllowedItems());
 		}
 
 		private static bool CompareByLevelType(LevelInfo previousLevelInfo, LevelInfo currentLevelInfo)

@@ -19,7 +19,7 @@ public class Match3MetaTests
 		var ids = new LevelIdentifier[3];
 		for (var i = 0; i < ids.Length; i++) {
 			ids[i] = new LevelIdentifier(Guid.NewGuid());
-			File.WriteAllText(Path.Combine(levels, ids[i].GetFilename()), $"Tier 1\nturnLimit = {10 + i}\n");
+			File.WriteAllText(Path.Combine(levels, ids[i].GetFilename()), $"Tier 1\nturnLimit = {10 + i}\nboard =\nab\n\nTier 2\ntimeLimit = 5\n");
 		}
 		config.AddLevel(ids[0]);
 		config.AddLevel(ids[1]);
@@ -31,6 +31,10 @@ public class Match3MetaTests
 		Assert.Equal(ids[1], second.Identifier);
 		Assert.Equal(1, second.LevelIndex);
 		Assert.Equal(11, second[0].turnLimit);
+		// A copy is written and read back as text, and gets its own key.
+		var copy = second.Clone();
+		Assert.NotEqual(second.Identifier, copy.Identifier);
+		Assert.Equal((11, "ab\n", 5), (copy[0].turnLimit, copy[0].board, copy[1].timeLimit));
 		// A branch hangs on its 1-based unlocking level: level index 0, sublevel 0.
 		Assert.Equal(ids[2], CityConfig.LoadTierPack(new LevelIdentity(city, 0, 0, null), true).Identifier);
 		Assert.Contains(city, CityManager.EnumerateCities(), City.EqualityComparer);
