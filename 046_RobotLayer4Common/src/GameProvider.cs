@@ -80,10 +80,10 @@ namespace Robot.Layer4.Common
 					rewardType.BuildForApplying().TryApply();
 				}
 
-				// Records the moves-left reward as Reward3 so GetRewardType(All) includes it
+				// Records the moves-left reward as Earned so GetRewardType(Sum) includes it
 				// afterwards. It is skipped when the intent was restored from Yuzu, because
 				// gameProvider is then null.
-				gameProvider?.RewardTypeListByRewardSelectTypeMap[RewardSelectType.Reward3].Add(earnedRewardType);
+				gameProvider?.RewardTypeListByRewardSelectTypeMap[RewardSelectType.Earned].Add(earnedRewardType);
 
 				if (SoftCurrencyShortageBalance != null)
 				{
@@ -167,37 +167,37 @@ namespace Robot.Layer4.Common
 			var result = new RewardType();
 
 			// Rewards are not initialized yet (before OnStart), so they are read straight from the
-			// meta manager. Reward3 holds only win-time rewards and is empty at this point.
+			// meta manager. Earned holds only win-time rewards and is empty at this point.
 			if (RewardTypeListByRewardSelectTypeMap == null || RewardTypeListByRewardSelectTypeMap.Count == 0)
 			{
-				if (selectType == RewardSelectType.Reward3)
+				if (selectType == RewardSelectType.Earned)
 				{
 					return result;
 				}
 
 				switch (selectType)
 				{
-					case RewardSelectType.Reward1:
-						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward1, this).ToList());
+					case RewardSelectType.Common:
+						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Common, this).ToList());
 						break;
 
-					case RewardSelectType.Reward2:
-						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward2, this).ToList());
+					case RewardSelectType.Additional:
+						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Additional, this).ToList());
 						break;
 
-					case RewardSelectType.All:
-						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward1, this).ToList());
-						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward2, this).ToList());
+					case RewardSelectType.Sum:
+						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Common, this).ToList());
+						MergeRewardTypes(result, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Additional, this).ToList());
 						break;
 				}
 			}
 			else
 			{
-				if (selectType == RewardSelectType.All)
+				if (selectType == RewardSelectType.Sum)
 				{
-					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Reward1]);
-					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Reward2]);
-					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Reward3]);
+					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Common]);
+					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Additional]);
+					MergeRewardTypes(result, RewardTypeListByRewardSelectTypeMap[RewardSelectType.Earned]);
 				}
 				else
 				{
@@ -276,7 +276,7 @@ namespace Robot.Layer4.Common
 			
 			// Assigned after the pre-registered finish intents are built, so those intents saw the
 			// earlier value of 0.
-			rewardedSoftCurrency = GetRewardItem<SoftCurrencyRewardItemApplied>(RewardSelectType.Reward1)?.RewardCount ?? 0;
+			rewardedSoftCurrency = GetRewardItem<SoftCurrencyRewardItemApplied>(RewardSelectType.Common)?.RewardCount ?? 0;
 			LevelPlaySummary.RewardPoints += rewardedSoftCurrency;
 
 			return true;
@@ -396,8 +396,8 @@ namespace Robot.Layer4.Common
 		{
 			var rewardTypes = new List<RewardType>
 			{
-				GetRewardType(RewardSelectType.Reward1),
-				GetRewardType(RewardSelectType.Reward2)
+				GetRewardType(RewardSelectType.Common),
+				GetRewardType(RewardSelectType.Additional)
 			};
 
 			// Base reward is one soft currency per move left, scaled by the meta factor and
@@ -422,7 +422,7 @@ namespace Robot.Layer4.Common
 
 			bool DoesntSpendSoftCurrency()
 			{
-				return customMeta.TargetSoftCurrencyType == TargetType.None;
+				return customMeta.TargetSoftCurrencyType == TargetType.Ignore;
 			}
 
 			int CalculateSoftCurrencyShortageBalance()
@@ -458,7 +458,7 @@ namespace Robot.Layer4.Common
 
 		private void InitializeRewards()
 		{
-			// Keeps rewards cached across a replay so the Reward3 entries added on a win are not
+			// Keeps rewards cached across a replay so the Earned entries added on a win are not
 			// lost.
 			if (RewardTypeListByRewardSelectTypeMap != null && RewardTypeListByRewardSelectTypeMap.Count > 0)
 			{
@@ -466,14 +466,14 @@ namespace Robot.Layer4.Common
 			}
 
 			RewardTypeListByRewardSelectTypeMap = new Dictionary<RewardSelectType, List<RewardType>>();
-			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Reward1, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward1, this).ToList());
-			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Reward2, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Reward2, this).ToList());
-			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Reward3, new List<RewardType>());
+			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Common, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Common, this).ToList());
+			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Additional, MetaManager.Instance.GetAvailableRewardTypeListByRewardSelectType(Match3MetaManager.RewardSelectType.Additional, this).ToList());
+			RewardTypeListByRewardSelectTypeMap.Add(RewardSelectType.Earned, new List<RewardType>());
 
 			var difficulty = MetaLevelInfo.FindMetaOrDefault<LevelDifficultyMeta>();
 			var difficultyItem = AdditionalContent_LevelDifficultyEvent.Instance.GetLevelDifficultyItem(difficulty);
-			// The difficulty event reward is paid together with the Reward2 rewards.
-			RewardTypeListByRewardSelectTypeMap[RewardSelectType.Reward2].Add(difficultyItem.ApplicableRewardType);
+			// The difficulty event reward is paid together with the Additional rewards.
+			RewardTypeListByRewardSelectTypeMap[RewardSelectType.Additional].Add(difficultyItem.ApplicableRewardType);
 		}
 
 		private void OnAnySignificantFinish()

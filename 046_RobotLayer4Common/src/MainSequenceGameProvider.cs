@@ -33,12 +33,12 @@ namespace Robot.Layer4.Common
             var earnedRewardTypes = new List<RewardType> { rewardType };
 
             int? questCurrencyShortageBalance;
-            if ( custom != null && custom.TargetQuestCurrencyType != Match3CustomMeta.TargetType.Nothing )
+            if ( custom != null && custom.TargetQuestCurrencyType != Match3CustomMeta.TargetType.Ignore )
             {
                 // Currency already granted as a general reward counts toward the target; zero if
                 // none was found.
-                var currencyGained = GetRewardItem<QuestManager.QuestCurrencyRewardItemApplied>( Match3GameProvider.RewardSelectType.General )?.RewardCount ?? 0;
-                int targetCount = custom.TargetQuestCurrencyType == Match3CustomMeta.TargetType.SettingValue
+                var currencyGained = GetRewardItem<QuestManager.QuestCurrencyRewardItemApplied>( Match3GameProvider.RewardSelectType.Common )?.RewardCount ?? 0;
+                int targetCount = custom.TargetQuestCurrencyType == Match3CustomMeta.TargetType.Default
                     ? SettingsProvider.GetValueOrDefault<int>( GameProvider.Settings.DefaultTargetQuestCurrencyCount )
                     : custom.TargetQuestCurrencyCount;
 
@@ -91,9 +91,9 @@ namespace Robot.Layer4.Common
                 foreach ( RewardType item in RewardTypes )
                     item.BuildForApplying().TryApply();
 
-                // Records the level reward under Extra so the provider can list it after the
+                // Records the level reward under Earned so the provider can list it after the
                 // level.
-                gameProvider?.RewardTypeListByRewardSelectTypeMap[Match3GameProvider.RewardSelectType.Extra ].Add( earnedRewardType );
+                gameProvider?.RewardTypeListByRewardSelectTypeMap[Match3GameProvider.RewardSelectType.Earned ].Add( earnedRewardType );
 
                 if ( QuestCurrencyShortageBalance.HasValue )
                     QuestManager.Instance.ChangeQuestCurrencyShortageBalance( QuestCurrencyShortageBalance.Value );

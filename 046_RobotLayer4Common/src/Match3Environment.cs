@@ -118,7 +118,7 @@ namespace Robot.Layer4.Common
 			config.DefaultBoardTrashPeriodRatio =
 				BoardTrashPeriodRatio.Parse(settingsProvider.GetValue<string>("DefaultBoardTrashPeriodRatio"));
 			// UsedMarbles is a comma-separated list of integer item kinds. Entries that fail to
-			// parse become ItemKind.Invalid and are then dropped by the IsMarble filter together
+			// parse become ItemKind.None and are then dropped by the IsMarble filter together
 			// with non-marble kinds, so "3,x,5" keeps only those of 3 and 5 that are marbles.
 			config.UsedMarbles =
 				settingsProvider.GetValue<string>("UsedMarbles").
@@ -127,7 +127,7 @@ namespace Robot.Layer4.Common
 					{
 						if (int.TryParse(v, out var value))
 							return (ItemKind)value;
-						return ItemKind.Invalid;
+						return ItemKind.None;
 					}).
 					Where(ItemKindExtensions.IsMarble).
 					ToArray();
@@ -607,7 +607,7 @@ namespace Robot.Layer4.Common
 			// Added as a full-screen fragment to the current activity, and returned so the caller
 			// drives it as the dialog host.
 			ActivityManager.Instance.GetActivity().
-				AddFragment(activeMatch3Tutorial, Activity.AddMode.Regular, Fragment.BehaviourType.FullScreen);
+				AddFragment(activeMatch3Tutorial, Activity.AddMode.Normal, Fragment.BehaviourType.Independent);
 			return activeMatch3Tutorial;
 		}
 
@@ -877,7 +877,7 @@ namespace Robot.Layer4.Common
 					return;
 
 				ActivityManager.Instance.GetActivity().AddFragment(
-					fragment, Activity.AddMode.AtFront, Fragment.BehaviourType.Default,
+					fragment, Activity.AddMode.Normal, Fragment.BehaviourType.Independent,
 					new object[] { powerUpType, view }, null);
 				powerUpItem.ShowAvailabilityInfo(fragment);
 			}, true, false, null, 0.2);

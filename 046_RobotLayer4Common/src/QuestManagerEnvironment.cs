@@ -48,7 +48,7 @@ namespace Robot.Layer4.Common
 		{
 			void ShowFragmentNotEnoughQuestCurrency()
 			{
-				ActivityManager.Instance.GetActivity().AddFragment(FragmentNotEnoughQuestCurrency.Create(), Activity.AddMode.ShowFragment, Fragment.BehaviourType.Invisible, questType);
+				ActivityManager.Instance.GetActivity().AddFragment(FragmentNotEnoughQuestCurrency.Create(), Activity.AddMode.Normal, Fragment.BehaviourType.Independent, questType);
 			}
 
 			// The count is kept in shared storage, so it persists with the save.

@@ -6,6 +6,7 @@ using Cyvinix.Core1.Common.Yuzu;
 using Cyvinix.Core2.Common.GameSystem;
 using CyvaNex.Common.Quarenia;
 using Cyvinix.Solvelix.Common.Analytics;
+using Quarenia.Analytics;
 using Robot.Layer3.Common.Player;
 using Robot.Layer3.Common.QuestSystem;
 
@@ -26,6 +27,14 @@ namespace Robot.Layer4.Common {
 		/// The safe event part follows later, in ActivateAnalyticsSaveEvent.
 		/// </summary>
 		private void ActivateAnalytics() {
+			// Asking the native side for its consumers also starts the analytics manager, so this
+			// comes first; null means no consumer is wanted on this install.
+			var consumers = Robot.Layer4.Common.Native.NativeEnvironment.Instance.GetAnalyticConsumers();
+			if (consumers != null) {
+				foreach (var (consumer, tags) in consumers) {
+					AnalyticsManager.Instance.Register(consumer, tags);
+				}
+			}
 			SolvelixAnalytics.Activate();
 			this.analyticsAgreementsProvider = new AnalyticsAgreementsProvider("Master/AnalyticsAgreements");
 			this.analyticsAgreementsProvider.Activate();

@@ -227,7 +227,7 @@ namespace Robot.Layer4.Common {
 		public class ThingClickedAnalyticsConsumer : ThingTypeComponent.IEventsConsumer {
 			public void OnButtonClicked(string id) {
 				var hasPurchasableQuests = Robot.Layer3.Common.QuestSystem.QuestManager.Instance.HasPurchasableQuests();
-				var isNew = Robot.Layer3.Common.QuestSystem.QuestManager.Instance.GetThingItem(id).State == QuestManager.ThingItem.ThingState.Received;
+				var isNew = Robot.Layer3.Common.QuestSystem.QuestManager.Instance.GetThingItem(id).State == QuestManager.ThingItem.ThingState.Owned;
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Inventory.ItemChoose",
 					PrivacyRegulationsSeverity.NonViolating,
@@ -242,14 +242,14 @@ namespace Robot.Layer4.Common {
 		public class MemoryClickedAnalyticsConsumer : InGameCollectableCardTypeComponent.IEventsConsumer {
 			public void OnButtonClicked(string id) {
 				var hasPurchasableQuests = Robot.Layer3.Common.QuestSystem.QuestManager.Instance.HasPurchasableQuests();
-				var isNew = InGameCollectableCardsManager.Instance.GetItem(id).State == InGameCollectableCardsManager.ItemState.Received;
+				var isNew = InGameCollectableCardsManager.Instance.GetItem(id).State == InGameCollectableCardsManager.ItemState.Owned;
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Memories.MemoryChoose",
 					PrivacyRegulationsSeverity.NonViolating,
 					("memory_id", id),
 					("is_new", isNew ? 1 : 0),
 					("level", RobotGame.GetPlayerLevel()),
-					("memory_state", (int)InGameCollectableCardsManager.ItemState.Received),
+					("memory_state", (int)InGameCollectableCardsManager.ItemState.Owned),
 					("quest_available", hasPurchasableQuests ? 1 : 0)),
 					SolvelixAnalytics.AnalyticsCommonTag);
 			}
@@ -659,10 +659,10 @@ namespace Robot.Layer4.Common {
 					},
 					("level", levelName),
 					("build_version", PlatformInfoManager.Instance.BuildVersion)),
-				new SolvelixAnalytics.TrackUserSkillIntent(levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.LevelPassed)
+				new SolvelixAnalytics.TrackUserSkillIntent(levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.Win)
 			};
 
-			var eventName = levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.LevelPassed ?
+			var eventName = levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.Win ?
 				"Level.Complete" :
 				"Level.Failed";
 
@@ -678,19 +678,19 @@ namespace Robot.Layer4.Common {
 			}
 
 			bool IsLine(ItemKind kind) {
-				return kind == ItemKind.LineHor || kind == ItemKind.LineVert;
+				return kind == ItemKind.HorizontalBomb || kind == ItemKind.VerticalBomb;
 			}
 
 			bool IsBomb(ItemKind kind) {
-				return kind == ItemKind.Bomb;
+				return kind == ItemKind.AreaBomb;
 			}
 
 			bool IsKite(ItemKind kind) {
-				return kind == ItemKind.Discount;
+				return kind == ItemKind.Kite;
 			}
 
 			bool IsDiscoBall(ItemKind kind) {
-				return kind == ItemKind.Rainbow;
+				return kind == ItemKind.ItemFlashBombKind;
 			}
 
 			var resourceScoreSum = levelPlaySummary.Resource1Score + levelPlaySummary.Resource2Score + levelPlaySummary.Resource3Score;
@@ -765,7 +765,7 @@ namespace Robot.Layer4.Common {
 				boostsSumDataList.Add(($"boosts_{powerUp}", amount));
 			}
 			commonParameters.AddRange(boostsSumDataList);
-			if (levelPlaySummary.FinishReasonsDescription != Match3FinishReasonFlags.LevelPassed) {
+			if (levelPlaySummary.FinishReasonsDescription != Match3FinishReasonFlags.Win) {
 				// The switch runs only when no override tag is given, because ?? evaluates its
 				// right side only on null. Any fail reason other than ExitButton or LevelFail then
 				// throws, and the finished-level intents are not built.
@@ -793,7 +793,7 @@ namespace Robot.Layer4.Common {
 				commonParameters.ToArray()
 			));
 			
-			if (levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.LevelPassed) {
+			if (levelPlaySummary.FinishReasonsDescription == Match3FinishReasonFlags.Win) {
 				result.Add(new SpecialAnalyticsIntent(
 					AnalyticsEventType.ProgressEvent,
 					PrivacyRegulationsSeverity.NonViolating,

@@ -44,7 +44,7 @@ namespace Lime
 
 		public static IEnumerable<RenderingBackend> EnumerateSupportedRenderingBackends()
 		{
-			yield return RenderingBackend.ES20;
+			yield return RenderingBackend.OpenGLES2;
 		}
 	}
 

@@ -166,7 +166,7 @@ namespace Lime
 	public enum RenderingBackend
 	{
 		OpenGL,
-		ES20,
+		OpenGLES2,
 		Direct3D11,
 		Vulkan,
 		Metal,

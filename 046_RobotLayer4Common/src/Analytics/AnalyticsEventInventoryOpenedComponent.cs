@@ -45,7 +45,7 @@ namespace Robot.Layer4.Common.Analytics
 			{
 				var hasPurchasableQuests = QuestManager.Instance.HasPurchasableQuests();
 				// Reports 1 if any owned thing is still in the New state.
-				var hasNewItem = QuestManager.Instance.EnumerateOwnedThings().Any(thing => thing.State == QuestManager.ThingItem.ThingState.New);
+				var hasNewItem = QuestManager.Instance.EnumerateOwnedThings().Any(thing => thing.State == QuestManager.ThingItem.ThingState.Owned);
 
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Inventory.Open",

@@ -50,7 +50,7 @@ namespace Robot.Layer4.Common.Analytics
 				// gives 1.
 				var hasNewMemory = InGameCollectableCardsManager.Instance
 					.EnumerateSortedOwnedInGameCollectableCardItemsByListId("Memory")
-					.Any(memory => memory.State == InGameCollectableCardsManager.ItemState.New);
+					.Any(memory => memory.State == InGameCollectableCardsManager.ItemState.Owned);
 
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent(
 					"Memories.Open",
