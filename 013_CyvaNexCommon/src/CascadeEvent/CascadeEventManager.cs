@@ -141,8 +141,8 @@ namespace CyvaNex.Common.CascadeEvent
 					(result) => {
 						ActivityManager.Instance.GetActivity().AddFragment(
 							result,
-							Activity.AddMode.Last,
-							Fragment.BehaviourType.Closeable,
+							Activity.AddMode.Normal,
+							Fragment.BehaviourType.Independent,
 							analyzedObject);
 					}, false);
 			}

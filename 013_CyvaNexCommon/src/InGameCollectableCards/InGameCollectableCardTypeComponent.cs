@@ -242,9 +242,9 @@ namespace CyvaNex.Common.InGameCollectableCards
 				foreach (var consumer in EventsConsumers) {
 					consumer.OnButtonClicked (RealCardId);
 				}
-				// Fork mode with PreservesPrevious keeps the current screen beneath the details
+				// Added as an independent fragment, the current screen stays beneath the details
 				// view.
-				ActivityManager.Instance.GetActivity().AddFragment (fragment, Activity.AddMode.Fork, Fragment.BehaviourType.PreservesPrevious, Owner);
+				ActivityManager.Instance.GetActivity().AddFragment (fragment, Activity.AddMode.Normal, Fragment.BehaviourType.Independent, Owner);
 			}
 		}
 
