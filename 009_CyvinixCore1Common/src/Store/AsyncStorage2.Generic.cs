@@ -48,6 +48,10 @@ namespace Cyvinix.Core1.Common.Store {
 			}
 		} // Get<M>()
 
+		// A Change of a member made inside a running Change of the same member edits the copy that
+		// the outer Change is editing, so the outer one does not save over it.
+		[ThreadStatic] private static Dictionary<String, IAsyncStorage2Member> changingField;
+		private static Dictionary<String, IAsyncStorage2Member> changing => changingField ??= new Dictionary<String, IAsyncStorage2Member>( );
 		public static void Change<M>( AsyncStorage2MemberProcessor<M> change, Boolean saveImmediately = false ) where M : class, IAsyncStorage2Member, new( )
 		{
 			var storage = Instance;
@@ -55,10 +59,17 @@ namespace Cyvinix.Core1.Common.Store {
 				return;
 			}
 			M member;
+			if( changing.TryGetValue( KeyOf<M>( ), out var open ) ) {
+				member = (M)open;
+				change( ref member );
+				changing[KeyOf<M>( )] = member;
+				return;
+			}
 			lock( storage.sync ) {
 				member = storage.members.TryGetValue( KeyOf<M>( ), out var stored ) ? (M)stored.Clone( ) : new M( );
 			}
-			change( ref member );
+			changing[KeyOf<M>( )] = member;
+			try { change( ref member ); member = (M)changing[KeyOf<M>( )]; } finally { changing.Remove( KeyOf<M>( ) ); }
 			lock( storage.sync ) {
 				storage.members[KeyOf<M>( )] = member;
 				storage.ChangeDate = DateTimeOffset.UtcNow;

@@ -15,8 +15,8 @@ namespace Robot.Layer3.Common.Activities
                 fragment: WidgetExtensions.LoadOrDefault<Fragment>(
                     path: "Group_Dev/Master/ExperimentsFragment"
                 ),
-                addMode: AddMode.Push,
-                behaviour: Fragment.BehaviourType.UI
+                mode: AddMode.Normal,
+                behaviour: Fragment.BehaviourType.Independent
             );
         }
 

@@ -87,13 +87,13 @@ namespace Robot.Layer3.Common.Activities
 			fragmentMatch3Context = FragmentContextPath.LoadOrDefault<Fragment>(null);
 			if (fragmentMatch3Context != null)
 			{
-				AddFragment(fragmentMatch3Context, AddMode.UnderA, Fragment.BehaviourType.Exclusive);
+				AddFragment(fragmentMatch3Context, AddMode.Normal, Fragment.BehaviourType.Tool);
 			}
-			AddFragment(fragmentMatch3Background, AddMode.UnderA, Fragment.BehaviourType.Passive);
-			AddFragment(fragmentMatch3Board, AddMode.UnderA, Fragment.BehaviourType.Passive);
-			AddFragment(fragmentMatch3Menu, AddMode.UnderA, Fragment.BehaviourType.Passive);
-			AddFragment(fragmentWorldMenu, AddMode.UnderA, Fragment.BehaviourType.Passive);
-			AddFragment(fragmentMatch3Prompter, AddMode.UnderA, Fragment.BehaviourType.Passive);
+			AddFragment(fragmentMatch3Background, AddMode.Normal, Fragment.BehaviourType.Dependent);
+			AddFragment(fragmentMatch3Board, AddMode.Normal, Fragment.BehaviourType.Dependent);
+			AddFragment(fragmentMatch3Menu, AddMode.Normal, Fragment.BehaviourType.Dependent);
+			AddFragment(fragmentWorldMenu, AddMode.Normal, Fragment.BehaviourType.Dependent);
+			AddFragment(fragmentMatch3Prompter, AddMode.Normal, Fragment.BehaviourType.Dependent);
 
 			// While this activity runs, rewards for in-game and shop purchases are held by these
 			// locks instead of being handed to their usual consumers; OnStop frees both, which
@@ -203,8 +203,8 @@ namespace Robot.Layer3.Common.Activities
 					{
 						AddFragment(
 							FragmentMatch3Start.Create(Match3Manager.Instance.PeekLevel(), true),
-							AddMode.UnderA,
-							Fragment.BehaviourType.Normal
+							AddMode.Normal,
+							Fragment.BehaviourType.Independent
 						);
 					}
 					else
@@ -217,7 +217,7 @@ namespace Robot.Layer3.Common.Activities
 					break;
 				case Match3Manager.State.NoMoves:
 					fragmentMatch3OutOfMoves = FragmentMatch3OutOfMoves.Create(this);
-					AddFragment(fragmentMatch3OutOfMoves, AddMode.UnderA, Fragment.BehaviourType.Normal);
+					AddFragment(fragmentMatch3OutOfMoves, AddMode.Normal, Fragment.BehaviourType.Independent);
 					break;
 				case Match3Manager.State.Win:
 					// The level's metadata may supply its own win screen; otherwise the default
@@ -227,7 +227,7 @@ namespace Robot.Layer3.Common.Activities
 					(meta?.FragmentMatch3WinRewardsPath ?? FragmentMatch3WinRewards).LoadInGameAssetAsync<FragmentMatch3Win>(resultFragment => 
 					{
 						fragmentMatch3WinRewards = resultFragment;
-						AddFragment(fragmentMatch3WinRewards, AddMode.OverAll, Fragment.BehaviourType.Passive);
+						AddFragment(fragmentMatch3WinRewards, AddMode.Normal, Fragment.BehaviourType.Dependent);
 					}, true, false, null, 0.8);
 					break;
 			}
@@ -249,7 +249,7 @@ namespace Robot.Layer3.Common.Activities
 					fragmentMatch3Board.SetExitRequired();
 					break;
 				case Match3Manager.State.Play:
-					AddFragment(FragmentMatch3Exit.Create(this), AddMode.UnderA, Fragment.BehaviourType.Normal);
+					AddFragment(FragmentMatch3Exit.Create(this), AddMode.Normal, Fragment.BehaviourType.Independent);
 					break;
 			}
 		}
@@ -344,7 +344,7 @@ namespace Robot.Layer3.Common.Activities
 			// The board counts as front when every fragment above it is one of the overlays listed
 			// here, a legacy tutorial, or an Exclusive fragment such as the context fragment.
 			return GetFrontFragment(fragment => fragment != fragmentMatch3Prompter && fragment != fragmentMatch3Menu && fragment != fragmentWorldMenu
-				&& fragment != fragmentMatch3WinRewards && !(fragment is FragmentMatch3TutorialLegacy) && !fragment.IsBehaviour(Fragment.BehaviourType.Exclusive)) == fragmentMatch3Board;
+				&& fragment != fragmentMatch3WinRewards && !(fragment is FragmentMatch3TutorialLegacy) && !fragment.IsBehaviour(Fragment.BehaviourType.Tool)) == fragmentMatch3Board;
 		}
 		
 		void FragmentMatch3Board.IEnvironment.OnPowerUpShowPurchaseDialog(PowerUpType powerUpType, Action onSuccess)
@@ -355,7 +355,7 @@ namespace Robot.Layer3.Common.Activities
 			var savedPowerUpItem = PlayerInventory.Instance.GetPowerUpItem(match3PowerUpType);
 			var purchaseFragment = FragmentUniversalPurchase.Create(savedPowerUpItem.Type);
 			
-			AddFragment(purchaseFragment, AddMode.UnderA, Fragment.BehaviourType.Normal, powerUpType);
+			AddFragment(purchaseFragment, AddMode.Normal, Fragment.BehaviourType.Independent, powerUpType);
 			
 			Game.Root.Tasks.Add(WaitForViewClose);
 
@@ -382,7 +382,7 @@ namespace Robot.Layer3.Common.Activities
 		{
 			var meta = Match3Manager.Instance.CurrentLevel.MetadataProvider.FindMetaOrDefault<Match3CustomMeta>();
 			fragmentMatch3Greetings = (meta?.FragmentMatch3GreetingsPath ?? FragmentGreetingsPath).LoadOrDefault<Fragment>(null);
-			AddFragment(fragmentMatch3Greetings, AddMode.OverAll, Fragment.BehaviourType.Passive);
+			AddFragment(fragmentMatch3Greetings, AddMode.Normal, Fragment.BehaviourType.Dependent);
 			// The null check covers a greetings fragment that failed to load, so the caller's wait
 			// ends at once.
 			while (fragmentMatch3Greetings != null && fragmentMatch3Greetings.IsAttached)

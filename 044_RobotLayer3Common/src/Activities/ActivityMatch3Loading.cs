@@ -28,7 +28,7 @@ namespace Robot.Layer3.Common.Activities
 
 		protected override void OnPreStarting(Activity previousActivity)
 		{
-			AddFragment(new Match3MetaManager.FragmentMatch3MetaDirtyConsumer(5), AddMode.Background, Fragment.BehaviourType.Logic);
+			AddFragment(new Match3MetaManager.FragmentMatch3MetaDirtyConsumer(5), AddMode.Normal, Fragment.BehaviourType.Tool);
 			TransitionFragment.Factory<FragmentMatch3Loading>.ShowNormal(this, () => {
 				// None and Preview (no level running yet) lead back to the world, and every other
 				// state enters the level.

@@ -24,6 +24,7 @@ using Robot.Layer3.Common.World.UserInput;
 using Robot.Layer3.Common.World;
 using Robot.Layer3.Common.Player;
 using Exception = System.Exception;
+using BehaviourType = Cyvinix.Core2.Common.ActivitiesSystem.Fragment.BehaviourType;
 
 
 namespace Robot.Layer3.Common.Activities {
@@ -115,20 +116,20 @@ namespace Robot.Layer3.Common.Activities {
 			fragmentAiScripts = new FragmentAiScripts(this, WorldLogicFragmentsLayer);
 			// Cached so the cutscene fragment is reused across world visits; the factory builds it
 			// on first load.
-			fragmentCutScene = AssetsManager.Instance.Get<FragmentCutScene>(new AssetsManager.LoadingDescriptor("Group_Cutscenes/Assets_Fragments/Scenes/FragmentCutScene", AssetsManager.CachePolicy.Singleton, AssetsManager.PreloadAssetsType.OnlyInBackground, CreateFragmentCutScene), true).Value;
+			fragmentCutScene = AssetsManager.Instance.Get<FragmentCutScene>(new AssetsManager.LoadingDescriptor("Group_Cutscenes/Assets_Fragments/Scenes/FragmentCutScene", AssetsManager.CachePolicy.Immutable, AssetsManager.PreloadAssetsType.OnlyInBackground, CreateFragmentCutScene), true).Value;
 			fragmentWorldMenu = FragmentWorldMenu.Create();
 			fragmentBubbles = new FragmentBubbles(WorldLogicFragmentsLayer);
 			fragmentWorldMenuRetainer = new FragmentWorldMenuRetainer(WorldLogicFragmentsLayer);
 			fragmentMatch3MetaDirtyConsumer = new Match3MetaManager.FragmentMatch3MetaDirtyConsumer();
 			fragmentRewardsConsumption = new RewardsConsumptionFragment(WorldLogicFragmentsLayer);
-			AddFragment(fragmentMatch3MetaDirtyConsumer, AddMode.Additive, BehaviourType.SuperBg);
-			AddFragment(fragmentBubbles, AddMode.Superimposed, BehaviourType.ShowHideBg);
-			AddFragment(fragmentAiScripts, AddMode.Superimposed, BehaviourType.SuperBg);
-			AddFragment(fragmentWorldMenu, AddMode.Superimposed, BehaviourType.ShowHideBg);
-			AddFragment(fragmentCutScene, AddMode.Superimposed, BehaviourType.ShowHideBg);
-			AddFragment(fragmentItemInput, AddMode.Superimposed, BehaviourType.SuperBg);
-			AddFragment(fragmentUserInputCamera, AddMode.Superimposed, BehaviourType.SuperBg);
-			AddFragment(fragmentRewardsConsumption, AddMode.Additive, BehaviourType.SuperBg);
+			AddFragment(fragmentMatch3MetaDirtyConsumer, AddMode.Normal, BehaviourType.Tool);
+			AddFragment(fragmentBubbles, AddMode.Normal, BehaviourType.Dependent);
+			AddFragment(fragmentAiScripts, AddMode.Normal, BehaviourType.Tool);
+			AddFragment(fragmentWorldMenu, AddMode.Normal, BehaviourType.Dependent);
+			AddFragment(fragmentCutScene, AddMode.Normal, BehaviourType.Dependent);
+			AddFragment(fragmentItemInput, AddMode.Normal, BehaviourType.Tool);
+			AddFragment(fragmentUserInputCamera, AddMode.Normal, BehaviourType.Tool);
+			AddFragment(fragmentRewardsConsumption, AddMode.Normal, BehaviourType.Tool);
 		}
 
 		/// <summary>
@@ -389,7 +390,7 @@ namespace Robot.Layer3.Common.Activities {
 						if (waitingReason.Equals(SelectNameMarker, StringComparison.OrdinalIgnoreCase)) {
 							if (fragmentInputName == null) {
 								fragmentInputName = FragmentInputName.Create();
-								AddFragment(fragmentInputName, AddMode.Additive, BehaviourType.Default, fragmentCutScene);
+								AddFragment(fragmentInputName, AddMode.Normal, BehaviourType.Independent, fragmentCutScene);
 							} else if (fragmentInputName.InputState == InputFragmentState.Detached) {
 								fragmentInputName = null;
 								fragmentCutScene.Continue();
@@ -397,7 +398,7 @@ namespace Robot.Layer3.Common.Activities {
 						} else if (waitingReason.StartsWith(SelectSkinMarkerPrefix)) {
 							if (byCutSceneFragmentItemInput == null) {
 								byCutSceneFragmentItemInput = new FragmentItemInput(WorldScreensLayer, WorldLogicFragmentsLayer);
-								AddFragment(byCutSceneFragmentItemInput, AddMode.Superimposed, BehaviourType.SuperBg, fragmentCutScene);
+								AddFragment(byCutSceneFragmentItemInput, AddMode.Normal, BehaviourType.Tool, fragmentCutScene);
 							}
 
 							if (byCutSceneFragmentItemInput.InputState != InputFragmentState.Working) {
@@ -428,7 +429,7 @@ namespace Robot.Layer3.Common.Activities {
 			// and removed otherwise; IsAttached keeps it from being added twice.
 			if (playstreakBlockInput) {
 				if (!fragmentWorldMenuRetainer.IsAttached) {
-					AddFragment(fragmentWorldMenuRetainer, AddMode.Additive, BehaviourType.ShowHideBg);
+					AddFragment(fragmentWorldMenuRetainer, AddMode.Normal, BehaviourType.Dependent);
 				}
 			} else {
 				if (fragmentWorldMenuRetainer.IsAttached) {
@@ -452,7 +453,7 @@ namespace Robot.Layer3.Common.Activities {
 
 			// Characters and bubbles stay faded while any default fragment is in front or either
 			// item input fragment holds input.
-			if (GetFrontFragment(null, BehaviourType.Default) == null
+			if (GetFrontFragment(null, BehaviourType.Independent) == null
 					&& fragmentItemInput.InputState != InputFragmentState.Working
 					&& !(byCutSceneFragmentItemInput?.InputState == InputFragmentState.Working)
 					) {
@@ -539,7 +540,7 @@ namespace Robot.Layer3.Common.Activities {
 					if (cutsceneRewardPresenterFragment != null && fragmentMatch3Start == null) {
 						Match3GameProvider match3LevelId = Match3Manager.Instance.PeekLevel();
 						fragmentMatch3Start = FragmentMatch3Start.Create(match3LevelId);
-						AddFragment(fragmentMatch3Start, AddMode.Additive, BehaviourType.Default, fragmentCutScene);			
+						AddFragment(fragmentMatch3Start, AddMode.Normal, BehaviourType.Independent, fragmentCutScene);			
 					}
 					
 					break;

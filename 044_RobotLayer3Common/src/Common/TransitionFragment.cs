@@ -52,7 +52,7 @@ namespace Robot.Layer3.Common.Common
                 fragment.StateChanged.Subscribe(
                     ref subscription,
                     onChanged: () => {
-                        if (fragment.VisibilityState == Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.Showed) {
+                        if (fragment.VisibilityState == Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.ToBeShown) {
                             onShowed?.Invoke();
                             subscription?.Unsubscribe();
                         }
@@ -79,7 +79,7 @@ namespace Robot.Layer3.Common.Common
 
                 System.Collections.Generic.IEnumerable<object> InvokeInternal()
                 {
-                    while (fragment.VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.Showed) {
+                    while (fragment.VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.ToBeShown) {
                         yield return default;
                     }
                 }
@@ -138,9 +138,6 @@ namespace Robot.Layer3.Common.Common
         protected override void OnBuilt()
         {
             base.OnBuilt();
-            // Custom presentation mode so the fragment's own show-animation names and coroutine
-            // are used.
-            Mode = PresentationMode.Custom;
         }
 
         protected override (string, string) OnGetShowAnimationName()

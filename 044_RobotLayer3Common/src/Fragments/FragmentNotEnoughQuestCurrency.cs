@@ -69,7 +69,7 @@ namespace Robot.Layer3.Common.Fragments
 		public FragmentNotEnoughQuestCurrency()
 		{
 			// This reference looks for INumberAcceptor nodes by name under "LevelNumber".
-			currentLevelNumberReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, null, ReferenceTargetPathTypeEnum.ByName, false, true, "LevelNumber");
+			currentLevelNumberReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, null, ReferenceTargetPathTypeEnum.Descendants, false, true, "LevelNumber");
 			currentLevelAnimationReferenceHelper = new LimeReferenceHelper<Node>(this, "@BtnPlay");
 			
 			CtorPartial();

@@ -252,8 +252,8 @@ public class FragmentWorldMenu : Cyvinix.Core2.Common.ActivitiesSystem.Fragment
 
 		// A qualifying Master fragment wins; Slave fragments are searched only when no Master
 		// matches.
-		var fragment = Context.GetFrontFragment(null, BehaviourType.Master, Predicate) ??
-					   Context.GetFrontFragment(null, BehaviourType.Slave, PredicateSlave);
+		var fragment = Context.GetFrontFragment(null, BehaviourType.Independent, Predicate) ??
+					   Context.GetFrontFragment(null, BehaviourType.Dependent, PredicateSlave);
 		// The component lookup runs only when the front fragment changes, since this is called
 		// every update.
 		if (cachedModeComponentFragment != fragment)

@@ -14,51 +14,51 @@ namespace Robot.Layer3.Common.LogicPresets {
 		/// description matching several kinds returns only the earliest count.
 		/// </summary>
 		public static int GetSumCount(CascadeEventTargetDescription description, ILevelPlaySummary levelPlaySummary) {
-			// Collected items are probed with the Create action type, while the booster checks
-			// below use Leading.
+			// Collected items are probed with the Died action type, while the booster checks
+			// below use Spawned.
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.Resource1, ItemKindCollectedEventArg.CollectingActionType.Create))) {
+				ItemKind.ItemMarble1, ItemKindCollectedEventArg.CollectingActionType.Died))) {
 				return levelPlaySummary.Resource1Score;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.Marble1, ItemKindCollectedEventArg.CollectingActionType.Create))) {
+				ItemKind.ItemMarble4, ItemKindCollectedEventArg.CollectingActionType.Died))) {
 				return levelPlaySummary.Marble1Score;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.Marble3, ItemKindCollectedEventArg.CollectingActionType.Create))) {
+				ItemKind.ItemMarble6, ItemKindCollectedEventArg.CollectingActionType.Died))) {
 				return levelPlaySummary.Marble3Score;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.Marble4, ItemKindCollectedEventArg.CollectingActionType.Create))) {
+				ItemKind.ItemMarble7, ItemKindCollectedEventArg.CollectingActionType.Died))) {
 				return levelPlaySummary.Marble4Score;
 			}
 			
 			// From here on, the probes match earned boosters rather than collected items.
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.BoosterMatch3Kite, ItemKindCollectedEventArg.CollectingActionType.Leading))) {
+				ItemKind.Kite, ItemKindCollectedEventArg.CollectingActionType.Spawned))) {
 				return levelPlaySummary.EarnedKites;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.BoosterMatch3HorizontalLine, ItemKindCollectedEventArg.CollectingActionType.Leading))) {
+				ItemKind.HorizontalBomb, ItemKindCollectedEventArg.CollectingActionType.Spawned))) {
 				return levelPlaySummary.EarnedHorizontalLines;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.BoosterMatch3VerticalLine, ItemKindCollectedEventArg.CollectingActionType.Leading))) {
+				ItemKind.VerticalBomb, ItemKindCollectedEventArg.CollectingActionType.Spawned))) {
 				return levelPlaySummary.EarnedVerticalLines;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.BoosterMatch3Bomb3x3, ItemKindCollectedEventArg.CollectingActionType.Leading))) {
+				ItemKind.AreaBomb, ItemKindCollectedEventArg.CollectingActionType.Spawned))) {
 				return levelPlaySummary.EarnedBomb3x3Bonuses;
 			}
 			
 			if (description.CheckPossibleTarget(new ItemKindCollectedEventArg(
-				ItemKind.Lightning, ItemKindCollectedEventArg.CollectingActionType.Leading))) {
+				ItemKind.ItemFlashBombKind, ItemKindCollectedEventArg.CollectingActionType.Spawned))) {
 				return levelPlaySummary.EarnedLightningBonuses;
 			}
 

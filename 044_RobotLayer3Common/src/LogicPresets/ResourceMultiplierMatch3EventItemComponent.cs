@@ -70,7 +70,7 @@ namespace Robot.Layer3.Common.LogicPresets {
 			multiplierNumberReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
 					this,
 					nameof(INumberAcceptor.Number),
-					ReferenceTargetPathTypeEnum.Property,
+					ReferenceTargetPathTypeEnum.Relative,
 					false,
 					true,
 					string.Empty,
@@ -81,7 +81,7 @@ namespace Robot.Layer3.Common.LogicPresets {
 			targetingPathStartReferenceHelper = new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(
 					this,
 					"TargetingPath",
-					ReferenceTargetPathTypeEnum.Property,
+					ReferenceTargetPathTypeEnum.Relative,
 					false,
 					true,
 					string.Empty,
@@ -93,7 +93,7 @@ namespace Robot.Layer3.Common.LogicPresets {
 			targetingPathEndReferenceHelper = new LimeReferenceHelper<IObjectAcceptor<FlyableEntityPath>>(
 					this,
 					"",
-					ReferenceTargetPathTypeEnum.Type,
+					ReferenceTargetPathTypeEnum.Descendants,
 					false,
 					true,
 					string.Empty,

@@ -186,7 +186,7 @@ namespace Robot.Layer3.Common.LogicPresets
 			effectPosition /= matchCellPositions.Count;
 			Action<Cyvinix.Core2.Common.ActivitiesSystem.Fragment> appendGainedMultiplier = (Cyvinix.Core2.Common.ActivitiesSystem.Fragment fragment) => {
 				fragment.Components.Get<ResourceMultiplierMatch3EventItemComponent>()?.SetMultiplier((multiplier, effectPosition));
-				Cyvinix.Core2.Common.ActivitiesSystem.ActivityManager.Instance.GetActivity().AddFragment(fragment, Cyvinix.Core2.Common.ActivitiesSystem.Activity.AddMode.AddedLast, Cyvinix.Core2.Common.ActivitiesSystem.Fragment.BehaviourType.Parallel);
+				Cyvinix.Core2.Common.ActivitiesSystem.ActivityManager.Instance.GetActivity().AddFragment(fragment, Cyvinix.Core2.Common.ActivitiesSystem.Activity.AddMode.Normal, Cyvinix.Core2.Common.ActivitiesSystem.Fragment.BehaviourType.Dependent);
 			};
 			// Loaded asynchronously; the fragment is appended to the current activity only once
 			// loading finishes.
@@ -211,11 +211,11 @@ namespace Robot.Layer3.Common.LogicPresets
 		private bool IsItemKindAcceptable(ItemKind itemKind)
 		{
 			switch (itemKind) {
-				case ItemKind.Resource1:
+				case ItemKind.ItemMarble1:
 					return IsResource1Involving;
-				case ItemKind.Resource2:
+				case ItemKind.ItemMarble2:
 					return IsResource2Involving;
-				case ItemKind.Resource3:
+				case ItemKind.ItemMarble3:
 					return IsResource3Involving;
 				default:
 					return false;
@@ -225,11 +225,11 @@ namespace Robot.Layer3.Common.LogicPresets
 		private bool IsItemKindAffected(ItemKind itemKind)
 		{
 			switch (itemKind) {
-				case ItemKind.Resource1:
+				case ItemKind.ItemMarble1:
 					return IsResource1Affecting;
-				case ItemKind.Resource2:
+				case ItemKind.ItemMarble2:
 					return IsResource2Affecting;
-				case ItemKind.Resource3:
+				case ItemKind.ItemMarble3:
 					return IsResource3Affecting;
 				default:
 					return false;
@@ -259,11 +259,11 @@ namespace Robot.Layer3.Common.LogicPresets
 				return string.Empty;
 			}
 			switch (itemKind) {
-				case ItemKind.Resource1:
+				case ItemKind.ItemMarble1:
 					return IncreasingResource1MultiplierEffectPath;
-				case ItemKind.Resource2:
+				case ItemKind.ItemMarble2:
 					return IncreasingResource2MultiplierEffectPath;
-				case ItemKind.Resource3:
+				case ItemKind.ItemMarble3:
 					return IncreasingResource3MultiplierEffectPath;
 				default:
 					return string.Empty;
@@ -273,15 +273,15 @@ namespace Robot.Layer3.Common.LogicPresets
 		private ItemKind GetFirstAffectedItemKind()
 		{
 			if (IsResource1Affecting) {
-				return ItemKind.Resource1;
+				return ItemKind.ItemMarble1;
 			}
 			if (IsResource2Affecting) {
-				return ItemKind.Resource2;
+				return ItemKind.ItemMarble2;
 			}
 			if (IsResource3Affecting) {
-				return ItemKind.Resource3;
+				return ItemKind.ItemMarble3;
 			}
-			return ItemKind.Empty;
+			return ItemKind.None;
 		}
 		/// <summary>
 		/// Clones this configured prototype so runtime fields are not shared between levels.

@@ -273,7 +273,7 @@ namespace Robot.Layer3.Common.Match3Game
             {
                 LevelInfo levelInfo = gameProvider.LevelInfo.EnsureRawLevelInfo();
                 match3HostController = new Match3HostController< Match3BoardContext, Match3BoardContext, Match3BoardContext>(match3RawFrame, match3BoardContext, match3BoardContext, this,
-                    new[] { levelInfo }, gameProvider.AttemptsCount, true, gameProvider.LevelLabel);
+                    new[] { levelInfo }, gameProvider.AttemptsCount, true, gameProvider.LevelLabel, false);
                 match3HostController.GetScoremeter()?.Initialize(levelInfo.scoreGoal);
                 // Runs after the controller and scoremeter exist, because the provider calls back
                 // into this fragment, for example through UpdatePlaySummary.

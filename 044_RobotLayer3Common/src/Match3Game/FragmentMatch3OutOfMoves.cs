@@ -183,7 +183,7 @@ namespace Robot.Layer3.Common.Match3Game
 		{
 			// Purchase lookup starts from this fragment's node context, so the process can find
 			// its surroundings through the node tree.
-			InGamePurchaseManager.Instance.TryStartPurchaseProcess(additionalMovesPurchase, new DefaultNodesContextSeeker(this));
+			InGamePurchaseManager.Instance.TryStartPurchaseProcess(additionalMovesPurchase, new DefaultNodesContextSeeker(this), null);
 		}
 	}
 }

@@ -233,7 +233,7 @@ namespace Robot.Layer3.Common.Match3Game
 						yield return null;
 					}
 					activeConfirmationFragment = confirmationFragment;
-					Cyvinix.Core2.Common.ActivitiesSystem.ActivityManager.Instance.GetActivity().AddFragment(confirmationFragment, Cyvinix.Core2.Common.ActivitiesSystem.Activity.AddMode.OverRoot, Cyvinix.Core2.Common.ActivitiesSystem.Fragment.BehaviourType.Dialog, fragment);
+					Cyvinix.Core2.Common.ActivitiesSystem.ActivityManager.Instance.GetActivity().AddFragment(confirmationFragment, Cyvinix.Core2.Common.ActivitiesSystem.Activity.AddMode.Normal, Cyvinix.Core2.Common.ActivitiesSystem.Fragment.BehaviourType.Independent, fragment);
 					// The confirmation counts as done when this fragment stops being active,
 					// whether it was closed by the player or by PerformCommonExit.
 					while (confirmationFragment.IsActive)

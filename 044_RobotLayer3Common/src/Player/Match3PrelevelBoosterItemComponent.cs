@@ -220,7 +220,7 @@ public partial class Match3PrelevelBoosterItemComponent
 					// The booster fills the popup with its own availability details before the
 					// popup is stacked over the owner.
 					boosterItem.ShowAvailabilityInfo(fragment);
-					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Stack, Fragment.BehaviourType.Closable,
+					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Normal, Fragment.BehaviourType.Independent,
 						Owner, null);
 				}
 			});
@@ -232,7 +232,7 @@ public partial class Match3PrelevelBoosterItemComponent
 			{
 				if (fragment is not null)
 				{
-					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Stack, Fragment.BehaviourType.Closable,
+					ActivityManager.Instance.GetActivity().AddFragment(fragment, Activity.AddMode.Normal, Fragment.BehaviourType.Independent,
 						Owner, null);
 				}
 			});

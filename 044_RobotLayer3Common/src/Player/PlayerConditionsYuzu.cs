@@ -152,7 +152,7 @@ namespace Robot.Layer3.Common.Player
                     PlayerInventory.Instance.Unsubscribe(onChanged);
                 }, skinnedNode => new LimeReferenceHelper<INumberAcceptor>(
                     new OnceCitronLifeCycleProvider(skinnedNode), CountWidgetId,
-                    ReferenceTargetPathTypeEnum.SceneOrResourceRelative, false, true,
+                    ReferenceTargetPathTypeEnum.Relative, false, true,
                     CountComponentId, acceptor => acceptor.Number = Count, null, null),
                 context =>
                 {

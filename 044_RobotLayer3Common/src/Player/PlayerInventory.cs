@@ -1137,7 +1137,7 @@ namespace Robot.Layer3.Common.Player
 			}
 
 			var shopType = shopFragment.GetType();
-			activity.AddFragment(shopFragment, Activity.AddMode.AddWithoutHistory);
+			activity.AddFragment(shopFragment, Activity.AddMode.Normal);
 			// Waits until no fragment of the shop's type is left on top, then unsubscribes and
 			// calls onDone once.
 			activity.FragmentsChanged.Subscribe(ref subscriptionHolder.Value, null, () =>

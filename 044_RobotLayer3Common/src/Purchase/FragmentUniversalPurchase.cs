@@ -82,30 +82,30 @@ namespace Robot.Layer3.Common.Purchase
 		{
 			prelevelBoosterAmountReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
 				this, "PrelevelBoosterAmount",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			prelevelBoosterDescriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(
 				this, "PrelevelBoosterDescription",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			prelevelBoosterNameReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(
 				this, "PrelevelBoosterName",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			prelevelBoosterImageReferenceHelper = new LimeReferenceHelper<Image>(
 				this, "PrelevelBoosterImage",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			// The close reference points at a node named BtnDisagreeSmall and the purchase
 			// reference at BtnSoftPurchaseItemMiddle; renaming those nodes in the scene breaks
 			// both references.
 			buttonCloseReferenceHelper = new LimeReferenceHelper<Widget>(
 				this, "BtnDisagreeSmall",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			buttonPurchaseReferenceHelper = new LimeReferenceHelper<Widget>(
 				this, "BtnSoftPurchaseItemMiddle",
-				ReferenceTargetPathTypeEnum.RelativeToRootAssetNode);
+				ReferenceTargetPathTypeEnum.Relative);
 
 			// Runs after all helpers exist, so partial code can rely on them.
 			CtorPartial();

@@ -5,6 +5,7 @@ using Yuzu;
 using Cyvinix.Core1.Common.CitronLifeCycle;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;
+using StatesLibrary = Cyvinix.Core1.Common.Utils.StatesLibrary;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.Extensions;
 using Cyvinix.Core2.Common.RewardSystem;
@@ -136,7 +137,7 @@ namespace Robot.Layer3.Common.QuestSystem
                 // happened.
                 questDayRewardComponent.SetRewardItem(rewardItem);
                 ActivityManager.Instance.GetActivity().AddFragment(
-                    nextFragment, Activity.AddMode.AddToTop, Fragment.BehaviourType.Default, Owner);
+                    nextFragment, Activity.AddMode.Normal, Fragment.BehaviourType.Independent, Owner);
             });
         }
 
@@ -179,7 +180,7 @@ namespace Robot.Layer3.Common.QuestSystem
             positionNumberAcceptorReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(
                 this,
                 "",
-                ReferenceTargetPathTypeEnum.AuxilaryObject,
+                ReferenceTargetPathTypeEnum.Relative,
                 true,
                 true,
                 "");
@@ -187,7 +188,7 @@ namespace Robot.Layer3.Common.QuestSystem
             rewardComponentReferenceHelper = new LimeReferenceHelper<IRewardComponent>(
                 this,
                 "Reward",
-                ReferenceTargetPathTypeEnum.ChildByName,
+                ReferenceTargetPathTypeEnum.Relative,
                 false,
                 true,
                 string.Empty);
@@ -195,7 +196,7 @@ namespace Robot.Layer3.Common.QuestSystem
             showInfoOnClickReferenceHelper = new LimeReferenceHelper<Widget>(
                 this,
                 "ShowInfoButton",
-                ReferenceTargetPathTypeEnum.ChildByName,
+                ReferenceTargetPathTypeEnum.Relative,
                 false,
                 false,
                 string.Empty);

@@ -70,8 +70,8 @@ namespace Robot.Layer3.Common.QuestSystem
 			costReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "Cost");
 			// PhaseIndex and PhasesCount are resolved through the first child with an empty path,
 			// not by widget id like the other references.
-			phaseIndexReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.FirstChild, false, true, "PhaseIndex");
-			phasesCountReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.FirstChild, false, true, "PhasesCount");
+			phaseIndexReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.Descendants, false, true, "PhaseIndex");
+			phasesCountReferenceHelper = new LimeReferenceHelper<INumberAcceptor>(this, "", ReferenceTargetPathTypeEnum.Descendants, false, true, "PhasesCount");
 			purchaseWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "Start");
 			showDetailsWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "ShowDetails");
 			titleTextReferenceHelper = new LimeReferenceHelper<IText>(this, "TitleText");
@@ -80,8 +80,8 @@ namespace Robot.Layer3.Common.QuestSystem
 			iconImageReferenceHelper = new LimeReferenceHelper<Image>(this, "IconImage");
 			tempIconImageReferenceHelper = new LimeReferenceHelper<Image>(this, "TempIcon");
 			rightGroupReferenceHelper = new LimeReferenceHelper<Widget>(this, "RightGroup");
-			descriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.LimeWidget);
-			emotionAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.LimeWidget);
+			descriptionReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.Owner);
+			emotionAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.Owner);
 			CtorPartial();
 		}
 		#region Property Providers
@@ -597,8 +597,8 @@ namespace Robot.Layer3.Common.QuestSystem
 			questItemComponent?.SetCurrentQuestTypeId(currentQuestTypeId);
 			ActivityManager.Instance.GetActivity().AddFragment(
 				detailsFragment,
-				Activity.AddMode.Stacked,
-				Fragment.BehaviourType.Modal,
+				Activity.AddMode.Normal,
+				Fragment.BehaviourType.Independent,
 				Owner
 			);
 		}

@@ -171,19 +171,19 @@ namespace Robot.Layer3.Common.QuestSystem
 			selectStyleAnimationsHelper =
 				new SelectAnimationsHelper<SelectAnimationsHelper.VoidMarkers>(Owner, "Style");
 			thingNameReferenceHelper =
-				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.This, false, true, "Name");
+				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.Owner, false, true, "Name");
 			thingDescriptionReferenceHelper =
-				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.This, false, true,
+				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.Owner, false, true,
 					"Description");
 			thingContentReferenceHelper =
-				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.This, false, true, "Content");
+				new LimeReferenceHelper<ITextAcceptor>(this, null, ReferenceTargetPathTypeEnum.Owner, false, true, "Content");
 			thingButtonReferenceHelper =
-				new LimeReferenceHelper<Button>(this, "Button", ReferenceTargetPathTypeEnum.Constant, false, false);
+				new LimeReferenceHelper<Button>(this, "Button", ReferenceTargetPathTypeEnum.Relative, false, false);
 			additionalDescriptionReferenceHelper =
-				new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.GlobalAncestor, false, true,
+				new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.Indexed, false, true,
 					"");
 			animationMarkerAcceptorReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "",
-				ReferenceTargetPathTypeEnum.GlobalAncestor, false, true, "");
+				ReferenceTargetPathTypeEnum.Indexed, false, true, "");
 			// Must run after the button helper exists, since it wires the click handlers through
 			// it.
 			CtorPartial();

@@ -73,7 +73,7 @@ namespace Robot.Layer3.Common.World
                     // Takes the shared single lock. A second spawner active at the same moment
                     // would make this throw.
                     fragmentWorld = WorldManager.Instance.LockFragmentWorld();
-                    activity.AddFragment(fragmentWorld, Activity.AddMode.TryToReuse, Fragment.BehaviourType.Strict,
+                    activity.AddFragment(fragmentWorld, Activity.AddMode.Normal, Fragment.BehaviourType.Dependent,
                         this.Owner);
                 }
             }

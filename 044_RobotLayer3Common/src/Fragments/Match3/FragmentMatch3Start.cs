@@ -78,10 +78,10 @@ namespace Robot.Layer3.Common.Fragments.Match3
 
 			// Empty paths are placeholders; the real targets arrive through the serialized
 			// reference properties.
-			buttonDisagreeReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute);
-			buttonStartReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute);
-			goalsHolderReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute);
-			levelNameReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.Absolute, false, true);
+			buttonDisagreeReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative);
+			buttonStartReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative);
+			goalsHolderReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative);
+			levelNameReferenceHelper = new LimeReferenceHelper<ITextAcceptor>(this, "", ReferenceTargetPathTypeEnum.Relative, false, true);
 		}
 
 #pragma warning restore CS0612, CS0618
@@ -320,7 +320,7 @@ namespace Robot.Layer3.Common.Fragments.Match3
 			// and the popup is still opening.
 			if (gameProvider.IsAutoStartLevel == false ||
 				Match3Manager.Instance.CurrentState == Match3Manager.State.Preview ||
-				VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.OpenBegin)
+				VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.IsShowing)
 			{
 				return;
 			}

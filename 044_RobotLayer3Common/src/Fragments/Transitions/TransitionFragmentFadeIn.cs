@@ -24,9 +24,9 @@ public class TransitionFragmentFadeIn : Cyvinix.Core2.Common.ActivitiesSystem.Fr
 		var fragment = Node.Load<TransitionFragmentFadeIn>(AssetPath, new TransitionFragmentFadeIn(70));
 		// Added as Slave, so it does not compete with Master fragments in front-fragment lookups
 		// that filter by Master.
-		activity.AddFragment(fragment, Activity.AddMode.CloseAnimation, BehaviourType.Slave);
+		activity.AddFragment(fragment, Activity.AddMode.Normal, BehaviourType.Dependent);
 		// Finishes only once the fade is fully shown, letting the caller swap content underneath.
-		while (fragment.VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.Shown)
+		while (fragment.VisibilityState != Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.ToBeShown)
 		{
 			yield return null;
 		}

@@ -325,7 +325,7 @@ namespace Robot.Layer3.Common.World.Items
 			if (!Input.IsMousePressed()) yield break;
 
 			// Squared threshold, compared with SqrLength below to avoid a square root.
-			var dragThreshold = (Game.Input.GetThresholdValue(GameInput.ThresholdType.Tapping)).Sqr();
+			var dragThreshold = (Game.Input.GetThresholdValue(GameInput.ThresholdType.Normal)).Sqr();
 			
 			var fragment = FrameStartCustomization.Create();
 			fragment.AddToNode(this);

@@ -88,7 +88,7 @@ namespace Robot.Layer3.Common.World.Items
 			enabledSelectAnimationsHelper = new SelectAnimationsHelper<EnabledState>(this, "Enabled",
 				(EnabledState.True, "True"),
 				(EnabledState.False, "False"));
-			verticalLayerHelper = new IsometricVerticalLayerHelper(this, frontZOffset: 15, backZOffset: 20);
+			verticalLayerHelper = new IsometricVerticalLayerHelper(this, 15, 20);
 			replicasGroups = new List<ItemInteractions>();
 			interactionDatas = new List<InteractionBaseData>();
 			RenderChainBuilder = new IsometricTargetRenderChainBuilder(RenderChainBuilder, this);
@@ -569,7 +569,7 @@ namespace Robot.Layer3.Common.World.Items
 		{
 			fillStateHelper = new FillStateHelper(false, true, false, FillStateInner);
 			AnimationSyncHelper = new AnimationSyncHelper<StaticItemWidget>(this, ItemsManager.Instance.AnimationSyncManagerHelper,
-				clearSyncDataAndAnimatorAfterTrigger: true);
+				true);
 		}
 
 		private void OnBuiltPartial()

@@ -142,9 +142,9 @@ namespace Robot.Layer3.Common.World.Items.Customization
 
 		public FrameItemCustomization()
 		{
-			cancelCustomizationWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute);
-			applyCustomizationWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute, false, true);
-			slotsWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Absolute, false, true);
+			cancelCustomizationWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative);
+			applyCustomizationWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative, false, true);
+			slotsWidgetReferenceHelper = new LimeReferenceHelper<Widget>(this, "", ReferenceTargetPathTypeEnum.Relative, false, true);
 
 			// The default display animation is named Default, and each enum value maps to a marker
 			// of the same name.
