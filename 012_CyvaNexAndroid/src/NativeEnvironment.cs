@@ -8,7 +8,6 @@ using CyvaNex.Common.Google.PlayGames;
 using CyvaNex.Common.Native;
 using Quarenia.Common.Initializer;
 using Quarenia.FacebookServices.Android;
-using Quarenia.GoogleServices;
 using Quarenia.GoogleServices.Android;
 using Quarenia.TelmeRia;
 using Quarenia.TelmeRia.Android;
@@ -22,7 +21,6 @@ using Quarenia.BuildInfo.Android;
 using Quarenia.Network.Android;
 using Lime;
 using Quarenia.LocalNotifications.Android;
-using Quarenia.Network;
 
 namespace CyvaNex.Android
 {
@@ -65,14 +63,14 @@ namespace CyvaNex.Android
 		/// </summary>
 		void INativeEnvironment.QuareniaInitializerUsePlayGamesServices(string settingsPath)
 		{
-			var googleSettings = new SettingsProvider<GoogleSettings>(settingsPath, PersistenceLibrary.ForSettings);
+			var googleSettings = new SettingsProvider<GoogleSettings>(settingsPath, PersistenceLibrary.ForSettings, true);
 			var webClientId = googleSettings.GetValue<string>(GoogleSettings.WebClientIdAndroid);
 			PlayGamesServices.Initialize(webClientId);
 		}
 
 		void INativeEnvironment.QuareniaInitializerUseGoogle(string settingsPath)
 		{
-			var googleSettings = new SettingsProvider<GoogleSettings>(settingsPath, PersistenceLibrary.ForSettings);
+			var googleSettings = new SettingsProvider<GoogleSettings>(settingsPath, PersistenceLibrary.ForSettings, true);
 			var webClientId = googleSettings.GetValue<string>(GoogleSettings.WebClientIdAndroid);
 			// Application.InvokeOnMainThread is passed so that Google sign-in callbacks can be
 			// marshalled onto the main thread.

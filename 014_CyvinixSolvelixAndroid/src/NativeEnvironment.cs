@@ -6,13 +6,8 @@ using CyvaNex.Common.Quarenia;
 using Cyvinix.Solvelix.Common.Analytics;
 using Cyvinix.Solvelix.Common.Native;
 using Quarenia.Analytics;
-using Quarenia.Analytics.Android.Firebase;
-using Quarenia.Analytics.Android.Facebook;
 using Quarenia.Analytics.Android.Evdemex;
 using Quarenia.Solvelix.Server.Requests.Iap;
-using Lime;
-using MonoAndroid = global::Android;
-using Android.Content;
 
 #pragma warning disable 414, 3021
 

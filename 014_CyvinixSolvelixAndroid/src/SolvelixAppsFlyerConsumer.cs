@@ -27,10 +27,10 @@ namespace Cyvinix.Solvelix.Android
 
 				if (@event.Type == AnalyticsEventType.Purchase)
 				{
-                    // The purchase id is stored under the AppsFlyer parameter name for PaymentID,
+                    // The purchase id is stored under the AppsFlyer parameter name for OrderId,
                     // overwriting any earlier value.
-                    var paymentId = BaseAppsFlyerAnalyticsConsumer.EventParameterNameMap[AnalyticsEventParameterName.PaymentID];
-                    specialEvent.AdditionalFeatures[paymentId] = specialEvent.Features[AnalyticsEventParameterName.InAppPurchaseID].ToString();
+                    var paymentId = BaseAppsFlyerAnalyticsConsumer.EventParameterNameMap[AnalyticsEventParameterName.OrderId];
+                    specialEvent.AdditionalFeatures[paymentId] = specialEvent.Features[AnalyticsEventParameterName.ItemId].ToString();
 				}
 			}
 			else if (@event is CustomAnalyticsEvent customEvent)

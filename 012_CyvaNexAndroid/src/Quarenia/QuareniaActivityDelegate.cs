@@ -1,14 +1,9 @@
 using Android.App;
 using Android.OS;
-using Android.Runtime;
-using Android.Views;
 using System;
-using Android.Widget;
 using Quarenia.Native.Android;
 using Android.Content.Res;
 using Lime;
-using Android.Content;
-using Quarenia.BuildInfo.Android;
 
 namespace CyvaNex.Android.Quarenia
 {

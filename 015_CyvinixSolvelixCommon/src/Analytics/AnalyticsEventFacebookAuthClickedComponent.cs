@@ -1,7 +1,6 @@
 using Cyvinix.Core1.Common.Components;
 using CyvaNex.Common.Authorization;
 using CyvaNex.Common.Facebook.Authorization;
-using Quarenia.Analytics;
 using Lime;
 
 namespace Cyvinix.Solvelix.Common.Analytics

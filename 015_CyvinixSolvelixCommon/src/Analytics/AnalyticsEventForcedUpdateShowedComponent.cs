@@ -33,7 +33,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			// helper fires it.
 			fillStateHelper = new FillStateHelper(false, true, false, null, () =>
 			{
-                var analyticEvent = new CustomAnalyticsEvent("Updates.ForceUpdateShow", PrivacyRegulationsSeverity.Forbidden, ("count", 1));
+                var analyticEvent = new CustomAnalyticsEvent("Updates.ForceUpdateShow", PrivacyRegulationsSeverity.Violating, ("count", 1));
                 AnalyticsManager.Instance.TrackEvent(analyticEvent, new[] { SolvelixAnalytics.AnalyticsCommonTag });
             });
 		}

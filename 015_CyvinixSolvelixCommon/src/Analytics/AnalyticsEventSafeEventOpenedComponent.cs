@@ -38,7 +38,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			bool isWatchedByPlayer = safeEventComponent?.IsWatchedByPlayer == true;
 			// The first opening reports "show" and later ones report "click", because the flag
 			// below is set only after the event is sent.
-			var analyticEvent = new CustomAnalyticsEvent("EventIcon", PrivacyRegulationsSeverity.Forbidden,
+			var analyticEvent = new CustomAnalyticsEvent("EventIcon", PrivacyRegulationsSeverity.Violating,
 				("event_id", "PiggyBank"),
 				("icon_status", isWatchedByPlayer ? "click" : "show"),
 				("offer_id", 0)

@@ -27,7 +27,6 @@ using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core2.Common.IntentSystem;
 using Cyvinix.Solvelix.Common.Native;
 using Cyvinix.Solvelix.Common.Authorization;
-using Cyvinix.Solvelix.Common.Analytics;
 
 namespace Cyvinix.Solvelix.Common.Analytics
 {
@@ -240,6 +239,27 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			AnalyticsManager.Instance.UserId = LocalUserIdManager.Instance.GetSharedUserId();
 		}
 
+		/// <summary>
+		/// Sends the device and connection info once, then follows Facebook sign-in, save id and
+		/// network changes. The current account is the baseline, so a player already signed in
+		/// is not reported as connecting.
+		/// </summary>
+		public void ActivateCommon(ICommonEnvironment commonEnvironment)
+		{
+			if (isCommonActivated)
+				throw new InvalidOperationException("CommonSolvelixAnalytics already activated");
+			isCommonActivated = true;
+
+			if (this.commonEnvironment == null)
+				this.commonEnvironment = commonEnvironment;
+
+			SendUserInfoEvents();
+			lastKnownUserAccount = AuthorizationManager.Instance.UserAccount;
+			AuthorizationManager.Instance.Changed.Subscribe(ref authorizationSubscription, null, OnAuthorizationChanged);
+			SolvelixAuthorization.Instance.Changed.Subscribe(ref solvelixCommonAuthorizationSubscription, null, OnCommonSolvelixAuthorizationChanged);
+			NetworkManager.Instance.Changed.Subscribe(ref networkSubscription, null, OnNetworkStateChanged);
+		}
+
 		public void ActivateCloudSave(Func<SharedStorage, int> currentLevelFromSaveProvider)
 		{
 			if (isCloudSaveActivated) 
@@ -348,7 +368,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			var safeEventItem = SafeEventManager.Instance.GetItem(true);
 			// Wins are counted for the safe event only while it is not Inactive. The count is
 			// reset only after a completed safe event purchase.
-			if (safeEventItem.State != SafeEventManager.SafeEventState.Inactive)
+			if (safeEventItem.State != SafeEventManager.SafeEventState.Unavailable)
 				AsyncStorage2<SharedStorage>.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => storage.SafeEventLevelsWonCount++, true);
 		}
 
@@ -362,7 +382,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				return;
 
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Updates.WindowOpened",
-			                                                              PrivacyRegulationsSeverity.None,
+			                                                              PrivacyRegulationsSeverity.NonViolating,
 			                                                              ("day_id", currentQuestDayNumberProvider())),
 			                                     AnalyticsCommonTag);
 
@@ -391,7 +411,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			AsyncStorage2<SharedStorage>.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => storage.FacebookAuthenticateActionCount++, true);
 
             
-            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Facebook.Action", PrivacyRegulationsSeverity.None,
+            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Facebook.Action", PrivacyRegulationsSeverity.NonViolating,
                 ("action", authenticationActionName),
                 ("count", AsyncStorage2<SharedStorage>.Instance.Get<AnalyticsStorage>().FacebookAuthenticateActionCount),
                 ("level",commonEnvironment.PlayerLevel)),
@@ -400,7 +420,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
             // The marketing Login event is sent on connect only, not on disconnect.
             if (currentAccount is FacebookAccount)
                 AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.Login,
-				                                                        PrivacyRegulationsSeverity.None), AnalyticsMarketingTag);
+				                                                        PrivacyRegulationsSeverity.NonViolating), AnalyticsMarketingTag);
 		}
 
 		void OnCommonSolvelixAuthorizationChanged()
@@ -431,21 +451,21 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			this.lastKnownNetworkState = networkState;
 
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("InternetInfo", 
-			                                                              PrivacyRegulationsSeverity.None, 
-			                                                              ("connection", networkState == NetworkManager.NetworkState.Online ? 1 : 0)),
+			                                                              PrivacyRegulationsSeverity.NonViolating, 
+			                                                              ("connection", networkState == NetworkManager.NetworkState.Available ? 1 : 0)),
 			                                     AnalyticsCommonTag);
 		}
 
 		void SendUserInfoEvents()
 		{
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.Device", 
-			                                                              PrivacyRegulationsSeverity.None, 
+			                                                              PrivacyRegulationsSeverity.NonViolating, 
 			                                                              ("type", PlatformInfoManager.Instance.DeviceId), 
 			                                                              ("device", PlatformInfoManager.Instance.ModelId)),
 			                                     AnalyticsCommonTag);
 
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.InternetConnection",
-			                                                              PrivacyRegulationsSeverity.None,
+			                                                              PrivacyRegulationsSeverity.NonViolating,
 				("type", NetworkManager.Instance.DirectManager.ConnectionType)),
 			                                     AnalyticsCommonTag);
 		}
@@ -457,7 +477,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
             
 			AnalyticsManager.Instance.TrackEvent(
 				new CustomAnalyticsEvent("EventIcon", 
-			                             PrivacyRegulationsSeverity.None, 
+			                             PrivacyRegulationsSeverity.NonViolating, 
 			                             ("event_id", "SpecialOffer"), 
 			                             ("icon_status", byPlayer ? "click" : "show"),
 			                             ("offer_id", bundleId),
@@ -471,7 +491,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				return;
 			
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("ProgressChest.PointGain", 
-			                                                              PrivacyRegulationsSeverity.None, 
+			                                                              PrivacyRegulationsSeverity.NonViolating, 
 			                                                              ("level", commonEnvironment.PlayerLevel), 
 			                                                              ("point_count", score), 
 			                                                              ("chest_number", PlayStreakEventManager.Instance.GetItem(true).EarnedRewardsCount + 1),
@@ -499,7 +519,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			customProperties.AddRange(customRewardProperties);
 			
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("ProgressChest.Open",
-			                                                              PrivacyRegulationsSeverity.None, 
+			                                                              PrivacyRegulationsSeverity.NonViolating, 
 			                                                              customProperties.ToArray()), 
 			                                     AnalyticsCommonTag);
 		}
@@ -509,7 +529,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			if (!this.isPlayStreakEventCollectionActivated)
 				return;
 			
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("EventIcon", PrivacyRegulationsSeverity.None, 
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("EventIcon", PrivacyRegulationsSeverity.NonViolating, 
 			                                                              ("event_id", "PlayStreak"), 
 			                                                              ("icon_status", byPlayer ? "click" : "show"),
 			                                                              ("offer_id", 0)), AnalyticsCommonTag);
@@ -538,7 +558,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			if (!wasConversion)
 			{
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Conversion.Conversion",
-				                                                              PrivacyRegulationsSeverity.None,
+				                                                              PrivacyRegulationsSeverity.NonViolating,
 				                                                              ("level", commonEnvironment.PlayerLevel),
 				                                                              ("tries", currentMatch3LevelAttemptsProvider()),
 				                                                              ("day_id", currentQuestDayNumberProvider()),
@@ -577,7 +597,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			}
 			
 			var cohort			        = CohortGroupsManager.Instance.GetItem(this.cohortPayersGroupId)?.ActiveCohort?.CohortId ?? "undefined";
-            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("iap.purchase", PrivacyRegulationsSeverity.None,
+            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("iap.purchase", PrivacyRegulationsSeverity.NonViolating,
 				("transaction_id", purchase.TransactionId ?? "error"),
 				("receipt", purchase.Receipt ?? "empty"),
 				("receipt_signature", purchase.ReceiptSignature ?? "empty"),
@@ -599,15 +619,15 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				AnalyticsCommonTag);
 
             AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.Purchase,
-                             PrivacyRegulationsSeverity.None, 
-                             (AnalyticsEventParameterName.RevenueCurrency, currency),
-                             (AnalyticsEventParameterName.RevenueProductId, purchase.StoreId),
-                             (AnalyticsEventParameterName.RevenueProductValue, price),
-                             (AnalyticsEventParameterName.RevenueQuantity, 1),
-                             (AnalyticsEventParameterName.RevenueIsVerifiedTransaction, true),
-                             (AnalyticsEventParameterName.RevenueProductTransactionId, purchase.TransactionId ?? "empty"),
-                             (AnalyticsEventParameterName.RevenueReceipt, purchase.Receipt ?? "empty"),
-                             (AnalyticsEventParameterName.RevenueReceiptSignature, purchase.ReceiptSignature ?? "empty")), AnalyticsMarketingTag);
+                             PrivacyRegulationsSeverity.NonViolating, 
+                             (AnalyticsEventParameterName.Currency, currency),
+                             (AnalyticsEventParameterName.ItemId, purchase.StoreId),
+                             (AnalyticsEventParameterName.Value, price),
+                             (AnalyticsEventParameterName.Quantity, 1),
+                             (AnalyticsEventParameterName.Validated, true),
+                             (AnalyticsEventParameterName.Transaction, purchase.TransactionId ?? "empty"),
+                             (AnalyticsEventParameterName.Receipt, purchase.Receipt ?? "empty"),
+                             (AnalyticsEventParameterName.ReceiptSignature, purchase.ReceiptSignature ?? "empty")), AnalyticsMarketingTag);
 				
 			// The max-payment user info is sent only when a purchase beats the stored maximum. Its
 			// value is scaled by the shop valueness factor, for example 5 * 0.99 = 4.95.
@@ -643,7 +663,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				return;
 
             AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Conversion.FirstPurchase",
-											                              PrivacyRegulationsSeverity.None,
+											                              PrivacyRegulationsSeverity.NonViolating,
 											                              ("product", purchaseId)),
                                                   AnalyticsCommonTag);
 
@@ -666,7 +686,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
                 AsyncStorage2<SharedStorage>.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => storage.CompletedTutorials.Add(tutorialId), true);
             }
 
-            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Tutorial", PrivacyRegulationsSeverity.None,
+            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Tutorial", PrivacyRegulationsSeverity.NonViolating,
                 ("tutorial_id", tutorialId),
                 ("level",commonEnvironment.PlayerLevel)),
                                                  AnalyticsCommonTag);
@@ -683,9 +703,9 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			var purchasesCount = AsyncStorage2<SharedStorage>.Instance.Get<AnalyticsStorage>().SafeEventPurchasesCount;
 
 			//safe event started
-			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Inactive && currentSafeEventState == SafeEventManager.SafeEventState.Filling)
+			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Unavailable && currentSafeEventState == SafeEventManager.SafeEventState.Available)
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Piggybank.Start",
-				                                                              PrivacyRegulationsSeverity.None,
+				                                                              PrivacyRegulationsSeverity.NonViolating,
 				                                                              ("level", commonEnvironment.PlayerLevel)),
 				                                     AnalyticsCommonTag);
 
@@ -693,7 +713,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			// becomes the new baseline at the end.
 			if (currentSafeEventScore > lastKnownSafeEventScore)
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Piggybank.AddCoins",
-				                                                              PrivacyRegulationsSeverity.None,
+				                                                              PrivacyRegulationsSeverity.NonViolating,
 													                          ("buy_index", purchasesCount),
 				                                                              ("level", commonEnvironment.PlayerLevel),
 				                                                              ("source", "main_sequence"),
@@ -712,12 +732,12 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				
 			// A Filling to PurchaseAvailable change overrides "Full" when both happen in one
 			// notification, so only one Progress event with "CanBuy" is sent.
-			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Filling && currentSafeEventState == SafeEventManager.SafeEventState.PurchaseAvailable)
+			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Available && currentSafeEventState == SafeEventManager.SafeEventState.Purchasable)
 				progressTag = "CanBuy";
 
 			if (progressTag != string.Empty)
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Piggybank.Progress",
-				                                                              PrivacyRegulationsSeverity.None,
+				                                                              PrivacyRegulationsSeverity.NonViolating,
 				                                                              ("progress_tag", progressTag),
 				                                                              ("buy_index", purchasesCount),
 				                                                              ("level", commonEnvironment.PlayerLevel),
@@ -729,10 +749,10 @@ namespace Cyvinix.Solvelix.Common.Analytics
 
 			// A purchase counts as completed on the Purchasing to Shown change. After this event,
 			// the purchase index goes up and the levels-won counter resets for the next filling.
-			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Purchasing && currentSafeEventState == SafeEventManager.SafeEventState.Shown)
+			if (lastKnownSafeEventState == SafeEventManager.SafeEventState.Purchasing && currentSafeEventState == SafeEventManager.SafeEventState.Purchased)
 			{
 				AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Piggybank.Buy",
-				                                                              PrivacyRegulationsSeverity.None,
+				                                                              PrivacyRegulationsSeverity.NonViolating,
 				                                                              ("buy_index", purchasesCount),
 				                                                              ("level", commonEnvironment.PlayerLevel),
 				                                                              ("applied_coins", currentSafeEventScore),
@@ -766,7 +786,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			sharedUserIdToSaveIdMap.TryGetValue(LocalUserIdManager.Instance.GetSharedUserId(localStorage),
 												out var oldSaveId);
 
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.SaveRejected", PrivacyRegulationsSeverity.None,
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.SaveRejected", PrivacyRegulationsSeverity.NonViolating,
                 ("rejected_save_id", SolvelixAuthorization.Instance.SaveId),
                 ("current_save_id", oldSaveId ?? "undefined"),
                 ("current_evdemex_id", LocalUserIdManager.Instance.GetSharedUserId(localStorage)),
@@ -780,7 +800,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			sharedUserIdToSaveIdMap.TryGetValue(LocalUserIdManager.Instance.GetSharedUserId(localStorage),
 												out var oldSaveId);
 
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.SaveReplaced", PrivacyRegulationsSeverity.None,
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("UserInfo.SaveReplaced", PrivacyRegulationsSeverity.NonViolating,
 				("old_save_id", oldSaveId ?? "undefined"),
 				("new_save_id", SolvelixAuthorization.Instance.SaveId),
 				("old_evdemex_id", LocalUserIdManager.Instance.GetSharedUserId(localStorage)),
@@ -832,24 +852,24 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				if (
                     this.lastKnownBundleUpdatingStateByBundleName.TryGetValue(bundleItem.BundleDescription.BundleName,
                                                                out lastKnownUpdatingState)
-                     && lastKnownUpdatingState == AssetBundleManager.BundleUpdatingState.Updating 
-                     && bundleItem.UpdatingState != AssetBundleManager.BundleUpdatingState.Updating)
+                     && lastKnownUpdatingState == AssetBundleManager.BundleUpdatingState.Downloading 
+                     && bundleItem.UpdatingState != AssetBundleManager.BundleUpdatingState.Downloading)
 				{
 					AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Updates.PackDownloaded",
-					                                                              PrivacyRegulationsSeverity.None,
+					                                                              PrivacyRegulationsSeverity.NonViolating,
 					                                                              ("pack_name", bundleItem.BundleDescription.BundleName),
 					                                                              ("version", bundleItem.CurrentVersion)),
 					                                     AnalyticsCommonTag);
 				}
 				
-				if (bundleItem.UpdatingState == AssetBundleManager.BundleUpdatingState.Updating)
+				if (bundleItem.UpdatingState == AssetBundleManager.BundleUpdatingState.Downloading)
 				{
 					// The pending set is kept in storage and never cleared here. So PackPending is
 					// sent at most once per bundle name for a player, across later updates too.
 					var isBundleAlreadyRegisteredAsPending = AsyncStorage2<SharedStorage>.Instance.Get<AnalyticsStorage>().AlreadyPendingBundleNames.Contains(bundleName);
 					if (!isBundleAlreadyRegisteredAsPending)
 					{
-						AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Updates.PackPending", PrivacyRegulationsSeverity.None, 
+						AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Updates.PackPending", PrivacyRegulationsSeverity.NonViolating, 
 						                                                              ("pack_name", bundleName)),
 						                                     AnalyticsCommonTag);
 						AsyncStorage2<SharedStorage>.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => storage.AlreadyPendingBundleNames.Add(bundleName), true);
@@ -899,9 +919,9 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				// The install event is sent once consent reaches DataProcessingAllowed from
 				// AgreementsAccepted or Unknown. The last state is updated on every notification,
 				// so a repeat of the same state sends nothing.
-				if (currentState == GdprManager.ManagerState.DataProcessingAllowed)
-					if (lastKnownGdprState == GdprManager.ManagerState.AgreementsAccepted || lastKnownGdprState == GdprManager.ManagerState.Unknown)
-						AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.install", PrivacyRegulationsSeverity.None, 
+				if (currentState == GdprManager.ManagerState.Accepted)
+					if (lastKnownGdprState == GdprManager.ManagerState.Unaccepted || lastKnownGdprState == GdprManager.ManagerState.Disabled)
+						AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.install", PrivacyRegulationsSeverity.NonViolating, 
 							BuildMarketingPayload(
 								("country", NetworkManager.Instance.ExternalCountryCode),
 								("device_type", PlatformInfoManager.Instance.DeviceTypeValue),
@@ -936,7 +956,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 		
 		private static void SendMarketingOpenEvent()
 		{
-            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.open", PrivacyRegulationsSeverity.None, 
+            AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.open", PrivacyRegulationsSeverity.NonViolating, 
                 BuildMarketingPayload(
                     ("country", NetworkManager.Instance.ExternalCountryCode),
                     ("device_type", PlatformInfoManager.Instance.DeviceTypeValue),
@@ -947,7 +967,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
                     ("device_language", Lime.Localization.GetCurrentLanguage()),
                     ("device_region", Lime.Localization.GetCurrentLanguage())
                 )), AnalyticsCommonTag);
-            AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.Marketing, PrivacyRegulationsSeverity.None), AnalyticsMarketingTag);
+            AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.Marketing, PrivacyRegulationsSeverity.NonViolating), AnalyticsMarketingTag);
 		}
 
 		private static ValueTuple<string, object>[] BuildMarketingPayload(params ValueTuple<string, object>[] additionalPayload)
@@ -1048,16 +1068,16 @@ namespace Cyvinix.Solvelix.Common.Analytics
 					// transaction id and signature keys are dropped. The indexer read throws if
 					// the event carries no transaction id key; purchase events built in this class
 					// always set one, falling back to "empty".
-					special.Features[AnalyticsEventParameterName.RevenueReceipt] = special.Features[AnalyticsEventParameterName.RevenueProductTransactionId];
-					special.Features.Remove(AnalyticsEventParameterName.RevenueProductTransactionId);
-					special.Features.Remove(AnalyticsEventParameterName.RevenueReceiptSignature);
+					special.Features[AnalyticsEventParameterName.Receipt] = special.Features[AnalyticsEventParameterName.Transaction];
+					special.Features.Remove(AnalyticsEventParameterName.Transaction);
+					special.Features.Remove(AnalyticsEventParameterName.ReceiptSignature);
 					break;
 			}
 		}
 		
 		public static void TrackUserInfo(string parameterName, object value)
 		{
-   			var userInfoEvent = new SpecialAnalyticsEvent(AnalyticsEventType.UserInfo,PrivacyRegulationsSeverity.None);
+   			var userInfoEvent = new SpecialAnalyticsEvent(AnalyticsEventType.UserUpdate,PrivacyRegulationsSeverity.NonViolating);
    			// Add throws if the same parameter name is added twice, but each call builds a new
    			// event with a single entry.
    			userInfoEvent.AdditionalFeatures.Add(parameterName, value);
@@ -1087,16 +1107,16 @@ namespace Cyvinix.Solvelix.Common.Analytics
 		public void TrackFacebookClickedEvent()
 		{
 			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("Facebook.Pressed", 
-			                                                              PrivacyRegulationsSeverity.None,  
+			                                                              PrivacyRegulationsSeverity.NonViolating,  
 			                                                              ("level", commonEnvironment.PlayerLevel)),
 			                                     AnalyticsCommonTag);
 		}
 
 		void TryTrackMarketingEventNewDevice()
 		{
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.new_device", PrivacyRegulationsSeverity.None, 
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.new_device", PrivacyRegulationsSeverity.NonViolating, 
 			                                                              BuildMarketingPayload()), AnalyticsCommonTag);
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("NewDevice", PrivacyRegulationsSeverity.None), AnalyticsMarketingAppsFlyerTag);
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("NewDevice", PrivacyRegulationsSeverity.NonViolating), AnalyticsMarketingAppsFlyerTag);
 		}
 
 		void TryTrackMarketingEventLevel0Accomplishment()
@@ -1110,10 +1130,10 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			if (wasFirstTutorialCompleteNotified)
 				return;
 			
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.tutorial_completed", PrivacyRegulationsSeverity.None, 
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.tutorial_completed", PrivacyRegulationsSeverity.NonViolating, 
 				BuildMarketingPayload()), AnalyticsCommonTag);
 
-			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.TutorialCompleted, PrivacyRegulationsSeverity.None), AnalyticsMarketingTag);
+			AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(AnalyticsEventType.TutorialCompletion, PrivacyRegulationsSeverity.NonViolating), AnalyticsMarketingTag);
 			
 			AsyncStorage2<SharedStorage>.Change<AnalyticsStorage>((ref AnalyticsStorage storage) => storage.WasFirstTutorialCompleteNotified = true, true);
 		}
@@ -1128,7 +1148,7 @@ namespace Cyvinix.Solvelix.Common.Analytics
 			if (currentLevel == lastKnownLevel)
 				return;
 
-			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.level_achieved", PrivacyRegulationsSeverity.None, 
+			AnalyticsManager.Instance.TrackEvent(new CustomAnalyticsEvent("marketing.level_achieved", PrivacyRegulationsSeverity.NonViolating, 
 				BuildMarketingPayload(("level", commonEnvironment.PlayerLevel))), AnalyticsCommonTag);
 			
 			// The marketing achievement event is capped by the setting. The level_achieved event
@@ -1137,8 +1157,8 @@ namespace Cyvinix.Solvelix.Common.Analytics
 				marketingAnalyticsSettings.GetValueOrDefault<int>(MarketingAnalyticsSettings.MarketingAnalyticsMaxTrackedLevel);
 			if (commonEnvironment.PlayerLevel <= marketingAnalyticsMaxTrackedLevel)
 				AnalyticsManager.Instance.TrackEvent(new SpecialAnalyticsEvent(
-					AnalyticsEventType.AchievementUpdated, PrivacyRegulationsSeverity.None, 
-					(AnalyticsEventParameterName.NewAchievedLevel, commonEnvironment.PlayerLevel)), AnalyticsMarketingTag);
+					AnalyticsEventType.LevelAchieved, PrivacyRegulationsSeverity.NonViolating, 
+					(AnalyticsEventParameterName.Level, commonEnvironment.PlayerLevel)), AnalyticsMarketingTag);
 			
 			// Any change counts, not only an increase, so a lower level after a save switch is
 			// also reported and stored.

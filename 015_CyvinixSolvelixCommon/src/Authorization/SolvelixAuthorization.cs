@@ -143,11 +143,11 @@ namespace Cyvinix.Solvelix.Common.Authorization
 						ApplicationExtensions.InvokeOnMainThreadDeadlockFree(() => {
 							var saveInfo = SolvelixExtendedSaveInfo.BuildFromCompressedStorage(compressedStorage, false);
 							creatingSaveRequest = NetworkManager.Instance.ExecuteRequest<SaveGameResult>(new SaveGameAction<SolvelixExtendedSaveInfo>(saveInfo), SaveGameAction<SolvelixExtendedSaveInfo>.DefaultHandler, new RequestParams(//not batching, beacause need to get result imediatly
-								BatchingType.RequestOnly,
+								BatchingType.NoBatch,
 								default(CachingType),
 								null,
-								ClearMethod.OnComplete,
-								RepeatRequestStrategies.ExponentialBackoff(true)
+								ClearMethod.GCAfterComplete,
+								RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))
 							));
 							creatingSaveRequest.Changed += _ => stateHelper.ProcessState();
 						});
@@ -158,11 +158,11 @@ namespace Cyvinix.Solvelix.Common.Authorization
 					break;
 				case InnerState.AttachingPrimary:
 					attachingPrimaryRequest = NetworkManager.Instance.ExecuteRequest<RegisterDeviceResult>(new RegisterDeviceAction(actualSaveId, actualPrimaryUserId), RegisterDeviceAction.DefaultHandler, new RequestParams(
-						BatchingType.RequestOnly,
+						BatchingType.NoBatch,
 						default(CachingType),
 						null,
-						ClearMethod.OnComplete,
-						RepeatRequestStrategies.ExponentialBackoff(true)
+						ClearMethod.GCAfterComplete,
+						RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))
 					));
                     attachingPrimaryRequest.Changed += _ => stateHelper.ProcessState();
 					break;
@@ -173,11 +173,11 @@ namespace Cyvinix.Solvelix.Common.Authorization
 					foreach (var userId in actualSecondaryUserIds) {
 						attachingSecondaryRequests.Add(
 							NetworkManager.Instance.ExecuteRequest<RegisterDeviceResult>(new RegisterDeviceAction(actualSaveId, userId), RegisterDeviceAction.DefaultHandler, new RequestParams(
-								BatchingType.RequestOnly,
+								BatchingType.NoBatch,
 								default(CachingType),
 								null,
-								ClearMethod.OnComplete,
-								RepeatRequestStrategies.ExponentialBackoff(true)
+								ClearMethod.GCAfterComplete,
+								RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))
 							))
 						);
 					}
@@ -275,11 +275,11 @@ namespace Cyvinix.Solvelix.Common.Authorization
 							break;
 						}
 						findSaveRequest = NetworkManager.Instance.ExecuteRequest<List<FindSavesResult>>(new FindSavesAction(new FindSavesInfo(null, new[] { findSaveActiveUserId }, Enumerable.Empty<FindSavesInfo.IdInfo>())), FindSavesAction.DefaultHandler, new RequestParams(//not batching, beacause need to get result imediatly
-							BatchingType.RequestOnly,
+							BatchingType.NoBatch,
 							default(CachingType),
 							null,
-							ClearMethod.OnComplete,
-							RepeatRequestStrategies.ExponentialBackoff(true)
+							ClearMethod.GCAfterComplete,
+							RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(1))
 						));
 						findSaveRequest.Changed += request => stateHelper.ProcessState();
 					}

@@ -1,12 +1,9 @@
 using System;
 using System.IO;
-using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Store;
-using Cyvinix.Core2.Common;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.PlatformInfo;
 using Quarenia.Solvelix.Server.Requests;
-using Lime;
 using Yuzu;
 
 namespace Cyvinix.Solvelix.Common.Authorization

@@ -36,25 +36,25 @@ namespace Cyvinix.Solvelix.Common.CloudSave
         public SolvelixCloudSaveService()
         {
             this.DownloadSaveRequestParams = new RequestParams(
-                BatchingType.Solo,
+                BatchingType.NoBatch,
                 CachingType.NoCache,
                 () => SolvelixAuthorization.Instance.SaveId,
-                ClearMethod.ClearSelf,
+                ClearMethod.GCAfterComplete,
                 RepeatRequestStrategies.ExponentialBackoff(
                     true,
                     TimeSpan.FromSeconds(1),
-                    2.0f,
+                    2,
                     -1));
 
             this.UploadSaveRequestParams = new RequestParams(
-                BatchingType.Group,
+                BatchingType.Batch,
                 CachingType.NoCache,
                 () => SolvelixAuthorization.Instance.SaveId,
-                ClearMethod.ClearSelf,
+                ClearMethod.GCAfterComplete,
                 RepeatRequestStrategies.ExponentialBackoff(
                     true,
                     TimeSpan.FromSeconds(1),
-                    2.0f,
+                    2,
                     -1));
 
             this.changed = new BasicSubscriptionHelper(nameof(SolvelixCloudSaveService));

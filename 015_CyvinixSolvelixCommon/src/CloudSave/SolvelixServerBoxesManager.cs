@@ -127,10 +127,10 @@ namespace Cyvinix.Solvelix.Common.CloudSave
                         new FindSavesAction(new FindSavesInfo(requestForSaveId, Enumerable.Empty<string>(), Enumerable.Empty<FindSavesInfo.IdInfo>())),
                         FindSavesAction.DefaultHandler,
                         new RequestParams(
-                            BatchingType.NotForceMergeable,   // Пакетирование запроса позволяет быстрее отдавать данные в любой части игры, где не критично иметь актуальный аккаунт
-                            CachingType.CacheAndNetwork,
+                            BatchingType.Batch,   // Пакетирование запроса позволяет быстрее отдавать данные в любой части игры, где не критично иметь актуальный аккаунт
+                            CachingType.ForceUpdate,
                             () => SolvelixAuthorization.Instance.SaveId, // Определяет аккаунт, запрос с текущим идентификатором аккаунта
-                            ClearMethod.AfterSuccess,
+                            ClearMethod.GCAfterComplete,
                             new CompoundRepeatStrategy(
                                 // Длительная проверка для подхвата боксов из среды или иным аккаунтом
                                 RepeatRequestStrategies.FixedInterval(
@@ -229,12 +229,11 @@ namespace Cyvinix.Solvelix.Common.CloudSave
 
                     // Подготовка к парсингу
                     forConsumingBoxes.Clear();
-                    // One struct instance is reused across boxes; TryRead fills it by ref, so
-                    // fields a box's JSON does not set may keep values from the previous box.
+                    // TryRead reads each box into a new object, or null when the JSON is bad.
                     ServerBox serverBox = default;
                     foreach (var rawServerBox in currentBoxes)
                     {
-                        var result = PersistenceLibrary.ForPureJson.TryRead(rawServerBox.Value, ref serverBox);
+                        var result = PersistenceLibrary.ForPureJson.TryRead(rawServerBox.Value, out serverBox);
 
                         // Boxes that fail to parse or have no type are skipped, and the raw data
                         // stays in the response.
@@ -285,10 +284,10 @@ namespace Cyvinix.Solvelix.Common.CloudSave
                 new DeleteBoxesAction(saveId, boxesIds),
                 (ServerResponseHandler<object>)DeleteBoxesAction.DefaultHandler,
                 new RequestParams(
-                    BatchingType.NoBatching,  // Требуем быстрого удаления боксов
+                    BatchingType.NoBatch,  // Требуем быстрого удаления боксов
                     CachingType.NoCache,
                     () => SolvelixAuthorization.Instance.SaveId, // Определяет аккаунт, запрос с текущим идентификатором аккаунта
-                    ClearMethod.AfterSuccess,
+                    ClearMethod.GCAfterComplete,
                     null // Нет повторных запросов
                 )
             ).Changed += r =>

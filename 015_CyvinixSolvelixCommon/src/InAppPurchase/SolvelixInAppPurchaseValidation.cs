@@ -59,7 +59,7 @@ namespace Cyvinix.Solvelix.Common.InAppPurchase
                 {
                     // The save id lambda ties the request to the current account; retries start at
                     // 5 seconds and double.
-                    NetworkManager.Instance.ExecuteRequest(new ValidateIapAction(validateIapInfo), ValidateIapAction.DefaultHandler, new RequestParams(BatchingType.Group, CachingType.NoCache, () => SolvelixAuthorization.Instance.SaveId, ClearMethod.ClearSelf, RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5.0), 2f, -1))).Changed += networkRequest =>
+                    NetworkManager.Instance.ExecuteRequest(new ValidateIapAction(validateIapInfo), ValidateIapAction.DefaultHandler, new RequestParams(BatchingType.Batch, CachingType.NoCache, () => SolvelixAuthorization.Instance.SaveId, ClearMethod.GCAfterComplete, RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5.0), 2, -1))).Changed += networkRequest =>
                     {
                         if (!networkRequest.IsCompeteSuccessful)
                             return;
@@ -70,6 +70,15 @@ namespace Cyvinix.Solvelix.Common.InAppPurchase
             }
             // Cleared after the loop because the loop iterates readyItems and must not modify it.
             this.readyItems.Clear();
+        }
+
+        /// <summary>
+        /// Every change of the save id sends the waiting items again.
+        /// </summary>
+        void InAppPurchaseManager.IValidator.OnStart()
+        {
+            SolvelixAuthorization.Instance.Changed.Subscribe(ref this.authorizationSubscription, null, this.fillStateHelper.ModelChangedForSubscription);
+            this.fillStateHelper.Start();
         }
 
         void InAppPurchaseManager.IValidator.Validate(InAppPurchaseManager.IValidatableItem item)

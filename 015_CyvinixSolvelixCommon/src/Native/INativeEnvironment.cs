@@ -2,7 +2,7 @@ namespace Cyvinix.Solvelix.Common.Native
 {
 	using Quarenia.Analytics;
 	using Quarenia.Solvelix.Server.Requests.Iap;
-	using Net.Common.InAppPurchase;
+	using CyvaNex.Common.InAppPurchase;
 	using System.Collections.Generic;
 
 	/// <summary>

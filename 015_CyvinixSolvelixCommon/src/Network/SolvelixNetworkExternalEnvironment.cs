@@ -1,7 +1,6 @@
 namespace Cyvinix.Solvelix.Common.Network
 {
     using Cyvinix.Core1.Common.Utils;
-    using CyvaNex.Common.Network;
     using Quarenia.Network;
     using Quarenia.Solvelix.Server.Requests;
     using static Quarenia.Solvelix.Server.Requests.GetGeolocationByIpAction;
@@ -31,8 +30,8 @@ namespace Cyvinix.Solvelix.Common.Network
             this.changed = new BasicSubscriptionHelper(
                 nameof(SolvelixNetworkExternalEnvironment),
                 64,
-                onAttached: null,
-                onDetached: null,
+                onSubscribed: null,
+                onUnsubscribed: null,
                 () =>
                 {
                     // Retries start at 5 seconds and double each time, 5, 10, 20, 40 and so on,
@@ -41,14 +40,14 @@ namespace Cyvinix.Solvelix.Common.Network
                         new GetGeolocationByIpAction(),
                         GetGeolocationByIpAction.DefaultHandler,
                         new RequestParams(
-                            BatchingType.Solo,
-                            CachingType.NoUpdate,
+                            BatchingType.NoBatch,
+                            CachingType.MissingUpdate,
                             null,
-                            ClearMethod.ClearAll,
+                            ClearMethod.Manual,
                             RepeatRequestStrategies.ExponentialBackoff(
                                 true,
                                 TimeSpan.FromSeconds(5.0f),
-                                2.0f,
+                                2,
                                 -1)));
 
                     this.request.Changed += innerRequest =>

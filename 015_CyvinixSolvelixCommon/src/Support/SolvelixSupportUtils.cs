@@ -6,14 +6,14 @@ namespace Cyvinix.Solvelix.Common.Support
 	public static class SolvelixSupportUtils
 	{
 		public static void ActivateServerBoxes() {
-			SolvelixServerBoxesManager.Instance.RegisterParser(rawBox => {
+			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser(rawBox => {
 				switch (rawBox.BoxTypeIndex) {
 					case 3:
 						return SharedStorage.Instance.SoftReset;
 					default:
 						return null;
 				}
-			});
+			}));
 		}
 	}
 }

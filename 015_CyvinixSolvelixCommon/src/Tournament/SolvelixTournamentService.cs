@@ -8,7 +8,6 @@ using Cyvinix.Solvelix.Common.Authorization;
 using Quarenia.Network;
 using Quarenia.Solvelix.Server.Requests;
 using Quarenia.Solvelix.Server.Requests.Contest;
-using JuicyPlayerInfo = Quarenia.Solvelix.Server.Requests.Contest.ContestPlayerInfo;
 
 namespace Cyvinix.Solvelix.Common.Tournament
 {
@@ -51,14 +50,12 @@ namespace Cyvinix.Solvelix.Common.Tournament
 					PlayerName = info.PlayerName,
 					LocalTime = TimeManager.Instance.Now.UtcDateTime
 				}),
-				defaultHandler: RegisterContestPlayerAction.DefaultHandler,
-				requestParams: new RequestParams
-				{
-					Batching = BatchingType.Batching,
-					Caching = CachingType.NoCaching,
-					Sequentiality = () => SolvelixAuthorization.Instance.SaveId,
-					RepeatStrategy = RepeatRequestStrategies.ExponentialBackoff(retryInstantly: true, intialInterval: TimeSpan.FromSeconds(5), 2)
-				});
+				responseHandler: RegisterContestPlayerAction.DefaultHandler,
+				requestParams: new RequestParams(
+					BatchingType.Batch,
+					CachingType.NoCache,
+					() => SolvelixAuthorization.Instance.SaveId,
+					repeatStrategy: RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5), 2)));
 
 			registerPlayerRequest.Changed += r =>
 			{
@@ -112,14 +109,12 @@ namespace Cyvinix.Solvelix.Common.Tournament
 					PlayerName = info.PlayerName,
 					LocalTime = TimeManager.Instance.Now.UtcDateTime
 				}),
-				defaultHandler: SendContestScoreAction.DefaultHandler,
-				requestParams: new RequestParams
-				{
-					Batching = BatchingType.Batching,
-					Caching = CachingType.NoCaching,
-					Sequentiality = () => SolvelixAuthorization.Instance.SaveId,
-					RepeatStrategy = RepeatRequestStrategies.ExponentialBackoff(retryInstantly: true, intialInterval: TimeSpan.FromSeconds(5), 2)
-				});
+				responseHandler: SendContestScoreAction.DefaultHandler,
+				requestParams: new RequestParams(
+					BatchingType.Batch,
+					CachingType.NoCache,
+					() => SolvelixAuthorization.Instance.SaveId,
+					repeatStrategy: RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5), 2)));
 
 			sendScoreRequest.Changed += r =>
 			{
@@ -158,14 +153,12 @@ namespace Cyvinix.Solvelix.Common.Tournament
 					TeamId = info.TeamId,
 					LocalTime = TimeManager.Instance.Now.UtcDateTime
 				}),
-				defaultHandler: FetchContestTeamAction.DefaultHandler,
-				requestParams: new RequestParams
-				{
-					Batching = BatchingType.Batching,
-					Caching = CachingType.ShortTtl,
-					Sequentiality = () => SolvelixAuthorization.Instance.SaveId,
-					RepeatStrategy = RepeatRequestStrategies.ExponentialBackoff(retryInstantly: true, intialInterval: TimeSpan.FromSeconds(5), 2)
-				});
+				responseHandler: FetchContestTeamAction.DefaultHandler,
+				requestParams: new RequestParams(
+					BatchingType.Batch,
+					CachingType.ForceUpdate,
+					() => SolvelixAuthorization.Instance.SaveId,
+					repeatStrategy: RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5), 2)));
 
 			fetchTeamRequest.Changed += r =>
 			{
@@ -220,16 +213,14 @@ namespace Cyvinix.Solvelix.Common.Tournament
 					//Request player certain tournaments infos from the server
 					getConfigRequest = NetworkManager.Instance.ExecuteRequest(
 						requestAction: new GetContestsConfigAction(SolvelixAuthorization.Instance.SaveId, this.contestType),
-						defaultHandler: GetContestsConfigAction.DefaultHandler,
-						requestParams: new RequestParams
-						{
-							Batching = BatchingType.Batching,
-							Caching = CachingType.ShortTtl,
-							Sequentiality = () => SolvelixAuthorization.Instance.SaveId,
-							RepeatStrategy = new CompoundRepeatStrategy(
+						responseHandler: GetContestsConfigAction.DefaultHandler,
+						requestParams: new RequestParams(
+							BatchingType.Batch,
+							CachingType.ForceUpdate,
+							() => SolvelixAuthorization.Instance.SaveId,
+							repeatStrategy: new CompoundRepeatStrategy(
 								RepeatRequestStrategies.FixedInterval(false, TimeSpan.FromMinutes(5)),
-								RepeatRequestStrategies.ExponentialBackoff(retryInstantly: true, intialInterval: TimeSpan.FromSeconds(5), 2))
-						});
+								RepeatRequestStrategies.ExponentialBackoff(true, TimeSpan.FromSeconds(5), 2))));
 
 					getConfigRequest.Changed += r =>
 					{
