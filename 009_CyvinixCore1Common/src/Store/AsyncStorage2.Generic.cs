@@ -39,12 +39,16 @@ namespace Cyvinix.Core1.Common.Store {
 		} // Activate(..)
 
 		/// <summary>
-		/// The stored member, or a new one when none was stored yet (the new one is not stored).
+		/// The stored member; one that was not stored yet is created and stored, so that later calls
+		/// see the same member.
 		/// </summary>
 		public M Get<M>( ) where M : class, IAsyncStorage2Member, new( )
 		{
 			lock( sync ) {
-				return members.TryGetValue( KeyOf<M>( ), out var member ) ? (M)member : new M( );
+				if( !members.TryGetValue( KeyOf<M>( ), out var member ) ) {
+					members[KeyOf<M>( )] = member = new M( );
+				}
+				return (M)member;
 			}
 		} // Get<M>()
 
