@@ -69,11 +69,10 @@ namespace Robot.Layer4.Common
                 SafeEventItem safeEvent = SafeEventManager.Instance.GetItem(true);
 
                 // The safe event cutscene is wanted only while an item is in play: not when
-                // finished, absent, or ready to be granted.
+                // the event is unavailable, or purchased and ready to be granted.
                 if (
-                    safeEvent.State != SafeEventManager.SafeEventState.Finished &&
-                    safeEvent.State != SafeEventManager.SafeEventState.NoItem &&
-                    safeEvent.State != SafeEventManager.SafeEventState.ItemCanBeGranted
+                    safeEvent.State != SafeEventManager.SafeEventState.Unavailable &&
+                    safeEvent.State != SafeEventManager.SafeEventState.Purchased
                 )
                 {
                     // Once the cutscene is marked watched, the flag stays false on every later
@@ -87,7 +86,7 @@ namespace Robot.Layer4.Common
                 WinStreakEventManager.Item winStreakEvent = WinStreakEventManager.Instance.GetItem(true);
 
                 // The win-streak cutscene is shown only after the final streak is done.
-                if (winStreakEvent.State == WinStreakEventManager.WinStreakState.FinalStreakDone)
+                if (winStreakEvent.State == WinStreakEventManager.WinStreakState.Available && winStreakEvent.Level == winStreakEvent.Description.MaxLevel)
                 {
                     winStreakEventCutSceneRequired = !SharedStorage.Instance.Get<Storage>().WinStreakEventCutSceneWatched;
                 }

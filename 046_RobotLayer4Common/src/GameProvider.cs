@@ -343,7 +343,7 @@ namespace Robot.Layer4.Common
 
 		protected override void OnReplay()
 		{
-			MetaManager.Instance.TryStartLevel(MetaLevelInfo.LevelId, duplicationType: DuplicationType.SkipIfDuplicated, replayed: true);
+			MetaManager.Instance.TryStartLevel(MetaLevelInfo.LevelId, duplicationType: DuplicationType.CompareAll);
 		}
 
 		protected override void OnFailed(Match3FailReason reason)
@@ -353,13 +353,13 @@ namespace Robot.Layer4.Common
 
 			match3FailReason = reason;
 
-			// Only a time-limit fail counts toward play-streak progression. Every other reason
-			// finishes the level without it.
+			// Only a fail by the game (moves or time ran out) counts toward play-streak
+			// progression. Every other reason finishes the level without it.
 			if(reason == Match3FailReason.None)
 			{
 				//This is assumed to be a normal situation and no special actions should be taken
 			}
-			else if(reason == Match3FailReason.TimeLimit)
+			else if(reason == Match3FailReason.Game)
 			{
 				PlayStreakEventManager.Instance.TryEarnEventProgression(false, lifeConsumption == null || !lifeConsumption.IsSignificant());
 			}

@@ -8,7 +8,6 @@ using Robot.Layer3.Common;
 using Robot.Layer3.Common.Match3Game;
 using Robot.Layer3.Common.Match3Tutorials;
 using Robot.Layer3.Common.Player;
-using Robot.Layer4.Common.Match3Tutorials;
 using Cyvinix.Core1.Common;
 using Cyvinix.Core1.Common.Assets;
 using Cyvinix.Core1.Common.SettingsProvider;
@@ -944,7 +943,7 @@ namespace Robot.Layer4.Common
 		Dictionary<TutorialType, IEnumerator<object>> Match3GlobalEnvironment.IExtensionProvider.GetTutorials(
 			ITutorialsEnvironment environment)
 		{
-			return Match3TutorialsCollection.GetTutorials(environment);
+			return new Dictionary<TutorialType, IEnumerator<object>>();
 		}
 
 		Match3TutorialTiming Match3GlobalEnvironment.IExtensionProvider.GetTutorialTiming(TutorialType tutorialType)

@@ -767,11 +767,11 @@ namespace Robot.Layer4.Common {
 			commonParameters.AddRange(boostsSumDataList);
 			if (levelPlaySummary.FinishReasonsDescription != Match3FinishReasonFlags.Win) {
 				// The switch runs only when no override tag is given, because ?? evaluates its
-				// right side only on null. Any fail reason other than ExitButton or LevelFail then
+				// right side only on null. Any fail reason other than Player or Game then
 				// throws, and the finished-level intents are not built.
 				commonParameters.Add(("reason", overrideFailReasonTag ?? failReasonTag switch {
-					Match3Manager.Match3FailReason.ExitButton => "ExitButton",
-					Match3Manager.Match3FailReason.LevelFail => "Fail",
+					Match3Manager.Match3FailReason.Player => "ExitButton",
+					Match3Manager.Match3FailReason.Game => "Fail",
 					var _ => throw new ArgumentOutOfRangeException(nameof(failReasonTag), failReasonTag, null)
 				}));
 				// Goal counts are reported only for failed levels. The sum is over the remaining
@@ -1154,7 +1154,7 @@ namespace Robot.Layer4.Common {
 				case 0: ActivityManager.Instance.ShowActivity<ActivitySplash>(); break;
 				case 1: ActivityManager.Instance.ShowActivity<ActivityWorld>(); break;
 				case 2:
-					Match3MetaManager.Instance.TryStartNextLevel(Match3Manager.DuplicationType.FirstOrMoveToFirst);
+					Match3MetaManager.Instance.TryStartNextLevel(Match3Manager.DuplicationType.CompareAll);
 					// The level starts with an empty set of pre-level boosters.
 					Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));
 					ActivityManager.Instance.ShowActivity<ActivityMatch3>(); 

@@ -41,8 +41,8 @@ namespace Robot.Layer4.Common
 			var manager = Match3MetaManager.Instance;
 			// Builds the level id from the tournament city and the next level number.
 			var levelId = manager.BuildLevelId(TournamentEventLevelManager.Instance.City.Id, TournamentEventLevelManager.Instance.GetNextLevelNumber());
-			// Runs as a replay with automatic duplication handling.
-			manager.TryStartLevel(levelId, Match3Manager.DuplicationType.Auto, isReplay: true);
+			// Not queued again while the same level is already waiting.
+			manager.TryStartLevel(levelId, Match3Manager.DuplicationType.CompareAll);
 		}
 
 		int ITournamentEnvironment.GetRewardFragmentLayer() => 50;

@@ -43,6 +43,7 @@ namespace Robot.Layer3.Common.Match3Game
 
 		public enum Match3FailReason
 		{
+			None,
 			Player,
 			Game,
 		}

@@ -7,6 +7,7 @@ namespace Robot.Layer4.Common.Match3Tutorials
 	using Match3.Game.Boosters;
 	using Match3.Game.Mechanics;
 	using Match3.Game.Tutorial;
+	using Robot.Layer4.Common.Match3;
 
 	public static partial class Match3TutorialsCollection
 	{
