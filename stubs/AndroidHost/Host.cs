@@ -1,0 +1,72 @@
+// Stand-in for the Android host: creates the game's activity (048's MainActivity), raises its lifecycle, runs the engine's frames and hands on the back key.
+using System;
+using System.Reflection;
+using Lime;
+using Robot.Android;
+
+namespace AndroidHost
+{
+	/// <summary>
+	/// Android's part of a run: the activity is created, started and resumed; while it is in the
+	/// foreground the engine's window gets its frames; it is paused and stopped when it leaves the
+	/// foreground, and destroyed at the end.
+	/// </summary>
+	public class Host
+	{
+		public MainActivity Activity { get; private set; }
+
+		public bool Foreground { get; private set; }
+
+		public int Frames { get; private set; }
+
+		public void Create()
+		{
+			// The resource assembly ships beside the app and is loaded with it.
+			Assembly.Load("Assets.Android");
+			Activity = new MainActivity();
+			Activity.PerformCreate(null);
+			Activity.PerformStart();
+			Activity.PerformResume();
+			Activity.OnWindowFocusChanged(true);
+			Foreground = true;
+		}
+
+		/// <summary>One frame of the engine's loop; none runs while the activity is in the background.</summary>
+		public void Frame(float delta)
+		{
+			if (!Foreground)
+				return;
+			Application.ProcessPendingActions();
+			(Application.MainWindow as Window)?.ProcessFrame(delta);
+			Frames++;
+		}
+
+		public void BackPressed() => Activity.OnBackPressed();
+
+		public void ToBackground()
+		{
+			if (!Foreground)
+				return;
+			Activity.OnWindowFocusChanged(false);
+			Activity.PerformPause();
+			Activity.PerformStop();
+			Foreground = false;
+		}
+
+		public void ToForeground()
+		{
+			if (Foreground)
+				return;
+			Activity.PerformStart();
+			Activity.PerformResume();
+			Activity.OnWindowFocusChanged(true);
+			Foreground = true;
+		}
+
+		public void Destroy()
+		{
+			ToBackground();
+			Activity.PerformDestroy();
+		}
+	}
+}

@@ -1,0 +1,85 @@
+// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N] [--port P] [--data DIR]`; stdin lines `back`, `pause`, `resume`, `quit`.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+
+namespace AndroidHost
+{
+	public static class Program
+	{
+		private const float FrameDelta = 1 / 60f;
+
+		/// <summary>
+		/// Runs until `quit`, the end of stdin or, with --frames, that many frames. The game's server
+		/// stand-in listens on --port (else a free port) and the game is pointed at it through the
+		/// settings of its Data bundle (--data, else ./Data). The game's log reaches the console through
+		/// the engine's logger, to which the game connects it (Log.ConnectBasicToLime).
+		/// </summary>
+		public static int Main(string[] args)
+		{
+			var frames = Option(args, "--frames");
+			using (var server = new GameServer.Server(Option(args, "--port") ?? 0)) {
+				var settingOverride = ServerSetting.PointAt(TextOption(args, "--data") ?? "Data", server.Url);
+				Console.WriteLine("Game server stand-in at " + server.Url);
+				try {
+					Run(frames);
+				} catch (Exception e) {
+					// The app dies as it would on a device, its stack trace in the log.
+					Console.Error.WriteLine(e);
+					return 1;
+				} finally {
+					File.Delete(settingOverride);
+				}
+			}
+			return 0;
+		}
+
+		private static void Run(int? frames)
+		{
+			var commands = new ConcurrentQueue<string>();
+			new Thread(() => {
+				string line;
+				while ((line = Console.ReadLine()) != null)
+					commands.Enqueue(line.Trim());
+				// Without a frame count the run ends with its input.
+				if (frames == null)
+					commands.Enqueue("quit");
+			}) { IsBackground = true }.Start();
+
+			var host = new Host();
+			host.Create();
+			var quit = false;
+			while (!quit && (frames == null || host.Frames < frames)) {
+				while (commands.TryDequeue(out var command)) {
+					switch (command) {
+						case "back":
+							host.BackPressed();
+							break;
+						case "pause":
+							host.ToBackground();
+							break;
+						case "resume":
+							host.ToForeground();
+							break;
+						case "quit":
+							quit = true;
+							break;
+					}
+				}
+				host.Frame(FrameDelta);
+				Thread.Sleep(TimeSpan.FromSeconds(FrameDelta));
+			}
+			host.Destroy();
+			Console.WriteLine($"Activity destroyed after {host.Frames} frames");
+		}
+
+		private static int? Option(string[] args, string name) => TextOption(args, name) is { } text ? int.Parse(text) : null;
+
+		private static string TextOption(string[] args, string name)
+		{
+			var index = Array.IndexOf(args, name);
+			return index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+		}
+	}
+}
