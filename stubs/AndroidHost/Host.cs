@@ -36,7 +36,6 @@ namespace AndroidHost
 		{
 			if (!Foreground)
 				return;
-			Application.ProcessPendingActions();
 			(Application.MainWindow as Window)?.ProcessFrame(delta);
 			Frames++;
 		}

@@ -28,7 +28,7 @@ namespace Lime
 				mainThread.Add(action);
 		}
 
-		/// <summary>Runs what was queued for the next update and for the main thread (called by the host once a frame).</summary>
+		/// <summary>Runs what was queued for the next update and for the main thread (each frame runs them first).</summary>
 		public static void ProcessPendingActions()
 		{
 			List<Action> actions;

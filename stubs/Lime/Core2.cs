@@ -220,6 +220,7 @@ namespace Lime
 		/// <summary>One frame of the device's loop: the update, then the render.</summary>
 		public void ProcessFrame(float delta)
 		{
+			Application.ProcessPendingActions();
 			FPS = delta > 0 ? 1 / delta : 0;
 			Updating?.Invoke(delta);
 			IsRenderingPhase = true;

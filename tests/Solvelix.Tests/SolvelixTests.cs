@@ -98,7 +98,6 @@ public class SolvelixTests
 		for (var i = 0; i < 250; i++) {
 			if (condition())
 				return;
-			Lime.Application.ProcessPendingActions();
 			TestGame.Frame();
 			Thread.Sleep(20);
 		}
