@@ -13,6 +13,20 @@ using Lime;
 using Quarenia.GoogleServices;
 using Xunit;
 
+/// <summary>A reward item that counts how often it was applied (shared by the CyvaNex tests).</summary>
+internal class Gem : IRewardItem
+{
+	public int Applied;
+	string IListEntity.EntityId => "gem";
+	IListEntity.AfterType IListEntity.IsAfterOf(IListEntity another, bool updatePreferred) => IListEntity.AfterType.None;
+	string IRewardItem.GetModeMarkerId() => "Gem";
+	void IRewardItem.Fill(Widget placeholder, IEnumerable<INumberAcceptor> numbers, IEnumerable<ITextAcceptor> texts) { }
+	void IRewardItem.Apply() => Applied++;
+	IRewardItem IRewardItem.BuildForApplying() => this;
+	bool IRewardItem.TryMergeWith(IRewardItem another) => false;
+	IRewardItem IRewardItem.CloneForMerge() => this;
+}
+
 [Collection("Game")]
 public class CyvaNexATests
 {
@@ -53,19 +67,6 @@ public class CyvaNexATests
 					return false;
 				}).Start();
 		}
-	}
-
-	private class Gem : IRewardItem
-	{
-		public int Applied;
-		string IListEntity.EntityId => "gem";
-		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity another, bool updatePreferred) => IListEntity.AfterType.None;
-		string IRewardItem.GetModeMarkerId() => "Gem";
-		void IRewardItem.Fill(Widget placeholder, IEnumerable<INumberAcceptor> numbers, IEnumerable<ITextAcceptor> texts) { }
-		void IRewardItem.Apply() => Applied++;
-		IRewardItem IRewardItem.BuildForApplying() => this;
-		bool IRewardItem.TryMergeWith(IRewardItem another) => false;
-		IRewardItem IRewardItem.CloneForMerge() => this;
 	}
 
 	private class PurchaseEnvironment : InGamePurchaseManager.IEnvironment { }

@@ -90,19 +90,6 @@ public class CyvaNexBTests
 		public void OnInfoPresenting(string bundleId, bool byPlayer) { }
 	}
 
-	private class Gem : IRewardItem
-	{
-		public int Applied;
-		string IListEntity.EntityId => "gem";
-		IListEntity.AfterType IListEntity.IsAfterOf(IListEntity another, bool updatePreferred) => IListEntity.AfterType.None;
-		string IRewardItem.GetModeMarkerId() => "Gem";
-		void IRewardItem.Fill(Widget placeholder, IEnumerable<INumberAcceptor> numbers, IEnumerable<ITextAcceptor> texts) { }
-		void IRewardItem.Apply() => Applied++;
-		IRewardItem IRewardItem.BuildForApplying() => this;
-		bool IRewardItem.TryMergeWith(IRewardItem another) => false;
-		IRewardItem IRewardItem.CloneForMerge() => this;
-	}
-
 	/// <summary>
 	/// The shared test game with the part's Data folder added to its assets and the transitions
 	/// the events read; the events are activated once, as the game does.
