@@ -1,7 +1,6 @@
-// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N] [--port P] [--data DIR]`; stdin lines `back`, `pause`, `resume`, `quit`.
+// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N]`; stdin lines `back`, `pause`, `resume`, `quit`.
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Threading;
 
 namespace AndroidHost
@@ -12,15 +11,13 @@ namespace AndroidHost
 
 		/// <summary>
 		/// Runs until `quit`, the end of stdin or, with --frames, that many frames. The game's server
-		/// stand-in listens on --port (else a free port) and the game is pointed at it through the
-		/// settings of its Data bundle (--data, else ./Data). The game's log reaches the console through
-		/// the engine's logger, to which the game connects it (Log.ConnectBasicToLime).
+		/// stand-in listens where the game's server setting points. The game's log reaches the console
+		/// through the engine's logger, to which the game connects it (Log.ConnectBasicToLime).
 		/// </summary>
 		public static int Main(string[] args)
 		{
 			var frames = Option(args, "--frames");
-			using (var server = new GameServer.Server(Option(args, "--port") ?? 0)) {
-				var settingOverride = ServerSetting.PointAt(TextOption(args, "--data") ?? "Data", server.Url);
+			using (var server = new GameServer.Server(ServerSetting.Port())) {
 				Console.WriteLine("Game server stand-in at " + server.Url);
 				try {
 					Run(frames);
@@ -28,8 +25,6 @@ namespace AndroidHost
 					// The app dies as it would on a device, its stack trace in the log.
 					Console.Error.WriteLine(e);
 					return 1;
-				} finally {
-					File.Delete(settingOverride);
 				}
 			}
 			return 0;
@@ -74,12 +69,10 @@ namespace AndroidHost
 			Console.WriteLine($"Activity destroyed after {host.Frames} frames");
 		}
 
-		private static int? Option(string[] args, string name) => TextOption(args, name) is { } text ? int.Parse(text) : null;
-
-		private static string TextOption(string[] args, string name)
+		private static int? Option(string[] args, string name)
 		{
 			var index = Array.IndexOf(args, name);
-			return index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+			return index >= 0 && index + 1 < args.Length ? int.Parse(args[index + 1]) : null;
 		}
 	}
 }

@@ -1,23 +1,20 @@
-// Stand-in for the Android host: points the game's server setting (ServerConfig.ServerUrl) at the server stand-in through the settings override the game layers on top.
-using System.IO;
+// Stand-in for the Android host: reads where the game's server setting (ServerConfig.ServerUrl in Master/CloudSettings.json of the Data bundle) points, so the server stand-in is started there.
+using System;
+using System.IO.Compression;
+using System.Reflection;
 using System.Text.Json.Nodes;
 
 namespace AndroidHost
 {
 	public static class ServerSetting
 	{
-		/// <summary>
-		/// Writes Master/CloudSettings.Override.json beside Master/CloudSettings.json in the bundle
-		/// folder: the same ServerConfig with the server's url. Returns the written file.
-		/// </summary>
-		public static string PointAt(string bundleFolder, string serverUrl)
+		/// <summary>The port of ServerConfig.ServerUrl in the Data bundle that the resource assembly carries.</summary>
+		public static int Port()
 		{
-			var master = Path.Combine(bundleFolder, "Master");
-			var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(master, "CloudSettings.json")));
-			settings["ServerConfig"]["ServerUrl"] = serverUrl;
-			var path = Path.Combine(master, "CloudSettings.Override.json");
-			File.WriteAllText(path, new JsonObject { ["ServerConfig"] = settings["ServerConfig"].DeepClone() }.ToJsonString());
-			return path;
+			using var pack = Assembly.Load("Assets.Android").GetManifestResourceStream("Assets.Android.Data.Android");
+			using var bundle = new ZipArchive(pack);
+			using var settings = bundle.GetEntry("Master/CloudSettings.json").Open();
+			return new Uri((string)JsonNode.Parse(settings)["ServerConfig"]["ServerUrl"]).Port;
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using Yuzu;
 using Yuzu.Json;
 
@@ -135,13 +136,22 @@ namespace Lime
 			this.flags = flags;
 		}
 
-		private static string Unpack(string path)
+		/// <summary>A bundle packed into a resource of one of the app's assemblies, unpacked like a pack file.</summary>
+		public PackedAssetBundle(string resourceId, string resourceAssemblyName) : base(Unpack(resourceId, () =>
+			(AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == resourceAssemblyName) ?? Assembly.Load(resourceAssemblyName))
+				.GetManifestResourceStream(resourceId) ?? throw new FileNotFoundException("Asset bundle not found", resourceId)))
 		{
-			if (Directory.Exists(path))
-				return path;
+			packPath = resourceId;
+		}
+
+		private static string Unpack(string path) => Directory.Exists(path) ? path : Unpack(path, () => File.OpenRead(path));
+
+		private static string Unpack(string path, Func<Stream> open)
+		{
 			var folder = Path.Combine(Path.GetTempPath(), "lime-packs", Guid.NewGuid().ToString("N"));
 			try {
-				ZipFile.ExtractToDirectory(path, folder);
+				using var pack = open();
+				ZipFile.ExtractToDirectory(pack, folder);
 			} catch (System.Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
 				throw new Lime.Exception("Can't open asset bundle '{0}': {1}", path, e.Message);
 			}

@@ -98,9 +98,9 @@ public class CyvaNexBTests
 	{
 		TestGame.Ensure();
 		var data = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!Directory.Exists(Path.Combine(data.FullName, "013_CyvaNexCommon", "Data")))
+		while (!File.Exists(Path.Combine(data.FullName, "Robot.sln")))
 			data = data.Parent;
-		AssetBundle.Current = new AggregateAssetBundle(AssetBundle.Current, new UnpackedAssetBundle(Path.Combine(data.FullName, "013_CyvaNexCommon", "Data")));
+		AssetBundle.Current = new AggregateAssetBundle(AssetBundle.Current, new UnpackedAssetBundle(Path.Combine(data.FullName, "Data")));
 		if (TransitionalNumberManager.Instance == null)
 			TransitionalNumberManager.Activate(Game.Root);
 		WinStreakEventManager.Activate("Group_EventWinStreak/Master/WinStreakEventDescription", 10);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using AndroidHost;
 using CyvaNex.Common.Network;
 using Cyvinix.Core1.Common.Store;
@@ -18,8 +17,7 @@ public class StartTests
 	[Fact]
 	public void TheHostStartsTheGameRunsItsFramesAndHandsOnTheBackPress()
 	{
-		using var server = new GameServer.Server();
-		ServerSetting.PointAt(Path.Combine(AppContext.BaseDirectory, "Data"), server.Url);
+		using var server = new GameServer.Server(ServerSetting.Port());
 		var host = new Host();
 		host.Create();
 		for (var i = 0; i < 600 && NetworkManager.Instance == null; i++)

@@ -69,11 +69,22 @@ namespace Cyvinix.Core1.Common.Store {
 				changing[KeyOf<M>( )] = member;
 				return;
 			}
+			Byte[] before = null;
 			lock( storage.sync ) {
-				member = storage.members.TryGetValue( KeyOf<M>( ), out var stored ) ? (M)stored.Clone( ) : new M( );
+				if( storage.members.TryGetValue( KeyOf<M>( ), out var stored ) ) {
+					before = storage.Serialize( stored );
+					member = (M)stored.Clone( );
+				} else {
+					member = new M( );
+				}
 			}
 			changing[KeyOf<M>( )] = member;
 			try { change( ref member ); member = (M)changing[KeyOf<M>( )]; } finally { changing.Remove( KeyOf<M>( ) ); }
+			// A change that leaves a stored member as it was is no change: nothing is stored, saved
+			// or notified (so a subscriber that stamps its own member on any change stops there).
+			if( before != null && before.AsSpan( ).SequenceEqual( storage.Serialize( member ) ) ) {
+				return;
+			}
 			lock( storage.sync ) {
 				storage.members[KeyOf<M>( )] = member;
 				storage.ChangeDate = DateTimeOffset.UtcNow;
@@ -185,6 +196,13 @@ namespace Cyvinix.Core1.Common.Store {
 		} // Saved(..)
 
 		private static String KeyOf<M>( ) => typeof( M ).FullName;
+
+		private Byte[] Serialize( IAsyncStorage2Member member )
+		{
+			var stream = new MemoryStream( );
+			( persistence ?? PersistenceLibrary.ForGameProgress ).WriteObject( storagePath, stream, member, format );
+			return stream.ToArray( );
+		} // Serialize(..)
 
 		private void Load( )
 		{

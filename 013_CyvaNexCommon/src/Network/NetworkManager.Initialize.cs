@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using CyvaNex.Common.Quarenia;
 using Quarenia.Network;
 using Quarenia.Network.RequestActions;
 
@@ -12,6 +13,7 @@ namespace CyvaNex.Common.Network
 		/// </summary>
 		private void Initialize()
 		{
+			QuareniaInitializer.Instance.UseNetwork();
 			DirectManager.Changed += OnModelChanged;
 			externalEnvironment?.Changed.Subscribe(ref externalEnvironmentSubscription, null, Changed.Notify);
 			fillStateHelper.Start();
