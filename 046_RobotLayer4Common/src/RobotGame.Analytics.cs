@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
@@ -43,8 +44,9 @@ namespace Robot.Layer4.Common {
 			// per-level counters in FillStateCommonEnvironment, any other change only notifies.
 			this.solvelixCommonEnvironmentSubscriptionHelper = new BasicSubscriptionHelper(nameof(SolvelixAnalytics.ICommonEnvironment));
 			this.commonEnvironmentFillStateHelper = new FillStateHelper(true, true, FillStateCommonEnvironment);
+			// The first call, on subscribing, names no segments (null).
 			SharedStorage.Instance.DataChanged.Subscribe(ref this.analyticsStorageSubscription, null, (IEnumerable<System.Type> segments) => {
-				foreach (var segment in segments) {
+				foreach (var segment in segments ?? Enumerable.Empty<System.Type>()) {
 					OnChangeIsTrackedSegments(segment);
 				}
 			});

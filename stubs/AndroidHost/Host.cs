@@ -1,6 +1,8 @@
 // Stand-in for the Android host: creates the game's activity (048's MainActivity), raises its lifecycle, runs the engine's frames and hands on the back key.
 using System;
+using System.IO;
 using System.Reflection;
+using System.Xml.Linq;
 using Lime;
 using Robot.Android;
 
@@ -21,8 +23,13 @@ namespace AndroidHost
 
 		public void Create()
 		{
-			// The resource assembly ships beside the app and is loaded with it.
+			// The resource assembly ships beside the app and is loaded with it; the package's
+			// meta-data comes from the app's manifest.
 			Assembly.Load("Assets.Android");
+			var android = XNamespace.Get("http://schemas.android.com/apk/res/android");
+			var metaData = global::Android.App.Application.Context.PackageManager.GetApplicationInfo(null, 0).MetaData;
+			foreach (var entry in XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Descendants("meta-data"))
+				metaData.PutString((string)entry.Attribute(android + "name"), (string)entry.Attribute(android + "value"));
 			Activity = new MainActivity();
 			Activity.PerformCreate(null);
 			Activity.PerformStart();

@@ -312,14 +312,14 @@ namespace Lime
 
 		/// <summary>
 		/// Reads a scene file of the current asset bundle through the serializer. The game's art is not
-		/// here: a scene of an art folder (Assets_*) that the bundle lacks loads as a blank node of the
+		/// here: a scene of an art folder (Assets, Assets_*) that the bundle lacks loads as a blank node of the
 		/// asked type. Any other missing file throws.
 		/// </summary>
 		public static Node Load(string path) => Load<Node>(path);
 
 		public static T Load<T>(string path, T instance = null, bool ignoreExternals = false) where T : Node
 		{
-			if (!AssetBundle.Current.FileExists(path) && path.Split('/').Any(folder => folder.StartsWith("Assets_"))) {
+			if (!AssetBundle.Current.FileExists(path) && path.Split('/').Any(folder => folder.StartsWith("Assets"))) {
 				Logger.Write("Scene '{0}' is not in the bundle: a blank placeholder stands for it", path);
 				var blank = instance ?? (T)Activator.CreateInstance(typeof(T), true);
 				blank.ContentsPath = path;

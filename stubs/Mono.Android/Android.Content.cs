@@ -108,7 +108,7 @@ namespace Android.Content.PM
 		Portrait = 1,
 	}
 
-	// The app's one package: no manifest stands behind it, so its meta-data starts empty and its version unset.
+	// The app's one package: its meta-data is what the host puts there from the app's manifest; its version is unset.
 	public partial class PackageManager : Java.Lang.Object
 	{
 		readonly PackageInfo packageInfo = new PackageInfo ();

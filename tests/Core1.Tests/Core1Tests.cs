@@ -71,6 +71,23 @@ public class Core1Tests
 		subscription.Unsubscribe();
 	}
 
+	[Fact]
+	public void AChangeThatLeavesTheMemberAsItWasIsNotNotified()
+	{
+		SharedStorage.Activate(TempFile("stamp.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+		var notifications = 0;
+		ISubscription subscription = null;
+		// As SessionsManager does: any change stamps a member, which is itself a change.
+		SharedStorage.Instance.DataChanged.Subscribe(ref subscription, null, _ => {
+			notifications++;
+			SharedStorage.Change((ref CounterMember member) => member.Value = 1);
+		});
+		Assert.Equal(2, notifications);
+		SharedStorage.Change((ref CounterMember member) => member.Value = 1);
+		Assert.Equal(2, notifications);
+		subscription.Unsubscribe();
+	}
+
 	public class SumEntity : IMergeableEntity
 	{
 		public int Sum;

@@ -1,9 +1,10 @@
-using System;
 using AndroidHost;
 using CyvaNex.Common.Network;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.GameSystem;
+using Robot.Layer3.Common.Match3Meta;
+using Robot.Layer3.Common.QuestSystem;
 using Xunit;
 
 public class StartTests
@@ -20,12 +21,16 @@ public class StartTests
 		using var server = new GameServer.Server(ServerSetting.Port());
 		var host = new Host();
 		host.Create();
-		for (var i = 0; i < 600 && NetworkManager.Instance == null; i++)
+		// The game shows its first activity once every initialization step has run.
+		for (var i = 0; i < 600 && ActivityManager.Instance?.GetActivity() == null; i++)
 			host.Frame(1 / 60f);
+		Assert.NotNull(ActivityManager.Instance.GetActivity());
 		Assert.True(Game.Instance.FrameIndex > 0);
 		Assert.NotNull(SharedStorage.Instance);
 		Assert.NotNull(LocalEncryptedStorage.Instance);
 		Assert.NotNull(NetworkManager.Instance);
+		Assert.NotNull(QuestManager.Instance);
+		Assert.NotNull(Match3MetaManager.Instance);
 
 		var activity = ActivityManager.Instance.ShowActivity<BackActivity>();
 		host.Frame(1 / 60f);
