@@ -266,6 +266,7 @@ namespace Lime
 			Activity = activity;
 			if (first)
 				onCreate?.Invoke ();
+			Created?.Invoke (activity, bundle);
 		}
 	}
 }
