@@ -101,7 +101,6 @@ namespace Lime
 				throw new FileNotFoundException("Asset bundle not found", path);
 		}
 
-
 		public static bool IsBundleCorrupted(string path) { if (Directory.Exists(path)) return false; try { using var z = System.IO.Compression.ZipFile.OpenRead(path); return false; } catch (System.Exception) { return true; } }
 	}
 

@@ -149,6 +149,11 @@ namespace Lime
 		private static string Unpack(string path, Func<Stream> open)
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "lime-packs", Guid.NewGuid().ToString("N"));
+			// A bundle the app never disposes is removed when the app ends.
+			AppDomain.CurrentDomain.ProcessExit += (_, _) => {
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			};
 			try {
 				using var pack = open();
 				ZipFile.ExtractToDirectory(pack, folder);

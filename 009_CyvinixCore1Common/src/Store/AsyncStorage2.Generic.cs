@@ -80,14 +80,17 @@ namespace Cyvinix.Core1.Common.Store {
 			}
 			changing[KeyOf<M>( )] = member;
 			try { change( ref member ); member = (M)changing[KeyOf<M>( )]; } finally { changing.Remove( KeyOf<M>( ) ); }
-			// A change that leaves a stored member as it was is no change: nothing is stored, saved
-			// or notified (so a subscriber that stamps its own member on any change stops there).
-			if( before != null && before.AsSpan( ).SequenceEqual( storage.Serialize( member ) ) ) {
-				return;
-			}
+			// A change that leaves what is saved of a stored member as it was is kept, but it is no
+			// change: nothing is dated, saved or notified.
+			var unchanged = before != null && before.AsSpan( ).SequenceEqual( storage.Serialize( member ) );
 			lock( storage.sync ) {
 				storage.members[KeyOf<M>( )] = member;
-				storage.ChangeDate = DateTimeOffset.UtcNow;
+				if( !unchanged ) {
+					storage.ChangeDate = DateTimeOffset.UtcNow;
+				}
+			}
+			if( unchanged ) {
+				return;
 			}
 			member.OnChanged( );
 			storage.Saved( saveImmediately );
