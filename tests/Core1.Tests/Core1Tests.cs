@@ -165,27 +165,13 @@ public class Core1Tests
 		Assert.Equal(6, subscription.GetIndex());
 	}
 
-	private class Session : INativeEnvironment
-	{
-		public event Action LowMemoryRisen;
-		public event Action SessionBegan;
-		public event Action SessionEnded;
-		public void OnInitializing() { }
-		public string ProcessBundleShortNameToPlatformDependent(string bundleShortName) => bundleShortName;
-		public bool TryGetResourceAssembly(out string assemblyName) => (assemblyName = null) != null;
-		public long GetProcessSystemMemoryUsageBytes() => 0;
-		public Stream GetBuiltInSettingsFileStream() => null;
-		public bool CheckBundleIsBuiltIn(string bundleId, out string path, out string assemblyName) => (path = assemblyName = null) != null;
-		public StorageManager.INativeEnvironment CreateStorageManagerNativeEnvironment() => null;
-	}
-
 	[Fact]
 	public void InGameTimeIsKeptAcrossSessions()
 	{
 		SharedStorage.Activate(TempFile("shared.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
 		if (NativeEnvironment.Instance == null)
 		{
-			NativeEnvironment.Initialize(new Session());
+			NativeEnvironment.Initialize(new Device());
 		}
 		TimeManager.Resetup(new BasicTimeManager());
 		Thread.Sleep(50);

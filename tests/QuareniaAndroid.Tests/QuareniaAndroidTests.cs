@@ -28,25 +28,6 @@ namespace QuareniaAndroid.Tests
 				Delegate.ActivityResult?.Invoke(requestCode, resultCode, data);
 		}
 
-		private class HostDelegate : IActivityDelegate
-		{
-			public IActivityDelegate.ActivityResultDelegate ActivityResult;
-			public event Action<Activity, Bundle> Created;
-			public event Action<Activity> Started;
-			public event Action<Activity> Resumed;
-			public event Action<Activity> Paused;
-			public event Action<Activity> Stopped;
-			public event Action<Activity> Destroying;
-			public event Action<Configuration> ConfigurationChanged;
-			public event IActivityDelegate.RequestPermissionsResultHandler RequestPermissionsResult;
-
-			event IActivityDelegate.ActivityResultDelegate IActivityDelegate.ActivityResult
-			{
-				add => ActivityResult += value;
-				remove => ActivityResult -= value;
-			}
-		}
-
 		private static readonly HostActivity activity = new HostActivity();
 
 		private static QuareniaInitializer Start()

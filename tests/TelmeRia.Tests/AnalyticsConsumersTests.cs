@@ -16,19 +16,6 @@ namespace TelmeRia.Tests
 	[Collection("QuareniaInitializer")]
 	public class AnalyticsConsumersTests
 	{
-		class HostActivityDelegate : IActivityDelegate
-		{
-			public event Action<Activity, Bundle> Created;
-			public event Action<Activity> Started;
-			public event Action<Activity> Resumed;
-			public event Action<Activity> Paused;
-			public event Action<Activity> Stopped;
-			public event Action<Activity> Destroying;
-			public event Action<Configuration> ConfigurationChanged;
-			public event IActivityDelegate.ActivityResultDelegate ActivityResult;
-			public event IActivityDelegate.RequestPermissionsResultHandler RequestPermissionsResult;
-		}
-
 		class UnknownEvent : AnalyticsEvent
 		{
 			public UnknownEvent() : base(AnalyticsEventType.CustomEvent, default) { }
@@ -40,7 +27,7 @@ namespace TelmeRia.Tests
 		{
 			var activity = new Activity();
 			var nextFrame = new List<Action>();
-			QuareniaInitializer.Instance.Native(activity, new HostActivityDelegate());
+			QuareniaInitializer.Instance.Native(activity, new HostDelegate());
 			QuareniaInitializer.Instance.Analytics(nextFrame.Add, false);
 			var manager = AnalyticsManager.Instance;
 			manager.Register(new FirebaseConsumer());

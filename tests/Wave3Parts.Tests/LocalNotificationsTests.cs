@@ -15,24 +15,11 @@ using Xunit;
 
 public class LocalNotificationsTests
 {
-	private class Lifecycle : IActivityDelegate
-	{
-		public event Action<Activity, Bundle> Created;
-		public event Action<Activity> Started;
-		public event Action<Activity> Resumed;
-		public event Action<Activity> Paused;
-		public event Action<Activity> Stopped;
-		public event Action<Activity> Destroying;
-		public event Action<Configuration> ConfigurationChanged;
-		public event IActivityDelegate.ActivityResultDelegate ActivityResult;
-		public event IActivityDelegate.RequestPermissionsResultHandler RequestPermissionsResult;
-	}
-
 	[Fact]
 	public void SchedulesShowsAndCancelsNotification()
 	{
 		var activity = new Activity();
-		QuareniaInitializer.Instance.Native(activity, new Lifecycle());
+		QuareniaInitializer.Instance.Native(activity, new HostDelegate());
 		QuareniaInitializer.Instance.LocalNotification();
 		LocalNotificationManager.Instance.RegisterNotification(new NotificationDescription { Id = 7, Tittle = "Lives", Message = "Full again", Delay = TimeSpan.FromMinutes(5) });
 		var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
