@@ -1,4 +1,3 @@
-using AndroidHost;
 using CyvaNex.Common.Network;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core2.Common.ActivitiesSystem;
@@ -18,12 +17,8 @@ public class StartTests
 	[Fact]
 	public void TheHostStartsTheGameRunsItsFramesAndHandsOnTheBackPress()
 	{
-		using var server = new GameServer.Server(ServerSetting.Port());
-		var host = new Host();
-		host.Create();
 		// The game shows its first activity once every initialization step has run.
-		for (var i = 0; i < 600 && ActivityManager.Instance?.GetActivity() == null; i++)
-			host.Frame(1 / 60f);
+		var host = GameRun.Started;
 		Assert.NotNull(ActivityManager.Instance.GetActivity());
 		Assert.True(Game.Instance.FrameIndex > 0);
 		Assert.NotNull(SharedStorage.Instance);
@@ -36,6 +31,5 @@ public class StartTests
 		host.Frame(1 / 60f);
 		host.BackPressed();
 		Assert.True(activity.BackPressed);
-		host.Destroy();
 	}
 }
