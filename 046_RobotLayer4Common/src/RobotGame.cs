@@ -1242,6 +1242,7 @@ namespace Robot.Layer4.Common {
 			QuareniaInitializer.Instance.UseDeviceInfo();
 			QuareniaInitializer.Instance.UseBuildInfo();
 			QuareniaInitializer.Instance.UseNotifications();
+			QuareniaInitializer.Instance.UseRateApp();
 			yield return null;
 			{
 				// Server settings must be loaded before the network manager is activated below.
