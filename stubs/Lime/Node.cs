@@ -150,8 +150,8 @@ namespace Lime
 			return null;
 		}
 
-		public Node FindNode(string path) => TryFindNode(path) ?? throw new Lime.Exception("'{0}' not found for '{1}'", path, ToString());
-		public T Find<T>(string id) where T : Node => TryFind<T>(id) ?? throw new Lime.Exception("'{0}' of type {1} not found for '{2}'", id, typeof(T).Name, ToString());
+		public Node FindNode(string path) => TryFindNode(path) ?? BlankChild<Node>(path) ?? throw new Lime.Exception("'{0}' not found for '{1}'", path, ToString());
+		public T Find<T>(string id) where T : Node => TryFind<T>(id) ?? BlankChild<T>(id) ?? throw new Lime.Exception("'{0}' of type {1} not found for '{2}'", id, typeof(T).Name, ToString());
 		public T TryFind<T>(string id) where T : Node => TryFindNode(id) as T;
 		public bool TryFind<T>(string id, out T node) where T : Node => (node = TryFind<T>(id)) != null;
 		public T Find<T>(string format, params object[] args) where T : Node => Find<T>(string.Format(format, args));
@@ -310,20 +310,53 @@ namespace Lime
 
 		public override string ToString() => $"{GetType().Name} '{Id}'";
 
+		/// <summary>True for a scene that the bundle lacks and that a blank placeholder stands for.</summary>
+		private bool blank;
+
 		/// <summary>
-		/// Reads a scene file of the current asset bundle through the serializer. The game's art is not
-		/// here: a scene of an art folder (Assets, Assets_*) that the bundle lacks loads as a blank node of the
-		/// asked type. Any other missing file throws.
+		/// A node required by name inside a blank placeholder: the scene would hold it, so a blank one of the
+		/// asked type stands in, made on the first look-up and kept (each step of a path a Frame, the last the
+		/// asked type). Outside a blank placeholder there is none.
+		/// </summary>
+		private T BlankChild<T>(string path) where T : Node
+		{
+			if (!SelfAndAncestors().Any(node => node.blank))
+				return null;
+			var parent = this;
+			var steps = path.Split('/');
+			foreach (var step in steps.Take(steps.Length - 1))
+				parent = parent.TryFindNode(step) ?? parent.AddBlankChild(new Frame(), step);
+			return parent.TryFind<T>(steps[^1]) ?? parent.AddBlankChild(Blank<T>(), steps[^1]);
+		}
+
+		private T AddBlankChild<T>(T child, string id) where T : Node
+		{
+			child.Id = id;
+			AddNode(child);
+			return child;
+		}
+
+		private IEnumerable<Node> SelfAndAncestors() => Ancestors.Prepend(this);
+
+		/// <summary>A blank node of the asked type; a scene asked as a plain node or widget is a blank frame, as a scene's root is.</summary>
+		private static T Blank<T>() where T : Node =>
+			typeof(T).IsAssignableFrom(typeof(Frame)) ? (T)(Node)new Frame() : (T)Activator.CreateInstance(typeof(T), true);
+
+		/// <summary>
+		/// Reads a scene file of the current asset bundle through the serializer. The game's art and scenes are
+		/// not here: a scene, frame or fragment that the bundle lacks loads as a blank placeholder of the asked
+		/// type (the instance given, if any), wherever its folder.
 		/// </summary>
 		public static Node Load(string path) => Load<Node>(path);
 
 		public static T Load<T>(string path, T instance = null, bool ignoreExternals = false) where T : Node
 		{
-			if (!AssetBundle.Current.FileExists(path) && path.Split('/').Any(folder => folder.StartsWith("Assets"))) {
+			if (!AssetBundle.Current.FileExists(path)) {
 				Logger.Write("Scene '{0}' is not in the bundle: a blank placeholder stands for it", path);
-				var blank = instance ?? (T)Activator.CreateInstance(typeof(T), true);
-				blank.ContentsPath = path;
-				return blank;
+				var placeholder = instance ?? Blank<T>();
+				placeholder.blank = true;
+				placeholder.ContentsPath = path;
+				return placeholder;
 			}
 			using var stream = AssetBundle.Current.OpenFile(path);
 			var node = InternalPersistence.Instance.ReadObject<T>(path, stream, instance);

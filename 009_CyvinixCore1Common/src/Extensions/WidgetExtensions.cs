@@ -103,8 +103,9 @@ namespace Cyvinix.Core1.Common.Extensions
 		}
 
 		/// <summary>
-		/// Loads the scene at the path, through the assets cache unless cache is false; a missing
-		/// path or a scene that can't be loaded gives null and a warning.
+		/// Loads the scene at the path, through the assets cache unless cache is false; a scene the
+		/// bundle lacks loads uncached, as the blank placeholder of the asked type that the engine
+		/// gives for it. No path or a scene that can't be loaded gives null and a warning.
 		/// </summary>
 		public static T LoadOrDefault<T>(this string path, Func<T> factory = null, bool cache = true) where T : Node
 		{
@@ -114,7 +115,7 @@ namespace Cyvinix.Core1.Common.Extensions
 			}
 			try
 			{
-				return cache
+				return cache && AssetBundle.Current.FileExists(path)
 					? AssetsManager.Instance.GetSimpleSync(path, AssetsManager.PreloadAssetsType.None, AssetsManager.CachePolicy.Mutable, factory).Value
 					: Node.Load<T>(path, factory?.Invoke());
 			}
