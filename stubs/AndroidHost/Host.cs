@@ -1,4 +1,4 @@
-// Stand-in for the Android host: creates the game's activity (048's MainActivity), raises its lifecycle, runs the engine's frames and hands on the back key.
+// Stand-in for the Android host: creates the game's activity (048's MainActivity), raises its lifecycle, runs the engine's frames and hands on the back key and the touches.
 using System;
 using System.IO;
 using System.Reflection;
@@ -48,6 +48,17 @@ namespace AndroidHost
 		}
 
 		public void BackPressed() => Activity.OnBackPressed();
+
+		/// <summary>A finger touches the screen at a point of the game's virtual screen (1024×768); the next frame sees it.</summary>
+		public void TouchDown(Vector2 position)
+		{
+			TouchMove(position);
+			Application.MainWindow.Input.SetMousePressed(true);
+		}
+
+		public void TouchMove(Vector2 position) => Application.MainWindow.Input.MousePosition = position;
+
+		public void TouchUp() => Application.MainWindow.Input.SetMousePressed(false);
 
 		public void ToBackground()
 		{

@@ -1,6 +1,8 @@
-// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N]`; stdin lines `back`, `pause`, `resume`, `quit`.
+// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N]`; stdin lines `back`, `pause`, `resume`, `quit`, and the touches `down X Y`, `move X Y`, `up`.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
 using System.Threading;
 
 namespace AndroidHost
@@ -46,8 +48,11 @@ namespace AndroidHost
 			host.Create();
 			var quit = false;
 			while (!quit && (frames == null || host.Frames < frames)) {
-				while (commands.TryDequeue(out var command)) {
-					switch (command) {
+				// A touch is seen by the frame that follows it, so the next line waits for the next frame.
+				var touched = false;
+				while (!touched && commands.TryDequeue(out var command)) {
+					var words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					switch (words.FirstOrDefault()) {
 						case "back":
 							host.BackPressed();
 							break;
@@ -60,6 +65,18 @@ namespace AndroidHost
 						case "quit":
 							quit = true;
 							break;
+						case "down":
+							host.TouchDown(Point(words));
+							touched = true;
+							break;
+						case "move":
+							host.TouchMove(Point(words));
+							touched = true;
+							break;
+						case "up":
+							host.TouchUp();
+							touched = true;
+							break;
 					}
 				}
 				host.Frame(FrameDelta);
@@ -68,6 +85,9 @@ namespace AndroidHost
 			host.Destroy();
 			Console.WriteLine($"Activity destroyed after {host.Frames} frames");
 		}
+
+		private static Lime.Vector2 Point(string[] words) =>
+			new Lime.Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
 
 		private static int? Option(string[] args, string name)
 		{

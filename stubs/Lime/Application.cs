@@ -75,14 +75,36 @@ namespace Lime
 		public void Invalidate() { }
 	}
 
+	/// <summary>
+	/// The window's input. The host sets the touch: its position and the first mouse button, held while the
+	/// finger is down; the press and the release are seen for one frame. No keyboard is here.
+	/// </summary>
 	public partial class WindowInput
 	{
+		private bool mousePressed;
+		private bool mouseWasPressed;
+		private bool mouseWasReleased;
 		public Vector2 MousePosition { get; set; }
 		public float WheelScrollAmount { get; set; }
 		public bool IsKeyPressed(Key key) => false;
 		public bool WasKeyPressed(Key key) => false;
 		public bool WasKeyReleased(Key key) => false;
-		public bool IsMousePressed(int button = 0) => false;
+		public bool IsMousePressed(int button = 0) => button == 0 && mousePressed;
+		public bool WasMousePressed(int button = 0) => button == 0 && mouseWasPressed;
+		public bool WasMouseReleased(int button = 0) => button == 0 && mouseWasReleased;
+
+		/// <summary>Presses or releases the first mouse button, as a touch begins or ends.</summary>
+		public void SetMousePressed(bool pressed)
+		{
+			if (pressed == mousePressed)
+				return;
+			mousePressed = pressed;
+			mouseWasPressed = pressed;
+			mouseWasReleased = !pressed;
+		}
+
+		/// <summary>Called when a frame ends: a press or release is seen by that frame only.</summary>
+		internal void EndFrame() => mouseWasPressed = mouseWasReleased = false;
 		public bool WasTouchBegan(int index) => false;
 		public bool IsTouching(int index) => false;
 	}

@@ -217,7 +217,7 @@ namespace Lime
 
 		public void InvokeOnRendering(Action action) => renderingActions.Add(action);
 
-		/// <summary>One frame of the device's loop: the update, then the render.</summary>
+		/// <summary>One frame of the device's loop: the update, then the render; the input's press and release last that frame.</summary>
 		public void ProcessFrame(float delta)
 		{
 			Application.ProcessPendingActions();
@@ -233,6 +233,7 @@ namespace Lime
 			} finally {
 				IsRenderingPhase = false;
 			}
+			Input.EndFrame();
 		}
 	}
 
@@ -285,7 +286,6 @@ namespace Lime
 	{
 		public InputSimulator Simulator { get; } = new InputSimulator();
 		public Matrix32 MousePositionTransform { get; set; } = Matrix32.Identity;
-		public bool WasMousePressed(int button = 0) => false;
 		public bool WasTouchEnded(int index) => false;
 		public Vector2 GetTouchPosition(int index) => MousePosition;
 		public void ConsumeKey(Key key) { }

@@ -74,12 +74,6 @@ namespace Lime
 		public void RestrictScope() { }
 	}
 
-	public partial class WindowInput
-	{
-		/// <summary>No device here, so no button is ever released.</summary>
-		public bool WasMouseReleased(int button = 0) => false;
-	}
-
 	public partial class Node
 	{
 		/// <summary>Runs the marker with its start moved by the correction, in seconds.</summary>

@@ -214,9 +214,9 @@ namespace Lime
 		public bool AcceptMouseBeyondWidget { get; set; }
 		public Vector2 MousePosition => Window.Current?.Input.MousePosition ?? Vector2.Zero;
 		public Vector2 LocalMousePosition => owner.LocalMousePosition();
-		public bool IsMousePressed(int button = 0) => false;
-		public bool WasMousePressed(int button = 0) => false;
-		public bool WasMouseReleased(int button = 0) => false;
+		public bool IsMousePressed(int button = 0) => Window.Current?.Input.IsMousePressed(button) ?? false;
+		public bool WasMousePressed(int button = 0) => Window.Current?.Input.WasMousePressed(button) ?? false;
+		public bool WasMouseReleased(int button = 0) => Window.Current?.Input.WasMouseReleased(button) ?? false;
 		public bool WasKeyPressed(Key key) => false;
 		public bool IsKeyPressed(Key key) => false;
 		public float WheelScrollAmount => 0;
