@@ -630,7 +630,7 @@ namespace Robot.Layer3.Common.Activities {
 		}
 
 		private static FragmentCutScene CreateFragmentCutScene() {
-			return new FragmentCutScene();
+			return new FragmentCutScene(WorldScreensLayer);
 		}
 
 		C IContextSeeker.FindContext<C>(Func<C, bool> predicate, HashSet<object> analyzedObjects) {
