@@ -140,13 +140,15 @@ public class ActivitiesTests
 	}
 
 	[Fact]
-	public void TheBackButtonEscapesTheFrontIndependentFragmentUnlessSuppressed()
+	public void TheBackButtonEscapesTheFrontIndependentFragmentUnlessSuppressedAndPassesTheScreensOwn()
 	{
 		TestGame.Ensure();
 		var activity = ActivityManager.Instance.ShowActivity<SecondActivity>();
+		var screen = new TestFragment(0);
 		var tool = new TestFragment(2);
 		var popup = new TestFragment(1) { EscapeType = Fragment.EscapeTypeEnum.Immediately };
-		activity.AddFragmentImmediately(popup);
+		activity.AddFragmentImmediately(screen);
+		activity.AddFragmentImmediately(popup, behaviour: Fragment.BehaviourType.Independent);
 		activity.AddFragmentImmediately(tool, behaviour: Fragment.BehaviourType.Tool);
 		Cyvinix.Core1.Common.Utils.LockHelper.ILock suppress = null;
 		popup.BackButtonSuppressLock.Lock(ref suppress);
@@ -159,5 +161,11 @@ public class ActivitiesTests
 		ActivityManager.Instance.OnBackButtonPressed(new BackButtonEventArgs());
 		Assert.False(popup.IsAttached);
 		Assert.True(tool.IsAttached);
+
+		// The screen's own fragment, added without a behaviour, is passed by.
+		eventArgs = new BackButtonEventArgs();
+		ActivityManager.Instance.OnBackButtonPressed(eventArgs);
+		Assert.False(eventArgs.Handled);
+		Assert.True(screen.IsAttached);
 	}
 }

@@ -128,10 +128,15 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 			}
 		}
 
+		/// <summary>
+		/// Adds the fragment and starts its appearance. Without a behaviour it is Dependent, a part
+		/// of the screen that the back button passes by; a fragment the back button is to close is
+		/// added as Independent.
+		/// </summary>
 		public void AddFragment(
 			Fragment fragment,
 			AddMode mode = AddMode.Normal,
-			Fragment.BehaviourType behaviour = Fragment.BehaviourType.Independent,
+			Fragment.BehaviourType behaviour = Fragment.BehaviourType.Dependent,
 			object source = null,
 			Node contextToCloseFragmentsWith = null)
 		{
@@ -146,7 +151,7 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		public void AddFragmentImmediately(
 			Fragment fragment,
 			AddMode mode = AddMode.Normal,
-			Fragment.BehaviourType behaviour = Fragment.BehaviourType.Independent,
+			Fragment.BehaviourType behaviour = Fragment.BehaviourType.Dependent,
 			object source = null,
 			Node contextToCloseFragmentsWith = null)
 		{
