@@ -25,7 +25,7 @@ public static class GameRun
 		var folder = Path.Combine(home, ".local", "share", "Sample Studio");
 		Directory.CreateDirectory(folder);
 		File.WriteAllText(Path.Combine(folder, "LocalUnsafeStorage.json"),
-			"{\"Robot.Layer4.Common.RobotGame+LocalStorage\": {\"class\": \"Robot.Layer4.Common.RobotGame+LocalStorage, 046_RobotLayer4Common\", \"GameStartMode\": " + mode + "}}");
+			"{\"Members\": {\"Robot.Layer4.Common.RobotGame+LocalStorage\": {\"class\": \"Robot.Layer4.Common.RobotGame+LocalStorage, 046_RobotLayer4Common\", \"GameStartMode\": " + mode + "}}}");
 	}
 
 	/// <summary>
