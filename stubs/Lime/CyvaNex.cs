@@ -1,4 +1,4 @@
-// Stand-in for the Lime engine: members that CyvaNex.Common (share B) calls and the other stand-in files lack; editor metadata only.
+// Stand-in for the Lime engine: members that CyvaNex.Common calls and the other stand-in files lack; editor metadata only.
 namespace Lime
 {
 	public partial class TangerineFilePropertyAttribute
