@@ -209,11 +209,15 @@ namespace Lime
 			return Animations.TryFind(animationId, out var a) && a.TryRun(markerId);
 		}
 
+		/// <summary>Runs the marker; a blank placeholder has no animations, so there a missing one is a warning and nothing runs.</summary>
 		public Animation RunAnimation(string markerId, string animationId = null)
 		{
-			if (!Animations.TryFind(animationId, out var a) || !a.TryRun(markerId))
+			if (Animations.TryFind(animationId, out var a) && a.TryRun(markerId))
+				return a;
+			if (!InsideBlank())
 				throw new Lime.Exception("Unknown animation '{0}' or marker '{1}' in node '{2}'", animationId, markerId, ToString());
-			return a;
+			Logger.Write("Warning: no animation '{0}' or marker '{1}' in the blank placeholder's node '{2}'", animationId, markerId, ToString());
+			return a ?? DefaultAnimation;
 		}
 
 		public bool IsAnimationRunning(string animationId = null) => Animations.TryFind(animationId, out var a) && a.IsRunning;
@@ -314,13 +318,13 @@ namespace Lime
 		private bool blank;
 
 		/// <summary>
-		/// A node required by name inside a blank placeholder: the scene would hold it, so a blank one of the
-		/// asked type stands in, made on the first look-up and kept (each step of a path a Frame, the last the
-		/// asked type). Outside a blank placeholder there is none.
+		/// A node required by name inside a blank placeholder: the scene would hold it, so a blank placeholder
+		/// of the asked type stands in, made on the first look-up and kept (each step of a path a Frame, the last
+		/// the asked type); a clone of it is blank too. Outside a blank placeholder there is none.
 		/// </summary>
 		private T BlankChild<T>(string path) where T : Node
 		{
-			if (!SelfAndAncestors().Any(node => node.blank))
+			if (!InsideBlank())
 				return null;
 			var parent = this;
 			var steps = path.Split('/');
@@ -331,12 +335,13 @@ namespace Lime
 
 		private T AddBlankChild<T>(T child, string id) where T : Node
 		{
+			child.blank = true;
 			child.Id = id;
 			AddNode(child);
 			return child;
 		}
 
-		private IEnumerable<Node> SelfAndAncestors() => Ancestors.Prepend(this);
+		private bool InsideBlank() => Ancestors.Prepend(this).Any(node => node.blank);
 
 		/// <summary>A blank node of the asked type; a scene asked as a plain node or widget is a blank frame, as a scene's root is.</summary>
 		private static T Blank<T>() where T : Node =>
