@@ -350,13 +350,16 @@ namespace Lime
 		/// <summary>
 		/// Reads a scene file of the current asset bundle through the serializer. The game's art and scenes are
 		/// not here: a scene, frame or fragment that the bundle lacks loads as a blank placeholder of the asked
-		/// type (the instance given, if any), wherever its folder.
+		/// type (the instance given, if any), wherever its folder. A type of the game's own that derives straight
+		/// from Frame is data that the game keeps as a frame (a description, settings, a quest day), not a scene:
+		/// a missing one throws, as any other missing file.
 		/// </summary>
 		public static Node Load(string path) => Load<Node>(path);
 
 		public static T Load<T>(string path, T instance = null, bool ignoreExternals = false) where T : Node
 		{
-			if (!AssetBundle.Current.FileExists(path)) {
+			var type = instance?.GetType() ?? typeof(T);
+			if (!AssetBundle.Current.FileExists(path) && (type.Assembly == typeof(Node).Assembly || type.BaseType != typeof(Frame))) {
 				Logger.Write("Scene '{0}' is not in the bundle: a blank placeholder stands for it", path);
 				var placeholder = instance ?? Blank<T>();
 				placeholder.blank = true;
