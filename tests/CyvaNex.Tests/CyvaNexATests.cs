@@ -13,7 +13,7 @@ using Lime;
 using Quarenia.GoogleServices;
 using Xunit;
 
-/// <summary>A reward item that counts how often it was applied (shared by the CyvaNex tests).</summary>
+/// <summary>A reward item that counts how often it was applied.</summary>
 internal class Gem : IRewardItem
 {
 	public int Applied;

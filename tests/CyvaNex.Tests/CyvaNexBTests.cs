@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Task = System.Threading.Tasks.Task;
+using Cyvinix.Core1.Common.BundleManager;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.EntitiesLists;
+using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core1.Common.Yuzu;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Cyvinix.Core2.Common.TransitionalView;
@@ -13,8 +16,10 @@ using CyvaNex.Common.InAppPurchase;
 using CyvaNex.Common.ShopSystem;
 using CyvaNex.Common.WinStreakEvent;
 using Lime;
+using Plugin.InAppBilling;
 using Quarenia.Network;
 using Quarenia.Purchasing;
+using Robot.Layer3.Common.Player;
 using Xunit;
 using QuareniaModules = Quarenia.Common.Initializer.QuareniaInitializer;
 
@@ -54,8 +59,12 @@ public class CyvaNexBTests
 		public void InitializeQuareniaNotifications() { }
 	}
 
+	/// <summary>The order of the one purchase this test pays through the store.</summary>
+	private const string PaidOrder = "order-paid-by-test";
+
 	/// <summary>
-	/// The purchase system knows the shop's bundles, as the game's environment tells it.
+	/// The purchase system knows the shop's bundles, as the game's environment tells it; as the
+	/// game's server, it finds valid only the receipt of the order the test paid.
 	/// </summary>
 	private class Store : IInAppPurchaseEnvironment, InAppPurchaseManager.IValidator
 	{
@@ -72,7 +81,7 @@ public class CyvaNexBTests
 			ShopManager.Instance?.EnumerateShopBundleTypes().Select(type => (type.StoreId, type.Valueness)) ?? Enumerable.Empty<(string, int)>();
 
 		void InAppPurchaseManager.IValidator.OnStart() { }
-		void InAppPurchaseManager.IValidator.Validate(InAppPurchaseManager.IValidatableItem item) => item.OnResult(false, "refused");
+		void InAppPurchaseManager.IValidator.Validate(InAppPurchaseManager.IValidatableItem item) => item.OnResult(item.InAppId == PaidOrder, "refused");
 	}
 
 	private class Shop : IShopManagerEnvironment, ShopManager.IEventsConsumer
@@ -90,6 +99,20 @@ public class CyvaNexBTests
 		public void OnInfoPresenting(string bundleId, bool byPlayer) { }
 	}
 
+	/// <summary>The player's wallet and lives, which the shop's bundles fill.</summary>
+	private class Player : IPlayerInventoryEnvironment, PlayerInventory.IEventsConsumer, PlayerHealth.IEventsConsumer
+	{
+		bool IPlayerInventoryEnvironment.IsSkinAvailable(string skinId) => true;
+		void IPlayerInventoryEnvironment.ShowCurrencyPurchasing(Action onDone) => onDone();
+		void PlayerInventory.IEventsConsumer.OnAnySkinChanging() { }
+		void PlayerInventory.IEventsConsumer.OnPowerUpSpending(string id) { }
+		void PlayerInventory.IEventsConsumer.OnPowerUpEarning(string id, int count, int reasonTag) { }
+		void PlayerInventory.IEventsConsumer.OnBoosterSpending(string id) { }
+		void PlayerInventory.IEventsConsumer.OnBoosterEarning(string id, int count, int reasonTag) { }
+		void PlayerInventory.IEventsConsumer.OnAnySkinChanged(string itemId, Robot.Layer3.Common.World.Items.ItemSkinPurchaseInfo skinPurchaseInfo) { }
+		void PlayerHealth.IEventsConsumer.OnInfinityHealthTimeAdded(double seconds, string reasonTag) { }
+	}
+
 	/// <summary>
 	/// The shared test game with the part's Data folder added to its assets and the transitions
 	/// the events read; the events are activated once, as the game does.
@@ -100,12 +123,21 @@ public class CyvaNexBTests
 		var data = new DirectoryInfo(AppContext.BaseDirectory);
 		while (!File.Exists(Path.Combine(data.FullName, "Robot.sln")))
 			data = data.Parent;
-		AssetBundle.Current = new AggregateAssetBundle(AssetBundle.Current, new UnpackedAssetBundle(Path.Combine(data.FullName, "Data")));
+		if (Cyvinix.Core1.Common.Native.NativeEnvironment.Instance == null)
+			Cyvinix.Core1.Common.Native.NativeEnvironment.Initialize(new global::Device());
+		// The bundle manager makes its own bundle current, which the settings are read from.
+		AssetBundleManager.Instance.EnsureAssetBundleForCurrentThread();
+		((AggregateAssetBundle)AssetBundle.Current).Attach(new UnpackedAssetBundle(Path.Combine(data.FullName, "Data")));
 		if (TransitionalNumberManager.Instance == null)
 			TransitionalNumberManager.Activate(Game.Root);
 		WinStreakEventManager.Activate("Group_EventWinStreak/Master/WinStreakEventDescription", 10);
 		if (CyvaNex.Common.Native.NativeEnvironment.Instance == null)
 			CyvaNex.Common.Native.NativeEnvironment.Initialize(new Device());
+		var player = new Player();
+		PlayerInventory.Activate(new SettingsProvider<PlayerInventory.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, false), player, player);
+		PlayerHealth.Activate(new SettingsProvider<PlayerHealth.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, false), player);
+		// The store holds a paid StarterPack purchase when the game starts; only a test makes one.
+		InAppBillingImplementation.AddOwnedPurchaseForTest(new InAppBillingPurchase { Id = PaidOrder, ProductId = "starter_pack", PurchaseToken = "token" });
 		ShopManager.Activate("Group_Shop/Master/ShopBundles", new Shop(), new Shop(), 10);
 		var store = new Store();
 		InAppPurchaseManager.Instance.Activate(store, store);
@@ -144,23 +176,24 @@ public class CyvaNexBTests
 	}
 
 	[Fact]
-	public async Task AShopPurchaseTheStoreLeavesUnpaidGrantsNothing()
+	public async Task TheStarterPackIsGrantedForAPaidPurchaseAndNotForAnUnpaidOne()
 	{
-		var gem = new Gem();
 		var starterPack = ShopManager.Instance.EnumerateShopBundleTypes().Single();
-		starterPack.Reward.Items.Add(gem);
 		ShopManager.ShopBundleState State() => ShopManager.Instance.GetBundleItem(starterPack).State;
+		IRewardsProvider provider = ShopManager.Instance;
+
+		// The paid purchase is validated and hands the player the bundle's soft currency and lives.
+		await Until(() => State() == ShopManager.ShopBundleState.Purchased);
+		PlayerHealth.Instance.ConsumeLife();
+		provider.ConsumeReward(typeof(ShopManager.ShopPurchaseConsumerId), null, null).Apply();
+		Assert.Equal((100, PlayerHealth.Instance.MaxHealth), (PlayerInventory.Instance.SoftCurrency, PlayerHealth.Instance.CalculateHealth(false)));
 		await Until(() => State() == ShopManager.ShopBundleState.Available);
 
+		// A purchase the store leaves unpaid is a failure shown to the player and grants nothing.
 		ShopManager.Instance.Purchase(starterPack);
 		await Until(() => State() is ShopManager.ShopBundleState.Error or ShopManager.ShopBundleState.Canceled);
-
-		// The failure is shown to the player; applying it consumes the store item, so the bundle
-		// can be bought again, and nothing is granted or recorded.
-		IRewardsProvider provider = ShopManager.Instance;
 		provider.ConsumeReward(typeof(ShopManager.ShopPurchaseConsumerId), null, null).Apply();
-		await Until(() => State() == ShopManager.ShopBundleState.Available);
-		Assert.Equal(0, gem.Applied);
-		Assert.Empty(ShopManager.Instance.GetBundlePurchasingItem(starterPack).PurchaseDates);
+		Assert.Equal(100, PlayerInventory.Instance.SoftCurrency);
+		Assert.Single(ShopManager.Instance.GetBundlePurchasingItem(starterPack).PurchaseDates);
 	}
 }
