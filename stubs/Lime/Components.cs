@@ -250,8 +250,12 @@ namespace Lime
 					root.AdvanceAnimationsRecursive(delta);
 					continue;
 				}
-				if (stage == typeof(EarlyUpdateStage))
+				if (stage == typeof(EarlyUpdateStage)) {
+					// Each node of the subtree raises its Updating (the root's is raised by Node.Update).
+					foreach (var node in root.Descendants.ToList())
+						node.RaiseUpdating(delta);
 					RunTasks(root, delta, n => n.Tasks);
+				}
 				if (stage == typeof(LateUpdateStage))
 					RunTasks(root, delta, n => n.LateTasks);
 				foreach (var node in root.SelfAndDescendants.ToList()) {

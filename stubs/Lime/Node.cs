@@ -209,7 +209,10 @@ namespace Lime
 			return Animations.TryFind(animationId, out var a) && a.TryRun(markerId);
 		}
 
-		/// <summary>Runs the marker; a blank placeholder has no animations, so there a missing one is a warning and nothing runs.</summary>
+		/// <summary>
+		/// Runs the marker; a blank placeholder has no animations, so there a missing one is a warning and an empty
+		/// run: the marker stands at the first frame with a stop, so the animation stops (and says so) on the next update.
+		/// </summary>
 		public Animation RunAnimation(string markerId, string animationId = null)
 		{
 			if (Animations.TryFind(animationId, out var a) && a.TryRun(markerId))
@@ -217,7 +220,12 @@ namespace Lime
 			if (!InsideBlank())
 				throw new Lime.Exception("Unknown animation '{0}' or marker '{1}' in node '{2}'", animationId, markerId, ToString());
 			Logger.Write("Warning: no animation '{0}' or marker '{1}' in the blank placeholder's node '{2}'", animationId, markerId, ToString());
-			return a ?? DefaultAnimation;
+			if (a == null)
+				Animations.Add(a = new Animation { Id = animationId });
+			if (markerId != null && a.Markers.TryFind(markerId) == null)
+				a.Markers.Add(new Marker(markerId, 0, MarkerAction.Stop));
+			a.TryRun(markerId);
+			return a;
 		}
 
 		public bool IsAnimationRunning(string animationId = null) => Animations.TryFind(animationId, out var a) && a.IsRunning;
@@ -229,6 +237,8 @@ namespace Lime
 			Updating?.Invoke(delta);
 			NodeManager.UpdateSubtree(this, delta);
 		}
+
+		internal void RaiseUpdating(float delta) => Updating?.Invoke(delta);
 
 		/// <summary>Moves the animations of this node and all descendants forward; with no delta it only applies their current frames.</summary>
 		public void AdvanceAnimationsRecursive(float delta = 0)

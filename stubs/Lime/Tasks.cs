@@ -56,7 +56,11 @@ namespace Lime
 			try {
 				while (stack.Count > 0) {
 					var e = stack.Peek();
-					if (!e.MoveNext()) {
+					var moved = e.MoveNext();
+					// A coroutine that stops its own task has emptied the stack.
+					if (stack.Count == 0)
+						break;
+					if (!moved) {
 						stack.Pop();
 						e.Dispose();
 						continue;
