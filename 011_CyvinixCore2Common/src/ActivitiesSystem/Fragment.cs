@@ -139,7 +139,10 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		protected virtual void Setup(int fragmentLayer)
 		{
 			FragmentLayer = fragmentLayer;
+			isSetUp = true;
 		}
+
+		private bool isSetUp;
 
 		/// <summary>
 		/// The layer the fragment takes when it is next added to an activity.
@@ -290,6 +293,13 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		internal void Attach(Activity activity, BehaviourType behaviour, object source, Node contextToCloseFragmentsWith)
 		{
+			// A fragment built from its scene had no constructor to set it up: it is set up, on its
+			// default layer, when first added.
+			if (!isSetUp)
+			{
+				Setup(FragmentLayer);
+			}
+
 			Context = activity;
 			Behaviour = BehaviourByTan == TanBehaviourType.CarefulHideRestore ? BehaviourType.Tool : behaviour;
 			Source = source;

@@ -44,6 +44,13 @@ namespace Cyvinix.Core2.Common.Extensions
 				AssetsManager.PreloadAssetsType.None | (preloadAssets ? AssetsManager.PreloadAssetsType.Always : AssetsManager.PreloadAssetsType.None),
 				factory
 			);
+			// A scene the bundle lacks is not cached: it loads at once as the blank placeholder of the
+			// asked type (the cache loads every scene as a plain node).
+			if (!AssetBundle.Current.FileExists(path))
+			{
+				onDone(Node.Load<T>(path, factory?.Invoke()));
+				return;
+			}
 			// Synchronous path: no transition hold and no timing; onDone runs before returning.
 			if (forceSynchronous)
 			{
