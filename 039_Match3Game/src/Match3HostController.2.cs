@@ -1249,7 +1249,7 @@ namespace Match3.Game
 			}
 			// A zero-time update lays out widgets so the sizes read below are current.
 			Root.Update(0);
-			var wrapper = Root.TryFind<Widget>("BoardContainerWrapper");
+			var wrapper = Root["BoardContainerWrapper"];
 			var parent = wrapper.ParentWidget;
 			float scaleY = Math.Min(1.0f, parent.Height / wrapper.Height);
 			float scaleX = Math.Min(1.0f, parent.Width / wrapper.Width);

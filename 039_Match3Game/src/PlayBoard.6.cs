@@ -331,7 +331,7 @@ namespace Match3.Game
 				Direction.Up => "DownToUp",
 				_ => string.Empty,
 			};
-			var swapContainer = BoardAnimsFrame.TryFind<Widget>("SwapContainer").Clone<Widget>();
+			var swapContainer = BoardAnimsFrame["SwapContainer"].Clone<Widget>();
 			var firstHandler = swapContainer.TryFind<Widget>("FirstHandler");
 			var secondHandler = swapContainer.TryFind<Widget>("SecondHandler");
 			// The container is anchored at the left or top cell of the pair and shifted half a
@@ -413,10 +413,11 @@ namespace Match3.Game
 					secondCell.Item = null;
 				}
 
-				// ScheduleAssuredStopped restores the hidden visuals and respawns the items as
-				// dynamic widgets flying to their end points once the swap animation stops.
+				// ScheduleAssuredStopped ends the swap, restores the hidden visuals and respawns the
+				// items as dynamic widgets flying to their end points once the swap animation stops.
 				swapAnimation.ScheduleAssuredStopped(delegate
 				{
+					ConcludeSwap(firstCell, secondCell, swapForward);
 					if (firstItemConcluded)
 					{
 						// Return chip's animation settings.
@@ -440,6 +441,8 @@ namespace Match3.Game
 			}
 			else
 			{
+				// With no animation to play, the swap ends at once.
+				ConcludeSwap(firstCell, secondCell, swapForward);
 				swapContainer.UnlinkAndDispose();
 				Log.Instance.Warning("Swap animation can not be running");
 				return false;
@@ -454,6 +457,15 @@ namespace Match3.Game
 				return false;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Both cells of the pair have swapped, so the board's update tests the forward swap for a
+		/// match and lets a backward one go idle.
+		/// </summary>
+		static void ConcludeSwap(Cell firstCell, Cell secondCell, bool swapForward)
+		{
+			firstCell.state = secondCell.state = swapForward ? CellState.SwappedForward : CellState.SwappedBackward;
 		}
 
 		/// <summary>

@@ -891,7 +891,7 @@ namespace Match3.Game
                                 cell.TryAddDamage(damageReason);
                                 // Widgets collapsing into a spawned bonus are collected with their
                                 // distance from the spawn cell for the reordering below.
-                                if (cell.Item?.widget?.CurrentAnimation.StartsWith("Collapse") ?? false) {
+                                if (cell.Item?.widget?.CurrentAnimation?.StartsWith("Collapse") ?? false) {
                                     var distance = spawnBonusCoordinate.Value.Distance(cell.Position);
                                     Toolbox.CreateListAndAdd(ref mergingWidgets, cell.Item.widget);
                                     Toolbox.CreateListAndAdd(ref spawnItemsForSorting, (cell.Item.widget, distance));

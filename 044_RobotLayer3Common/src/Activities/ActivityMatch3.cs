@@ -6,6 +6,7 @@ using Cyvinix.Core1.Common.Utils;
 using static Cyvinix.Core1.Common.Utils.LockHelper;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Cyvinix.Core2.Common.Extensions;
+using Cyvinix.Core2.Common.Fragments;
 using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using CyvaNex.Common.InGamePurchaseSystem;
@@ -381,7 +382,8 @@ namespace Robot.Layer3.Common.Activities
 		IEnumerator<object> FragmentMatch3Board.IEnvironment.ShowGreetingsFragment()
 		{
 			var meta = Match3Manager.Instance.CurrentLevel.MetadataProvider.FindMetaOrDefault<Match3CustomMeta>();
-			fragmentMatch3Greetings = (meta?.FragmentMatch3GreetingsPath ?? FragmentGreetingsPath).LoadOrDefault<Fragment>(null);
+			// The greetings play their phases and leave by themselves, as a phased fragment does.
+			fragmentMatch3Greetings = (meta?.FragmentMatch3GreetingsPath ?? FragmentGreetingsPath).LoadOrDefault<InteractivePhasedFragment>(null);
 			AddFragment(fragmentMatch3Greetings, AddMode.Normal, Fragment.BehaviourType.Dependent);
 			// The null check covers a greetings fragment that failed to load, so the caller's wait
 			// ends at once.

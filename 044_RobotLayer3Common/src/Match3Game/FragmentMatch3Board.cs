@@ -180,6 +180,9 @@ namespace Robot.Layer3.Common.Match3Game
             this.gameProvider = gameProvider;
             this.parameters = parameters;
             match3BoardContext = new Match3BoardContext(gameProvider);
+            // Made in code, with no scene to size it, the fragment fills its activity, so the board
+            // frame below does.
+            Mode = PresentationMode.AlwaysFull;
 
             // A null custom path falls back to the stock board layout under the legacy folder.
             string customBoardPath = gameProvider.GetCustomBoardPath();
