@@ -1,12 +1,29 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using AlarmManager = Android.App.AlarmManager;
+using CyvaNex.Common.CascadeEvent;
+using CyvaNex.Common.ConditionalRewardEvent;
 using CyvaNex.Common.GDPR;
+using CyvaNex.Common.InGameCollectableCards;
 using CyvaNex.Common.Notifications;
+using CyvaNex.Common.PlayStreakEvent;
+using CyvaNex.Common.RateUs;
+using CyvaNex.Common.SafeEventSystem;
+using CyvaNex.Common.WinStreakEvent;
+using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core2.Common.ActivitiesSystem;
+using Cyvinix.Core2.Common.RewardSystem;
+using Lime;
+using Match3.Game;
 using Quarenia.Analytics;
+using Robot.Layer3.Common.Activities;
+using Robot.Layer3.Common.Match3Game;
+using Robot.Layer3.Common.Match3Meta;
 using Robot.Layer3.Common.Player;
+using Robot.Layer3.Common.QuestSystem;
 using Xunit;
 
 /// <summary>
@@ -15,49 +32,38 @@ using Xunit;
 /// </summary>
 public class MetaJobsTests
 {
-	private static readonly System.Collections.Concurrent.BlockingCollection<Action> gameThreadActions = new System.Collections.Concurrent.BlockingCollection<Action>();
-
-	private static AndroidHost.Host Host => GameRun.Started;
-
-	/// <summary>
-	/// The game checks that its frames run on the thread that started it, and xunit may run each
-	/// test on another thread: every test runs on this one thread.
-	/// </summary>
-	static MetaJobsTests()
+	/// <summary>The game started in this process, driven from this test's thread, as the host drives it from its main thread.</summary>
+	private static AndroidHost.Host StartedHost()
 	{
-		new Thread(() => {
-			foreach (var action in gameThreadActions.GetConsumingEnumerable())
-				action();
-		}) { IsBackground = true }.Start();
-	}
-
-	private static void OnGameThread(Action test)
-	{
-		System.Runtime.ExceptionServices.ExceptionDispatchInfo failure = null;
-		using var done = new ManualResetEventSlim();
-		gameThreadActions.Add(() => {
-			try {
-				test();
-			} catch (Exception e) {
-				failure = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
-			}
-			done.Set();
-		});
-		done.Wait();
-		failure?.Throw();
+		var host = GameRun.Started;
+		Application.MainThread = Thread.CurrentThread;
+		return host;
 	}
 
 	/// <summary>Runs frames until the condition holds (at most about ten seconds).</summary>
-	private static bool Until(Func<bool> condition)
+	private static bool Until(Func<bool> condition, Action eachFrame = null)
 	{
 		for (var i = 0; i < 600 && !condition(); i++) {
-			Host.Frame(1 / 60f);
+			eachFrame?.Invoke();
+			GameRun.Started.Frame(1 / 60f);
 			Thread.Sleep(15);
 		}
 		return condition();
 	}
 
-	/// <summary>An observer beside the game's own consumers, taking every event the manager hands out.</summary>
+	/// <summary>Closes the popups a reward put on the screen, as their close buttons do (their art is absent).</summary>
+	private static void ClosePopups()
+	{
+		foreach (var fragment in ActivityManager.Instance.GetActivity().Fragments.Where(f => f.IsBehaviour(Fragment.BehaviourType.Independent)).ToList())
+			fragment.RemoveFromActivity();
+	}
+
+	/// <summary>
+	/// An observer beside the game's own consumers, taking every event the manager hands out. The
+	/// game's consumers show nothing here: Evdemex holds each event until its SDK (absent here)
+	/// reports started, and Firebase, AppsFlyer and Facebook are given only the marketing event,
+	/// which none of their maps names.
+	/// </summary>
 	private class Observer : IAnalyticsConsumer
 	{
 		public readonly List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
@@ -76,45 +82,138 @@ public class MetaJobsTests
 	[Fact]
 	public void AnalyticsEventsAreHeldUntilGdprIsAcceptedThenReachTheConsumers()
 	{
-		OnGameThread(() => {
-			_ = Host;
-			var observer = new Observer();
-			AnalyticsManager.Instance.Register(observer);
-			Assert.Equal(GdprManager.ManagerState.Unaccepted, GdprManager.Instance.State);
-			Host.Frame(1 / 60f);
-			Assert.False(AnalyticsManager.Instance.LicenseAgreementsAccepted);
-			Assert.Empty(observer.Events);
+		var host = StartedHost();
+		var observer = new Observer();
+		AnalyticsManager.Instance.Register(observer);
+		Assert.Equal(GdprManager.ManagerState.Unaccepted, GdprManager.Instance.State);
+		host.Frame(1 / 60f);
+		Assert.False(AnalyticsManager.Instance.LicenseAgreementsAccepted);
+		Assert.Empty(observer.Events);
 
-			GdprManager.Instance.Accept(30);
-			Assert.True(AnalyticsManager.Instance.LicenseAgreementsAccepted);
-			// The held events of the start come first (once the player's id is known), the device's
-			// user update among them.
-			Assert.True(Until(() => observer.Events.Any(e => e.Type == AnalyticsEventType.UserUpdate)));
-			var held = observer.Events.Count;
-			PlayerHealth.Instance.ConsumeLife();
-			Assert.True(Until(() => observer.Events.Skip(held).Any(e => (e as CustomAnalyticsEvent)?.EventName == "Lives.Changed")));
-		});
+		GdprManager.Instance.Accept(30);
+		Assert.True(AnalyticsManager.Instance.LicenseAgreementsAccepted);
+		// The held events of the start come first (once the player's id is known), the device's
+		// user update among them.
+		Assert.True(Until(() => observer.Events.Any(e => e.Type == AnalyticsEventType.UserUpdate)));
+		var held = observer.Events.Count;
+		PlayerHealth.Instance.ConsumeLife();
+		Assert.True(Until(() => observer.Events.Skip(held).Any(e => (e as CustomAnalyticsEvent)?.EventName == "Lives.Changed")));
 	}
 
 	[Fact]
 	public void NotificationsAreScheduledInTheBackgroundAndCancelledWhenSwitchedOff()
 	{
-		OnGameThread(() => {
-			_ = Host;
-			var button = new NotificationsSwitch();
-			button.Click();
-			Assert.True(NotificationManager.Instance.IsNotificationsEnabled);
-			// A level's start takes a life, so the lives are full again later.
-			PlayerHealth.Instance.ConsumeLife();
-			Host.Frame(1 / 60f);
-			Host.ToBackground();
-			Assert.True(SpinWait.SpinUntil(() => { lock (AlarmManager.Scheduled) return AlarmManager.Scheduled.Count > 0; }, 5000));
-			Host.ToForeground();
+		var host = StartedHost();
+		var button = new NotificationsSwitch();
+		button.Click();
+		Assert.True(NotificationManager.Instance.IsNotificationsEnabled);
+		// A level's start takes a life, so the lives are full again later.
+		PlayerHealth.Instance.ConsumeLife();
+		host.Frame(1 / 60f);
+		host.ToBackground();
+		Assert.True(SpinWait.SpinUntil(() => { lock (AlarmManager.Scheduled) return AlarmManager.Scheduled.Count > 0; }, 5000));
+		host.ToForeground();
 
-			button.Click();
-			Assert.False(NotificationManager.Instance.IsNotificationsEnabled);
-			Host.Frame(1 / 60f);
-			Assert.True(SpinWait.SpinUntil(() => { lock (AlarmManager.Scheduled) return AlarmManager.Scheduled.Count == 0; }, 5000));
+		button.Click();
+		Assert.False(NotificationManager.Instance.IsNotificationsEnabled);
+		host.Frame(1 / 60f);
+		Assert.True(SpinWait.SpinUntil(() => { lock (AlarmManager.Scheduled) return AlarmManager.Scheduled.Count == 0; }, 5000));
+	}
+
+	/// <summary>
+	/// The next level of the main sequence (level 1) is started from the main menu as the game's
+	/// start into the next level does, and won as a player wins it: one swap on the board, the
+	/// swipe passed to the host as touches. The win screen leaves the level by itself.
+	/// </summary>
+	private static void WinTheNextLevel(Action onTheWinScreen)
+	{
+		var host = GameRun.Started;
+		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityStart));
+		Match3MetaManager.Instance.TryStartNextLevel();
+		Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));
+		ActivityManager.Instance.ShowActivity<ActivityMatch3>();
+		PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
+		Assert.True(Until(() => Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
+		// The board's items settle (fall in) before a swap is taken.
+		for (var i = 0; i < 60; i++)
+			host.Frame(1 / 60f);
+		var board = Board();
+		Vector2 Cell(int x, int y) => board.Frame.LocalToWorldTransform.TransformVector(board.CellCenter(new IntVector2(x, y)));
+		host.TouchDown(Cell(1, 4));
+		host.Frame(1 / 60f);
+		host.TouchMove(Cell(1, 3));
+		host.Frame(1 / 60f);
+		host.TouchUp();
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
+		onTheWinScreen();
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+	}
+
+	[Fact]
+	public void EachLiveEventCountsAWonLevelThenTheWorldHandsOutTheRateUsOfferAndTheQuestDays()
+	{
+		StartedHost();
+		var winStreak = WinStreakEventManager.Instance;
+		var playStreak = PlayStreakEventManager.Instance;
+		var safe = SafeEventManager.Instance;
+		var cascade = CascadeEventManager.Instance;
+		var conditional = ConditionalRewardEventManager.Instance;
+		int CascadeScore() => cascade.GetItem(false).CurrentScore + cascade.GetItem(false).UnconsumedScore;
+		int Hammers() => PlayerInventory.Instance.GetPowerUpItem(Match3PowerUpTypesManager.Instance.GetPowerUpType("Hammer")).Count;
+		(int WinStreakLevel, int PlayStreakScores, int SafeScores, int CascadeScores, int Hammers) Counts() =>
+			(winStreak.GetItem().Level, playStreak.GetItem().ScoresCount, safe.GetItem(false).ScoreCount, CascadeScore(), Hammers());
+		Assert.Equal(WinStreakEventManager.WinStreakState.Available, winStreak.GetItem().State);
+		Assert.Equal(PlayStreakEventManager.PlayStreakState.Available, playStreak.State);
+		Assert.Equal(SafeEventManager.SafeEventState.Available, safe.GetItem(false).State);
+		Assert.Equal(CascadeEventManager.CascadeEventState.Available, cascade.GetItem(false).EventState);
+		Assert.Equal(ConditionalRewardEventManager.ItemState.Unready, conditional.GetItem("FirstWin").State);
+		Assert.Equal(RateUsManager.RateUsState.Unavailable, RateUsManager.Instance.State);
+		var before = Counts();
+
+		// The win screen's consumer of the play streak (its art is absent) takes the win's
+		// progression reward.
+		WinTheNextLevel(() => {
+			LockHelper.ILock playStreakConsumer = null;
+			RewardsManager.Instance.ConsumersRegistry.Lock(new BasicRewardConsumer(new PlayStreakEventManager.PlayStreakEventMatch3WinConsumerId()), ref playStreakConsumer);
+			Assert.True(Until(() => playStreak.GetItem().ScoresCount > before.PlayStreakScores));
+			playStreakConsumer.Free();
 		});
+
+		// The win streak gains a level; the play streak two scores, a won level giving its life back
+		// (a free win); the safe its scores and the cascade one for each goal marble the swap
+		// collected; the level's difficulty pays a hammer. The first win's reward and the rate-us
+		// offer are open now.
+		Assert.Equal((before.WinStreakLevel + 1, before.PlayStreakScores + 2, before.SafeScores + 100, before.CascadeScores + 3, before.Hammers + 1), Counts());
+		Assert.Equal(ConditionalRewardEventManager.ItemState.Ready, conditional.GetItem("FirstWin").State);
+		Assert.Equal(RateUsManager.RateUsState.Available, RateUsManager.Instance.State);
+
+		// The level leaves for the world, where the first win's reward is handed out and the store's
+		// review is asked for.
+		var console = Console.Out;
+		var output = new StringWriter();
+		Console.SetOut(output);
+		try {
+			Assert.True(Until(() => output.ToString().Contains("Store review: in-app review requested"), ClosePopups));
+		} finally {
+			Console.SetOut(console);
+		}
+		Assert.True(Until(() => conditional.GetItem("FirstWin").State == ConditionalRewardEventManager.ItemState.Claimed, ClosePopups));
+
+		// The quest day's reward, a star, is handed out in the world too; the quest's buy button
+		// spends it.
+		var quests = QuestManager.Instance;
+		QuestItem Quest(string id) => quests.GetQuest(id);
+		Assert.True(Until(() => Quest("Quest1").State == QuestItem.QuestState.Purchasable, ClosePopups));
+		var stars = quests.QuestCurrency;
+		quests.PurchaseQuest(Quest("Quest1").Type);
+		Assert.Equal((QuestItem.QuestState.Purchased, stars - 1), (Quest("Quest1").State, quests.QuestCurrency));
+
+		// The quest's cutscene (its art is absent) finishes it at its end: day 1 is done, its card
+		// is the player's, and day 2 hands out its reward, a star that buys its quest.
+		quests.FinishQuest(Quest("Quest1").Type);
+		Assert.Equal(2, quests.CurrentQuestDayNumber);
+		Assert.Equal(InGameCollectableCardsManager.ItemState.Owned, InGameCollectableCardsManager.Instance.GetItem("Card1").State);
+		Assert.True(Until(() => quests.QuestCurrency == stars, ClosePopups));
+		Assert.Equal(QuestItem.QuestState.Purchasable, Quest("Quest2").State);
 	}
 }
