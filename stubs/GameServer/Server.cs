@@ -1,4 +1,4 @@
-// Stand-in for the game's server that the Solvelix client (042) posts to: keeps saves, ids and devices in memory.
+// Stand-in for the game's server that the Solvelix client (042) posts to: keeps saves, ids and devices in a file, and serves the DLC bundles' files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
@@ -13,7 +14,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Answers POST http://127.0.0.1:port/&lt;Action&gt; with {"result": ...}, or a non-2xx status with
-	/// {"error": {"code": ...}}. Purchases are never validated.
+	/// {"error": {"code": ...}}, and GET http://127.0.0.1:port/bundles/&lt;path&gt; with the file of the
+	/// folder `bundles` beside the program. Purchases are never validated.
 	/// </summary>
 	public partial class Server : IDisposable
 	{
@@ -27,9 +29,18 @@ namespace GameServer
 			public long CreatedAt;
 			public long UpdatedAt;
 			public string Token = Guid.NewGuid().ToString("N");
-			public readonly Dictionary<string, string> Boxes = new Dictionary<string, string>();
-			public readonly HashSet<string> Devices = new HashSet<string>();
+			public Dictionary<string, string> Boxes = new Dictionary<string, string>();
+			public HashSet<string> Devices = new HashSet<string>();
 		}
+
+		/// <summary>What the saves file holds; a login is (idType, id, save id).</summary>
+		private class Stored
+		{
+			public List<Save> Saves;
+			public List<string[]> Logins;
+		}
+
+		private static readonly JsonSerializerOptions StoredForm = new JsonSerializerOptions { IncludeFields = true };
 
 		private class ServerException : Exception
 		{
@@ -43,12 +54,26 @@ namespace GameServer
 		// (idType, id) -> save id.
 		private readonly Dictionary<(string, string), string> logins = new Dictionary<(string, string), string>();
 
+		private readonly string savesPath;
+
 		public int Port { get; }
 		public string Url => $"http://127.0.0.1:{Port}/";
 
-		/// <summary>Starts listening on 127.0.0.1; port 0 takes a free one.</summary>
-		public Server(int port = 0)
+		/// <summary>The saves file by default: in the user's data folder, so a new user starts with an empty server.</summary>
+		public static string DefaultSavesPath =>
+			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "GameServer", "Saves.json");
+
+		/// <summary>Starts listening on 127.0.0.1 with the saves of <paramref name="savesPath"/>; port 0 takes a free one.</summary>
+		public Server(int port = 0, string savesPath = null)
 		{
+			this.savesPath = savesPath ?? DefaultSavesPath;
+			if (File.Exists(this.savesPath)) {
+				var stored = JsonSerializer.Deserialize<Stored>(File.ReadAllText(this.savesPath), StoredForm);
+				foreach (var save in stored.Saves)
+					saves[save.Id] = save;
+				foreach (var login in stored.Logins)
+					logins[(login[0], login[1])] = login[2];
+			}
 			Port = port != 0 ? port : FreePort();
 			listener.Prefixes.Add(Url);
 			listener.Start();
@@ -81,10 +106,14 @@ namespace GameServer
 
 		private void Answer(HttpListenerContext context)
 		{
+			var action = context.Request.Url.AbsolutePath.Trim('/');
+			if (action.StartsWith("bundles/")) {
+				AnswerFile(context, Path.Combine(AppContext.BaseDirectory, action));
+				return;
+			}
 			var status = HttpStatusCode.OK;
 			JsonNode reply;
 			try {
-				var action = context.Request.Url.AbsolutePath.Trim('/');
 				string text;
 				using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) {
 					text = reader.ReadToEnd();
@@ -99,6 +128,7 @@ namespace GameServer
 					reply = action == "GeoIp"
 						? new JsonObject { ["ip"] = context.Request.RemoteEndPoint.Address.ToString() }
 						: new JsonObject { ["result"] = Handle(action, body) };
+					Keep();
 				}
 			} catch (ServerException e) {
 				status = e.Status;
@@ -109,6 +139,30 @@ namespace GameServer
 			context.Response.ContentType = "application/json";
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
+		}
+
+		/// <summary>The raw bytes of a file (only its length for HEAD), or 404.</summary>
+		private static void AnswerFile(HttpListenerContext context, string path)
+		{
+			if (File.Exists(path)) {
+				var bytes = File.ReadAllBytes(path);
+				context.Response.ContentType = "application/octet-stream";
+				context.Response.ContentLength64 = bytes.Length;
+				if (context.Request.HttpMethod != "HEAD")
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			} else {
+				context.Response.StatusCode = (int)HttpStatusCode.NotFound;
+			}
+			context.Response.Close();
+		}
+
+		/// <summary>Writes the saves and logins to the saves file (a new file moved over the old one).</summary>
+		private void Keep()
+		{
+			var stored = new Stored { Saves = saves.Values.ToList(), Logins = logins.Select(l => new[] { l.Key.Item1, l.Key.Item2, l.Value }).ToList() };
+			Directory.CreateDirectory(Path.GetDirectoryName(savesPath));
+			File.WriteAllText(savesPath + ".tmp", JsonSerializer.Serialize(stored, StoredForm));
+			File.Move(savesPath + ".tmp", savesPath, true);
 		}
 
 		private JsonNode Handle(string action, JsonObject body)

@@ -64,7 +64,7 @@ public class SolvelixTests
 		public void Logout() => CurrentAccount = null;
 	}
 
-	private static readonly GameServer.Server Server = new GameServer.Server();
+	private static readonly GameServer.Server Server = new GameServer.Server(0, Path.Combine(TestGame.Folder, "Saves.json"));
 
 	static SolvelixTests()
 	{

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -21,7 +23,7 @@ public class SolvelixServerTests
 		public long TotalSize { set { } }
 	}
 
-	private static readonly GameServer.Server Server = new GameServer.Server();
+	private static readonly GameServer.Server Server = new GameServer.Server(0, Path.Combine(Path.GetTempPath(), $"game-server-{Guid.NewGuid():N}.json"));
 	private static readonly Dictionary<int, AuthConfig> Configs = new Dictionary<int, AuthConfig> {
 		[10] = new AuthConfig { Active = true, PermissionLevel = PermissionLevel.Prod, Type = AlgorithmType.HMAC, Algorithm = "sha256", Encoding = TokenEncoding.Hex, Secret = "secret" },
 	};
