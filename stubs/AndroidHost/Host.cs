@@ -23,6 +23,7 @@ namespace AndroidHost
 
 		public void Create()
 		{
+			System.Threading.SynchronizationContext.SetSynchronizationContext(new MainThreadSynchronizationContext());
 			// The resource assembly ships beside the app and is loaded with it; the package's
 			// meta-data comes from the app's manifest.
 			Assembly.Load("Assets.Android");
