@@ -71,21 +71,49 @@ public class Core1Tests
 		subscription.Unsubscribe();
 	}
 
-	[Fact]
-	public void AChangeThatLeavesTheMemberAsItWasIsNotNotified()
+	public class NameMember : IAsyncStorage2Member
 	{
-		SharedStorage.Activate(TempFile("stamp.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
-		var notifications = 0;
-		ISubscription subscription = null;
-		// As SessionsManager does: any change stamps a member, which is itself a change.
-		SharedStorage.Instance.DataChanged.Subscribe(ref subscription, null, _ => {
-			notifications++;
-			SharedStorage.Change((ref CounterMember member) => member.Value = 1);
+		[Yuzu.YuzuMember]
+		public string Name;
+
+		public void OnChanged() { }
+
+		public IAsyncStorage2Member Clone() => (NameMember)MemberwiseClone();
+	}
+
+	[Fact]
+	public void ChangesAreToldByTypeAtOnceAndToEveryTypeTogether()
+	{
+		SharedStorage.Activate(TempFile("told.json"), () => PersistenceLibrary.ForGameProgress, Persistence.Format.Json, false, 0);
+		var byType = 0;
+		var together = new List<HashSet<Type>>();
+		ISubscription byTypeSubscription = null, togetherSubscription = null;
+		SharedStorage.Instance.DataChanged.Subscribe(ref byTypeSubscription, null, typeof(CounterMember), _ => byType++);
+		SharedStorage.Instance.DataChanged.Subscribe(ref togetherSubscription, null, types => {
+			if (types != null)
+				together.Add(new HashSet<Type>(types));
 		});
-		Assert.Equal(2, notifications);
 		SharedStorage.Change((ref CounterMember member) => member.Value = 1);
-		Assert.Equal(2, notifications);
-		subscription.Unsubscribe();
+		SharedStorage.Change((ref NameMember member) => member.Name = "a");
+		// A change that leaves the member as it was is no change.
+		SharedStorage.Change((ref CounterMember member) => member.Value = 1);
+		Assert.Equal(2, byType);
+		Assert.Empty(together);
+
+		// A change saved at once tells the changes gathered before it together with it.
+		SharedStorage.Change((ref CounterMember member) => member.Value = 2, true);
+		Assert.Equal(3, byType);
+		Assert.Equal(new HashSet<Type> { typeof(CounterMember), typeof(NameMember) }, Assert.Single(together));
+
+		// Else they are told a second later, on the main thread.
+		SharedStorage.Change((ref NameMember member) => member.Name = "b");
+		for (var i = 0; i < 100 && together.Count < 2; i++) {
+			Thread.Sleep(50);
+			Application.ProcessPendingActions();
+		}
+		Assert.Contains(typeof(NameMember), together[1]);
+		byTypeSubscription.Unsubscribe();
+		togetherSubscription.Unsubscribe();
 	}
 
 	public class SumEntity : IMergeableEntity

@@ -11,13 +11,15 @@ namespace Cyvinix.Core1.Common.Store {
 	/// A store of members kept in one file. Each storage type (T) has its own instance, made by
 	/// Activate, which loads the file. A change is made on a clone of the member, which then replaces
 	/// the stored one; the file is written at once or, by default, soon after on the thread pool.
-	/// DataChanged tells by member type what has changed; ChangeDate, kept with the members, is the
-	/// time of the last change.
+	/// DataChanged tells by member type what has changed: a subscriber to one type at each change of
+	/// it, a subscriber to every type the types changed in a second together, on the main thread (a
+	/// change saved at once tells them at once); ChangeDate, kept with the members, is the time of
+	/// the last change.
 	/// </summary>
 	public partial class AsyncStorage2<T> : AsyncStorage2 where T : AsyncStorage2<T> {
 		public static T Instance { get; private set; }
 
-		public SubscriptionHelper<Type> DataChanged { get; } = new BasicSubscriptionHelper<Type>( nameof( DataChanged ) );
+		public SubscriptionHelper<Type> DataChanged => dataChanged;
 
 		public DateTimeOffset ChangeDate { get; private set; }
 
@@ -27,6 +29,10 @@ namespace Cyvinix.Core1.Common.Store {
 		private Persistence persistence;
 		private Persistence.Format format;
 		private Boolean isSaveScheduled;
+		private readonly ChangedTypes dataChanged = new ChangedTypes( );
+		private readonly HashSet<Type> untoldTypes = new HashSet<Type>( );
+		private Boolean isTellingScheduled;
+		private static readonly TimeSpan TellingDelay = TimeSpan.FromSeconds( 1 );
 
 		protected static void Activate( Func<T> factory, String storagePath, Func<Persistence> yuzuFactory, Persistence.Format format, Boolean trackExternalChanges, Int64 occupationSize )
 		{
@@ -94,7 +100,8 @@ namespace Cyvinix.Core1.Common.Store {
 			}
 			member.OnChanged( );
 			storage.Saved( saveImmediately );
-			storage.DataChanged.Notify( typeof( M ) );
+			storage.dataChanged.Each.Notify( typeof( M ) );
+			storage.Gather( typeof( M ), saveImmediately );
 		} // Change<M>(..)
 
 		/// <summary>
@@ -198,6 +205,37 @@ namespace Cyvinix.Core1.Common.Store {
 			}
 		} // Saved(..)
 
+		private void Gather( Type type, Boolean tellNow )
+		{
+			lock( sync ) {
+				untoldTypes.Add( type );
+				if( !tellNow ) {
+					if( isTellingScheduled ) {
+						return;
+					}
+					isTellingScheduled = true;
+				}
+			}
+			if( tellNow ) {
+				TellTogether( );
+			} else {
+				System.Threading.Tasks.Task.Delay( TellingDelay ).ContinueWith( _ => Application.InvokeOnMainThread( TellTogether ) );
+			}
+		} // Gather(..)
+
+		private void TellTogether( )
+		{
+			HashSet<Type> types;
+			lock( sync ) {
+				types = new HashSet<Type>( untoldTypes );
+				untoldTypes.Clear( );
+				isTellingScheduled = false;
+			}
+			if( types.Count > 0 ) {
+				dataChanged.Together.Notify( types );
+			}
+		} // TellTogether()
+
 		private static String KeyOf<M>( ) => typeof( M ).FullName;
 
 		private Byte[] Serialize( IAsyncStorage2Member member )
@@ -247,6 +285,37 @@ namespace Cyvinix.Core1.Common.Store {
 				File.Move( temporaryPath, storagePath, true );
 			}
 		} // Save()
+
+		/// <summary>
+		/// DataChanged: subscribers to one type are told by Each, subscribers to every type by
+		/// Together; a notification from outside tells both.
+		/// </summary>
+		private class ChangedTypes : SubscriptionHelper<Type> {
+			public readonly SubscriptionHelper<Type> Each = new BasicSubscriptionHelper<Type>( nameof( DataChanged ) );
+			public readonly SubscriptionHelper<Type> Together = new BasicSubscriptionHelper<Type>( nameof( DataChanged ) );
+
+			void SubscriptionHelper<Type>.Subscribe( ref ISubscription subscription, Action<ISubscription> onAssignSubscription, Type key, Action<Type> onChanged ) => Each.Subscribe( ref subscription, onAssignSubscription, key, onChanged );
+			void SubscriptionHelper<Type>.Subscribe( ref ISubscription subscription, Action<ISubscription> onAssignSubscription, Action<IEnumerable<Type>> onChanged ) => Together.Subscribe( ref subscription, onAssignSubscription, onChanged );
+			Boolean SubscriptionHelper<Type>.HasSubscription( Type key ) => Each.HasSubscription( key );
+
+			void SubscriptionHelper<Type>.Notify( Type key )
+			{
+				Each.Notify( key );
+				Together.Notify( key );
+			} // Notify(..)
+
+			void SubscriptionHelper<Type>.Notify( IEnumerable<Type> keys )
+			{
+				Each.Notify( keys );
+				Together.Notify( keys );
+			} // Notify(..)
+
+			void SubscriptionHelper<Type>.NotifyAll( )
+			{
+				Each.NotifyAll( );
+				Together.NotifyAll( );
+			} // NotifyAll()
+		} // class ChangedTypes
 	} // class AsyncStorage2<T>
 
 	public delegate void AsyncStorage2MemberProcessor<M>( ref M member ) where M : class, IAsyncStorage2Member;
