@@ -288,7 +288,7 @@ namespace Cyvinix.Core1.Common.Store {
 
 		/// <summary>
 		/// DataChanged: subscribers to one type are told by Each, subscribers to every type by
-		/// Together; a notification from outside tells both.
+		/// Together; its Notify tells both.
 		/// </summary>
 		private class ChangedTypes : SubscriptionHelper<Type> {
 			public readonly SubscriptionHelper<Type> Each = new BasicSubscriptionHelper<Type>( nameof( DataChanged ) );
