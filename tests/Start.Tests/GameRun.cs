@@ -60,6 +60,9 @@ public static class GameRun
 	/// <summary>Runs the host program with HOME at <paramref name="home"/>, gives it <paramref name="input"/> lines and returns its exit code and output.</summary>
 	public static (int ExitCode, string Output) RunHost(string home, int frames, params string[] input)
 	{
+		// The game started in this process holds the server's port and turn until the process ends.
+		if (started.IsValueCreated)
+			throw new InvalidOperationException("The game runs in this test process: run the host program from another test project");
 		using var turn = ServerTurn();
 		var info = new ProcessStartInfo("dotnet") {
 			RedirectStandardInput = true,
