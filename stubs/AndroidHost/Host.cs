@@ -27,6 +27,9 @@ namespace AndroidHost
 			// The resource assembly ships beside the app and is loaded with it; the package's
 			// meta-data comes from the app's manifest.
 			Assembly.Load("Assets.Android");
+			// The app's own folders exist from its install on: data, local data and documents.
+			foreach (var folder in new[] { System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolder.MyDocuments })
+				Directory.CreateDirectory(System.Environment.GetFolderPath(folder, System.Environment.SpecialFolderOption.DoNotVerify));
 			var android = XNamespace.Get("http://schemas.android.com/apk/res/android");
 			var metaData = global::Android.App.Application.Context.PackageManager.GetApplicationInfo(null, 0).MetaData;
 			foreach (var entry in XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Descendants("meta-data"))

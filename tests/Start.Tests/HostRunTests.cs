@@ -44,10 +44,6 @@ public class HostRunTests
 		File.WriteAllText(info, "{\"ActualVersion\": 0, \"Patches\": [{\"BaseVersion\": -1, \"CurrentVersion\": 0, \"Path\": \"1.0/Data.Light.0.pack\", \"Size\": " + new FileInfo(pack).Length + "}]}");
 		try {
 			var home = GameRun.NewHome();
-			// The device's folders for the app's data and documents (the downloaded bundles and the
-			// network cache); without them the game's paths name the working directory.
-			Directory.CreateDirectory(Path.Combine(home, ".config"));
-			Directory.CreateDirectory(Path.Combine(home, "Documents"));
 			Assert.Equal(0, GameRun.RunHost(home, 300).ExitCode);
 			Assert.Equal(0, GameRun.RunHost(home, 100).ExitCode);
 			Assert.True(File.Exists(Path.Combine(home, ".local", "share", "Sample Studio", "PatchedLog.txt")));
