@@ -61,8 +61,8 @@ public class MetaJobsTests
 	/// <summary>
 	/// An observer beside the game's own consumers, taking every event the manager hands out. The
 	/// game's consumers show nothing here: Evdemex holds each event until its SDK (absent here)
-	/// reports started, and Firebase, AppsFlyer and Facebook are given only the marketing event,
-	/// which none of their maps names.
+	/// reports started, and Firebase, AppsFlyer and Facebook take marketing events only, of which a
+	/// start sends one (Marketing) that none of their maps names.
 	/// </summary>
 	private class Observer : IAnalyticsConsumer
 	{
