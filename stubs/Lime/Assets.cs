@@ -151,7 +151,8 @@ namespace Lime
 		public CommonOptions YuzuCommonOptions { get; }
 		public JsonSerializeOptions YuzuJsonOptions { get; }
 
-		public Persistence() : this(new CommonOptions(), new JsonSerializeOptions()) { }
+		/// <summary>The engine's own persistence (scenes, clones) takes types with no serialized members, as empty objects.</summary>
+		public Persistence() : this(new CommonOptions { AllowEmptyTypes = true }, new JsonSerializeOptions()) { }
 
 		public Persistence(CommonOptions commonOptions, JsonSerializeOptions jsonOptions)
 		{
