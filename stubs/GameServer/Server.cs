@@ -1,4 +1,4 @@
-// Stand-in for the game's server that the Solvelix client (042) posts to: keeps saves, ids and devices in a file, and serves the DLC bundles' files.
+// Stand-in for the game's server that the Solvelix client (042) posts to: keeps saves, ids, devices and contests in a file, and serves the DLC bundles' files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +38,7 @@ namespace GameServer
 		{
 			public List<Save> Saves;
 			public List<string[]> Logins;
+			public List<Contest> Contests;
 		}
 
 		private static readonly JsonSerializerOptions StoredForm = new JsonSerializerOptions { IncludeFields = true };
@@ -45,7 +46,8 @@ namespace GameServer
 		private class ServerException : Exception
 		{
 			public readonly HttpStatusCode Status;
-			public ServerException(HttpStatusCode status, string code) : base(code) { Status = status; }
+			public readonly JsonNode Payload;
+			public ServerException(HttpStatusCode status, string code, JsonNode payload = null) : base(code) { Status = status; Payload = payload; }
 		}
 
 		private readonly HttpListener listener = new HttpListener();
@@ -73,6 +75,8 @@ namespace GameServer
 					saves[save.Id] = save;
 				foreach (var login in stored.Logins)
 					logins[(login[0], login[1])] = login[2];
+				foreach (var contest in stored.Contests ?? new List<Contest>())
+					contests[contest.Id] = contest;
 			}
 			Port = port != 0 ? port : FreePort();
 			listener.Prefixes.Add(Url);
@@ -132,7 +136,10 @@ namespace GameServer
 				}
 			} catch (ServerException e) {
 				status = e.Status;
-				reply = new JsonObject { ["error"] = new JsonObject { ["code"] = e.Message } };
+				var error = new JsonObject { ["code"] = e.Message };
+				if (e.Payload != null)
+					error["payload"] = e.Payload;
+				reply = new JsonObject { ["error"] = error };
 			}
 			var bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
 			context.Response.StatusCode = (int)status;
@@ -156,10 +163,10 @@ namespace GameServer
 			context.Response.Close();
 		}
 
-		/// <summary>Writes the saves and logins to the saves file (a new file moved over the old one).</summary>
+		/// <summary>Writes the saves, logins and contests to the saves file (a new file moved over the old one).</summary>
 		private void Keep()
 		{
-			var stored = new Stored { Saves = saves.Values.ToList(), Logins = logins.Select(l => new[] { l.Key.Item1, l.Key.Item2, l.Value }).ToList() };
+			var stored = new Stored { Saves = saves.Values.ToList(), Logins = logins.Select(l => new[] { l.Key.Item1, l.Key.Item2, l.Value }).ToList(), Contests = contests.Values.ToList() };
 			Directory.CreateDirectory(Path.GetDirectoryName(savesPath));
 			File.WriteAllText(savesPath + ".tmp", JsonSerializer.Serialize(stored, StoredForm));
 			File.Move(savesPath + ".tmp", savesPath, true);
@@ -246,7 +253,7 @@ namespace GameServer
 				case "ValidateIap":
 					return new JsonObject { ["valid"] = false, ["message"] = "Purchases are not validated by the stand-in server" };
 				default:
-					throw new ServerException(HttpStatusCode.NotFound, "UnknownAction");
+					return HandleContest(action, body) ?? throw new ServerException(HttpStatusCode.NotFound, "UnknownAction");
 			}
 		}
 
