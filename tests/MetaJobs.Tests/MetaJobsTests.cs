@@ -12,6 +12,7 @@ using CyvaNex.Common.Notifications;
 using CyvaNex.Common.PlayStreakEvent;
 using CyvaNex.Common.RateUs;
 using CyvaNex.Common.SafeEventSystem;
+using CyvaNex.Common.Tournament;
 using CyvaNex.Common.WinStreakEvent;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
@@ -158,14 +159,19 @@ public class MetaJobsTests
 		var safe = SafeEventManager.Instance;
 		var cascade = CascadeEventManager.Instance;
 		var conditional = ConditionalRewardEventManager.Instance;
+		var tournament = TournamentManager.Instance;
 		int CascadeScore() => cascade.GetItem(false).CurrentScore + cascade.GetItem(false).UnconsumedScore;
 		int Hammers() => PlayerInventory.Instance.GetPowerUpItem(Match3PowerUpTypesManager.Instance.GetPowerUpType("Hammer")).Count;
-		(int WinStreakLevel, int PlayStreakScores, int SafeScores, int CascadeScores, int Hammers) Counts() =>
-			(winStreak.GetItem().Level, playStreak.GetItem().ScoresCount, safe.GetItem(false).ScoreCount, CascadeScore(), Hammers());
+		(int WinStreakLevel, int PlayStreakScores, int SafeScores, int CascadeScores, int Hammers, int TournamentScores) Counts() =>
+			(winStreak.GetItem().Level, playStreak.GetItem().ScoresCount, safe.GetItem(false).ScoreCount, CascadeScore(), Hammers(), tournament.GetPlayerScore());
 		Assert.Equal(WinStreakEventManager.WinStreakState.Available, winStreak.GetItem().State);
 		Assert.Equal(PlayStreakEventManager.PlayStreakState.Available, playStreak.State);
 		Assert.Equal(SafeEventManager.SafeEventState.Available, safe.GetItem(false).State);
 		Assert.Equal(CascadeEventManager.CascadeEventState.Available, cascade.GetItem(false).EventState);
+		// The weekly tournament opens once the server offers its contest and registers the player
+		// in a team.
+		Assert.True(Until(() => tournament.ActiveTournament?.State == TournamentManager.TournamentState.Active));
+		Assert.NotNull(tournament.ActiveTournament.TeamId);
 		Assert.Equal(ConditionalRewardEventManager.ItemState.Unready, conditional.GetItem("FirstWin").State);
 		Assert.Equal(RateUsManager.RateUsState.Unavailable, RateUsManager.Instance.State);
 		var before = Counts();
@@ -181,9 +187,9 @@ public class MetaJobsTests
 
 		// The win streak gains a level; the play streak two scores, a won level giving its life back
 		// (a free win); the safe its scores and the cascade one for each goal marble the swap
-		// collected; the level's difficulty pays a hammer. The first win's reward and the rate-us
-		// offer are open now.
-		Assert.Equal((before.WinStreakLevel + 1, before.PlayStreakScores + 2, before.SafeScores + 100, before.CascadeScores + 3, before.Hammers + 1), Counts());
+		// collected; the level's difficulty pays a hammer; the tournament gains its scores. The first
+		// win's reward and the rate-us offer are open now.
+		Assert.Equal((before.WinStreakLevel + 1, before.PlayStreakScores + 2, before.SafeScores + 100, before.CascadeScores + 3, before.Hammers + 1, before.TournamentScores + 10), Counts());
 		Assert.Equal(ConditionalRewardEventManager.ItemState.Ready, conditional.GetItem("FirstWin").State);
 		Assert.Equal(RateUsManager.RateUsState.Available, RateUsManager.Instance.State);
 
@@ -198,6 +204,8 @@ public class MetaJobsTests
 			Console.SetOut(console);
 		}
 		Assert.True(Until(() => conditional.GetItem("FirstWin").State == ConditionalRewardEventManager.ItemState.Claimed, ClosePopups));
+		// The world's rewards send the tournament's new scores to the server, which takes them.
+		Assert.True(Until(() => tournament.ActiveTournament.SavedScoreRecordsCount == tournament.ActiveTournament.ScoreRecords.Count, ClosePopups));
 
 		// The quest day's reward, a star, is handed out in the world too; the quest's buy button
 		// spends it.
