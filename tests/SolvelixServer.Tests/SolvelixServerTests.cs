@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Quarenia.Network;
 using Quarenia.Solvelix.Server;
 using Quarenia.Solvelix.Server.Requests;
+using Quarenia.Solvelix.Server.Requests.Contest;
 using Quarenia.Solvelix.Server.Requests.Iap;
 using Xunit;
 using Yuzu;
@@ -55,6 +56,28 @@ public class SolvelixServerTests
 		Assert.Equal("state", (await Send(new FetchSaveAction(saved.SaveId, saved.SaveId), FetchSaveAction.DefaultHandler)).Data);
 		var iap = await Send(new ValidateIapAction(new GooglePlayValidateIapInfo(saved.SaveId, "prod", "iap", "receipt", "signature")), ValidateIapAction.DefaultHandler);
 		Assert.False(iap.IsValid);
+	}
+
+	[Fact]
+	public async Task ContestPlayersShareATeamAndKeepTheirOwnScores()
+	{
+		async Task<string> NewSave() => (await Send(new SaveGameAction<SaveInfo>(new SaveInfo(null, 1, 1, "", "state")), SaveGameAction<SaveInfo>.DefaultHandler)).SaveId;
+		var (ann, bob) = (await NewSave(), await NewSave());
+		var contest = Assert.Single((await Send(new GetContestsConfigAction(ann, "Weekly"), GetContestsConfigAction.DefaultHandler)).Contests).Key;
+		Task<RegisterContestPlayerResult> Register(string saveId, string name, int score) =>
+			Send(new RegisterContestPlayerAction(new RegisterContestPlayerInfo { SaveId = saveId, ContestId = contest, PlayerName = name, Score = score }), RegisterContestPlayerAction.DefaultHandler);
+		var team = (await Register(ann, "Ann", 0)).TeamId;
+		Assert.Equal(team, (await Register(bob, "Bob", 5)).TeamId);
+		await Send(new SendContestScoreAction(new SendContestScoreInfo { SaveId = ann, ContestId = contest, Delta = 10, PlayerName = "Ann" }), SendContestScoreAction.DefaultHandler);
+		// Ann registering again (a new install) finds her team and score.
+		var again = await Register(ann, "Ann", 0);
+		Assert.Equal((team, 10), (again.TeamId, again.Score));
+		var fetched = await Send(new FetchContestTeamAction(new FetchContestTeamInfo { SaveId = bob, ContestId = contest, TeamId = team }), FetchContestTeamAction.DefaultHandler);
+		Assert.Equal(5, fetched.Score);
+		Assert.Equal(("Ann", 10), (Assert.Single(fetched.Opponents).PlayerName, fetched.Opponents[0].Score));
+		// A save that is in no team of the contest is told so, which makes the game register it again.
+		var (_, error) = await new SendContestScoreAction(new SendContestScoreInfo { SaveId = await NewSave(), ContestId = contest, Delta = 1 }).PerformRequest(new Context());
+		Assert.Equal(SendContestScoreError.Status.NoPlayer, Assert.IsType<StandartServerError<SendContestScoreError>>(error).Error.Payload.Status);
 	}
 
 	[Fact]
