@@ -103,7 +103,8 @@ namespace GameServer
 				}
 				case "SendContestScore": {
 					var player = Player(body) ?? throw NoPlayer();
-					player.Score += (int?)body["delta"] ?? throw new ServerException(HttpStatusCode.BadRequest, "BadRequest");
+					// The client leaves out members at their defaults, a delta of 0 among them.
+					player.Score += (int?)body["delta"] ?? 0;
 					player.Name = (string)body["name"];
 					player.Level = (int?)body["level"] ?? 0;
 					player.AvatarId = (string)body["avatarId"];
