@@ -217,24 +217,27 @@ namespace Cyvinix.Core1.Common.Store {
 				}
 			}
 			if( tellNow ) {
-				TellTogether( );
+				TellTogether( false );
 			} else {
-				System.Threading.Tasks.Task.Delay( TellingDelay ).ContinueWith( _ => Application.InvokeOnMainThread( TellTogether ) );
+				System.Threading.Tasks.Task.Delay( TellingDelay ).ContinueWith( _ => Application.InvokeOnMainThread( ( ) => TellTogether( true ) ) );
 			}
 		} // Gather(..)
 
-		private void TellTogether( )
+		// A telling at once leaves the scheduled one waiting, so no second one is scheduled beside it.
+		private void TellTogether( Boolean scheduled )
 		{
 			HashSet<Type> types;
 			lock( sync ) {
 				types = new HashSet<Type>( untoldTypes );
 				untoldTypes.Clear( );
-				isTellingScheduled = false;
+				if( scheduled ) {
+					isTellingScheduled = false;
+				}
 			}
 			if( types.Count > 0 ) {
 				dataChanged.Together.Notify( types );
 			}
-		} // TellTogether()
+		} // TellTogether(..)
 
 		private static String KeyOf<M>( ) => typeof( M ).FullName;
 
