@@ -28,8 +28,9 @@ namespace Match3.Tests
 		{
 			var board = LoadSmallLevel();
 
-			Assert.Equal(4, board.Width);
-			Assert.Equal(4, board.Height);
+			// A level smaller than the game's 9x9 board stands in its top left corner.
+			Assert.Equal(9, board.Width);
+			Assert.Equal(9, board.Height);
 			Assert.Equal(ItemKind.ItemMarble1, board.GetCell(0, 0).Item.kind);
 			Assert.Equal(ItemKind.ItemMarble2, board.GetCell(3, 0).Item.kind);
 			Assert.Equal(ItemKind.ItemMarble4, board.GetCell(2, 1).Item.kind);
