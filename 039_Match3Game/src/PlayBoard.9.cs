@@ -875,7 +875,7 @@ namespace Match3.Game
                             damageReason, marbleFlyingContainer, ignoredCellForCrossMatch, ref isMarbleFlyingContainerUsed);
                     }
                     if (!isMarbleFlyingContainerUsed) {
-                        marbleFlyingContainer.UnlinkAndDispose();
+                        marbleFlyingContainer?.UnlinkAndDispose();
                     }
                     foreach (var cellCoordinate in GetAllCoordinateInMatches(matchRec)) {
                         var cell = GetCell(cellCoordinate);

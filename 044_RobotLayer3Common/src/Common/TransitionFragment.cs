@@ -47,14 +47,14 @@ namespace Robot.Layer3.Common.Common
                 activity.AddFragment(fragment);
 
                 ISubscription subscription = default;
-                // The handler unsubscribes after the first Showed state, so onShowed runs at most
-                // once per call.
+                // The handler unsubscribes at the first Showed state, before onShowed runs, so
+                // onShowed runs at most once per call, even when it shows the fragment again.
                 fragment.StateChanged.Subscribe(
                     ref subscription,
                     onChanged: () => {
                         if (fragment.VisibilityState == Cyvinix.Core1.Common.Utils.StatesLibrary.TransitionalVisibilityWidgetState.ToBeShown) {
-                            onShowed?.Invoke();
                             subscription?.Unsubscribe();
+                            onShowed?.Invoke();
                         }
                     }
                 );

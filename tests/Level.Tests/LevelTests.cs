@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Cyvinix.Core1.Common.Utils;
+using Cyvinix.Core2.Common.ActivitiesSystem;
+using Cyvinix.Core2.Common.RewardSystem;
+using CyvaNex.Common.InGamePurchaseSystem;
+using Lime;
+using Match3.Game;
+using Robot.Layer3.Common.Activities;
+using Robot.Layer3.Common.Match3Game;
+using Robot.Layer3.Common.Match3Meta;
+using Robot.Layer3.Common.Player;
+using Xunit;
+
+/// <summary>
+/// Match-3 levels of the main sequence played from the world through the host's touches. The game
+/// lives once for the process (GameRun.Started), so each test takes the state the others leave.
+/// </summary>
+public class LevelTests
+{
+	/// <summary>Runs frames until the condition holds (at most about ten seconds).</summary>
+	private static bool Until(Func<bool> condition)
+	{
+		for (var i = 0; i < 600 && !condition(); i++) {
+			GameRun.Started.Frame(1 / 60f);
+			Thread.Sleep(15);
+		}
+		return condition();
+	}
+
+	private static PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
+
+	private static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
+
+	private static LockHelper.ILock purchasesOnly;
+
+	/// <summary>
+	/// A level is started in the world as its play button does (<paramref name="start"/>) and as the
+	/// start window's play button does (its art is absent); the world goes on to the level.
+	/// </summary>
+	private static PlayBoard StartInTheWorld(Action start)
+	{
+		var host = GameRun.Started;
+		Application.MainThread = Thread.CurrentThread;
+		// The stand-ins serve no Data.MainExtra, a critical bundle, so the game would break into its
+		// critical downloading screen as soon as its rewards are free to go out: only the purchases'
+		// consumer takes rewards here.
+		if (purchasesOnly == null)
+			RewardsManager.Instance.ConsumingSuppressLock.Lock(new RewardsManager.SuppressKeyWithAllowedConsumers(new List<Type> { typeof(InGamePurchaseManager.InGamePurchaseConsumerId) }), ref purchasesOnly);
+		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
+		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
+			ActivityManager.Instance.ShowActivity<ActivityWorld>();
+		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
+		start();
+		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);
+		Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));
+		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityMatch3 && Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
+		// The board's items settle (fall in) before a swap is taken.
+		for (var i = 0; i < 60; i++)
+			host.Frame(1 / 60f);
+		return Board();
+	}
+
+	/// <summary>A swipe from one cell to its neighbour, passed to the host as touches.</summary>
+	private static void Swap(PlayBoard board, IntVector2 from, IntVector2 to)
+	{
+		var host = GameRun.Started;
+		Vector2 Cell(IntVector2 cell) => board.Frame.LocalToWorldTransform.TransformVector(board.CellCenter(cell));
+		host.TouchDown(Cell(from));
+		host.Frame(1 / 60f);
+		host.TouchMove(Cell(to));
+		host.Frame(1 / 60f);
+		host.TouchUp();
+		host.Frame(1 / 60f);
+	}
+
+	[Fact]
+	public void TheNextLevelIsWonByOneSwap()
+	{
+		var board = StartInTheWorld(() => Match3MetaManager.Instance.TryStartNextLevel(Match3Manager.DuplicationType.CompareAll));
+		var controller = Controller();
+		var level = Match3MetaManager.Instance.GetNextLevelPreview().LevelNumber;
+		var lives = PlayerHealth.Instance.CalculateHealth(false);
+		var coins = PlayerInventory.Instance.SoftCurrency;
+		var goal = controller.Goals.Single();
+		var turns = controller.TurnsLeft;
+
+		// Level 1's goal marbles (three) sit in the bottom rows; one swap lines them up.
+		Swap(board, new IntVector2(1, 4), new IntVector2(1, 3));
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
+		Assert.Equal(turns - 1, controller.TurnsLeft);
+		Assert.Equal(goal.Target, goal.Current());
+		// The win screen leaves the level by itself.
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+
+		// The progress goes on to the next level, the meta's win reward is given and the life the
+		// level took is given back.
+		Assert.Equal(level + 1, Match3MetaManager.Instance.GetNextLevelPreview().LevelNumber);
+		Assert.True(PlayerInventory.Instance.SoftCurrency >= coins + 50);
+		Assert.Equal(lives, PlayerHealth.Instance.CalculateHealth(false));
+	}
+
+	/// <summary>The lines a swap of two neighbours matches: three or more of one kind through either.</summary>
+	private static IEnumerable<List<IntVector2>> Matched(PlayBoard board, IntVector2 a, IntVector2 b)
+	{
+		ItemKind Kind(IntVector2 cell)
+		{
+			cell = cell == a ? b : cell == b ? a : cell;
+			return board.IsValidCell(cell.X, cell.Y) ? board[cell.X, cell.Y].Item?.kind ?? ItemKind.None : ItemKind.None;
+		}
+		foreach (var cell in new[] { a, b }.Where(cell => Kind(cell) != ItemKind.None)) {
+			foreach (var step in new[] { new IntVector2(1, 0), new IntVector2(0, 1) }) {
+				var line = new List<IntVector2> { cell };
+				for (var next = cell + step; Kind(next) == Kind(cell); next += step)
+					line.Add(next);
+				for (var next = cell - step; Kind(next) == Kind(cell); next -= step)
+					line.Add(next);
+				if (line.Count >= 3)
+					yield return line;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Swaps that match until the moves are spent, each one, where the board has one, a single line
+	/// of three plain marbles that leaves level 1's goal marbles where they are: none matched, none
+	/// falling into a cleared cell below it, no bonus made or set off; else one that moves no goal
+	/// marble. Level 1's goal marbles sit in its three left columns; its other columns stand alone
+	/// between holes, so a swap there is taken first.
+	/// </summary>
+	private static void SpendTheMoves(PlayBoard board, Match3HostController controller)
+	{
+		while (controller.TurnsLeft > 0) {
+			Assert.True(Until(controller.IsIdle));
+			var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
+				.Where(cell => board.IsValidCell(cell.X, cell.Y) && board[cell.X, cell.Y].Item != null).ToList();
+			var goals = cells.Where(cell => board[cell.X, cell.Y].Item.kind == ItemKind.ItemMarble4).ToList();
+			bool Safe(FoundMove move)
+			{
+				var lines = Matched(board, move.LeftTop, move.RightBottom).ToList();
+				return lines.Count == 1 && lines[0].Count == 3 && lines[0].All(cell =>
+					!board[cell.X, cell.Y].Item.IsBonusOrFlash && !goals.Any(goal => goal.X == cell.X && goal.Y <= cell.Y));
+			}
+			var moves = board.FindAllMoves().Where(m => m.Type is MoveType.HorizontalSwap or MoveType.VerticalSwap).ToList();
+			var move = moves.Where(Safe).OrderBy(m => m.LeftTop.X < 3)
+				.FirstOrDefault(moves.First(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom)));
+			var turns = controller.TurnsLeft;
+			Swap(board, move.LeftTop, move.RightBottom);
+			Assert.True(Until(() => controller.TurnsLeft < turns));
+		}
+	}
+
+	/// <summary>
+	/// The out-of-moves window, given the lose helper its scene (absent here) would give it, one
+	/// with no confirmation steps.
+	/// </summary>
+	private static FragmentMatch3OutOfMoves OutOfMovesWindow()
+	{
+		var window = ActivityManager.Instance.GetActivity().Fragments.OfType<FragmentMatch3OutOfMoves>().Single();
+#pragma warning disable CS0618
+		window.LoseHelper = new LoseFragmentHelper();
+#pragma warning restore CS0618
+		window.OnAfterDeserialization();
+		return window;
+	}
+
+	[Fact]
+	public void OutOfMovesMovesAreBoughtThenTheLevelIsLostAndTakesALife()
+	{
+		var board = StartInTheWorld(() => Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0)));
+		var controller = Controller();
+		// The player has the price of the moves.
+		var price = 20;
+		PlayerInventory.Instance.EarnSoftCurrency(price, 0);
+		var lives = PlayerHealth.Instance.CalculateHealth(false);
+		var coins = PlayerInventory.Instance.SoftCurrency;
+
+		SpendTheMoves(board, controller);
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
+		// The out-of-moves window's buy button (its art is absent): the moves are paid for in soft
+		// currency and the level goes on with them.
+		var window = OutOfMovesWindow();
+		InGamePurchaseManager.Instance.TryStartPurchaseProcess(Match3Manager.Instance.GetAdditionalMovesPurchase(), new DefaultNodesContextSeeker(window), null);
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Play));
+		Assert.Equal(5, controller.TurnsLeft);
+		Assert.Equal(coins - price, PlayerInventory.Instance.SoftCurrency);
+
+		// Out of moves again, the window's close button gives the level up: the life its first move
+		// took is spent, and the level is offered again. The start window's close button (its art
+		// is absent) declines it.
+		SpendTheMoves(board, controller);
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
+		OutOfMovesWindow().LoseHelper.PerformCommonExit();
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Preview));
+		Assert.Equal(lives - 1, PlayerHealth.Instance.CalculateHealth(false));
+		Match3Manager.Instance.PopLevel();
+		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+	}
+}
