@@ -1,4 +1,4 @@
-// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N]`; stdin lines `back`, `pause`, `resume`, `quit`, and the touches `down X Y`, `move X Y`, `up`.
+// Stand-in for the Android host: the console start, `dotnet run --project stubs/AndroidHost -- [--frames N]`; stdin lines `back`, `pause`, `resume`, `quit`, `wait N`, and the touches `down X Y`, `move X Y`, `up`.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -47,10 +47,11 @@ namespace AndroidHost
 			var host = new Host();
 			host.Create();
 			var quit = false;
+			var waiting = 0;
 			while (!quit && (frames == null || host.Frames < frames)) {
 				// A touch is seen by the frame that follows it, so the next line waits for the next frame.
 				var touched = false;
-				while (!touched && commands.TryDequeue(out var command)) {
+				while (!touched && waiting == 0 && commands.TryDequeue(out var command)) {
 					var words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 					switch (words.FirstOrDefault()) {
 						case "back":
@@ -77,8 +78,13 @@ namespace AndroidHost
 							host.TouchUp();
 							touched = true;
 							break;
+						case "wait":
+							waiting = int.Parse(words[1]);
+							break;
 					}
 				}
+				if (waiting > 0)
+					waiting--;
 				host.Frame(FrameDelta);
 				Thread.Sleep(TimeSpan.FromSeconds(FrameDelta));
 			}

@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using Cyvinix.Core1.Common.Store;
+using Cyvinix.Core1.Common.Yuzu;
 using Xunit;
 
 /// <summary>
@@ -23,6 +25,37 @@ public class HostRunTests
 		// The second start found the save the first one made.
 		var saves = JsonNode.Parse(File.ReadAllText(Path.Combine(home, ".local", "share", "GameServer", "Saves.json")));
 		Assert.Single(saves["Saves"].AsArray());
+	}
+
+	/// <summary>The last main-sequence level passed (0 for level 1), as the game's shared storage file keeps it.</summary>
+	private static int LastPassedLevelIndex(string home)
+	{
+		var path = Path.Combine(home, ".local", "share", "Sample Studio", "SharedStorage.dat");
+		using var stream = File.OpenRead(path);
+		var data = PersistenceLibrary.CreateForGameProgress().ReadObject<AsyncStorage2.StorageData>(path, stream);
+		var storage = data.Members["Robot.Layer3.Common.Match3Meta.Match3MetaManager+Storage"];
+		return (int)storage.GetType().GetField("TempLastPassedLevelIndex").GetValue(storage);
+	}
+
+	/// <summary>
+	/// The README's example: started into the next level (GameStartMode 2), the touches of one
+	/// swap win level 1; the next start goes on at level 2, where the same touches win nothing.
+	/// </summary>
+	[Fact]
+	public void TheReadmesTouchesWinLevel1AndTheNextStartGoesOnAtLevel2()
+	{
+		var home = GameRun.NewHome();
+		GameRun.SetGameStartMode(home, 2);
+		string[] touches = { "wait 150", "down 257 554", "move 257 469", "up" };
+		var (exitCode, output) = GameRun.RunHost(home, 400, touches);
+		Assert.Equal(0, exitCode);
+		Assert.Contains("Scene 'Group_Match3/Assets_Fragments/Scenes/FragmentMatch3WinRewards'", output);
+		Assert.Equal(0, LastPassedLevelIndex(home));
+
+		(exitCode, output) = GameRun.RunHost(home, 300, touches);
+		Assert.Equal(0, exitCode);
+		Assert.DoesNotContain("FragmentMatch3WinRewards", output);
+		Assert.Equal(0, LastPassedLevelIndex(home));
 	}
 
 	[Fact]

@@ -10,6 +10,7 @@ public class StartTests
 	[Theory]
 	[InlineData(0, "Group_Start/Assets_MainMenu/Scenes/MainMenu")]
 	[InlineData(1, "Group_World/Group_GUI/Assets_Fragments/Scenes/FragmentWorldMenu")]
+	[InlineData(2, "Group_Match3Game/Group_Legacy/Shell/GameScreenRE3")]
 	[InlineData(3, "Group_Dev/Master/ExperimentsFragment")]
 	public void EachFirstScreenRunsThroughTheHost(int gameStartMode, string screenScene)
 	{
