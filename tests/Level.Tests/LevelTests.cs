@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
-using Cyvinix.Core2.Common.RewardSystem;
 using CyvaNex.Common.InGamePurchaseSystem;
 using Lime;
 using Match3.Game;
@@ -34,8 +33,6 @@ public class LevelTests
 
 	private static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
 
-	private static LockHelper.ILock purchasesOnly;
-
 	/// <summary>
 	/// A level is started in the world as its play button does (<paramref name="start"/>) and as the
 	/// start window's play button does (its art is absent); the world goes on to the level.
@@ -44,11 +41,6 @@ public class LevelTests
 	{
 		var host = GameRun.Started;
 		Application.MainThread = Thread.CurrentThread;
-		// The stand-ins serve no Data.MainExtra, a critical bundle, so the game would break into its
-		// critical downloading screen as soon as its rewards are free to go out: only the purchases'
-		// consumer takes rewards here.
-		if (purchasesOnly == null)
-			RewardsManager.Instance.ConsumingSuppressLock.Lock(new RewardsManager.SuppressKeyWithAllowedConsumers(new List<Type> { typeof(InGamePurchaseManager.InGamePurchaseConsumerId) }), ref purchasesOnly);
 		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
 		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
 			ActivityManager.Instance.ShowActivity<ActivityWorld>();
