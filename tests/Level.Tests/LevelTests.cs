@@ -19,16 +19,6 @@ using Xunit;
 /// </summary>
 public class LevelTests
 {
-	/// <summary>Runs frames until the condition holds (at most about ten seconds).</summary>
-	private static bool Until(Func<bool> condition)
-	{
-		for (var i = 0; i < 600 && !condition(); i++) {
-			GameRun.Started.Frame(1 / 60f);
-			Thread.Sleep(15);
-		}
-		return condition();
-	}
-
 	private static PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
 
 	private static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
@@ -41,14 +31,14 @@ public class LevelTests
 	{
 		var host = GameRun.Started;
 		Application.MainThread = Thread.CurrentThread;
-		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
 		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
 			ActivityManager.Instance.ShowActivity<ActivityWorld>();
-		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
 		start();
 		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);
 		Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));
-		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityMatch3 && Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityMatch3 && Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
 		// The board's items settle (fall in) before a swap is taken.
 		for (var i = 0; i < 60; i++)
 			host.Frame(1 / 60f);
@@ -81,11 +71,11 @@ public class LevelTests
 
 		// Level 1's goal marbles (three) sit in the bottom rows; one swap lines them up.
 		Swap(board, new IntVector2(1, 4), new IntVector2(1, 3));
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
 		Assert.Equal(turns - 1, controller.TurnsLeft);
 		Assert.Equal(goal.Target, goal.Current());
 		// The win screen leaves the level by itself.
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
 
 		// The progress goes on to the next level, the meta's win reward is given and the life the
 		// level took is given back.
@@ -125,7 +115,7 @@ public class LevelTests
 	private static void SpendTheMoves(PlayBoard board, Match3HostController controller)
 	{
 		while (controller.TurnsLeft > 0) {
-			Assert.True(Until(controller.IsIdle));
+			Assert.True(GameRun.Until(controller.IsIdle));
 			var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
 				.Where(cell => board.IsValidCell(cell.X, cell.Y) && board[cell.X, cell.Y].Item != null).ToList();
 			var goals = cells.Where(cell => board[cell.X, cell.Y].Item.kind == ItemKind.ItemMarble4).ToList();
@@ -140,7 +130,7 @@ public class LevelTests
 				.FirstOrDefault(moves.First(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom)));
 			var turns = controller.TurnsLeft;
 			Swap(board, move.LeftTop, move.RightBottom);
-			Assert.True(Until(() => controller.TurnsLeft < turns));
+			Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
 		}
 	}
 
@@ -170,12 +160,12 @@ public class LevelTests
 		var coins = PlayerInventory.Instance.SoftCurrency;
 
 		SpendTheMoves(board, controller);
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
 		// The out-of-moves window's buy button (its art is absent): the moves are paid for in soft
 		// currency and the level goes on with them.
 		var window = OutOfMovesWindow();
 		InGamePurchaseManager.Instance.TryStartPurchaseProcess(Match3Manager.Instance.GetAdditionalMovesPurchase(), new DefaultNodesContextSeeker(window), null);
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Play));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Play));
 		Assert.Equal(5, controller.TurnsLeft);
 		Assert.Equal(coins - price, PlayerInventory.Instance.SoftCurrency);
 
@@ -183,11 +173,11 @@ public class LevelTests
 		// took is spent, and the level is offered again. The start window's close button (its art
 		// is absent) declines it.
 		SpendTheMoves(board, controller);
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
 		OutOfMovesWindow().LoseHelper.PerformCommonExit();
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Preview));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Preview));
 		Assert.Equal(lives - 1, PlayerHealth.Instance.CalculateHealth(false));
 		Match3Manager.Instance.PopLevel();
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
 	}
 }

@@ -41,17 +41,6 @@ public class MetaJobsTests
 		return host;
 	}
 
-	/// <summary>Runs frames until the condition holds (at most about ten seconds).</summary>
-	private static bool Until(Func<bool> condition, Action eachFrame = null)
-	{
-		for (var i = 0; i < 600 && !condition(); i++) {
-			eachFrame?.Invoke();
-			GameRun.Started.Frame(1 / 60f);
-			Thread.Sleep(15);
-		}
-		return condition();
-	}
-
 	/// <summary>Closes the popups a reward put on the screen, as their close buttons do (their art is absent).</summary>
 	private static void ClosePopups()
 	{
@@ -95,10 +84,10 @@ public class MetaJobsTests
 		Assert.True(AnalyticsManager.Instance.LicenseAgreementsAccepted);
 		// The held events of the start come first (once the player's id is known), the device's
 		// user update among them.
-		Assert.True(Until(() => observer.Events.Any(e => e.Type == AnalyticsEventType.UserUpdate)));
+		Assert.True(GameRun.Until(() => observer.Events.Any(e => e.Type == AnalyticsEventType.UserUpdate)));
 		var held = observer.Events.Count;
 		PlayerHealth.Instance.ConsumeLife();
-		Assert.True(Until(() => observer.Events.Skip(held).Any(e => (e as CustomAnalyticsEvent)?.EventName == "Lives.Changed")));
+		Assert.True(GameRun.Until(() => observer.Events.Skip(held).Any(e => (e as CustomAnalyticsEvent)?.EventName == "Lives.Changed")));
 	}
 
 	[Fact]
@@ -129,12 +118,12 @@ public class MetaJobsTests
 	private static void WinTheNextLevel(Action onTheWinScreen)
 	{
 		var host = GameRun.Started;
-		Assert.True(Until(() => ActivityManager.Instance.GetActivity() is ActivityStart));
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart));
 		Match3MetaManager.Instance.TryStartNextLevel();
 		Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));
 		ActivityManager.Instance.ShowActivity<ActivityMatch3>();
 		PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
-		Assert.True(Until(() => Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
+		Assert.True(GameRun.Until(() => Board() != null && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
 		// The board's items settle (fall in) before a swap is taken.
 		for (var i = 0; i < 60; i++)
 			host.Frame(1 / 60f);
@@ -145,9 +134,9 @@ public class MetaJobsTests
 		host.TouchMove(Cell(1, 3));
 		host.Frame(1 / 60f);
 		host.TouchUp();
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
 		onTheWinScreen();
-		Assert.True(Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
 	}
 
 	[Fact]
@@ -170,7 +159,7 @@ public class MetaJobsTests
 		Assert.Equal(CascadeEventManager.CascadeEventState.Available, cascade.GetItem(false).EventState);
 		// The weekly tournament opens once the server offers its contest and registers the player
 		// in a team.
-		Assert.True(Until(() => tournament.ActiveTournament?.State == TournamentManager.TournamentState.Active));
+		Assert.True(GameRun.Until(() => tournament.ActiveTournament?.State == TournamentManager.TournamentState.Active));
 		Assert.NotNull(tournament.ActiveTournament.TeamId);
 		Assert.Equal(ConditionalRewardEventManager.ItemState.Unready, conditional.GetItem("FirstWin").State);
 		Assert.Equal(RateUsManager.RateUsState.Unavailable, RateUsManager.Instance.State);
@@ -181,7 +170,7 @@ public class MetaJobsTests
 		WinTheNextLevel(() => {
 			LockHelper.ILock playStreakConsumer = null;
 			RewardsManager.Instance.ConsumersRegistry.Lock(new BasicRewardConsumer(new PlayStreakEventManager.PlayStreakEventMatch3WinConsumerId()), ref playStreakConsumer);
-			Assert.True(Until(() => playStreak.GetItem().ScoresCount > before.PlayStreakScores));
+			Assert.True(GameRun.Until(() => playStreak.GetItem().ScoresCount > before.PlayStreakScores));
 			playStreakConsumer.Free();
 		});
 
@@ -199,19 +188,19 @@ public class MetaJobsTests
 		var output = new StringWriter();
 		Console.SetOut(output);
 		try {
-			Assert.True(Until(() => output.ToString().Contains("Store review: in-app review requested"), ClosePopups));
+			Assert.True(GameRun.Until(() => output.ToString().Contains("Store review: in-app review requested"), ClosePopups));
 		} finally {
 			Console.SetOut(console);
 		}
-		Assert.True(Until(() => conditional.GetItem("FirstWin").State == ConditionalRewardEventManager.ItemState.Claimed, ClosePopups));
+		Assert.True(GameRun.Until(() => conditional.GetItem("FirstWin").State == ConditionalRewardEventManager.ItemState.Claimed, ClosePopups));
 		// The world's rewards send the tournament's new scores to the server, which takes them.
-		Assert.True(Until(() => tournament.ActiveTournament.SavedScoreRecordsCount == tournament.ActiveTournament.ScoreRecords.Count, ClosePopups));
+		Assert.True(GameRun.Until(() => tournament.ActiveTournament.SavedScoreRecordsCount == tournament.ActiveTournament.ScoreRecords.Count, ClosePopups));
 
 		// The quest day's reward, a star, is handed out in the world too; the quest's buy button
 		// spends it.
 		var quests = QuestManager.Instance;
 		QuestItem Quest(string id) => quests.GetQuest(id);
-		Assert.True(Until(() => Quest("Quest1").State == QuestItem.QuestState.Purchasable, ClosePopups));
+		Assert.True(GameRun.Until(() => Quest("Quest1").State == QuestItem.QuestState.Purchasable, ClosePopups));
 		var stars = quests.QuestCurrency;
 		quests.PurchaseQuest(Quest("Quest1").Type);
 		Assert.Equal((QuestItem.QuestState.Purchased, stars - 1), (Quest("Quest1").State, quests.QuestCurrency));
@@ -221,7 +210,7 @@ public class MetaJobsTests
 		quests.FinishQuest(Quest("Quest1").Type);
 		Assert.Equal(2, quests.CurrentQuestDayNumber);
 		Assert.Equal(InGameCollectableCardsManager.ItemState.Owned, InGameCollectableCardsManager.Instance.GetItem("Card1").State);
-		Assert.True(Until(() => quests.QuestCurrency == stars, ClosePopups));
+		Assert.True(GameRun.Until(() => quests.QuestCurrency == stars, ClosePopups));
 		Assert.Equal(QuestItem.QuestState.Purchasable, Quest("Quest2").State);
 	}
 }

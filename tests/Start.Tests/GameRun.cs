@@ -44,6 +44,17 @@ public static class GameRun
 		}
 	}
 
+	/// <summary>Runs frames of the game started in this process until the condition holds (at most about ten seconds).</summary>
+	public static bool Until(Func<bool> condition, Action eachFrame = null)
+	{
+		for (var i = 0; i < 600 && !condition(); i++) {
+			eachFrame?.Invoke();
+			Started.Frame(1 / 60f);
+			Thread.Sleep(15);
+		}
+		return condition();
+	}
+
 	/// <summary>Starts the game in this process as the host does, and runs frames until its first activity is shown.</summary>
 	public static Host Start(string home)
 	{
