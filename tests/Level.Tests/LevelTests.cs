@@ -109,7 +109,7 @@ public class LevelTests
 	/// Swaps that match until the moves are spent, each one, where the board has one, a single line
 	/// of three plain marbles that leaves level 1's goal marbles where they are: none matched, none
 	/// falling into a cleared cell below it, no bonus made or set off; else one that moves no goal
-	/// marble. Level 1's goal marbles sit in its three left columns; its other columns stand alone
+	/// marble, else any. Level 1's goal marbles sit in its three left columns; its other columns stand alone
 	/// between holes, so a swap there is taken first.
 	/// </summary>
 	private static void SpendTheMoves(PlayBoard board, Match3HostController controller)
@@ -127,7 +127,7 @@ public class LevelTests
 			}
 			var moves = board.FindAllMoves().Where(m => m.Type is MoveType.HorizontalSwap or MoveType.VerticalSwap).ToList();
 			var move = moves.Where(Safe).OrderBy(m => m.LeftTop.X < 3)
-				.FirstOrDefault(moves.First(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom)));
+				.Concat(moves.Where(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom))).Concat(moves).First();
 			var turns = controller.TurnsLeft;
 			Swap(board, move.LeftTop, move.RightBottom);
 			Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
@@ -151,6 +151,10 @@ public class LevelTests
 	[Fact]
 	public void OutOfMovesMovesAreBoughtThenTheLevelIsLostAndTakesALife()
 	{
+		// The board's items come from a fixed seed, as the board's own test mode fixes them, so the
+		// swaps that spend the moves find the same board each run.
+		Toolbox.LogicRng = new Random(3);
+		Mathf.RandomGenerator = new Random(3);
 		var board = StartInTheWorld(() => Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0)));
 		var controller = Controller();
 		// The player has the price of the moves.
