@@ -30,7 +30,6 @@ public class LevelTests
 	private static PlayBoard StartInTheWorld(Action start)
 	{
 		var host = GameRun.Started;
-		Application.MainThread = Thread.CurrentThread;
 		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
 		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
 			ActivityManager.Instance.ShowActivity<ActivityWorld>();
@@ -45,19 +44,6 @@ public class LevelTests
 		return Board();
 	}
 
-	/// <summary>A swipe from one cell to its neighbour, passed to the host as touches.</summary>
-	private static void Swap(PlayBoard board, IntVector2 from, IntVector2 to)
-	{
-		var host = GameRun.Started;
-		Vector2 Cell(IntVector2 cell) => board.Frame.LocalToWorldTransform.TransformVector(board.CellCenter(cell));
-		host.TouchDown(Cell(from));
-		host.Frame(1 / 60f);
-		host.TouchMove(Cell(to));
-		host.Frame(1 / 60f);
-		host.TouchUp();
-		host.Frame(1 / 60f);
-	}
-
 	[Fact]
 	public void TheNextLevelIsWonByOneSwap()
 	{
@@ -70,7 +56,7 @@ public class LevelTests
 		var turns = controller.TurnsLeft;
 
 		// Level 1's goal marbles (three) sit in the bottom rows; one swap lines them up.
-		Swap(board, new IntVector2(1, 4), new IntVector2(1, 3));
+		GameRun.Swipe(board, new IntVector2(1, 4), new IntVector2(1, 3));
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
 		Assert.Equal(turns - 1, controller.TurnsLeft);
 		Assert.Equal(goal.Target, goal.Current());
@@ -129,7 +115,7 @@ public class LevelTests
 			var move = moves.Where(Safe).OrderBy(m => m.LeftTop.X < 3)
 				.Concat(moves.Where(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom))).Concat(moves).First();
 			var turns = controller.TurnsLeft;
-			Swap(board, move.LeftTop, move.RightBottom);
+			GameRun.Swipe(board, move.LeftTop, move.RightBottom);
 			Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
 		}
 	}

@@ -33,14 +33,6 @@ using Xunit;
 /// </summary>
 public class MetaJobsTests
 {
-	/// <summary>The game started in this process, driven from this test's thread, as the host drives it from its main thread.</summary>
-	private static AndroidHost.Host StartedHost()
-	{
-		var host = GameRun.Started;
-		Application.MainThread = Thread.CurrentThread;
-		return host;
-	}
-
 	/// <summary>Closes the popups a reward put on the screen, as their close buttons do (their art is absent).</summary>
 	private static void ClosePopups()
 	{
@@ -72,7 +64,7 @@ public class MetaJobsTests
 	[Fact]
 	public void AnalyticsEventsAreHeldUntilGdprIsAcceptedThenReachTheConsumers()
 	{
-		var host = StartedHost();
+		var host = GameRun.Started;
 		var observer = new Observer();
 		AnalyticsManager.Instance.Register(observer);
 		Assert.Equal(GdprManager.ManagerState.Unaccepted, GdprManager.Instance.State);
@@ -93,7 +85,7 @@ public class MetaJobsTests
 	[Fact]
 	public void NotificationsAreScheduledInTheBackgroundAndCancelledWhenSwitchedOff()
 	{
-		var host = StartedHost();
+		var host = GameRun.Started;
 		var button = new NotificationsSwitch();
 		button.Click();
 		Assert.True(NotificationManager.Instance.IsNotificationsEnabled);
@@ -127,13 +119,7 @@ public class MetaJobsTests
 		// The board's items settle (fall in) before a swap is taken.
 		for (var i = 0; i < 60; i++)
 			host.Frame(1 / 60f);
-		var board = Board();
-		Vector2 Cell(int x, int y) => board.Frame.LocalToWorldTransform.TransformVector(board.CellCenter(new IntVector2(x, y)));
-		host.TouchDown(Cell(1, 4));
-		host.Frame(1 / 60f);
-		host.TouchMove(Cell(1, 3));
-		host.Frame(1 / 60f);
-		host.TouchUp();
+		GameRun.Swipe(Board(), new IntVector2(1, 4), new IntVector2(1, 3));
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Win));
 		onTheWinScreen();
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
@@ -142,7 +128,7 @@ public class MetaJobsTests
 	[Fact]
 	public void EachLiveEventCountsAWonLevelThenTheWorldHandsOutTheRateUsOfferAndTheQuestDays()
 	{
-		StartedHost();
+		var host = GameRun.Started;
 		var winStreak = WinStreakEventManager.Instance;
 		var playStreak = PlayStreakEventManager.Instance;
 		var safe = SafeEventManager.Instance;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using AndroidHost;
 using Cyvinix.Core2.Common.ActivitiesSystem;
+using Match3.Game;
 
 public static class GameRun
 {
@@ -13,8 +14,17 @@ public static class GameRun
 	private static IDisposable turn;
 	private static GameServer.Server server;
 
-	/// <summary>The game started in this process, its first activity shown. It runs until the process ends.</summary>
-	public static Host Started => started.Value;
+	/// <summary>
+	/// The game started in this process, its first activity shown, driven from the calling thread as
+	/// the host drives it from its main thread. It runs until the process ends.
+	/// </summary>
+	public static Host Started
+	{
+		get {
+			Lime.Application.MainThread = Thread.CurrentThread;
+			return started.Value;
+		}
+	}
 
 	/// <summary>An empty folder for HOME: the game keeps its storages under ~/.local/share/Sample Studio.</summary>
 	public static string NewHome() => Directory.CreateTempSubdirectory("robot-home-").FullName;
@@ -53,6 +63,18 @@ public static class GameRun
 			Thread.Sleep(15);
 		}
 		return condition();
+	}
+
+	/// <summary>A swipe on the board from one cell to its neighbour, passed to the host as touches.</summary>
+	public static void Swipe(PlayBoard board, Lime.IntVector2 from, Lime.IntVector2 to)
+	{
+		Lime.Vector2 Cell(Lime.IntVector2 cell) => board.Frame.LocalToWorldTransform.TransformVector(board.CellCenter(cell));
+		Started.TouchDown(Cell(from));
+		Started.Frame(1 / 60f);
+		Started.TouchMove(Cell(to));
+		Started.Frame(1 / 60f);
+		Started.TouchUp();
+		Started.Frame(1 / 60f);
 	}
 
 	/// <summary>Starts the game in this process as the host does, and runs frames until its first activity is shown.</summary>

@@ -12,7 +12,6 @@ public class CloudSaveTests
 	{
 		// Driven from this test's thread, as the host drives the game from its main thread.
 		var host = GameRun.Started;
-		Lime.Application.MainThread = Thread.CurrentThread;
 		var uploads = 0;
 		ISubscription subscription = null;
 		CloudSaveManager.Instance.Changed.Subscribe(ref subscription, () => uploads++);

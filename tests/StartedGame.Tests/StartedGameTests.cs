@@ -21,19 +21,11 @@ public class StartedGameTests
 		protected override void OnBackButtonPressed(BackButtonEventArgs eventArgs) => BackPressed = eventArgs.Handled = true;
 	}
 
-	/// <summary>The game started in this process, driven from this test's thread, as the host drives it from its main thread.</summary>
-	private static Host StartedHost()
-	{
-		var host = GameRun.Started;
-		Application.MainThread = Thread.CurrentThread;
-		return host;
-	}
-
 	[Fact]
 	public void TheHostStartsTheGameRunsItsFramesAndHandsOnTheBackPress()
 	{
 		// The game shows its first activity once every initialization step has run.
-		var host = StartedHost();
+		var host = GameRun.Started;
 		Assert.NotNull(ActivityManager.Instance.GetActivity());
 		Assert.True(Game.Instance.FrameIndex > 0);
 		Assert.NotNull(SharedStorage.Instance);
@@ -51,7 +43,7 @@ public class StartedGameTests
 	[Fact]
 	public void BackInTheMainMenuLeavesTheMenu()
 	{
-		var host = StartedHost();
+		var host = GameRun.Started;
 		var start = ActivityManager.Instance.ShowActivity<ActivityStart>();
 		for (var i = 0; i < 60 && ActivityManager.Instance.GetActivity() != start; i++)
 			host.Frame(1 / 60f);
@@ -63,7 +55,7 @@ public class StartedGameTests
 	[Fact]
 	public void ATouchPassedToTheHostReachesTheGamesInput()
 	{
-		var host = StartedHost();
+		var host = GameRun.Started;
 		var input = Game.Root.Input;
 		(Vector2, bool, bool, bool) frameInput = default;
 		void Read(float delta) => frameInput = (input.MousePosition, input.IsMousePressed(0), input.WasMousePressed(0), input.WasMouseReleased(0));
