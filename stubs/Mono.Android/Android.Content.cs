@@ -108,7 +108,7 @@ namespace Android.Content.PM
 		Portrait = 1,
 	}
 
-	// The app's one package: its meta-data is what the host puts there from the app's manifest; its version is unset.
+	// The app's one package: its meta-data is what the host puts there from the app's manifest; its version is the one a build that sets none gets (1.0).
 	public partial class PackageManager : Java.Lang.Object
 	{
 		readonly PackageInfo packageInfo = new PackageInfo ();
@@ -121,7 +121,7 @@ namespace Android.Content.PM
 
 	public partial class PackageInfo : Java.Lang.Object
 	{
-		public string VersionName { get; set; }
+		public string VersionName { get; set; } = "1.0";
 		public int VersionCode { get; set; }
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Android device (Provider, Build and the system queries Cyvinix.Core2 makes): the device reports no values.
+// Stand-in for the Android device (Provider, Build and the system queries Cyvinix.Core2 makes): the device reports no values but its id for the app (ANDROID_ID).
 using Android.Content;
 
 namespace Android.Provider
@@ -9,7 +9,8 @@ namespace Android.Provider
 		{
 			public const string AndroidId = "android_id";
 
-			public static string GetString (ContentResolver resolver, string name) => null;
+			// The device's id for the app (ANDROID_ID), which every device has; no other setting has a value.
+			public static string GetString (ContentResolver resolver, string name) => name == AndroidId ? "5f3a9c0e7b2d4168" : null;
 		}
 	}
 }
