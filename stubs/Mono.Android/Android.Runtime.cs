@@ -1,4 +1,4 @@
-// Stand-in for the Android device's Java runtime (Android.Runtime): no JVM here, JNI calls do nothing and return empty values.
+// Stand-in for the Android device's Java runtime (Android.Runtime): no JVM here, JNI calls do nothing and return empty values; strings made through JNIEnv keep their text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,14 +76,45 @@ namespace Android.Runtime
 		public static Delegate CreateDelegate (Delegate dlg) => dlg;
 	}
 
-	// The JNI entry points: with no Java VM every reference is null, every string and array empty.
+	// The JNI entry points: with no Java VM every object reference is null and every array empty; a
+	// string made here keeps its text under its own reference until that is deleted, so that a Java
+	// class's stand-in (JavaClassStandIns) reads the strings it is passed and hands back its own.
 	public static partial class JNIEnv
 	{
-		public static void DeleteLocalRef (IntPtr jobject) { }
-		public static void DeleteGlobalRef (IntPtr jobject) { }
+		static readonly Dictionary<IntPtr, string> strings = new Dictionary<IntPtr, string> ();
+		static long lastString;
+
+		public static void DeleteLocalRef (IntPtr jobject) => DeleteString (jobject);
+		public static void DeleteGlobalRef (IntPtr jobject) => DeleteString (jobject);
 		public static IntPtr NewGlobalRef (IntPtr jobject) => IntPtr.Zero;
-		public static IntPtr NewString (string text) => IntPtr.Zero;
-		public static string GetString (IntPtr value, JniHandleOwnership transfer) => null;
+
+		public static IntPtr NewString (string text)
+		{
+			if (text == null)
+				return IntPtr.Zero;
+			lock (strings) {
+				var reference = new IntPtr (++lastString);
+				strings [reference] = text;
+				return reference;
+			}
+		}
+
+		public static string GetString (IntPtr value, JniHandleOwnership transfer)
+		{
+			lock (strings) {
+				strings.TryGetValue (value, out var text);
+				if (transfer != JniHandleOwnership.DoNotTransfer)
+					strings.Remove (value);
+				return text;
+			}
+		}
+
+		static void DeleteString (IntPtr reference)
+		{
+			lock (strings)
+				strings.Remove (reference);
+		}
+
 		public static IntPtr GetObjectClass (IntPtr jobject) => IntPtr.Zero;
 		public static bool IsInstanceOf (IntPtr obj, IntPtr clazz) => false;
 		public static string GetClassNameFromInstance (IntPtr jobject) => null;

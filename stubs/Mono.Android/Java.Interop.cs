@@ -1,4 +1,4 @@
-// Stand-in for the Android device's Java runtime (Java.Interop): no JVM here, JNI calls do nothing and return empty references.
+// Stand-in for the Android device's Java runtime (Java.Interop): no JVM here, JNI calls do nothing and return empty references, except the static calls for a Java class that has a stand-in object here (JavaClassStandIns).
 using System;
 using System.Collections.Generic;
 
@@ -38,6 +38,9 @@ namespace Java.Interop
 		public JniArgumentValue (IntPtr value) : this () { l = value; }
 		public JniArgumentValue (JniObjectReference value) : this () { l = value.Handle; }
 		public JniArgumentValue (IJavaPeerable value) : this () { l = value == null ? IntPtr.Zero : value.PeerReference.Handle; }
+
+		// A reference argument, as a Java class's stand-in reads it.
+		internal IntPtr ReferenceValue => l;
 	}
 
 	public partial interface IJavaPeerable : IDisposable
@@ -55,12 +58,13 @@ namespace Java.Interop
 		public JniPeerMembers (string jniPeerTypeName, Type managedPeerType)
 		{
 			ManagedPeerType = managedPeerType;
+			StaticMethods = new JniStaticMethods (JavaClassStandIns.For (jniPeerTypeName));
 		}
 
 		public Type ManagedPeerType { get; private set; }
 		public JniType JniPeerType { get; } = new JniType ();
 		public JniInstanceMethods InstanceMethods { get; } = new JniInstanceMethods ();
-		public JniStaticMethods StaticMethods { get; } = new JniStaticMethods ();
+		public JniStaticMethods StaticMethods { get; private set; }
 		public JniInstanceFields InstanceFields { get; } = new JniInstanceFields ();
 		public JniStaticFields StaticFields { get; } = new JniStaticFields ();
 	}
@@ -78,13 +82,42 @@ namespace Java.Interop
 		public unsafe JniObjectReference InvokeVirtualObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default (JniObjectReference);
 	}
 
+	// A class's static methods: those of a class with a stand-in object reach it, every other class's answer empty.
 	public sealed partial class JniStaticMethods
 	{
-		public unsafe void InvokeVoidMethod (string encodedMember, JniArgumentValue* parameters) { }
-		public unsafe bool InvokeBooleanMethod (string encodedMember, JniArgumentValue* parameters) => false;
+		readonly IJavaClassStandIn standIn;
+
+		internal JniStaticMethods (IJavaClassStandIn standIn)
+		{
+			this.standIn = standIn;
+		}
+
+		public unsafe void InvokeVoidMethod (string encodedMember, JniArgumentValue* parameters) => standIn?.InvokeVoid (encodedMember, parameters);
+		public unsafe bool InvokeBooleanMethod (string encodedMember, JniArgumentValue* parameters) => standIn != null && standIn.InvokeBoolean (encodedMember, parameters);
 		public unsafe int InvokeInt32Method (string encodedMember, JniArgumentValue* parameters) => 0;
 		public unsafe float InvokeSingleMethod (string encodedMember, JniArgumentValue* parameters) => 0;
-		public unsafe JniObjectReference InvokeObjectMethod (string encodedMember, JniArgumentValue* parameters) => default (JniObjectReference);
+		public unsafe JniObjectReference InvokeObjectMethod (string encodedMember, JniArgumentValue* parameters) => standIn == null ? default (JniObjectReference) : standIn.InvokeObject (encodedMember, parameters);
+	}
+
+	// A Java class that runs here as a small C# object: it takes the static calls made for it, by the
+	// encoded member ("name.(signature)"), and answers empty for a member it does not stand for.
+	internal unsafe interface IJavaClassStandIn
+	{
+		void InvokeVoid (string encodedMember, JniArgumentValue* parameters);
+		bool InvokeBoolean (string encodedMember, JniArgumentValue* parameters);
+		JniObjectReference InvokeObject (string encodedMember, JniArgumentValue* parameters);
+	}
+
+	// The Java classes that have a stand-in object, by JNI class name; every other class has none.
+	internal static class JavaClassStandIns
+	{
+		static readonly Dictionary<string, IJavaClassStandIn> byClassName = new Dictionary<string, IJavaClassStandIn> {
+			// The SDK's static methods are declared on BelviTorBase; createInstance is BelviTor's.
+			["com/evdemex/sdk/BelviTor"] = StandIns.EvdemexSdk.Instance,
+			["com/evdemex/sdk/BelviTorBase"] = StandIns.EvdemexSdk.Instance,
+		};
+
+		public static IJavaClassStandIn For (string jniClassName) => byClassName.TryGetValue (jniClassName, out var standIn) ? standIn : null;
 	}
 
 	public sealed partial class JniInstanceFields

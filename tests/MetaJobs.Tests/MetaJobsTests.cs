@@ -42,9 +42,9 @@ public class MetaJobsTests
 
 	/// <summary>
 	/// An observer beside the game's own consumers, taking every event the manager hands out. The
-	/// game's consumers show nothing here: Evdemex holds each event until its SDK (absent here)
-	/// reports started, and Firebase, AppsFlyer and Facebook take marketing events only, of which a
-	/// start sends one (Marketing) that none of their maps names.
+	/// game's consumers show nothing here: Evdemex's SDK (a stand-in here) sends its events nowhere,
+	/// and Firebase, AppsFlyer and Facebook take marketing events only, of which a start sends one
+	/// (Marketing) that none of their maps names.
 	/// </summary>
 	private class Observer : IAnalyticsConsumer
 	{

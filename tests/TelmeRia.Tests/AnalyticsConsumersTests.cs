@@ -37,8 +37,8 @@ namespace TelmeRia.Tests
 
 			manager.TrackEvent(new CustomAnalyticsEvent("level_won", default, ("level", 3)));
 
-			// The Evdemex SDK has not reported a start, so its consumer holds the event for the next frame.
-			Assert.Single(nextFrame);
+			// The Evdemex SDK started when its consumer was activated, so the event is tracked at once, not held for the next frame.
+			Assert.Empty(nextFrame);
 			Assert.Throws<ArgumentException>(() => manager.TrackEvent(new UnknownEvent()));
 		}
 	}
