@@ -360,11 +360,22 @@ namespace Lime
 		/// <summary>
 		/// Reads a scene file of the current asset bundle through the serializer. The game's art and scenes are
 		/// not here: a scene, frame or fragment that the bundle lacks loads as a blank placeholder of the asked
-		/// type (the instance given, if any), wherever its folder. A type of the game's own that derives straight
-		/// from Frame is data that the game keeps as a frame (a description, settings, a quest day), not a scene:
-		/// a missing one throws, as any other missing file.
+		/// type (the instance given, if any), wherever its folder, as a load of a scene that holds none of the
+		/// type's members: the serializer reads an empty object into it, so its after-deserialization methods
+		/// run, and a serialized member of a plain class (IsPlainClass) that is null after construction holds a
+		/// default instance of its type first, as a required node inside a blank is a blank child. A type of the
+		/// game's own that derives straight from Frame is data that the game keeps as a frame (a description,
+		/// settings, a quest day), not a scene: a missing one throws, as any other missing file.
 		/// </summary>
 		public static Node Load(string path) => Load<Node>(path);
+
+		/// <summary>
+		/// A member type that a blank placeholder fills with a default instance where it is null, as a helper
+		/// the scene would fill and the code calls unchecked: a plain class (straight from object, not a
+		/// collection) with a public parameterless constructor.
+		/// </summary>
+		private static bool IsPlainClass(Type type) =>
+			type.BaseType == typeof(object) && !type.IsAbstract && !typeof(IEnumerable).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null;
 
 		public static T Load<T>(string path, T instance = null, bool ignoreExternals = false) where T : Node
 		{
@@ -374,7 +385,10 @@ namespace Lime
 				var placeholder = instance ?? Blank<T>();
 				placeholder.blank = true;
 				placeholder.ContentsPath = path;
-				return placeholder;
+				foreach (var item in Yuzu.Metadata.Meta.Get(placeholder.GetType(), InternalPersistence.Instance.YuzuCommonOptions).Items)
+					if (item.SetValue != null && IsPlainClass(item.Type) && item.GetValue(placeholder) == null)
+						item.SetValue(placeholder, Activator.CreateInstance(item.Type));
+				return InternalPersistence.Instance.ReadObject<T>(path, new System.IO.MemoryStream("{}"u8.ToArray()), placeholder);
 			}
 			using var stream = AssetBundle.Current.OpenFile(path);
 			var node = InternalPersistence.Instance.ReadObject<T>(path, stream, instance);

@@ -92,46 +92,46 @@ public class LevelTests
 	}
 
 	/// <summary>
-	/// Swaps that match until the moves are spent, each one, where the board has one, a single line
-	/// of three plain marbles that leaves level 1's goal marbles where they are: none matched, none
-	/// falling into a cleared cell below it, no bonus made or set off; else one that moves no goal
-	/// marble, else any. Level 1's goal marbles sit in its three left columns; its other columns stand alone
-	/// between holes, so a swap there is taken first.
+	/// Swaps that match until the moves are spent, each one as <see cref="SwapOnce"/> takes it.
 	/// </summary>
 	private static void SpendTheMoves(PlayBoard board, Match3HostController controller)
 	{
-		while (controller.TurnsLeft > 0) {
-			Assert.True(GameRun.Until(controller.IsIdle));
-			var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
-				.Where(cell => board.IsValidCell(cell.X, cell.Y) && board[cell.X, cell.Y].Item != null).ToList();
-			var goals = cells.Where(cell => board[cell.X, cell.Y].Item.kind == ItemKind.ItemMarble4).ToList();
-			bool Safe(FoundMove move)
-			{
-				var lines = Matched(board, move.LeftTop, move.RightBottom).ToList();
-				return lines.Count == 1 && lines[0].Count == 3 && lines[0].All(cell =>
-					!board[cell.X, cell.Y].Item.IsBonusOrFlash && !goals.Any(goal => goal.X == cell.X && goal.Y <= cell.Y));
-			}
-			var moves = board.FindAllMoves().Where(m => m.Type is MoveType.HorizontalSwap or MoveType.VerticalSwap).ToList();
-			var move = moves.Where(Safe).OrderBy(m => m.LeftTop.X < 3)
-				.Concat(moves.Where(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom))).Concat(moves).First();
-			var turns = controller.TurnsLeft;
-			GameRun.Swipe(board, move.LeftTop, move.RightBottom);
-			Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
-		}
+		while (controller.TurnsLeft > 0)
+			SwapOnce(board, controller);
 	}
 
 	/// <summary>
-	/// The out-of-moves window, given the lose helper its scene (absent here) would give it, one
-	/// with no confirmation steps.
+	/// One swap that matches, where the board has one, a single line of three plain marbles that
+	/// leaves level 1's goal marbles where they are: none matched, none falling into a cleared cell
+	/// below it, no bonus made or set off; else one that moves no goal marble, else any. Level 1's
+	/// goal marbles sit in its three left columns; its other columns stand alone between holes, so a
+	/// swap there is taken first.
 	/// </summary>
-	private static FragmentMatch3OutOfMoves OutOfMovesWindow()
+	private static void SwapOnce(PlayBoard board, Match3HostController controller)
 	{
-		var window = ActivityManager.Instance.GetActivity().Fragments.OfType<FragmentMatch3OutOfMoves>().Single();
-#pragma warning disable CS0618
-		window.LoseHelper = new LoseFragmentHelper();
-#pragma warning restore CS0618
-		window.OnAfterDeserialization();
-		return window;
+		Assert.True(GameRun.Until(controller.IsIdle));
+		var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
+			.Where(cell => board.IsValidCell(cell.X, cell.Y) && board[cell.X, cell.Y].Item != null).ToList();
+		var goals = cells.Where(cell => board[cell.X, cell.Y].Item.kind == ItemKind.ItemMarble4).ToList();
+		bool Safe(FoundMove move)
+		{
+			var lines = Matched(board, move.LeftTop, move.RightBottom).ToList();
+			return lines.Count == 1 && lines[0].Count == 3 && lines[0].All(cell =>
+				!board[cell.X, cell.Y].Item.IsBonusOrFlash && !goals.Any(goal => goal.X == cell.X && goal.Y <= cell.Y));
+		}
+		var moves = board.FindAllMoves().Where(m => m.Type is MoveType.HorizontalSwap or MoveType.VerticalSwap).ToList();
+		var move = moves.Where(Safe).OrderBy(m => m.LeftTop.X < 3)
+			.Concat(moves.Where(m => !goals.Contains(m.LeftTop) && !goals.Contains(m.RightBottom))).Concat(moves).First();
+		var turns = controller.TurnsLeft;
+		GameRun.Swipe(board, move.LeftTop, move.RightBottom);
+		Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
+	}
+
+	/// <summary>The fragment of the given type that the level's activity shows, as the program made it (its scene is absent).</summary>
+	private static T Shown<T>() where T : Fragment
+	{
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity().Fragments.OfType<T>().Any(f => f.IsActive)));
+		return ActivityManager.Instance.GetActivity().Fragments.OfType<T>().Single(f => f.IsActive);
 	}
 
 	[Fact]
@@ -153,21 +153,53 @@ public class LevelTests
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
 		// The out-of-moves window's buy button (its art is absent): the moves are paid for in soft
 		// currency and the level goes on with them.
-		var window = OutOfMovesWindow();
+		var window = Shown<FragmentMatch3OutOfMoves>();
 		InGamePurchaseManager.Instance.TryStartPurchaseProcess(Match3Manager.Instance.GetAdditionalMovesPurchase(), new DefaultNodesContextSeeker(window), null);
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Play));
 		Assert.Equal(5, controller.TurnsLeft);
 		Assert.Equal(coins - price, PlayerInventory.Instance.SoftCurrency);
 
-		// Out of moves again, the window's close button gives the level up: the life its first move
-		// took is spent, and the level is offered again. The start window's close button (its art
-		// is absent) declines it.
+		// Out of moves again, the back key gives the level up from the window: the life its first
+		// move took is spent, and the level is offered again. The start window's close button (its
+		// art is absent) declines it.
 		SpendTheMoves(board, controller);
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.NoMoves));
-		OutOfMovesWindow().LoseHelper.PerformCommonExit();
+		Shown<FragmentMatch3OutOfMoves>();
+		GameRun.Started.BackPressed();
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Preview));
 		Assert.Equal(lives - 1, PlayerHealth.Instance.CalculateHealth(false));
 		Match3Manager.Instance.PopLevel();
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+	}
+
+	[Fact]
+	public void ALevelIsLeftMidPlayThroughTheExitDialogAndTakesALife()
+	{
+		Toolbox.LogicRng = new Random(3);
+		Mathf.RandomGenerator = new Random(3);
+		var board = StartInTheWorld(() => Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0)));
+		var controller = Controller();
+		var lives = PlayerHealth.Instance.CalculateHealth(false);
+		var next = Match3MetaManager.Instance.GetNextLevelPreview().LevelNumber;
+
+		// One swap that doesn't win, then the back key: the exit dialog opens; the back key closes
+		// it again and the level goes on.
+		SwapOnce(board, controller);
+		Assert.True(GameRun.Until(controller.IsIdle));
+		Assert.Equal(Match3Manager.State.Play, Match3Manager.Instance.CurrentState);
+		GameRun.Started.BackPressed();
+		Shown<FragmentMatch3Exit>();
+		GameRun.Started.BackPressed();
+		Assert.True(GameRun.Until(() => !ActivityManager.Instance.GetActivity().Fragments.OfType<FragmentMatch3Exit>().Any(f => f.IsActive)));
+		Assert.Equal(Match3Manager.State.Play, Match3Manager.Instance.CurrentState);
+		GameRun.Started.BackPressed();
+		var dialog = Shown<FragmentMatch3Exit>();
+
+		// Its exit button (its art is absent) gives the level up: the level is left for the world,
+		// the life the first move took stays spent, and the next level offered is the one it was.
+		dialog.LoseHelper.PerformCommonExit();
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None && ActivityManager.Instance.GetActivity() is ActivityWorld));
+		Assert.Equal(lives - 1, PlayerHealth.Instance.CalculateHealth(false));
+		Assert.Equal(next, Match3MetaManager.Instance.GetNextLevelPreview().LevelNumber);
 	}
 }
