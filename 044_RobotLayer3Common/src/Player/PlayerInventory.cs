@@ -1137,12 +1137,15 @@ namespace Robot.Layer3.Common.Player
 			}
 
 			var shopType = shopFragment.GetType();
+			// A shop scene whose root is a plain Fragment (as a blank placeholder's is) is waited
+			// for by itself: every fragment is a Fragment, so its type would never leave.
+			Func<Fragment, bool> isShop = shopType == typeof(Fragment) ? fragment => fragment == shopFragment : shopType.IsInstanceOfType;
 			activity.AddFragment(shopFragment, Activity.AddMode.Normal);
 			// Waits until no fragment of the shop's type is left on top, then unsubscribes and
 			// calls onDone once.
 			activity.FragmentsChanged.Subscribe(ref subscriptionHolder.Value, null, () =>
 			{
-				var frontFragment = activity.GetFrontFragment(fragment => shopType.IsInstanceOfType(fragment));
+				var frontFragment = activity.GetFrontFragment(isShop);
 				if (frontFragment != null)
 				{
 					return;
