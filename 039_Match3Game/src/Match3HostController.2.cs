@@ -681,18 +681,12 @@ namespace Match3.Game
 				bonus["Texture"].RunAnimation(presentationIds[i]);
 			}
 			// The actual item replacement happens at the animation's "SpawnNow" marker, so the
-			// items appear in sync with the visuals and not at the start. A scene without the
-			// marker has no visuals to wait for: the items are replaced at once.
-			Action spawnNow = () => {
+			// items appear in sync with the visuals and not at the start.
+			group.DefaultAnimation.Markers[animId + "SpawnNow"].CustomAction = () => {
 				foreach (var itemPositionAndKind in boostersSpawnData.SpawningItems) {
 					board.ReplaceItemKind(board.GetCell(itemPositionAndKind.Item1), itemPositionAndKind.Item2);
 				}
 			};
-			if (group.DefaultAnimation.Markers.TryFind(animId + "SpawnNow", out var spawnNowMarker)) {
-				spawnNowMarker.CustomAction = spawnNow;
-			} else {
-				spawnNow();
-			}
 			yield return group;
 			// The board unlocks only after the booster animation has finished.
 			board.Locked = false;

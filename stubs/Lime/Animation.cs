@@ -128,7 +128,20 @@ namespace Lime
 		public void Clear() => list.Clear();
 		public Marker TryFind(string id) => list.FirstOrDefault(m => m.Id == id);
 		public bool TryFind(string id, out Marker marker) => (marker = TryFind(id)) != null;
-		public Marker Find(string id) => TryFind(id) ?? throw new ArgumentException($"Marker '{id}' not found");
+		public Marker Find(string id) => TryFind(id) ?? (owner?.OwnerNode?.InsideBlank() == true ? BlankMarker(id) : throw new ArgumentException($"Marker '{id}' not found"));
+
+		/// <summary>
+		/// A marker required by name in a blank placeholder's animation, which the scene would hold: it stands
+		/// at the first frame, before the stop that a blank's run puts there, so its custom action runs on the
+		/// next update.
+		/// </summary>
+		private Marker BlankMarker(string id)
+		{
+			Logger.Write("Warning: no marker '{0}' in the blank placeholder's node '{1}'", id, owner.OwnerNode);
+			var marker = new Marker(id, 0, MarkerAction.Play) { Owner = owner };
+			list.Insert(0, marker);
+			return marker;
+		}
 		public int FindIndex(Predicate<Marker> match) => list.FindIndex(match);
 		public int IndexOf(Marker marker) => list.IndexOf(marker);
 		public Marker GetByFrame(int frame) => list.FirstOrDefault(m => m.Frame == frame);

@@ -351,7 +351,7 @@ namespace Lime
 			return child;
 		}
 
-		private bool InsideBlank() => Ancestors.Prepend(this).Any(node => node.blank);
+		internal bool InsideBlank() => Ancestors.Prepend(this).Any(node => node.blank);
 
 		/// <summary>A blank node of the asked type; a scene asked as a plain node or widget is a blank frame, as a scene's root is.</summary>
 		private static T Blank<T>() where T : Node =>

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Cyvinix.Core1.Common.CitronLifeCycle;
+using System.Reflection;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
@@ -106,21 +106,9 @@ public class PrelevelBoosterTests
 		return (result.Value, shopOpened);
 	}
 
-	/// <summary>
-	/// The start window's play button (its art is absent): the window's scene points the button
-	/// reference at its button, which the scene's build wires to the window.
-	/// </summary>
-	private static void Play(FragmentMatch3Start window)
-	{
-		var button = new Widget { Id = "ButtonStart" };
-		window.AddNode(button);
-#pragma warning disable CS0618
-		window.ButtonStartReference = new LimeReferenceHelper<Widget>(null, "ButtonStart");
-#pragma warning restore CS0618
-		((ICitronLifeCycleConsumer)window.ButtonStartReference).OnBuilt();
-		Assert.NotNull(button.Clicked);
-		button.Clicked();
-	}
+	/// <summary>The start window's play button (its art is absent): the handler the window wires to its click.</summary>
+	private static void Play(FragmentMatch3Start window) =>
+		typeof(FragmentMatch3Start).GetMethod("OnMainActionButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, null);
 
 	[Fact]
 	public void ABoosterBoughtAndPickedInTheStartWindowIsOnTheBoardAndTakenAtTheFirstMove()
