@@ -32,7 +32,7 @@ public class LevelTests
 		var host = GameRun.Started;
 		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
 		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
-			ActivityManager.Instance.ShowActivity<ActivityWorld>();
+			ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
 		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
 		start();
 		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);

@@ -308,6 +308,12 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 
 		internal void Detach()
 		{
+			// Taken out while shown (its activity stopped, or removed at once), it disappears too.
+			if (IsActive)
+			{
+				OnWillDisappear();
+			}
+
 			Unlink();
 			Context = null;
 			contextToCloseWith = null;
