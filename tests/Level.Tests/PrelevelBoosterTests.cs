@@ -43,7 +43,7 @@ public class PrelevelBoosterTests
 		_ = GameRun.Started;
 		Assert.True(GameRun.Until(() => Activity() is ActivityStart or ActivityWorld));
 		if (Activity() is not ActivityWorld)
-			ActivityManager.Instance.ShowActivity<ActivityWorld>();
+			ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
 		Assert.True(GameRun.Until(() => Activity() is ActivityWorld));
 		Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0));
 		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);
