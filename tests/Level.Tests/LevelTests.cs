@@ -23,6 +23,16 @@ public class LevelTests
 
 	private static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
 
+	/// <summary>The world, opened from the first screen as the main menu's play button opens it.</summary>
+	internal static void InTheWorld()
+	{
+		_ = GameRun.Started;
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
+		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
+			ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
+		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
+	}
+
 	/// <summary>
 	/// A level is started in the world as its play button does (<paramref name="start"/>) and as the
 	/// start window's play button does (its art is absent); the world goes on to the level.
@@ -30,10 +40,7 @@ public class LevelTests
 	private static PlayBoard StartInTheWorld(Action start)
 	{
 		var host = GameRun.Started;
-		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityStart or ActivityWorld));
-		if (ActivityManager.Instance.GetActivity() is not ActivityWorld)
-			ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
-		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity() is ActivityWorld));
+		InTheWorld();
 		start();
 		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);
 		Match3Manager.Instance.ActivateLevel(new Match3StartParameters(new HashSet<Match3PrelevelBoosterType>()));

@@ -40,11 +40,7 @@ public class PrelevelBoosterTests
 	/// </summary>
 	private static FragmentMatch3Start StartWindow()
 	{
-		_ = GameRun.Started;
-		Assert.True(GameRun.Until(() => Activity() is ActivityStart or ActivityWorld));
-		if (Activity() is not ActivityWorld)
-			ActivityManager.Instance.ShowActivity<ActivityWorldLoading>();
-		Assert.True(GameRun.Until(() => Activity() is ActivityWorld));
+		LevelTests.InTheWorld();
 		Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0));
 		Assert.Equal(Match3Manager.State.Preview, Match3Manager.Instance.CurrentState);
 		Assert.Equal(1, ((GameProvider)Match3Manager.Instance.PeekLevel()).MetaLevelInfo.LevelNumber);
