@@ -37,7 +37,7 @@ public class LevelTests
 	/// A level is started in the world as its play button does (<paramref name="start"/>) and as the
 	/// start window's play button does (its art is absent); the world goes on to the level.
 	/// </summary>
-	private static PlayBoard StartInTheWorld(Action start)
+	internal static PlayBoard StartInTheWorld(Action start)
 	{
 		var host = GameRun.Started;
 		InTheWorld();
