@@ -22,7 +22,7 @@ namespace Match3.Game
 		public bool TryCreate(string id, int length, Direction direction, out Projectile effect)
 		{
 			string lineEffectId = Match3GlobalEnvironment.Instance.BonusConfig.LineSettings.ProjectileEffectId;
-			string chFireId = Match3GlobalEnvironment.Instance.PowerUpsConfig.PowerUpsSettings.CrossHammer.ProjectileEffectId;
+			string chFireId = Match3GlobalEnvironment.Instance.PowerUpsConfig.PowerUpsSettings.CrossHammer?.ProjectileEffectId;
 
 			if (!templates.TryGetValue(id, out var template))
 			{
