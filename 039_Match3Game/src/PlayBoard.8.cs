@@ -442,6 +442,10 @@ namespace Match3.Game
 				var middleCell = c1 == bonusCell ? c2 : c1;
 				swapData.swipeBonusActivation = DamageReason.FromBonusSwipe(bonusCell.Coordinate - middleCell.Coordinate);
 				FireBonus(bonusCell.Coordinate, reason: swapData.swipeBonusActivation);
+				// As a swapped flash does, the bonus fires where it was swapped to and the swap
+				// stands (a lone testing cell goes idle), and it is a move.
+				bonusCell.state = CellState.Idle;
+				BeginTurn(false, events);
 			}
 			// -1 makes the next counted reaction start the chain at zero.
 			if (Result)

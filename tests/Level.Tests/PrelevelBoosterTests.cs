@@ -121,6 +121,9 @@ public class PrelevelBoosterTests
 
 		// The booster item's toggle picks it, and the window's play button starts the level with it.
 		((IMatch3PrelevelBoosterItemsContext)window).SetSelected(Booster(), true);
+		// The board places the bomb by its logic's random numbers, here from a fixed seed: it lies in
+		// level 1's right columns, which stand alone between holes, away from its goal marbles.
+		Toolbox.LogicRng = new Random(1);
 		Play(window);
 		Assert.True(GameRun.Until(() => Activity() is ActivityMatch3 && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
 		Assert.Equal(new[] { Booster() }, Match3Manager.Instance.CurrentStartParameters.EnumerateActivatedBoosters());
@@ -135,13 +138,17 @@ public class PrelevelBoosterTests
 		Assert.True(GameRun.Until(() => Bombs().Length == 1 && controller.IsIdle()));
 		Assert.Equal(owned + 1, Owned());
 
-		// The first move takes the booster from the inventory: a swap in level 1's right columns,
-		// which stand alone between holes, away from its goal marbles (its left columns) and the bomb.
+		// The first move swaps the bomb with its neighbour in its column: it explodes and clears its
+		// cells, the board refills and settles, and the booster is taken from the inventory.
 		var bomb = Bombs().Single();
-		var move = board.FindAllMoves().First(m => m.Type is MoveType.HorizontalSwap or MoveType.VerticalSwap
-			&& m.LeftTop.X > 3 && m.RightBottom.X > 3 && m.LeftTop != bomb && m.RightBottom != bomb);
-		GameRun.Swipe(board, move.LeftTop, move.RightBottom);
+		var neighbour = cells.Contains(bomb + IntVector2.Down) ? bomb + IntVector2.Down : bomb + IntVector2.Up;
+		var items = new[] { bomb, neighbour }.Select(cell => board[cell.X, cell.Y].Item).ToList();
+		GameRun.Swipe(board, bomb, neighbour);
 		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.Play));
+		Assert.True(GameRun.Until(controller.IsIdle));
+		Assert.Empty(Bombs());
+		Assert.All(cells, cell => Assert.DoesNotContain(board[cell.X, cell.Y].Item, items));
+		Assert.All(cells, cell => Assert.True(board[cell.X, cell.Y].Item != null && board[cell.X, cell.Y].state == CellState.Idle));
 		Assert.Equal(owned, Owned());
 
 		// The level is left as the exit window's exit button does (its art is absent): it is lost and

@@ -106,7 +106,7 @@ namespace Match3.Tests
 		}
 
 		[Fact]
-		public void FourInARowLeaveALineBonusAcrossTheRowAtTheSwappedCell()
+		public void FourInARowLeaveALineBonusAtTheSwappedCellThatFiresWhenSwappedAndClearsTheColumnItComesInto()
 		{
 			var level = new Level("LineLevel.txt");
 			level.Frames();
@@ -114,6 +114,36 @@ namespace Match3.Tests
 			level.Swipe(new IntVector2(2, 2), new IntVector2(2, 3));
 
 			Assert.Equal(ItemKind.VerticalBomb, level.Board.GetCell(2, 3).Item.kind);
+			Assert.Equal(1, level.Board.TurnsMade);
+			AssertSettledAndFull(level.Board);
+			var before = level.Items();
+
+			// The line bonus swapped to its left fires there, a move: the column it came into clears,
+			// the bonus with it, and the marble it swapped with stays in its place.
+			level.Swipe(new IntVector2(2, 3), new IntVector2(1, 3));
+
+			var after = level.Items();
+			Assert.All(new[] { before[1, 0], before[1, 1], before[1, 2], before[2, 3] }, item => Assert.DoesNotContain(item, after.Cast<Item>()));
+			Assert.Same(before[1, 3], after[2, 3]);
+			Assert.Equal(2, level.Board.TurnsMade);
+			AssertSettledAndFull(level.Board);
+		}
+
+		[Fact]
+		public void AnAreaBombSwappedWithANeighbourFiresAndClearsTheCellsAroundIt()
+		{
+			var level = new Level("BombLevel.txt");
+			level.Frames();
+			var before = level.Items();
+			Assert.Equal(ItemKind.AreaBomb, before[1, 1].kind);
+
+			// The bomb swapped to its right explodes there, a move: that cell and its neighbours clear.
+			level.Swipe(new IntVector2(1, 1), new IntVector2(2, 1));
+			level.Frames();
+
+			var after = level.Items();
+			var cleared = new[] { before[1, 1], before[2, 0], before[2, 1], before[2, 2], before[3, 1] };
+			Assert.All(cleared, item => Assert.DoesNotContain(item, after.Cast<Item>()));
 			Assert.Equal(1, level.Board.TurnsMade);
 			AssertSettledAndFull(level.Board);
 		}
