@@ -19,9 +19,9 @@ using Xunit;
 /// </summary>
 public class LevelTests
 {
-	private static PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
+	internal static PlayBoard Board() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<PlayBoard>();
 
-	private static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
+	internal static Match3HostController Controller() => ((IContextSeeker)ActivityManager.Instance.GetActivity()).FindContext<Match3HostController>();
 
 	/// <summary>The world, opened from the first screen as the main menu's play button opens it.</summary>
 	internal static void InTheWorld()
@@ -117,8 +117,7 @@ public class LevelTests
 	private static void SwapOnce(PlayBoard board, Match3HostController controller)
 	{
 		Assert.True(GameRun.Until(controller.IsIdle));
-		var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
-			.Where(cell => board.IsValidCell(cell.X, cell.Y) && board[cell.X, cell.Y].Item != null).ToList();
+		var cells = Cells(board).Where(cell => board[cell.X, cell.Y].Item != null).ToList();
 		var goals = cells.Where(cell => board[cell.X, cell.Y].Item.kind == ItemKind.ItemMarble4).ToList();
 		bool Safe(FoundMove move)
 		{
@@ -134,8 +133,20 @@ public class LevelTests
 		Assert.True(GameRun.Until(() => controller.TurnsLeft < turns));
 	}
 
+	/// <summary>The board's cells (not its holes).</summary>
+	internal static List<IntVector2> Cells(PlayBoard board) =>
+		Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
+			.Where(cell => board.IsValidCell(cell.X, cell.Y)).ToList();
+
+	/// <summary>The level is left as the exit window's exit button does (its art is absent): the world is back.</summary>
+	internal static void LeaveForTheWorld()
+	{
+		((FragmentMatch3Exit.IEnvironment)ActivityManager.Instance.GetActivity()).OnExitPerformed();
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None && ActivityManager.Instance.GetActivity() is ActivityWorld));
+	}
+
 	/// <summary>The fragment of the given type that the level's activity shows, as the program made it (its scene is absent).</summary>
-	private static T Shown<T>() where T : Fragment
+	internal static T Shown<T>() where T : Fragment
 	{
 		Assert.True(GameRun.Until(() => ActivityManager.Instance.GetActivity().Fragments.OfType<T>().Any(f => f.IsActive)));
 		return ActivityManager.Instance.GetActivity().Fragments.OfType<T>().Single(f => f.IsActive);

@@ -1,8 +1,6 @@
-using System.Linq;
 using System.Reflection;
 using Cyvinix.Core2.Common.ActivitiesSystem;
 using Match3.Game;
-using Robot.Layer3.Common.Activities;
 using Robot.Layer3.Common.Match3Game;
 using Robot.Layer3.Common.Match3Meta;
 using Robot.Layer3.Common.Player;
@@ -18,25 +16,14 @@ public class PowerUpPurchaseTests
 {
 	private const int Price = 30;
 
-	private static Activity Activity() => ActivityManager.Instance.GetActivity();
-
 	private static int Owned() => PlayerInventory.Instance.GetPowerUpItem(Match3PowerUpTypesManager.Instance.GetPowerUpType("Hammer")).Count;
 
 	/// <summary>Level 1 started in the world; the board's host opens the Hammer's purchase window.</summary>
 	private static FragmentUniversalPurchase Window(System.Action onSuccess)
 	{
 		LevelTests.StartInTheWorld(() => Match3MetaManager.Instance.TryStartLevel(Match3MetaManager.Instance.BuildLevelId("MainSequence", 0)));
-		((FragmentMatch3Board.IEnvironment)Activity()).OnPowerUpShowPurchaseDialog(PowerUpType.Shovel, onSuccess);
-		FragmentUniversalPurchase window = null;
-		Assert.True(GameRun.Until(() => (window = Activity().Fragments.OfType<FragmentUniversalPurchase>().SingleOrDefault(f => f.IsActive)) != null));
-		return window;
-	}
-
-	/// <summary>The level is left as the exit window's exit button does (its art is absent).</summary>
-	private static void Leave()
-	{
-		((FragmentMatch3Exit.IEnvironment)Activity()).OnExitPerformed();
-		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None && Activity() is ActivityWorld));
+		((FragmentMatch3Board.IEnvironment)ActivityManager.Instance.GetActivity()).OnPowerUpShowPurchaseDialog(PowerUpType.Shovel, onSuccess);
+		return LevelTests.Shown<FragmentUniversalPurchase>();
 	}
 
 	[Fact]
@@ -54,7 +41,7 @@ public class PowerUpPurchaseTests
 		Assert.Equal(1, successes);
 		Assert.Equal(coins - Price, PlayerInventory.Instance.SoftCurrency);
 		Assert.Equal(owned + 1, Owned());
-		Leave();
+		LevelTests.LeaveForTheWorld();
 	}
 
 	[Fact]
@@ -74,6 +61,6 @@ public class PowerUpPurchaseTests
 		Assert.Equal(0, successes);
 		Assert.Equal(coins, PlayerInventory.Instance.SoftCurrency);
 		Assert.Equal(owned, Owned());
-		Leave();
+		LevelTests.LeaveForTheWorld();
 	}
 }

@@ -127,13 +127,11 @@ public class PrelevelBoosterTests
 		Play(window);
 		Assert.True(GameRun.Until(() => Activity() is ActivityMatch3 && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
 		Assert.Equal(new[] { Booster() }, Match3Manager.Instance.CurrentStartParameters.EnumerateActivatedBoosters());
-		var seeker = (IContextSeeker)Activity();
-		var board = seeker.FindContext<PlayBoard>();
-		var controller = seeker.FindContext<Match3HostController>();
+		var board = LevelTests.Board();
+		var controller = LevelTests.Controller();
 
 		// The board's set-up places the bomb (level 1 has none of its own); the booster is still owned.
-		var cells = Enumerable.Range(0, board.Width).SelectMany(x => Enumerable.Range(0, board.Height).Select(y => new IntVector2(x, y)))
-			.Where(cell => board.IsValidCell(cell.X, cell.Y)).ToList();
+		var cells = LevelTests.Cells(board);
 		IntVector2[] Bombs() => cells.Where(cell => board[cell.X, cell.Y].Item?.kind == ItemKind.AreaBomb).ToArray();
 		Assert.True(GameRun.Until(() => Bombs().Length == 1 && controller.IsIdle()));
 		Assert.Equal(owned + 1, Owned());
@@ -154,8 +152,7 @@ public class PrelevelBoosterTests
 		// The level is left as the exit window's exit button does (its art is absent): it is lost and
 		// the world is back.
 		Assert.True(GameRun.Until(controller.IsIdle));
-		((FragmentMatch3Exit.IEnvironment)Activity()).OnExitPerformed();
-		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None && Activity() is ActivityWorld));
+		LevelTests.LeaveForTheWorld();
 		Assert.Equal(owned, Owned());
 	}
 
