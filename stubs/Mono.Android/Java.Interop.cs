@@ -64,7 +64,7 @@ namespace Java.Interop
 		public Type ManagedPeerType { get; private set; }
 		public JniType JniPeerType { get; } = new JniType ();
 		public JniInstanceMethods InstanceMethods { get; } = new JniInstanceMethods ();
-		public JniStaticMethods StaticMethods { get; private set; }
+		public JniStaticMethods StaticMethods { get; }
 		public JniInstanceFields InstanceFields { get; } = new JniInstanceFields ();
 		public JniStaticFields StaticFields { get; } = new JniStaticFields ();
 	}
