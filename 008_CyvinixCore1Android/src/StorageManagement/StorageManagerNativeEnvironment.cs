@@ -101,6 +101,7 @@ public class StorageManagerNativeEnvironment : Core1.Common.StorageManagement.St
 			stream = new FileStream(path, size > 0 ? FileMode.OpenOrCreate : FileMode.Create, FileAccess.Write, FileShare.None);
 			if (size > 0) {
 				var buffer = new byte[1048576];
+				stream.Position = stream.Length;
 				// Extends in 1 MiB chunks; 3.5 MiB takes three full writes and one 0.5 MiB write.
 				// A file already longer than size is left as is.
 				while (stream.Length < size) {
