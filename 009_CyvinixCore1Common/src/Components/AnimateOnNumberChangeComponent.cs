@@ -111,11 +111,13 @@ namespace Cyvinix.Core1.Common.Components
 					case StartModeEnum.Pending:
 						// If an animation is already running, savedNumber stays unchanged, so the
 						// change is replayed once the running animation stops.
-						if (!TryRunAnimationInContext(AnimationExtensions.StartMode.IgnoreAnyRunned, ref ctx))
+						if (!TryRunAnimationInContext(AnimationExtensions.StartMode.IgnoreAnyRunned, ref ctx)
+						    && selectAnimationsHelper.IsRunning())
 						{
-							savedNumber = number;
 							selectAnimationsHelper.ScheduleAssuredStopped(fillStateHelper.ModelChangedForSubscription);
 						}
+						else
+							savedNumber = number;
 						break;
 					case StartModeEnum.IgnoreSameRunning:
 						TryRunAnimationInContext(AnimationExtensions.StartMode.IgnoreSameRunnedMarker, ref ctx);
