@@ -97,8 +97,8 @@ public class HighlightMaterial : IMaterial
 		shaderParams.Set(resultFactor, ResultFactor);
 		PlatformRenderer.SetShaderProgram(HighlightShader.Instance);
 		PlatformRenderer.SetShaderParams(shaderParamsArray);
-		// Additive blending is used, so the output is added onto what is already drawn.
-		PlatformRenderer.SetBlendState(Blending.Add.GetBlendState());
+		// Alpha blending is used, so the output is blended over what is already drawn by its alpha.
+		PlatformRenderer.SetBlendState(Blending.Alpha.GetBlendState());
 	}
 
 	/// <summary>
