@@ -368,18 +368,18 @@ namespace Cyvinix.Core1.Common.Conditions
 
 			IConditionSubscription IConditionsSubscription.GetAnyFailedCondition()
 			{
-				// Returns null when nothing fails, and the show-info callers then throw on null.
+				// Returns null when nothing fails.
 				return subscriptions.SelectMany(list => list).FirstOrDefault(subscription => !subscription.Check(out _, out _));
 			}
 
 			void IConditionsSubscription.ShowInfoOfAllFailed(Node skinnedNode)
 			{
-				(this as IConditionsSubscription).GetAnyFailedCondition().ShowInfo(skinnedNode);
+				(this as IConditionsSubscription).GetAnyFailedCondition()?.ShowInfo(skinnedNode);
 			}
 
 			void IConditionsSubscription.ShowInfoOfAnyFailed(Node skinnedNode)
 			{
-				(this as IConditionsSubscription).GetAnyFailedCondition().ShowInfo(skinnedNode);
+				(this as IConditionsSubscription).GetAnyFailedCondition()?.ShowInfo(skinnedNode);
 			}
 
 			void IConditionsSubscription.ShowFullInfoOfFirst(Node skinnedNode)
