@@ -169,6 +169,13 @@ namespace Cyvinix.Core1.Common.Conditions
 			leftTime = null;
 			increment = null;
 
+			// An unsubscribed condition always fails and drops its cached value.
+			if (!(this as ISubscription).IsSubscribed)
+			{
+				cachedValue = null;
+				return false;
+			}
+
 			// After the first call the cached value is returned without checking again, and time
 			// and increment are then always null.
 			var result = cachedValue ?? false;
