@@ -70,7 +70,7 @@ namespace Cyvinix.Core1.Common.CyvinixLifeCycle
 			base.RecalcGloballyFrozen();
 			// As with visibility, the disabled state wins over what the base computed.
 			if (!TanEnabled) {
-				globallyFrozen = false;
+				globallyFrozen = true;
 			}
 		}
 
