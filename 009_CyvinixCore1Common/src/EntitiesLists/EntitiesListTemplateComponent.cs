@@ -216,6 +216,11 @@ namespace Cyvinix.Core1.Common.EntitiesLists
 
             var newEntities = listProvider.EnumerateEntities().ToList();
 
+            foreach (var numberAcceptor in CountReference.EnumerateReferencedInstances())
+            {
+                numberAcceptor.Number = newEntities.Count;
+            }
+
             // первый ищем существующие и без мигательных состояний
             var i = 0;
             while (i < calcNodes.Count)
