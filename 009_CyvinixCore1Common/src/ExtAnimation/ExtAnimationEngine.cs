@@ -309,7 +309,7 @@ namespace Cyvinix.Core1.Common.ExtAnimation
                     var currentRunningMarkerId = runtimeState != null && runtimeState.Queue.Count > 0
                         ? runtimeState.Queue[0].MarkerId
                         : correctRunningMarkerId;
-                    if (currentRunningMarkerId != markerId)
+                    if (byQueue || currentRunningMarkerId != markerId)
                         return SimpleCheck();
 
                     break;
