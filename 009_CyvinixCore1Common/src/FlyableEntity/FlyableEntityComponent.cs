@@ -51,7 +51,7 @@ namespace Cyvinix.Core1.Common.FlyableEntity
 
                 // When the start target gives no position, the owner's current position serves as
                 // the start point, and the owner is left in place.
-                if (startTarget.TryGetPositionInSpaceOf(ownerParent, out var startPosition))
+                if (startTarget != null && startTarget.TryGetPositionInSpaceOf(ownerParent, out var startPosition))
                 {
                     if (TargetingEnabled)
                     {
@@ -64,7 +64,7 @@ namespace Cyvinix.Core1.Common.FlyableEntity
                 }
 
                 // Without an end position nothing is fitted or animated for this frame.
-                if (!endTarget.TryGetPositionInSpaceOf(ownerParent, out var endPosition)) return;
+                if (endTarget == null || !endTarget.TryGetPositionInSpaceOf(ownerParent, out var endPosition)) return;
 
                 if (TargetingEnabled)
                 {
@@ -112,12 +112,12 @@ namespace Cyvinix.Core1.Common.FlyableEntity
                         }
                         else
                         {
-                            // The arc cosine gives the angle between span and Size in 0..180
-                            // degrees, without a sign. For example, Size (100,0) and span (0,50)
+                            // The arc tangent gives the signed angle from Size to span in
+                            // -180..180 degrees. For example, Size (100,0) and span (0,50)
                             // give 90.
-                            newRotation = Mathf.Acos(
-                                (newVector.X * owner.Size.X + newVector.Y * owner.Size.Y) /
-                                (oldLength * ownerLength)) * Mathf.RadToDeg;
+                            newRotation = (float)Math.Atan2(
+                                owner.Size.X * newVector.Y - owner.Size.Y * newVector.X,
+                                newVector.X * owner.Size.X + newVector.Y * owner.Size.Y) * Mathf.RadToDeg;
 
                             // Keeps the owner's aspect ratio and stretches it to the span length.
                             // For example, Size (100,50) and span length 223.6 give (200,100).
@@ -403,10 +403,10 @@ namespace Cyvinix.Core1.Common.FlyableEntity
         {
             if (flyableEntityTarget == value) return;
 
-            // The current target must not be null here, or this call throws.
-            flyableEntityTarget.OnComponentOwnerChanged(null);
-            flyableEntityTarget.OnOwnerChanged();
-            flyableEntityTarget.OnInGameOwnerChanged();
+            // The current target may be null after a clear; then there is nothing to detach.
+            flyableEntityTarget?.OnComponentOwnerChanged(null);
+            flyableEntityTarget?.OnOwnerChanged();
+            flyableEntityTarget?.OnInGameOwnerChanged();
 
             flyableEntityTarget = value;
 
