@@ -93,7 +93,7 @@ namespace Cyvinix.Core1.Common.Indexes
 
                 var newValue = GetIndex(out var leftTime);
 
-                if (!cachedValue.HasValue || cachedValue.Value != newValue)
+                if (cachedValue != newValue)
                 {
                     cachedValue = newValue;
                     onChanged?.Invoke();
