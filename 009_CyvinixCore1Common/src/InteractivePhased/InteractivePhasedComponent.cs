@@ -100,6 +100,11 @@ namespace Cyvinix.Core1.Common.InteractivePhased
         /// </summary>
         Task task;
 
+        /// <summary>
+        /// The node whose task list holds <see cref="task"/>.
+        /// </summary>
+        Node taskOwner;
+
         [Trigger]
         [TangerineKeyframeColor(17)]
         public InteractivePhasedComponentAction Action { get; set; }
@@ -141,17 +146,15 @@ namespace Cyvinix.Core1.Common.InteractivePhased
         {
             base.OnInGameOwnerChanged();
 
-            // The per-frame task runs only when the owner is actually in game. Otherwise any
-            // earlier task is removed from the current owner.
+            // The per-frame task runs only when the owner is actually in game. Any earlier task
+            // is first removed from the node that holds it.
+            taskOwner?.Tasks.Remove(task);
+            task = null;
+            taskOwner = null;
             if (Owner is { } && IsInGamePattern.IsInGame(Owner, false))
             {
                 task = Owner.Tasks.Add(OnTask);
-            }
-            else
-            {
-                // If the owner has already changed, this removes the task from the new owner,
-                // which never held it.
-                Owner?.Tasks.Remove(task);
+                taskOwner = Owner;
             }
 
             // The phase helper is notified after the task has been set up or removed, so it sees
