@@ -117,6 +117,11 @@ namespace Cyvinix.Core1.Common.Isometric
 
 		protected override bool PartialHitTestByContents(ref HitTestArgs args)
 		{
+			if (Tile == null)
+			{
+				return false;
+			}
+
 			Matrix32 localToWorldTransformInversed = this.LocalToWorldTransform;
 			localToWorldTransformInversed = localToWorldTransformInversed.CalcInversed();
 			Vector2 localPoint = localToWorldTransformInversed.TransformVector(args.Point);
