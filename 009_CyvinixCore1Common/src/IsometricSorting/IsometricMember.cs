@@ -86,8 +86,9 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 					byWidget.Size,
 					byWidget.Pivot,
 					isIntersectionBBoxWidthByWidget,
-					localTransform);
-			// Geometry is rebuilt only when size, pivot, paddings, height or the transform differ;
+					localTransform,
+					footingOffset);
+			// Geometry is rebuilt only when size, pivot, paddings, height, footing offset or the transform differ;
 			// transform elements count as equal within a relative 1e-6.
 			if (!potentialCachedTag.EqualsApproximate(cachedTag))
 			{
@@ -424,6 +425,8 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 
 			private readonly Matrix32 localToWorldTransform;
 
+			private readonly Vector2 footingOffset;
+
 			public CachedTag(
 				float heightAboveFloor,
 				float leftOrthPadding,
@@ -431,7 +434,8 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 				Vector2 widgetSize,
 				Vector2 widgetPivot,
 				bool isIntersectionBBoxWidthByWidget,
-				Matrix32 localToWorldTransform)
+				Matrix32 localToWorldTransform,
+				Vector2 footingOffset)
 			{
 				this.heightAboveFloor = heightAboveFloor;
 				this.leftOrthPadding = leftOrthPadding;
@@ -440,6 +444,7 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 				this.widgetPivot = widgetPivot;
 				this.isIntersectionBBoxWidthByWidget = isIntersectionBBoxWidthByWidget;
 				this.localToWorldTransform = localToWorldTransform;
+				this.footingOffset = footingOffset;
 			}
 
 			public bool EqualsApproximate(CachedTag other)
@@ -449,6 +454,7 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 					leftOrthPadding.Equals(other.leftOrthPadding) &&
 					rightOrthPadding.Equals(other.rightOrthPadding) &&
 					widgetSize.Equals(other.widgetSize) &&
+					footingOffset.Equals(other.footingOffset) &&
 					widgetPivot.Equals(other.widgetPivot) &&
 					isIntersectionBBoxWidthByWidget == other.isIntersectionBBoxWidthByWidget &&
 					Matrix32ExtensionsCopy.EqualsApproximate(localToWorldTransform, other.localToWorldTransform);
