@@ -124,11 +124,11 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 					angle = GetAimRotation();
 					// Turning stops at the aim, and any time left over is kept. For example, with
 					// RotationSpeed 90 and 1 s stored, deltaAngle is 90. If the gap is 30, then
-					// |30 - 90| / 90 ≈ 0.67 s is left for moving.
+					// (90 - 30) / 90 ≈ 0.67 s is left for moving.
 					differenceAngle = Mathf.Wrap180(angle - Rotation);
 					deltaAngle = Mathf.Wrap180(settings.RotationSpeed * accumulatedDeltaTime);
 					if (Mathf.Abs(deltaAngle) >= Mathf.Abs(differenceAngle)) {
-						accumulatedDeltaTime = Mathf.Abs(differenceAngle - deltaAngle) / settings.RotationSpeed;
+						accumulatedDeltaTime = (Mathf.Abs(deltaAngle) - Mathf.Abs(differenceAngle)) / settings.RotationSpeed;
 					} else {
 						accumulatedDeltaTime = 0;
 					}
