@@ -72,6 +72,10 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 				rightBottomPosition = new Vector2(Mathf.Max(node.Position.X, rightBottomPosition.X),
 					Mathf.Max(node.Position.Y, rightBottomPosition.Y));
 			}
+			if (nodes.Count == 0) {
+				leftTopPosition = Vector2.Zero;
+				rightBottomPosition = Vector2.Zero;
+			}
 			wightSectors = (int)((rightBottomPosition.X - leftTopPosition.X) / SectorSize) + 1;
 			heightSectors = (int)((rightBottomPosition.Y - leftTopPosition.Y) / SectorSize) + 1;
 			sectors = new Sector[wightSectors, heightSectors];
@@ -162,7 +166,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 						for (int e = 0, iLen = current.Neighbours.Count; e < iLen; e++) {
 							currentNeighbour = current.Neighbours[e];
 							INavigationPoint neighbour = currentNeighbour.Item1;
-							if (!closeSet.Contains(currentNeighbour.Item1) && neighbour.IsActive) {
+							if (!closeSet.Contains(currentNeighbour.Item1) && (neighbour.IsActive || currentNeighbour.Item1 == goal)) {
 								// An edge costs busyPointWeight extra if either end is busy. The
 								// total is then scaled by a random factor in [1 - r, 1 + r], so
 								// with r > 0 repeated calls can return different routes.
@@ -249,6 +253,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 			NavigationPoint point = null;
 			var distanceInSectors = 1;
 			var iteratedAllSectors = true;
+			lock (this) {
 			while (iteratedAllSectors) {
 				if (point != null) {
 					iteratedAllSectors = false;
@@ -301,6 +306,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 				if (distanceInSectors > Math.Abs(indexLeftTop) + Math.Abs(indexRightBottom) + wightSectors + heightSectors) {
 					break;
 				}
+			}
 			}
 			return point;
 		}
