@@ -1054,7 +1054,7 @@ namespace Cyvinix.Core1.Common.Pagination
 		{
 			public override float EasingMethod(double currentTime, float startPosition, float changePosition, double duration)
 			{
-				var elapsedTime = currentTime / duration / 2;
+				var elapsedTime = currentTime / (duration / 2);
 
 				if (elapsedTime < 1)
 				{
@@ -1112,7 +1112,7 @@ namespace Cyvinix.Core1.Common.Pagination
 		{
 			public override float EasingMethod(double currentTime, float startPosition, float changePosition, double duration)
 			{
-				double elapsedTime = currentTime / duration / 2;
+				double elapsedTime = currentTime / (duration / 2);
 
 				if (elapsedTime < 1)
 				{
@@ -1170,15 +1170,15 @@ namespace Cyvinix.Core1.Common.Pagination
 		{
 			public override float EasingMethod(double currentTime, float startPosition, float changePosition, double duration)
 			{
-				var elapsedTime = currentTime / duration / 2;
+				var elapsedTime = currentTime / (duration / 2);
 
 				if (elapsedTime < 1)
 				{
-					return (float)(changePosition / 2 * elapsedTime * elapsedTime * elapsedTime + startPosition);
+					return (float)(changePosition / 2 * elapsedTime * elapsedTime * elapsedTime * elapsedTime + startPosition);
 				}
 
 				elapsedTime -= 2f;
-				return (float)(-changePosition / 2 * (elapsedTime * elapsedTime * elapsedTime - 2f) + startPosition);
+				return (float)(-changePosition / 2 * (elapsedTime * elapsedTime * elapsedTime * elapsedTime - 2f) + startPosition);
 			}
 
 			public QuarticEasingInOut(float startPosition, float finishPosition, double duration)
