@@ -194,7 +194,7 @@ namespace Cyvinix.Core1.Common.StorageManagement
 							nativeEnvironment.SpaceChanged.Subscribe(
 								ref spaceSubscription,
 								null,
-								fillStateHelper.ModelChangedForSubscription);
+								() => fillStateHelper.SetField(ref isProcessingRequired, true));
 						}
 					}
 					else
