@@ -78,9 +78,9 @@ namespace Cyvinix.Core1.Common.StorageManagement
 					}
 				});
 
-			// Cancellation is checked only once, on the next update; a request still InProgress is
-			// freed, while one already Available is left for the caller to free.
-			Application.InvokeOnNextUpdate(() =>
+			// Cancellation is handled on the update after the token is cancelled; a request still
+			// InProgress is freed, while one already Available is left for the caller to free.
+			cancellationToken.Register(() => Application.InvokeOnNextUpdate(() =>
 			{
 				if (request.State != StorageManager.RequestState.InProgress)
 				{
@@ -91,7 +91,7 @@ namespace Cyvinix.Core1.Common.StorageManagement
 				{
 					request.Free();
 				}
-			});
+			}));
 
 			return taskCompletionSource.Task;
 		}
