@@ -219,7 +219,7 @@ namespace Cyvinix.Core1.Common.Utils
 				{
 					lock (cacheLockObject)
 					{
-						if (subscribedCache.TryGetValue(key, out cachedData) && cachedData.TryRestore())
+						if (subscribedCache.TryGetValue(key, out cachedData) && cachedData.TryRestore() && cachedData.PreloadingAction == null)
 						{
 							break;
 						}
@@ -228,9 +228,9 @@ namespace Cyvinix.Core1.Common.Utils
 					Thread.Yield();
 				}
 				subscription.Unsubscribe();
-				// The background thread did not run the post action for this result, so it is run
-				// here.
-				postActionExtractor?.Invoke(cachedData.HardData, key)?.Invoke();
+				// The background thread has already run the post action for this result, so this
+				// does nothing further.
+				cachedData.ConsumePreloadingAction();
 			}
 			else
 			{
@@ -360,8 +360,11 @@ namespace Cyvinix.Core1.Common.Utils
 				else if (unsubscribedCache.TryGetValue(key, out var cachedData))
 				{
 					unsubscribedCache.Remove(key);
-					subscribedCache[key] = cachedData;
-					return;
+					if (cachedData.TryRestore())
+					{
+						subscribedCache[key] = cachedData;
+						return;
+					}
 				}
 			}
 
