@@ -766,13 +766,15 @@ namespace Cyvinix.Core1.Common.Utils
         {
             R result = base.GetResult();
 
-            if (!hasCachedValue || !Equals(cachedValue, result))
-                onChanged?.Invoke();
+            bool changed = !hasCachedValue || !Equals(cachedValue, result);
             
             hasCachedValue = true;
             cachedValue = result;
 
-            return cachedValue;
+            if (changed)
+                onChanged?.Invoke();
+
+            return result;
         }
 
         protected override R OnGetResult() => onGetResult();
