@@ -44,7 +44,8 @@ public class LruCache<K, V>
 
 		if (this.gen1Dictionary.ContainsKey(key))
 		{
-			// An existing gen1 key keeps its old value, so the indexer setter cannot overwrite it.
+			// An existing gen1 key is updated in place, without a size check.
+			this.gen1Dictionary[key] = value;
 			return;
 		}
 
