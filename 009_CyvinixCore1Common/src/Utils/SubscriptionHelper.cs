@@ -92,7 +92,7 @@ namespace Cyvinix.Core1.Common.Utils
 					onSubscribe(changed);
 				},
 				onUnsubscribe,
-					action => action())
+				invoke ?? (action => action()))
 		{
 		}
 	}
