@@ -76,17 +76,21 @@ namespace Cyvinix.Core1.Common.Widgets
 
 				isFillStateSuppressed = true;
 
-				ContentsPath = contentsPath;
+				try
+				{
+					ContentsPath = contentsPath;
 
-				this.LoadExternalScenes();
-				
-				// Replays the kept trigger on the freshly loaded scenes.
-				if (pendingTriggerValue != null)
-					base.OnTrigger(pendingTriggerProperty, pendingTriggerValue, pendingTriggerTimeCorrection);
-				
-				// If loading throws, this line is skipped and the flag stays set, so later content
-				// changes are ignored; the trigger is cleared in every case.
-				isFillStateSuppressed = false;
+					this.LoadExternalScenes();
+					
+					// Replays the kept trigger on the freshly loaded scenes.
+					if (pendingTriggerValue != null)
+						base.OnTrigger(pendingTriggerProperty, pendingTriggerValue, pendingTriggerTimeCorrection);
+				}
+				finally
+				{
+					// The flag is cleared even if loading throws; the trigger is cleared in every case.
+					isFillStateSuppressed = false;
+				}
 			}
 			finally
 			{
