@@ -488,9 +488,9 @@ namespace Cyvinix.Core1.Common.Widgets
                         return;
                     }
 
-                    // Pausing here checks only the lock and the speed. Host pause is picked up on
-                    // the next pass through IsPauseToggled.
-                    if (PauseLock.IsLocked() || EffectiveAnimationSpeed == 0)
+                    // Pausing here checks the lock, the speed and the host pause through
+                    // IsPauseToggled.
+                    if (IsPauseToggled())
                     {
                         var cachedFadeTime = FadeTime;
                         // A pause triggered during a start skips the fade, so the sound that just
