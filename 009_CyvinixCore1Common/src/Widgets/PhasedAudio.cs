@@ -44,6 +44,7 @@ namespace Cyvinix.Core1.Common.Widgets
 		private Action onStopped;
 		private bool looping;
 		private bool isWaitingForContinue;
+		private bool startPending;
 		private readonly SubscriptionHelper changed = new BasicSubscriptionHelper("PhasedAudio");
 
 		public PhasedAudio()
@@ -74,14 +75,16 @@ namespace Cyvinix.Core1.Common.Widgets
 			// invokes the onStopped callbacks.
 			if (this.TryFindAnimation(selectAnimationsHelper.AnimationId, AnimationExtensions.SearchType.Direct, out var animation) && animation.Markers.Count > 0)
 			{
-				// While paused, playback only arms the wait flag. ProcessPhasedAnimation advances
-				// once the pause lock is released.
+				// While paused, playback only arms the wait flag and marks the first marker as pending.
+				// ProcessPhasedAnimation runs it once the pause lock is released.
 				if (PauseLock.IsLocked())
 				{
 					isWaitingForContinue = true;
+					startPending = true;
 				}
 				else
 				{
+					startPending = false;
 					TryRunMarkerAndSubscribe(animation, animation.Markers[0].Id);
 				}
 			}
@@ -167,6 +170,13 @@ namespace Cyvinix.Core1.Common.Widgets
 			if (!this.TryFindAnimation(selectAnimationsHelper.AnimationId, AnimationExtensions.SearchType.Direct, out var animation))
 			{
 				Stop();
+				return;
+			}
+
+			if (startPending)
+			{
+				startPending = false;
+				TryRunMarkerAndSubscribe(animation, animation.Markers[0].Id);
 				return;
 			}
 
