@@ -33,7 +33,15 @@ namespace Cyvinix.Core2.Android.PlatformInfo
 		{
 			get
 			{
-				var androidId = Build.Id;
+				string androidId = null;
+				try
+				{
+					androidId = Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
+				}
+				catch
+				{
+				}
+
 				if (!string.IsNullOrEmpty(androidId) && androidId != "unknown" && androidId != "0")
 				{
 					return androidId;
