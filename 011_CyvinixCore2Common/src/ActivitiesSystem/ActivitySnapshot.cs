@@ -20,12 +20,11 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 		{
 			Activity activity = (Activity)Activator.CreateInstance(activityType);
 
-			// Only generic activity types get the saved extra written to their public Extras
-			// field; others are presented without it.
-			if (activityType.IsGenericType)
+			// Only activity types with a public Extras field (declared or inherited) get the
+			// saved extra written to it; others are presented without it.
+			FieldInfo field = activityType.GetField("Extras");
+			if (field != null)
 			{
-				FieldInfo field = activityType.GetField("Extras");
-
 				field.SetValue(activity, extra);
 			}
 
