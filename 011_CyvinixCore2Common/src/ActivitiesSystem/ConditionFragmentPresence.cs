@@ -84,9 +84,9 @@ namespace Cyvinix.Core2.Common.ActivitiesSystem
 				return null;
 			}
 
-			// Unlike the subscription above, this assumes a current activity exists and has no
-			// null check.
-			return ActivityManager.Instance.GetActivity().GetFrontFragment(fragment =>
+			// Like the subscription above, this tolerates a missing current activity and then
+			// returns null.
+			return ActivityManager.Instance.GetActivity()?.GetFrontFragment(fragment =>
 			{
 				return parsedFragmentType.IsInstanceOfType(fragment);
 			});
