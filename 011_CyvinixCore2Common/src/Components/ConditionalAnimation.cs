@@ -675,7 +675,8 @@ namespace Cyvinix.Core2.Common.Components
 					{
 						// Activated-once modes may still go from hidden to shown, but they never
 						// leave shown, as the ToBeShown branch shows.
-						if (RunModeType == RunMode.Always || RunModeType == RunMode.ActivatedOnce)
+						if (RunModeType == RunMode.Always || RunModeType == RunMode.ActivatedOnce
+							|| RunModeType == RunMode.ActivatedOncePerLife)
 						{
 							// Works the same way as the activated delay, using
 							// DeactivatedExitDelay as the dwell time before showing.
