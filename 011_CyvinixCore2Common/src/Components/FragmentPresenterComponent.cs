@@ -31,6 +31,7 @@ namespace Cyvinix.Core2.Common.Components
 		
 		private readonly FillStateHelper fillStateHelper;
 		private ISubscription subscription;
+		private Widget clickedWidget;
 		private string fragmentPath;
 		private Activity.AddMode mode;
 		private bool isClosesCurrentFragment;
@@ -71,6 +72,7 @@ namespace Cyvinix.Core2.Common.Components
 			if (Owner.AsWidget is { } widget)
 			{
 				widget.Clicked += PresentFragment;
+				clickedWidget = widget;
 			}
 			
 			// Advance preload is skipped when FragmentPath is empty. SceneOnly loads the scene
@@ -91,9 +93,10 @@ namespace Cyvinix.Core2.Common.Components
 		
 		private void CleanState()
 		{
-			if (Owner.AsWidget is { } widget)
+			if (clickedWidget != null)
 			{
-				widget.Clicked -= PresentFragment;
+				clickedWidget.Clicked -= PresentFragment;
+				clickedWidget = null;
 			}
 			
 			// Dropping the subscription ends the advance preload hold; it is nulled so a later
