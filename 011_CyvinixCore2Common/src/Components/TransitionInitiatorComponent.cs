@@ -93,7 +93,7 @@ namespace Cyvinix.Core2.Common.Components
 				// through the condition checking Enabled and IsInGame.
 				switch (Spreading)
 				{
-					case SpreadingType.Global:
+					default:
 						globalLock?.Free();
 						globalLock = null;
 						break;
