@@ -75,7 +75,7 @@ namespace Cyvinix.Core2.Common.Conditions
                 onChanged,
                 CheckAction,
                 null,
-                () => Date.GetDateTimeOffset().Subtract(TimeManager.Instance.Now).Milliseconds).Start();
+                () => Date.GetDateTimeOffset().Subtract(TimeManager.Instance.Now).TotalSeconds).Start();
         }
 
         private bool CheckAction(out TimeSpan? leftTime, out int? increment)
