@@ -126,6 +126,8 @@ namespace Cyvinix.Core2.Common.Extensions
                     }
                 }
                 
+                // Nodes that were already frozen are left as they are and not unfrozen after the step.
+                frozenNodes.RemoveWhere(n => n.Frozen);
                 foreach (var node in frozenNodes)
                 {
                     node.Frozen = true;
