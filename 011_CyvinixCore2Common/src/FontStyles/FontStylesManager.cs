@@ -37,6 +37,9 @@ public class FontStylesManager
 
 		// An unknown id yields a default tuple with both members null, and callers treat that as
 		// "no style".
+		if (styleId == null) {
+			return default;
+		}
 		styles.TryGetValue(styleId, out var style);
 		return style;
 	}
