@@ -41,8 +41,9 @@ namespace Cyvinix.Core2.Common.Gestures
 			// handlers attached.
 			ResetThresholdSubscription();
 			
-			// The threshold only follows sensitivity changes that arrive while a drag is active.
-			// It is not read again when the drag begins.
+			// The threshold is read when the drag begins and follows sensitivity changes
+			// that arrive while a drag is active.
+			UpdateDragThreshold();
 			Game.Input.ThresholdChanged.Subscribe(ref thresholdChangedSubscription, null, () =>
 			{
 				DragThreshold = Game.Input.GetThresholdValue(GameInput.ThresholdType.Normal);
