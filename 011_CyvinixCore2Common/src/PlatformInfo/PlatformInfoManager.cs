@@ -237,8 +237,31 @@ namespace Cyvinix.Core2.Common.PlatformInfo
 		void Initialize()
 		{
 			// Requires NativeEnvironment.Initialize to have been called first.
-			localNativeEnvironment = NativeEnvironment.Instance.BuildPlatformInfoEnvironment();
+			localNativeEnvironment = NativeEnvironment.Instance.BuildPlatformInfoEnvironment() ?? new EmptyNativeEnvironment();
 			localNativeEnvironment.Activate();
+		}
+
+		/// <summary>
+		/// Used when the native environment provides no platform info; every value is the type default.
+		/// </summary>
+		private sealed class EmptyNativeEnvironment : INativeEnvironment
+		{
+			public string DeviceId { get { return null; } }
+			public string Manufacturer { get { return null; } }
+			public DeviceType DeviceTypeValue { get { return default(DeviceType); } }
+			public string ModelId { get { return null; } }
+			public string DeviceDescription { get { return null; } }
+			public string ApplicationSource { get { return null; } }
+			public ulong RamSizeBytes { get { return 0; } }
+			public long StorageFreeSpaceBytes { get { return 0; } }
+			public string SystemVersion { get { return null; } }
+			public string Region { get { return null; } }
+			public bool IsLowEnd { get { return false; } }
+			public bool IsEmulator { get { return false; } }
+
+			public void Activate()
+			{
+			}
 		}
 
 		/// <summary>
