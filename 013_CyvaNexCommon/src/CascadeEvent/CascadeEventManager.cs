@@ -289,9 +289,11 @@ namespace CyvaNex.Common.CascadeEvent
 			TryCreateNewRuntimeSession(ICascadeEventRuntimeSessionPlaySummaryProvider
 				playSummaryProvider)
 		{
-			// A session is created only while the event is Available; otherwise null is returned.
+			// A session is created only while the event is Available with a current stage;
+			// otherwise null is returned.
 			var item = GetItem(false);
-			if (item.EventState != CascadeEventState.Available)
+			if (item.EventState != CascadeEventState.Available ||
+				item.CurrentStage == null)
 			{
 				return null;
 			}
