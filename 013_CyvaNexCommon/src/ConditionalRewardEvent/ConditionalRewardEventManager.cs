@@ -35,8 +35,8 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 		/// </summary>
 		private readonly List<ConditionalRewardEventType> cachedReadyToClaimEventTypes;
 		/// <summary>
-		/// Nothing in this class adds to it, so EventChanged is notified only if something else
-		/// fills it.
+		/// Filled during a state fill with events that entered or left the Ready set, and drained
+		/// into EventChanged at the end of that fill.
 		/// </summary>
 		private readonly HashSet<ConditionalRewardEventType> changedEventsAccumulator;
 		private readonly FillStateHelper fillStateHelper;
@@ -244,6 +244,7 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 		{
 			var storage = SharedStorage.Instance.Get<Storage>();
 			
+			var previousReadyEventTypes = new HashSet<ConditionalRewardEventType>(cachedReadyToClaimEventTypes);
 			cachedReadyToClaimEventTypes.Clear();
 			foreach (var pair in onceConditionsSubscriptionByEventTypeMap)
 			{
@@ -287,6 +288,9 @@ namespace CyvaNex.Common.ConditionalRewardEvent
 					                        pair.Key.EventsConsumer?.OnIncrement(count.Value);
 				}
 			}
+
+			previousReadyEventTypes.SymmetricExceptWith(cachedReadyToClaimEventTypes);
+			changedEventsAccumulator.UnionWith(previousReadyEventTypes);
 
 			if (changedEventsAccumulator.Count > 0)
 			{
