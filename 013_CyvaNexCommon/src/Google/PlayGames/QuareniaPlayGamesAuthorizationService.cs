@@ -83,9 +83,9 @@ namespace CyvaNex.Common.Google.PlayGames
 					}
 					break;
 				case AuthorizationServiceState.Authorizing:
-					// Only this flag leaves Authorizing, and nothing in this class raises it, so
-					// the Changed re-check in the Unauthorized case is what ends sign-in.
-					if (stateHelper.ConsumeFlag(StateFlag.AuthorizationCompleted))
+					// Leaves Authorizing on this flag, or when a Changed re-check finds that
+					// the services now hold a signed-in account.
+					if (stateHelper.ConsumeFlag(StateFlag.AuthorizationCompleted) || playGamesServices.CurrentAccount != null)
 					{
 						if (playGamesServices.CurrentAccount != null)
 						{
