@@ -44,6 +44,7 @@ namespace CyvaNex.Common.InGameCollectableCards
 				if (runtimeCardId != value) {
 					runtimeCardId = value;
 					CheckCardId();
+					fillStateHelper.ModelChanged (null, false);
 				}
 			}
 		}
