@@ -156,11 +156,11 @@ namespace CyvaNex.Common.Notifications
 		/// </summary>
 		private void OnFillState(bool animated)
 		{
-			// While a scheduling pass is still running, the refill is retried on the thread pool
-			// until the flag clears.
+			// While a scheduling pass is still running, the refill is retried on the main thread's
+			// next update until the flag clears.
 			if (scheduleProcessInProgress)
 			{
-				ThreadPool.QueueUserWorkItem(o =>
+				Application.InvokeOnNextUpdate(() =>
 				{
 					OnFillState(animated);
 				});
@@ -248,11 +248,11 @@ namespace CyvaNex.Common.Notifications
 						}
 						nativeNotificationService.ScheduleAllNotification();
 
-						// The flag is cleared before Changed is raised on the main thread, so
+						// The flag is cleared on the main thread before Changed is raised, so
 						// listeners may start another pass at once.
-						scheduleProcessInProgress = false;
 						ApplicationExtensions.InvokeOnMainThreadDeadlockFree(() =>
 						{
+							scheduleProcessInProgress = false;
 							Changed.Notify();
 						});
 					}
