@@ -139,8 +139,8 @@ namespace CyvaNex.Common.PlayStreakEvent
 			progressionRewardByIdMap.Add(description.FreeLooseProgressionReward.Id, description.FreeLooseProgressionReward);
 			progressionRewardByIdMap.Add(description.NormalLooseProgressionReward.Id, description.NormalLooseProgressionReward);
 			RewardsManager.Instance.RegisterProvider(this, rewardSystemPriority);
-			// If AvailabilityConditions is null, no subscription is made, and FillState then calls
-			// Check on a null eventAvailabilitySubscription.
+			// If AvailabilityConditions is null, no subscription is made, and FillState then treats
+			// the event as having no availability restriction.
 			description.AvailabilityConditions?.Subscribe(out eventAvailabilitySubscription, FillState);
 			AsyncStorage2.Instance.DataChanged.Subscribe(ref storageSubscription, null, typeof(Storage), type => {
 				FillState();
@@ -160,7 +160,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 			// Any storage change, condition change or transition update lands here. While the
 			// event is unavailable, every refresh also resets the info flags through
 			// ShowEventInfo.
-			State = eventAvailabilitySubscription.Check() ? PlayStreakState.Available : PlayStreakState.Unavailable;
+			State = (eventAvailabilitySubscription?.Check() ?? true) ? PlayStreakState.Available : PlayStreakState.Unavailable;
 			if (State != PlayStreakState.Available) {
 				ShowEventInfo();
 			}
