@@ -34,7 +34,9 @@ namespace CyvaNex.Common.RateUs
 
 					int count = 0;
 
-					IEnumerable<RateUsManager.Answer> answers = RateUsManager.Instance.EnumerateLoggedAnswers();
+					IEnumerable<RateUsManager.Answer> answers = RateUsManager.Instance?.EnumerateLoggedAnswers();
+					if ( answers == null )
+						return false;
 
 					foreach ( var answer in answers)
 					{
