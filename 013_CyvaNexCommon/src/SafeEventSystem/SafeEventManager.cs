@@ -244,11 +244,10 @@ namespace CyvaNex.Common.SafeEventSystem
 		{
 			if (SharedStorage.Instance.Get<Storage>().IsWatched)
 			{
-				// The delegate writes through SharedStorage.Instance rather than the storage
-				// parameter it is given.
+				// The delegate writes through the storage parameter it is given.
 				AsyncStorage2<SharedStorage>.Change(delegate (ref Storage storage)
 				{
-					SharedStorage.Instance.Get<Storage>().IsWatched = false;
+					storage.IsWatched = false;
 				});
 			}
 		}
