@@ -21,7 +21,7 @@ Needed for proxying the ShopManager state.")]
             // it only through the out parameter.
             new DelegatableNaiveResultSubscription<string>(
                 out subscription,
-                holder => ShopManager.Instance.Changed.Subscribe(
+                holder => ShopManager.Instance?.Changed.Subscribe(
                     ref holder.Subscription,
                     onChanged: onChanged),
                 () =>
@@ -31,7 +31,7 @@ Needed for proxying the ShopManager state.")]
                     var output = ShopManager.Instance?.State.ToString("G");
                     return output ?? "Absent";
                 },
-                holder => holder.Subscription.Unsubscribe()
+                holder => holder.Subscription?.Unsubscribe()
                 ).Start();
         }
 
