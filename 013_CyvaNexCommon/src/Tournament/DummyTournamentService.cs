@@ -8,8 +8,8 @@ namespace CyvaNex.Common.Tournament
 {
 	/// <summary>
 	/// Implements the tournament service entirely against local storage: registration, score
-	/// sending and team fetching all complete synchronously from the stored state, and no request
-	/// ever fails.
+	/// sending and team fetching all complete synchronously from the stored state, and only a
+	/// score sent without a registered player fails.
 	/// </summary>
 	public class DummyTournamentService : ITournamentService
 	{
@@ -75,8 +75,8 @@ namespace CyvaNex.Common.Tournament
 		}
 
 		/// <summary>
-		/// Always completes at once with success. A player who never registered has a null
-		/// PlayerInfo, which the intent dereferences.
+		/// Always completes at once; with success when a player entry is stored, and with
+		/// failure when PlayerInfo is null because the player never registered.
 		/// </summary>
 		public void SendScore(ITournamentService.SendScoreInfo info, Action<ITournamentService.SendScoreResult> callback)
 		{
@@ -235,6 +235,11 @@ namespace CyvaNex.Common.Tournament
 				Core1.Store.AsyncStorage2<Core1.Store.LocalUnsafeStorage>.Change<Storage>((ref Storage s) =>
 				{
 					var map = s.TournamentsItemsMap[tournamentTypeName];
+					if (map.PlayerInfo == null)
+					{
+						ToFailed();
+						return;
+					}
 					
 					// ScoreDelta is added to the stored score; a negative delta lowers it and
 					// there is no overflow check.
