@@ -79,9 +79,10 @@ namespace CyvaNex.Common.Tournament
 				return;
 			}
 
-			// Per-frame updating runs only when at least one timer target is bound, even though
-			// OnUpdate also writes the level.
-			updateRequired = timerReferenceHelper.EnumerateReferencedInstances().Any();
+			// Per-frame updating runs only when at least one timer or level target is bound, since
+			// OnUpdate writes both.
+			updateRequired = timerReferenceHelper.EnumerateReferencedInstances().Any()
+				|| levelReferenceHelper.EnumerateReferencedInstances().Any();
 		}
 
 		/// <summary>
