@@ -124,7 +124,8 @@ namespace CyvaNex.Common.Tournament
 					case TournamentState.Registration:
 						if (info.RegisterationAvailable) {
 							// There is one registration attempt per tournament id. Another attempt
-							// is made only after ResetTournamentProgress clears the remembered id.
+							// is made only after ResetTournamentProgress, or a score send that finds
+							// the registration lost, clears the remembered id.
 							if (isRegistrationActive || lastAttemptedToRegisterTournamentId == info.Id) {
 								break;
 							}
@@ -311,7 +312,7 @@ namespace CyvaNex.Common.Tournament
 						PlayerLevel = environment.GetPlayerLevel(),
 						AvatarId = environment.GetAvatarId(),
 						ScoreRecords = newRecords,
-						ScoreDelta = newRecords.Sum(r => r.Score),
+						ScoreDelta = newRecords[^1].Score - (ActiveTournament.SavedScoreRecordsCount > 0 ? ActiveTournament.ScoreRecords[ActiveTournament.SavedScoreRecordsCount - 1].Score : 0),
 					},
 					result =>
 					{
@@ -336,6 +337,7 @@ namespace CyvaNex.Common.Tournament
 							// the state back to Registration so that FillState registers again.
 							if (result.NeedRegistration) {
 								ActiveTournament.Registered = false;
+								lastAttemptedToRegisterTournamentId = null;
 								fillStateHelper.ModelChanged(null, false);
 							} else if (result.Score > ActiveTournament.Score) {
 								TryEarnScore(result.Score - ActiveTournament.Score);
@@ -602,7 +604,7 @@ namespace CyvaNex.Common.Tournament
 			}
 			// Once the cooldown after claiming has passed, the event is cleared so that a new one
 			// can be picked up.
-			if (ActiveTournament.State == TournamentState.Finished && TimeManager.Instance.Now - ActiveTournament.FinishedDate > TimeSpan.FromSeconds(type.CooldownTime)) {
+			if (ActiveTournament.State == TournamentState.Finished && type != null && TimeManager.Instance.Now - ActiveTournament.FinishedDate > TimeSpan.FromSeconds(type.CooldownTime)) {
 				ResetTournamentProgress();
 			}
 			return null;
@@ -758,11 +760,11 @@ namespace CyvaNex.Common.Tournament
 			public DateTimeOffset EndDate { get; set; }
 
 			/// <summary>
-			/// Merging adds scores and game counts, and widens the date range to cover both
-			/// records.
+			/// Merging takes the other record's running total, adds game counts, and widens the
+			/// date range to cover both records.
 			/// </summary>
 			public bool TryMergeWith(ScoreRecord other) {
-				Score += other.Score;
+				Score = other.Score;
 				EndDate = EndDate > other.EndDate ? EndDate : other.EndDate;
 				StartDate = StartDate < other.StartDate ? StartDate : other.StartDate;
 				GameCount += other.GameCount;
