@@ -54,7 +54,20 @@ namespace Cyvinix.Solvelix.Common.Analytics
                             patchingStartDate = null;
                         }
                     },
-                    () => startTime = TimeManager.Instance.SessionRealTime,
+                    () =>
+                    {
+                        startTime = TimeManager.Instance.SessionRealTime;
+                        pausedDelta = 0;
+                        patchingDelta = 0;
+                        if (pauseStartDate.HasValue)
+                        {
+                            pauseStartDate = startTime;
+                        }
+                        if (patchingStartDate.HasValue)
+                        {
+                            patchingStartDate = startTime;
+                        }
+                    },
                     () =>
                     {
                         // A pause still open at stop is counted up to now and restarted from now,
