@@ -114,6 +114,7 @@ namespace Cyvinix.Solvelix.Common.CloudSave
             {
                 // Удаляем старый запрос
                 boxesRequest?.Dispose();
+                forConsumingBoxes.Clear();
 
                 // The id is taken before the null check, so after logout it becomes null, the old
                 // request is disposed above and no new one is made; a later login differs from
@@ -219,19 +220,19 @@ namespace Cyvinix.Solvelix.Common.CloudSave
                     }
 
                     // Удаляем уже применённые из парсинга
+                    var boxesToParse = currentBoxes.ToDictionary(p => p.Key, p => p.Value);
                     foreach (var appliedBoxId in storage.AppliedBoxIds)
                     {
-                        // This mutates the dictionary held in the request response, so a later
-                        // pass over the same response no longer sees these boxes even if the
-                        // applied set is trimmed afterwards.
-                        currentBoxes.Remove(appliedBoxId);
+                        // A copy is filtered so the dictionary held in the request response keeps
+                        // every box for later passes.
+                        boxesToParse.Remove(appliedBoxId);
                     }
 
                     // Подготовка к парсингу
                     forConsumingBoxes.Clear();
                     // TryRead reads each box into a new object, or null when the JSON is bad.
                     ServerBox serverBox = default;
-                    foreach (var rawServerBox in currentBoxes)
+                    foreach (var rawServerBox in boxesToParse)
                     {
                         var result = PersistenceLibrary.ForPureJson.TryRead(rawServerBox.Value, out serverBox);
 
