@@ -74,6 +74,13 @@ namespace Cyvinix.Solvelix.Common.Tournament
 							Success = false
 						});
 					}
+					else
+						callback?.Invoke(new ITournamentService.RegistrationResult
+						{
+							TeamId = info.TeamId,
+							TournamentId = info.TournamentId,
+							Success = false
+						});
 				}
 				else if (r.IsCompeteSuccessful)
 					callback?.Invoke(new ITournamentService.RegistrationResult
