@@ -260,19 +260,19 @@ namespace DlcBundles
 					DetachBundle(false);
 				}
 
-				var i = 0;
-				// With no local file, the first downloaded item is treated as a full bundle and
-				// copied in rather than applied as a patch.
-				if (!File.Exists(localPath) && (!File.Exists(localPath)))
-				{
-				
-					Directory.CreateDirectory(Path.GetDirectoryName(localPath));
-					File.Copy(bundleDownloader.Items[i].Result, localPath);
-					bundleDownloader.Items[i].Installed = true;
-					i++;
-					Version = GetVersionFromBundle();
-				}
 				try {
+					var i = 0;
+					// With no local file, the first downloaded item is treated as a full bundle and
+					// copied in rather than applied as a patch.
+					if (!File.Exists(localPath) && (!File.Exists(localPath)))
+					{
+					
+						Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+						File.Copy(bundleDownloader.Items[i].Result, localPath);
+						bundleDownloader.Items[i].Installed = true;
+						i++;
+						Version = GetVersionFromBundle();
+					}
 					for (; i < bundleDownloader.Items.Length; i++) {
 						if (!bundleDownloader.Items[i].Installed) {
 							// A missing result ends the loop, so later patches wait for the next
@@ -292,8 +292,9 @@ namespace DlcBundles
 						}
 					}
 				} catch (System.Exception exc) {
-					// Any patch error drops the downloader, so the next InvalidateState starts a
-					// fresh download from the current Version.
+					// Any copy or patch error, such as a first item with no result, drops the
+					// downloader, so the next InvalidateState starts a fresh download from the
+					// current Version.
 					bundleDownloader = null;
 					Debug.Write("Install bundle error: " + exc.Message);
 				}
@@ -304,7 +305,7 @@ namespace DlcBundles
 					}
 				}
 				installing = false;
-				if (IsActive) {
+				if (IsActive && File.Exists(localPath)) {
 					AttachBundle();
 				}
 			} finally {
