@@ -67,6 +67,7 @@ namespace Quarenia.Analytics.Android.Evdemex
 
 			// isStarted is not reset here, so after reactivation UpdateUserId calls StopTracking
 			// before starting again.
+			AnalyticsManager.Instance.UserIdChanged -= UpdateUserId;
 			BelviTor.Shutdown();
 
 			NativeEnvironment.Instance.ActivityDelegate.Stopped -= OnActivityStopped;
