@@ -112,9 +112,8 @@ namespace Quarenia.Analytics.Android.Facebook
 					{
 						if (paramName == FacebookAnalyticsParam.TotalValue)
 						{
-							// The cast only succeeds if the boxed value is a double; an int or
-							// float throws InvalidCastException.
-							valueToSum = (double)value;
+							// Any boxed numeric value (int, float, double) is converted to double.
+							valueToSum = Convert.ToDouble(value);
 						}
 						else
 						{
