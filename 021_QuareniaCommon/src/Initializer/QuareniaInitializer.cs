@@ -59,9 +59,9 @@ namespace Quarenia.Common.Initializer
         {
             var actionsInvoked = false;
 
-            foreach (var module in modules.Values)
+            foreach (var module in modules.Values.ToList())
             {
-                if (module.IsInitialized) continue;
+                if (module.IsInitialized || module.IsInitializing) continue;
 
                 var canInitializeModule = true;
 
@@ -78,7 +78,15 @@ namespace Quarenia.Common.Initializer
 
                 // The flag is set after the action runs, so if the action throws, the module stays
                 // uninitialized and will be tried again on the next registration.
-                module.InitializeAction?.Invoke();
+                module.IsInitializing = true;
+                try
+                {
+                    module.InitializeAction?.Invoke();
+                }
+                finally
+                {
+                    module.IsInitializing = false;
+                }
                 module.IsInitialized = true;
                 actionsInvoked = true;
             }
@@ -93,6 +101,7 @@ namespace Quarenia.Common.Initializer
             public object[] RequiredModulesTags { get; set; }
             public Action InitializeAction { get; set; }
             public bool IsInitialized { get; set; }
+            public bool IsInitializing { get; set; }
         }
     }
 }
