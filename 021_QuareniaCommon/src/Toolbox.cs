@@ -235,7 +235,7 @@ namespace Quarenia.Common
 
             foreach (PropertyInfo pi in @object.GetType().GetProperties())
             {
-                if (pi.CanRead && pi.CanWrite)
+                if (pi.CanRead && pi.CanWrite && pi.GetIndexParameters().Length == 0)
                     values.Add((pi.Name, pi.PropertyType, pi.GetValue(@object)));
             }
 
