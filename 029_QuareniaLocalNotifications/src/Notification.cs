@@ -35,8 +35,11 @@ namespace Quarenia.LocalNotifications
             var fireDate = CreationDate + Description.Delay;
             
 
+            if (isCanceled)
+                return;
+
             //If this notification shot
-            if (isCanceled || fireDate < DateTime.Now)
+            if (fireDate < DateTime.Now)
             {
                 if (Description.RepeatInterval is TimeSpan repeatInterval && repeatInterval.TotalSeconds > 0)
                 {
