@@ -71,9 +71,10 @@ namespace Quarenia.LocalNotifications.Android
         public void CancelNotification(int notificationId)
         {
             notificationManager.Cancel(notificationId);
-            // Must match the scheduling intent's component and request code for the lookup to find
+            // Must match the scheduling intent's component, action and request code for the lookup to find
             // it; extras do not take part in matching.
             Intent intent = new Intent(Activity, typeof(NotificationScheduler));
+            intent.SetAction("alarm.running");
             PendingIntent pendingIntent = PendingIntent.GetBroadcast(Activity, notificationId, intent, PendingIntentFlags.NoCreate);
             if (pendingIntent != null)
                 alarmManager.Cancel(pendingIntent);
