@@ -200,6 +200,7 @@ namespace Quarenia.Network.RequestActions
                         return (null, new CachingError(remoteFileSize.Value));
                     }
 
+                    try
                     {
                         await using var remoteStream = await response.Content.ReadAsStreamAsync();
                         await remoteStream.CopyToAsync(
@@ -227,22 +228,24 @@ namespace Quarenia.Network.RequestActions
                                 }
                             }),
                             cancellationToken: context.CancellationTokenSource.Token);
-                    }
 
-                    context.AvailableSize = fileStream.Position;
-
-                    if (occupationResult != null)
-                    {
-                        await occupationResult.Free();
+                        context.AvailableSize = fileStream.Position;
                     }
-                    else
+                    finally
                     {
-                        await fileStream.DisposeAsync();
-                    }
+                        if (occupationResult != null)
+                        {
+                            await occupationResult.Free();
+                        }
+                        else
+                        {
+                            await fileStream.DisposeAsync();
+                        }
 
-                    if (lenFileOccupationResult != null)
-                    {
-                        await lenFileOccupationResult.Free();
+                        if (lenFileOccupationResult != null)
+                        {
+                            await lenFileOccupationResult.Free();
+                        }
                     }
                 }
                 else
