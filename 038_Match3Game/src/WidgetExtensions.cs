@@ -670,12 +670,15 @@ namespace Match3.Game
             // The animation is stopped so that it does not move the items while they are blended.
             animation.IsRunning = false;
             double timeInterval = 0;
-            // The loop includes time itself, so the last pass writes a blend factor of at least 1.
-            while (timeInterval <= time)
+            // The loop runs one more pass once time is reached, with the factor clamped so that
+            // the last pass writes a blend factor of exactly 1.
+            bool lastPass = false;
+            while (!lastPass)
             {
+                lastPass = timeInterval >= time;
                 // A quarter sine wave eases out: at half the time the factor is sin(45°), about
                 // 0.71.
-                var t = Mathf.Sin((float)(timeInterval / time) * Mathf.HalfPi);
+                var t = Mathf.Sin((float)Math.Min(timeInterval / time, 1) * Mathf.HalfPi);
                 for (int i = 0; i < items.Count; i++)
                 {
                     var item = items[i];
@@ -787,6 +790,10 @@ namespace Match3.Game
             foreach (var child in node.Nodes)
             {
                 yield return child;
+                if (!recursively)
+                {
+                    continue;
+                }
                 foreach (var c in child.SelectAll(recursively))
                 {
                     yield return c;
