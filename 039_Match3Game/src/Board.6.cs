@@ -62,7 +62,7 @@ namespace Match3.Game
 
 			foreach (var (position, mechanic) in Mechanics)
 			{
-				if (localOnLongboard && !IsValidCell(position))
+				if (localOnLongboard && !IsLongboardExclusive(position))
 				{
 					continue;
 				}
