@@ -425,7 +425,7 @@ namespace Match3.Game
 						// difference.
 						float changing = delta * 10;
 						Vector3 colorDiff = color - parts[i].Color;
-						if (changing.Sqr() > colorDiff.SqrLength) {
+						if (changing.Sqr() >= colorDiff.SqrLength) {
 							parts[i].Color = color;
 						} else {
 							parts[i].Color += colorDiff.Normalized * changing;
