@@ -182,7 +182,7 @@ namespace Match3.Game
 			{
 				// The same tag cannot reserve twice, and a tag that compares lower than any holder
 				// is refused; otherwise entries are stacked and the latest FreeTime wins.
-				if (Equals(lockTag, tag.LockTag) || lockTag.CompareTo(tag.LockTag) < 0)
+				if (tag.FreeTime >= time && (Equals(lockTag, tag.LockTag) || lockTag.CompareTo(tag.LockTag) < 0))
 				{
 					return false;
 				}
