@@ -52,6 +52,11 @@ namespace Match3.Game.Common.Components.Mechanics
 		private bool TryGetAvailableMechanicBy(Func<MechanicTypeReference, bool> predicate, out IMechanicType mechanicType)
 		{
 			EnsureInitialize();
+			if (typesReferences is null)
+			{
+				mechanicType = null;
+				return false;
+			}
 			for (int i = 0, iMax = typesReferences.Count; i < iMax; i++)
 			{
 				var reference = typesReferences[i];
@@ -100,7 +105,7 @@ namespace Match3.Game.Common.Components.Mechanics
 
 		/// <summary>
 		/// If the registry fails to load, the error is logged and isInitialized stays false, so the
-		/// next lookup retries. In that case typesReferences is still null when the scan begins.
+		/// next lookup retries. Until then lookups return false.
 		/// </summary>
 		private void EnsureInitialize()
 		{
