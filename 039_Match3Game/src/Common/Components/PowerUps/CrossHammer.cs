@@ -163,6 +163,11 @@ namespace Match3.Game.Common.Components.PowerUps
 
             void RunProjectile(Projectile projectile)
             {
+                if(projectile == null)
+                {
+                    return;
+                }
+
                 Provider.AttachEffectToBoard(projectile.Visual);
                 if(projectile.TryRun(startPosition, false, out var animation))
                 {
