@@ -171,10 +171,10 @@ namespace Match3.Game
 
 		internal Item Clone()
 		{
-			// Clearing teleports also affects this item. The copy is shallow, so the adjuster
+			// Only the clone's teleports are cleared. The copy is shallow, so the adjuster
 			// dictionary, widgets and slideHistory are shared.
-			teleports = null;
 			var result = (Item)MemberwiseClone();
+			result.teleports = null;
 			return result;
 		}
 
