@@ -441,7 +441,7 @@ namespace Match3.Game
 
             var result = (-1, false);
 
-            void CheckSource(IntVector2 p)
+            void CheckSource(IntVector2 p, bool viaTeleport = false)
             {
                 if (!board.IsValidCell(p))
                     return;
@@ -453,7 +453,7 @@ namespace Match3.Game
                 if (source < 0 || result.Item1 > 0 && source + 1 >= result.Item1)
                     return;
 
-                result = (source + 1, teleported);
+                result = (source + 1, teleported || viaTeleport);
             }
 
             if (maxSteps == 0 || fromCell is null)
@@ -485,7 +485,7 @@ namespace Match3.Game
 
             // The value (-1, -1) means the cell has no teleport source.
             if (fromCell.teleportSource != new IntVector2(-1, -1))
-                CheckSource(fromCell.teleportSource);
+                CheckSource(fromCell.teleportSource, true);
 
             return result;
         }
