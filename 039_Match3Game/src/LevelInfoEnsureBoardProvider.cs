@@ -68,6 +68,10 @@ namespace Match3.Game
 		/// <returns>True if has the TBoard board, otherwise false.</returns>
 		private bool HasBoard<TBoard>(LevelInfo levelInfo) where TBoard : LogicBoard
 		{
+			if (typeof(TBoard) != typeof(LogicBoard))
+			{
+				return levelInfoForSingleCachedLogicBoard == levelInfo && singleCachedLogicBoard is TBoard;
+			}
 			return CheckCachedLogicBoard(levelInfo) is TBoard;
 		}
 
@@ -130,7 +134,7 @@ namespace Match3.Game
 				res = singleCachedLogicBoard;
 				// The slot is compared by LevelInfo reference only, not by Hash, so edits to the
 				// same LevelInfo are not detected here.
-				if (cloneIt || levelInfoForSingleCachedLogicBoard != levelInfo || singleCachedLogicBoard == null)
+				if (cloneIt || levelInfoForSingleCachedLogicBoard != levelInfo || !(singleCachedLogicBoard is TBoard))
 				{
 					res = LoadLogicBoard(levelInfo, version, createAfterLoad, resType);
 					if (!cloneIt)
@@ -140,8 +144,7 @@ namespace Match3.Game
 					}
 				}
 			}
-			// The single slot can hold a board of another derived type, in which case this returns
-			// null.
+			// The single slot is reloaded when it holds a board of another derived type.
 			return res as TBoard;
 		}
 
