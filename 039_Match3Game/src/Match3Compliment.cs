@@ -49,9 +49,8 @@ namespace Match3.Game
       Cyvinix.Core2.Common.Extensions.WidgetExtensions.LoadInGameAssetAsync<Widget>(complimentWidgetPath,
         loadedAsset =>
         {
-          // The null check inside the callback throws, so a null asset never sets isLoaded and the
-          // loop keeps waiting.
-          visual = loadedAsset ?? throw new ArgumentNullException(nameof(loadedAsset));
+          // A null asset still sets isLoaded; the check after the loop handles it.
+          visual = loadedAsset;
           isLoaded = true;
         }, false);
 
