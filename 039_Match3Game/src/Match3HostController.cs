@@ -908,9 +908,9 @@ namespace Match3.Game
 				goal.Reset();
 			Goals.Clear();
 
-			// The score goal is built only when scoremeter already exists, which on the first
-			// setup means it is skipped. scoremeter is created further down.
-			if (Info.scoreGoal > 0 && scoremeter != null)
+			// The score goal is built whenever the level sets a score target. scoremeter is
+			// created further down.
+			if (Info.scoreGoal > 0)
 			{
 				bool flyAnimationStopped = false;
 				// The remaining count is shown in units of 10 points.
@@ -924,7 +924,7 @@ namespace Match3.Game
 					var anim = flyingProtos["FlyingScoreGoal"].Clone<Widget>();
 					anim.Id = GoalType.Score.ToString();
 
-					var destination = scoremeter.ScoreGoalWidget;
+					var destination = scoremeter?.ScoreGoalWidget;
 					if (destination == null)
 					{
 						flyAnimationStopped = true;
@@ -1208,9 +1208,9 @@ namespace Match3.Game
 				}
 			}
 
-			// This reads powerUpsController before it is reassigned, so on the first setup the
-			// field is still unset.
-			powerUpsController = new PowerUpsController<Match3Context, BoostersContext, PowerUpsContext>(this, Match3GlobalEnvironment.Instance.MVCConfig.IsPowerUpsControllersHidden && powerUpsController.FreePowerUp == null);
+			// This reads powerUpsController before it is reassigned; on the first setup the
+			// field is still unset and counts as having no free power-up.
+			powerUpsController = new PowerUpsController<Match3Context, BoostersContext, PowerUpsContext>(this, Match3GlobalEnvironment.Instance.MVCConfig.IsPowerUpsControllersHidden && powerUpsController?.FreePowerUp == null);
 			overrideableHitTestFrame?.SetProvider(powerUpsController);
 			powerUpsController.ButtonClicked += (s, e) =>
 			{
@@ -1263,6 +1263,7 @@ namespace Match3.Game
 			// Advance(0) runs the first step at once, without waiting a frame.
 			Root.Tasks.Add(GreetingsTask()).Advance(0f);
 			Root.Tasks.Add(WatchGameState()).Advance(0f);
+			Root.Updating -= Update;
 			Root.Updating += Update;
 
 			int GetMatchAroundsCount() => board.GetMechanicTargetsLeft<MatchAroundExtra>(MechanicFactory.IsMatchAround);
@@ -1591,7 +1592,7 @@ namespace Match3.Game
 			currentLevelInfoIndex++;
 
 			// Turns are carried over so the turn-limit override still covers all boards.
-			turnsMadeOnPrevBoard = board.TurnsMade;
+			turnsMadeOnPrevBoard += board.TurnsMade;
 			SetupBoard();
 
 			boardContainer = Root["BoardContainer"] as Frame;
