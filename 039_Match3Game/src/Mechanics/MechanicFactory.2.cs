@@ -216,9 +216,12 @@ namespace Match3.Game.Mechanics
 			}
 			
 			protected override bool RaisePartHit(MechanicHitData hitData) {
-				// Listeners are told the bubble is free on every part hit, before the base
-				// handling runs.
-				MechanicFree?.Invoke(this);
+				// Listeners are told the bubble is free once its last level is gone, before the
+				// base handling runs.
+				if (Level == 0)
+				{
+					MechanicFree?.Invoke(this);
+				}
 				return base.RaisePartHit(hitData);
 			}
 
