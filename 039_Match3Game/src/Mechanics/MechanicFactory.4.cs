@@ -642,7 +642,7 @@ namespace Match3.Game.Mechanics
 				// IsMoving stays true until the move animation stops, or is cleared at once when
 				// there is no animation, so Moved always follows Moving.
 				IsMoving = true;
-				var moveByDirectionState = direction == Direction.Undefined ? "NoSwap" : "Swap" + direction;
+				var moveByDirectionState = direction == Direction.Undefined || cancelEventArgs.Cancel ? "NoSwap" : "Swap" + direction;
 				var withMove = Animations.TryRunOrDefault(Visual, "Movement", moveByDirectionState, out var animation);
 				if (withMove)
 				{
