@@ -128,6 +128,8 @@ namespace Match3.Game.Mechanics
 
                 // A pass ends when every non-ignored entry has moved; remaining queued passes move
                 // the same entries again.
+                processedEntries.RemoveWhere(e => !entries.ContainsKey(e));
+                ignoredEntries.RemoveWhere(e => !entries.ContainsKey(e));
                 if (processedEntries.Count == entries.Count - ignoredEntries.Count)
                 {
                     if (--processQueue > 0)
