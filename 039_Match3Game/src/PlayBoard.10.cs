@@ -136,7 +136,7 @@ namespace Match3.Game
 			MatchRec goalMatch = null;
 			MatchRec lightningBonusMatch = null;
 			Tuple<MatchRec, MatchRec> areaBombMatch = null;
-			var matchesWithItems = matchedItems == null ? null : new Dictionary<MatchRec, List<Item>>();
+			var matchesWithItems = matchedItems == null && madeMatches == null ? null : new Dictionary<MatchRec, List<Item>>();
 			if (matches != null) {
 				// Make a map.
 				var map = new List<MatchRec>[Width, Height];
@@ -207,9 +207,9 @@ namespace Match3.Game
 						if (c.Item.modifier.IsBonus()) {
 							bonusFireMatch = mr;
 						}
-						if (matchedItems != null) {
+						if (matchesWithItems != null) {
 							matchesWithItems.AppendValueCollectionOrCreate(mr, c.Item);
-							matchedItems.Add(c.Item);
+							matchedItems?.Add(c.Item);
 						}
 					}
 				}
