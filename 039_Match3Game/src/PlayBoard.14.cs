@@ -465,9 +465,8 @@ namespace Match3.Game
 		}
 
 		/// <summary>
-		/// matchableAdjacentCells is never cleared between lightnings. With several lightnings it
-		/// builds up neighbours from earlier ones, and a later lightning passes the count check
-		/// because of those.
+		/// matchableAdjacentCells is cleared for each lightning, so on success it holds only the
+		/// neighbours of the returned lightning.
 		/// </summary>
 		public bool FindMatchableLightning(out IntVector2 lightning, out List<IntVector2> matchableAdjacentCells, bool ignoreSupercombos = false)
 		{
@@ -478,6 +477,7 @@ namespace Match3.Game
 			foreach (IntVector2 coord in lightningCoords)
 			{
 				bool foundSupercombo = false;
+				matchableAdjacentCells.Clear();
 
 				foreach (IntVector2 dir in Toolbox.PrimeDirections)
 				{
