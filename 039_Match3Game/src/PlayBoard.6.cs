@@ -796,7 +796,7 @@ namespace Match3.Game
 
 				if (idleSteps == 0)
 				{
-					bool TryActivatePostProcesses() => (colorDamagerManager?.TryAdvancePendingQueue() ?? true) || PostExplodeAutoBombs();
+					bool TryActivatePostProcesses() => (colorDamagerManager?.TryAdvancePendingQueue() ?? false) || PostExplodeAutoBombs();
 
 					if (TryActivatePostProcesses())
 					{
