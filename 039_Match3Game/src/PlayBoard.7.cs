@@ -402,11 +402,10 @@ namespace Match3.Game
 					}
 				}
 
-				// The position advances twice per iteration. Within the 3x3 blast, a cell adjacent
-				// to the centre goes straight past it to a zero direction, because Sign of the
-				// second offset is not re-evaluated.
+				// The position advances one step per iteration and the direction is taken again
+				// from the new offset, so it reaches zero at the centre.
 				pos += direction;
-				pos += direction;
+				direction = (center - pos).Sign();
 			}
 		}
 
