@@ -86,7 +86,7 @@ namespace Match3.Game
 			// Butter spreads only when the center is not a pad. From the side cell it spreads only
 			// when the side is not a pad and the config allows filling by bonus swap for bonus or
 			// flash items, or by plain swap for ordinary items.
-			var butter = centerCell.hasButter && !isCenterWithPadExtra || sideCell.hasButter && !isCenterWithPadExtra && (!MechanicFactory.IsPad(sideCell.Content) && sideCell.Item.IsBonusOrFlash && Match3GlobalEnvironment.Instance.Config.IsButterFillingByBonusSwap || !sideCell.Item.IsBonusOrFlash && Match3GlobalEnvironment.Instance.Config.IsButterFillingBySwap);
+			var butter = centerCell.hasButter && !isCenterWithPadExtra || sideCell.hasButter && !isCenterWithPadExtra && !MechanicFactory.IsPad(sideCell.Content) && (sideCell.Item.IsBonusOrFlash && Match3GlobalEnvironment.Instance.Config.IsButterFillingByBonusSwap || !sideCell.Item.IsBonusOrFlash && Match3GlobalEnvironment.Instance.Config.IsButterFillingBySwap);
 			MarkComboAsUsed(c1.Item.kind, c2.Item.kind);
 			if (c1.Item.IsBonusOrFlash && c2.Item.IsBonusOrFlash)
 			{
@@ -156,8 +156,8 @@ namespace Match3.Game
 					Match3GlobalEnvironment.Instance.Config.LightningLightningEffectTime;
 				var explosionEffectName = useAlternativeAnimation ? "FlashHoleEffectGroupAlternative" :
 					"FlashHoleEffectGroup";
-				// frameNode may be missing. The alternative-animation path dereferences it
-				// directly, while the default path falls back to boardCenter.
+				// frameNode may be missing. The alternative-animation path then skips moving it,
+				// while the default path falls back to boardCenter.
 				var frameNode = frame?.GetRoot()?.TryFind<Widget>(explosionEffectName);
 				var effectCenter = Vector2.Zero;
 				if (useAlternativeAnimation)
@@ -165,9 +165,12 @@ namespace Match3.Game
 					effectCenter = CellCenter(center);
 					// Converts the cell center from frame space into the parent space of the
 					// effect node, so the effect sits over the swapped cell.
-					var trns = frameNode.ParentWidget.CalcTransitionToSpaceOf(frame);
-					var invTrns = trns.CalcInversed();
-					frameNode.Position = invTrns.TransformVector(effectCenter);
+					if (frameNode != null)
+					{
+						var trns = frameNode.ParentWidget.CalcTransitionToSpaceOf(frame);
+						var invTrns = trns.CalcInversed();
+						frameNode.Position = invTrns.TransformVector(effectCenter);
+					}
 				}
 				else
 				{
@@ -513,13 +516,15 @@ namespace Match3.Game
 		{
 			var damageReason = DamageReason.FromDoubleFlash();
 			damageReason.AccumulatedScore = 0;
+			float elapsed = 0f;
 			foreach (var cell in affectedCells)
 			{
 				float breakDelay = GetBreakDelayForDoubleFlash(effectCenter, CellCenter(cell.Coordinate));
-				cell.AutoBreak(breakDelay, damageReason, BreakType.FlashAndFlash, false);
+				cell.AutoBreak(Mathf.Max(0f, breakDelay - elapsed), damageReason, BreakType.FlashAndFlash, false);
 				// Break timers are set once every 0.1 s per cell, spreading the work over frames.
-				// The delay itself still comes from distance.
+				// The delay still comes from distance, less the time already spent here.
 				yield return Task.Delay(0.1f);
+				elapsed += 0.1f;
 			}
 		}
 
