@@ -140,7 +140,7 @@ namespace Match3.Game
 						var extra = new PlagueExtra(level);
 						if (!MechanicFactory.TryCreate(mechanicsContainer, extra, out var plague))
 						{
-							plague.Dispose();
+							plague?.Dispose();
 							break;
 						}
 						// Plague registers by Coordinate, while the other blockers use Position,
