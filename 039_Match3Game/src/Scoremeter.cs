@@ -259,10 +259,12 @@ namespace Match3.Game
 				var scoreGoalWidget = root["ScoreGoal"];
 				// The goal target is built on a clone of the "ScoreGoal" template, which the
 				// constructor hid, so the template stays out of sight. A null AttachmentId means
-				// it removes no existing targets and is not added under Marks.
+				// it removes no existing targets, so the clone is shown and added under Marks here.
 				foreach (var t in CreateAndAddTargets(Enumerable.Repeat(new ScoreGoalTarget(scoreGoalWidget.Clone().AsWidget, scoreGoal), 1))) {
 					scoreGoalTarget = t;
 					scoreGoalTarget.isScoreGoal = true;
+					t.Widget.Visible = true;
+					marks.AddNode(t.Widget);
 				}
 			}
 
@@ -319,9 +321,9 @@ namespace Match3.Game
 			scoreText.Text = displayScore.Localize();
 			// The size animation is picked from the previous real score, since score is only
 			// updated below. displayScore plays no part in it.
-			if (score < 60) {
+			if (score < 1000000) {
 				scoreTextSize.RunAnimation("SixDigits");
-			} else if (score < 70) {
+			} else if (score < 10000000) {
 				scoreTextSize.RunAnimation("SevenDigits");
 			} else {
 				scoreTextSize.RunAnimation("EightDigits");
