@@ -71,12 +71,15 @@ namespace Match3.Meta
         }
 
         /// <summary>
-        /// Unconditionally demotes the oldest entry, which throws on an empty cache. AddToActual
+        /// Demotes the oldest entry when the strong set is at capacity. AddToActual
         /// throws if the identifier is already strongly cached.
         /// </summary>
         public void Add(LevelInfoTierPack levelInfoTierPack)
         {
-            MoveOldestToWeak();
+            if (history.Count >= MAX_COUNT_ELEMENTS_IN_CONTAINER)
+            {
+                MoveOldestToWeak();
+            }
             AddToActual(levelInfoTierPack);
         }
 
