@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -25,7 +26,7 @@ namespace Match3.Meta
 		        {
 		            // Convert.ChangeType throws for types without an IConvertible conversion, such
 		            // as nullable or enum properties.
-		            var value = Convert.ChangeType(element.Value, property.PropertyType);
+		            var value = Convert.ChangeType(element.Value, property.PropertyType, CultureInfo.InvariantCulture);
 		            property.SetValue(this, value);
 		        }
 		    }
