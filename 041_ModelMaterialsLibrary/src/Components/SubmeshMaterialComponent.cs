@@ -335,6 +335,7 @@ namespace ModelMaterialsLibrary.Components
 				// The clone gets its own reference and no owner, so it applies nothing until
 				// attached.
 				clone.nodeRef = new NodeReference<Node>(clone.id);
+				clone.oldMaterials = new List<(Submesh3D, IMaterial)>();
 				clone.owner = null;
 				return clone;
 			}
