@@ -382,14 +382,14 @@ namespace ModelMaterialsLibrary.Materials
 		#endregion
 		
 		// Supported texture channels
-		[YuzuMember] public ITexture Albedo { get { return albedo; } set { if (albedo != value) { albedo = value; shaderProgram = null; } } }
-		[YuzuMember] public ITexture Glossiness { get { return glossiness; } set { if (glossiness != value) { glossiness = value; shaderProgram = null; } } }
+		[YuzuMember] public ITexture Albedo { get { return albedo; } set { if (albedo != value) { albedo = value; Invalidate(); } } }
+		[YuzuMember] public ITexture Glossiness { get { return glossiness; } set { if (glossiness != value) { glossiness = value; Invalidate(); } } }
 		[YuzuMember] public Blending Blending { get; set; }
 		[YuzuMember] public Color4 DiffuseColor { get; set; }
 		
 		// Supported texture channels
-		[YuzuMember] public ITexture NormalMap { get { return normalMap; } set { if (normalMap != value) { normalMap = value; shaderProgram = null; } } }
-		[YuzuMember] public ITexture MatcapMask { get { return matcapMask; } set { if (matcapMask != value) { matcapMask = value; shaderProgram = null; } } }
+		[YuzuMember] public ITexture NormalMap { get { return normalMap; } set { if (normalMap != value) { normalMap = value; Invalidate(); } } }
+		[YuzuMember] public ITexture MatcapMask { get { return matcapMask; } set { if (matcapMask != value) { matcapMask = value; Invalidate(); } } }
 
 		// Supported passes count
 		public int PassCount { get { return 1; } }
@@ -398,20 +398,20 @@ namespace ModelMaterialsLibrary.Materials
 		public string Id { get; set; }
 
 		// Skinned mesh enabling option
-		public bool SkinEnabled { get { return skinEnabled; } set { if (skinEnabled != value) { skinEnabled = value; shaderProgram = null; } } }
+		public bool SkinEnabled { get { return skinEnabled; } set { if (skinEnabled != value) { skinEnabled = value; Invalidate(); } } }
 		[YuzuMember]
-		public SkinningMode SkinningMode { get { return skinningMode; } set { if (skinningMode != value) { skinningMode = value; shaderProgram = null; } } }
+		public SkinningMode SkinningMode { get { return skinningMode; } set { if (skinningMode != value) { skinningMode = value; Invalidate(); } } }
 
 		// Matcap enabling option
-		[YuzuMember] public bool MatcapEnabled { get { return matcapEnabled; } set { if (matcapEnabled != value) { matcapEnabled = value; shaderProgram = null; } } }
+		[YuzuMember] public bool MatcapEnabled { get { return matcapEnabled; } set { if (matcapEnabled != value) { matcapEnabled = value; Invalidate(); } } }
 
 		// Fresnel enabling and settings
-		[YuzuMember] public bool FresnelEnabled { get { return fresnelEnabled; } set { if (fresnelEnabled != value) { fresnelEnabled = value; shaderProgram = null; } } }
-		[YuzuMember] public bool FresnelBasedAlpha { get { return fresnelBasedAlpha; } set { if (fresnelBasedAlpha != value) { fresnelBasedAlpha = value; shaderProgram = null; } } }
-		[YuzuMember] public ArtMaterialBlendingMode FresnelBlendingMode { get { return fresnelBlendingMode; } set { if (fresnelBlendingMode != value) { fresnelBlendingMode = value; shaderProgram = null; } } }
+		[YuzuMember] public bool FresnelEnabled { get { return fresnelEnabled; } set { if (fresnelEnabled != value) { fresnelEnabled = value; Invalidate(); } } }
+		[YuzuMember] public bool FresnelBasedAlpha { get { return fresnelBasedAlpha; } set { if (fresnelBasedAlpha != value) { fresnelBasedAlpha = value; Invalidate(); } } }
+		[YuzuMember] public ArtMaterialBlendingMode FresnelBlendingMode { get { return fresnelBlendingMode; } set { if (fresnelBlendingMode != value) { fresnelBlendingMode = value; Invalidate(); } } }
 
 		// Albedo enabling option
-		[YuzuMember] public bool AlbedoEnabled { get { return albedoEnabled; } set { if (albedoEnabled != value) { albedoEnabled = value; shaderProgram = null; } } }
+		[YuzuMember] public bool AlbedoEnabled { get { return albedoEnabled; } set { if (albedoEnabled != value) { albedoEnabled = value; Invalidate(); } } }
 
 		// Gradient for fresnel and custom gradients
 		[YuzuMember] public ColorGradient Gradient { get { return gradient; }
@@ -428,13 +428,13 @@ namespace ModelMaterialsLibrary.Materials
 		}
 
 		// Matcap blending settings
-		[YuzuMember] public ArtMaterialBlendingMode MatcapBlendingMode { get { return matcapBlendingMode; } set { if (matcapBlendingMode != value) { matcapBlendingMode = value; shaderProgram = null; } } }
+		[YuzuMember] public ArtMaterialBlendingMode MatcapBlendingMode { get { return matcapBlendingMode; } set { if (matcapBlendingMode != value) { matcapBlendingMode = value; Invalidate(); } } }
 
 		// Normal map enabling option
-		[YuzuMember] public bool NormalMapEnabled { get { return normalMapEnabled; } set { if (normalMapEnabled != value) { normalMapEnabled = value; shaderProgram = null; } } }
+		[YuzuMember] public bool NormalMapEnabled { get { return normalMapEnabled; } set { if (normalMapEnabled != value) { normalMapEnabled = value; Invalidate(); } } }
 
 		// Matcap mask enabling option
-		[YuzuMember] public bool MatcapMaskEnabled { get { return matcapMaskEnabled; } set { if (matcapMaskEnabled != value) { matcapMaskEnabled = value; shaderProgram = null; } } }
+		[YuzuMember] public bool MatcapMaskEnabled { get { return matcapMaskEnabled; } set { if (matcapMaskEnabled != value) { matcapMaskEnabled = value; Invalidate(); } } }
 
 		// Constant parameters
 		private readonly ShaderParams[] shaderParamsArray;
@@ -560,6 +560,7 @@ namespace ModelMaterialsLibrary.Materials
 			// Turning fresnel back on therefore needs a fresh texture before pixels are loaded.
 			if (gradientTexture == null || gradientTexture.IsDisposed) {
 				gradientTexture = new Texture2D{TextureParams = new TextureParams{WrapMode = TextureWrapMode.Clamp, MinMagFilter = TextureFilter.Linear}};
+				forceInvalidate = true;
 			}
 			// The gradient's hash code serves as its version. A rebuild happens only when the hash
 			// changes or the caller forces one, as the Gradient setter does.
