@@ -12,9 +12,9 @@ namespace Quarenia.Solvelix.Server.Requests
 
 		public virtual (TResponse value, INetworkError error) HandleResponse(byte[] data)
 		{
-			// Any parse error is discarded; this handler never reports an error.
-			var (response, _) = jsonResponseHandler.HandleResponse(data);
-			return (response, null);
+			// Any parse error is passed through to the caller.
+			var (response, error) = jsonResponseHandler.HandleResponse(data);
+			return (response, error);
 		}
 	}
 }
