@@ -360,6 +360,7 @@ namespace Robot.Layer3.Common.Activities {
 									fragmentCutScene.SaveCheckPointInput();
 									Match3MetaManager.Instance.TryStartNextLevel(Match3Manager.DuplicationType.None);
 								} else {
+									isNextLevelByCutSceneStarted = false;
 									fragmentCutScene.Continue();
 								}
 							}
