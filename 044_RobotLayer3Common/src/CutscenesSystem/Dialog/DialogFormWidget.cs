@@ -241,6 +241,8 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
                     }
                     else
                     {
+                        isForceHide = false;
+                        
                         // isAnimated starts as true and is never changed in this class, so this
                         // branch never runs with the code shown.
                         if (!isAnimated)
