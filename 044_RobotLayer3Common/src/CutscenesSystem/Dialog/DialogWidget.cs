@@ -987,12 +987,20 @@ namespace Robot.Layer3.Common.CutscenesSystem.Dialog
 
 			isAutoContinue = isAutoContinue || IsAutoContinue;
 
-			// These lines assume both containers exist. They are not null-checked here, unlike
-			// elsewhere.
-			RightCharactersContainer.CharacterStateStabilized -= stateHelper.ProcessState;
-			RightCharactersContainer.CharacterStateStabilized += stateHelper.ProcessState;
-			LeftCharactersContainer.CharacterStateStabilized -= stateHelper.ProcessState;
-			LeftCharactersContainer.CharacterStateStabilized += stateHelper.ProcessState;
+			// These lines subscribe to each side container that exists.
+			var rightContainer = RightCharactersContainer;
+			if (rightContainer != null)
+			{
+				rightContainer.CharacterStateStabilized -= stateHelper.ProcessState;
+				rightContainer.CharacterStateStabilized += stateHelper.ProcessState;
+			}
+
+			var leftContainer = LeftCharactersContainer;
+			if (leftContainer != null)
+			{
+				leftContainer.CharacterStateStabilized -= stateHelper.ProcessState;
+				leftContainer.CharacterStateStabilized += stateHelper.ProcessState;
+			}
 		}
 
 		private void OnStateChangedPartial(State newState, State oldState)
