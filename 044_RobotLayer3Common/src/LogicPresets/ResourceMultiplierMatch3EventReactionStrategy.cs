@@ -63,6 +63,7 @@ namespace Robot.Layer3.Common.LogicPresets
 		public string IncreasingResource1MultiplierEffectPath { get; [Obsolete("Yuzu Only")]set; }
 		[YuzuMember]
 		public string IncreasingResource2MultiplierEffectPath { get; [Obsolete("Yuzu Only")]set; }
+		[YuzuMember]
 		public string IncreasingResource3MultiplierEffectPath { get; [Obsolete("Yuzu Only")]set; }
 		public ResourceMultiplierMatch3EventReactionStrategy()
 		{
