@@ -230,10 +230,15 @@ namespace Robot.Layer3.Common.Match3Meta
 			if (!string.IsNullOrEmpty(meta.FragmentMatch3WinRewardsPath))
 				FragmentMatch3WinRewardsPath = meta.FragmentMatch3WinRewardsPath;
 
+			if (!string.IsNullOrEmpty(meta.FragmentMatch3GreetingsPath))
+				FragmentMatch3GreetingsPath = meta.FragmentMatch3GreetingsPath;
+
 			if (!string.IsNullOrEmpty(meta.FragmentMatch3MenuPath))
 				FragmentMatch3MenuPath = meta.FragmentMatch3MenuPath;
 
 			IsSkipCompliments |= meta.IsSkipCompliments;
+			IsForbiddenForTournament |= meta.IsForbiddenForTournament;
+			IsBoardDrawingDisabled |= meta.IsBoardDrawingDisabled;
 
 			// Factors compound: 1.5 and 2.0 give 3.0. A single 0 from any source zeroes the factor
 			// for good.
