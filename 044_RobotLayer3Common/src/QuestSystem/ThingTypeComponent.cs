@@ -146,6 +146,7 @@ namespace Robot.Layer3.Common.QuestSystem
 				{
 					runtimeThingId = value;
 					CheckThingId();
+					fillStateHelper.ModelChanged(null, false);
 				}
 			}
 		}
