@@ -192,7 +192,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 			if (navigationPoint != null && this.staticItemWidgetsCache.TryGetValue(
 				navigationPoint, out HashSet<IStaticItem> navPointBusyItems))
 			{
-				busyWidgets.AddRange(navPointBusyItems);
+				busyWidgets.AddRange(navPointBusyItems.Where(item => item.IsAvailable()));
 			}
 
 			foreach (IStaticItem itemWidget in busyWidgets)
