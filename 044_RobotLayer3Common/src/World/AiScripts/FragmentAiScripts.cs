@@ -242,15 +242,20 @@ namespace Robot.Layer3.Common.World.AiScripts
 			FragmentAiScripts.State state = this.stateHelper.Value;
 			if (state != FragmentAiScripts.State.Working && state != FragmentAiScripts.State.Disabled)
 				return;
-			// Every controller that accepts the item raises ItemByPlayerSet and triggers state
-			// processing again, so one tap can fire the event more than once.
+			// If any controller accepts the item, ItemByPlayerSet is raised once and state
+			// processing runs again after the loop.
+			var accepted = false;
 			foreach (AiScriptsController controller in this.characterControllers.Values)
 			{
 				if (!controller.OnSetItemByPlayer(itemWidget))
 					continue;
-				ItemByPlayerSet?.Invoke();
-				this.stateHelper.ProcessState();
+				accepted = true;
 			}
+
+			if (!accepted)
+				return;
+			ItemByPlayerSet?.Invoke();
+			this.stateHelper.ProcessState();
 		}
 
 		void
