@@ -182,6 +182,7 @@ namespace Robot.Layer3.Common.World.Bubbles
 				return;
 			}
 
+			this.Visible = true;
 			var parentNormalPosition = topRightPosition.Value;
 			var parentInverselyPosition = middleRightPosition.Value;
 			var parentSize = this.parentContainer.Size;
