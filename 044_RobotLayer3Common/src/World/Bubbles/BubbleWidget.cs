@@ -283,6 +283,12 @@ namespace Robot.Layer3.Common.World.Bubbles
 							this.ActiveContainer.ShowBubble(this.stateHelper.ProcessState);
 							this.stateHelper.Value = State.Showing;
 						}
+						else
+						{
+							textBubble.FillState(ReplicaDescription.BuildEmpty());
+							imageBubble.FillState(ReplicaDescription.BuildEmpty());
+							dotBubble.FillState(ReplicaDescription.BuildEmpty());
+						}
 					}
 
 					break;
