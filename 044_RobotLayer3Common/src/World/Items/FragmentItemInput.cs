@@ -139,7 +139,12 @@ namespace Robot.Layer3.Common.World.Items
 					
 					// Taps on items below their customization progress are dropped without
 					// switching.
-					if (tappedItem == null || !tappedItem.CheckCustomizationLimitations()) break;
+					if (tappedItem == null) break;
+					if (!tappedItem.CheckCustomizationLimitations())
+					{
+						tappedItem = null;
+						break;
+					}
 					if (!currentData.Data.ItemId.Equals(tappedItem.GetGroupId()) 
 					    && currentData.CanSwitchToAnotherItem)
 					{
