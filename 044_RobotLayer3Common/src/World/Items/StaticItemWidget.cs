@@ -280,15 +280,15 @@ namespace Robot.Layer3.Common.World.Items
 		/// Walks the interactions in the same order as GetAllInteractions, subtracting each weight
 		/// until the roll falls inside one. For example, with weights 3 and 2 and a roll of 4: 4 is
 		/// not below 3, so the roll becomes 1, which is below 2, and the second interaction is
-		/// returned. Totals below 2 return null.
+		/// returned. Totals below 1 return null.
 		/// </summary>
 		IInteractionData IStaticItem.GetRandomInteraction(string characterId, bool withScene)
 		{
 			int totalWeight = ((IStaticItem)this).GetInteractionWeight(characterId, withScene);
-			if (totalWeight < 2) {
+			if (totalWeight < 1) {
 				return null;
 			}
-			int weightRandom = Mathf.RandomInt(1, totalWeight - 1);
+			int weightRandom = Mathf.RandomInt(0, totalWeight - 1);
 			foreach (var interaction in GetAllInteractions(characterId, withScene)) {
 				if (weightRandom < interaction.GetWeight()) {
 					return interaction;
