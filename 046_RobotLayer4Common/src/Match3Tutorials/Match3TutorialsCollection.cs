@@ -524,6 +524,7 @@ namespace Robot.Layer4.Common.Match3Tutorials
 
 			// Only a swap made while the butter templates still exist is accepted.
 			yield return environment.WaitForSwap(TutorialType.Butter, () => !butterTemplates.TemplatesNotExists());
+			Match3Helper.FindMatchAroundSwapCells(environment, c => environment.GetCell(c).Content != null, matchCells);
 			yield return null;
 			if (!goal.IsComplete) {
 				var goalWidget = goal.Widget;
@@ -1078,9 +1079,9 @@ namespace Robot.Layer4.Common.Match3Tutorials
 			var crdt = environment.TutorialTemplates.CustomSpawnerTemplates();
 			yield return environment.Wait(crdt, TutorialType.CustomSpawner);
 			yield return environment.CreateAndShowTutorial(dialog,
-				c => environment.UpdateBoardCellDialogLayout(c, new IntVector2(matchCells[1].X, matchCells[1].Y), dialog), TutorialType.CustomSpawner,
+				c => environment.UpdateBoardCellDialogLayout(c, new IntVector2(customCells[0].X, customCells[0].Y), dialog), TutorialType.CustomSpawner,
 				new TutorialHighlight {
-					UseKeyhole = true, CustomWidgets = () => matchCells.Select(p => environment.GetCell(p).View)
+					UseKeyhole = true, CustomWidgets = () => customCells.Select(p => environment.GetCell(p).View)
 				}
 			);
 			yield return environment.ShowCompleteTutorialDialog(dialog, TutorialType.CustomSpawner);
@@ -1165,6 +1166,7 @@ namespace Robot.Layer4.Common.Match3Tutorials
 			dialog.Close();
 			yield return null;
 			yield return environment.WaitForSwap(TutorialType.Goals, () => !miscTemplates.TemplatesNotExists());
+			Match3Helper.FindMatchAroundSwapCells(environment, c => environment.GetCell(c).Item != null, matchCells);
 			yield return null;
 			// The moves hint appears only while moves are still counted and the goal is not yet
 			// complete.
