@@ -268,8 +268,8 @@ namespace Robot.Layer4.Common {
 		private const int BoostReasonFree = 0;
 
 		/// <summary>
-		/// These fields start at zero, so the first call to OnPlayerInventoryChanged treats each
-		/// whole wallet balance as a change. A real balance of 300 then shows up as a -300 delta.
+		/// These fields are filled with the wallet balances right after the player inventory is
+		/// activated, so OnPlayerInventoryChanged compares against those balances.
 		/// </summary>
 		private int lastKnownRealSaleSoftCurrency;
 		private int lastKnownRealSoftCurrency;
@@ -1285,6 +1285,10 @@ namespace Robot.Layer4.Common {
 			// The delegate returned here is held until the end of this method.
 			CohortGroupsManager.Activate("Group_Cohort/Master/CohortGroupTypes", out var cohortGroupManagerActivateAttachingDelegate);
 			PlayerInventory.Activate(new SettingsProvider<PlayerInventory.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, true), new PlayerInventoryEnvironment(), this);
+			this.lastKnownRealSaleSoftCurrency = PlayerInventory.Instance.GetSoftCurrency(SoftCurrencyReasonRealSale);
+			this.lastKnownRealSoftCurrency = PlayerInventory.Instance.GetSoftCurrency(SoftCurrencyReasonReal);
+			this.lastKnownLevelSoftCurrency = PlayerInventory.Instance.GetSoftCurrency(SoftCurrencyReasonLevel);
+			this.lastKnownFreeSoftCurrency = PlayerInventory.Instance.GetSoftCurrency(SoftCurrencyReasonFree);
 			PlayerHealth.Activate(new SettingsProvider<PlayerHealth.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, true), this);
 			yield return null;
 			QuestManager.Activate("Group_Quests/Master/Day{0:D5}", new SettingsProvider<QuestManager.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, true), new QuestManagerEnvironment(new SettingsProvider<QuestManagerEnvironment.Setting>("Master/GameSettings.json", PersistenceLibrary.ForSettings, true)), this, QuestManagerPriority, "Group_Quests/Assets_Fragments/Scenes/FragmentQuestReward", out QuestManager.ICheatActions questCheatActions);
