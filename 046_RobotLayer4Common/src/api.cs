@@ -102,9 +102,9 @@ namespace Robot.Layer4.Common
 				.Where(level => !level.TryGetMetadata<Robot.Layer3.Common.Match3Meta.Match3CustomMeta>(out var customMeta) || !customMeta.IsForbiddenForTournament)
 				.GroupBy(level => level.TryGetMetadata<CyvaNex.Common.LevelDifficultyEvent.LevelDifficultyMeta>(out var difficultyMeta) ? difficultyMeta.Difficulty : 0)
 				.ToDictionary(group => group.Key, group => group.Select(level => level.Order).ToList());
-			// Max throws if every level is used or forbidden, so the dictionary must hold at least
-			// one group here.
-			var maxDifficulty = levelsByDifficulty.Keys.Max();
+			// If every level is used or forbidden the dictionary is empty; difficulty 0 is used and
+			// the shortfall below resets the used pool.
+			var maxDifficulty = levelsByDifficulty.Count == 0 ? 0 : levelsByDifficulty.Keys.Max();
 			var pattern = settingsProvider.GetValue<int[]>(Settings.LevelsPattern);
 			var levelOrder = 0;
 			for (var i = 0; i < pattern.Length; i++) {
@@ -121,12 +121,12 @@ namespace Robot.Layer4.Common
 				}
 				newLevels.Add(levelOrder);
 			}
-			if (newLevels.Count < pattern.Length) {
+			// If UsedLevels is already empty the full pool cannot satisfy the pattern, so the
+			// shorter chunk is kept.
+			if (newLevels.Count < pattern.Length && usedLevels.Count > 0) {
 				// Not enough unused levels left: start over with the whole pool.
 				Cyvinix.Core1.Common.Store.AsyncStorage2<Cyvinix.Core1.Common.Store.SharedStorage>.Change<Storage>(ClearUsedLevels, false);
-				// Recursion terminates only if the full pool can satisfy the pattern; if even an
-				// empty UsedLevels leaves too few levels of some clamped difficulty, this call
-				// never returns.
+				// The recursive call runs with an empty UsedLevels, so it does not recurse again.
 				GenerateNextLevelChunk();
 				return;
 			}
