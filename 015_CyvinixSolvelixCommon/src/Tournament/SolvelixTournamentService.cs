@@ -140,6 +140,12 @@ namespace Cyvinix.Solvelix.Common.Tournament
 							NeedRegistration = serverError.Error.Code == "No player" || (serverError.Error.Payload != null && serverError.Error.Payload.Status == SendContestScoreError.Status.NoPlayer)
 						});
 					}
+					else
+						callback?.Invoke(new ITournamentService.SendScoreResult
+						{
+							Score = -1,
+							Success = false
+						});
 				}
 				else if (r.IsCompeteSuccessful)
 					callback?.Invoke(new ITournamentService.SendScoreResult
