@@ -21,6 +21,7 @@ namespace Cyvinix.Core1.Common.Pagination
 		private readonly LimeReferenceHelper<IPaginationProgressAcceptor> paginationProgressReferenceHelper;
 
 		private DragGesture dragGesture;
+		private Node dragGestureOwner;
 
 		private PageData activePage;
 		private PageData nextPage;
@@ -217,7 +218,8 @@ namespace Cyvinix.Core1.Common.Pagination
 			// The gesture follows Direction by casting the enum. The numeric values of
 			// ScrollDirection must line up with DragDirection.
 			dragGesture = new DragGesture(0, (DragDirection)Direction, false, 5.0f);
-			Owner.Gestures.Add(dragGesture);
+			dragGestureOwner = Owner;
+			dragGestureOwner.Gestures.Add(dragGesture);
 			Provider.OnStart();
 			targetPageIndex = Provider.GetStartPageIndex();
 		}
@@ -706,7 +708,8 @@ namespace Cyvinix.Core1.Common.Pagination
 			activePage = null;
 			nextPage = null;
 			kinematicSpeed = null;
-			Owner.Gestures.Remove(dragGesture);
+			dragGestureOwner.Gestures.Remove(dragGesture);
+			dragGestureOwner = null;
 			dragGesture = null;
 			Provider.OnStop();
 		}
