@@ -7,12 +7,14 @@ using CyvaNex.Common.Authorization;
 using CyvaNex.Common.CloudSave;
 using CyvaNex.Common.Identification;
 using CyvaNex.Common.InAppPurchase;
+using CyvaNex.Common.Tournament;
 using Cyvinix.Core1.Common.Store;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Solvelix.Common.Authorization;
 using Cyvinix.Solvelix.Common.CloudSave;
 using Cyvinix.Solvelix.Common.InAppPurchase;
 using Cyvinix.Solvelix.Common.Native;
+using Cyvinix.Solvelix.Common.Tournament;
 using Quarenia.Common.Initializer;
 using Quarenia.DeviceInfo;
 using Quarenia.Network;
@@ -160,5 +162,34 @@ public class SolvelixTests
 		var started = false;
 		service.UploadSave(SharedStorage.Instance, () => started = true, null);
 		Assert.False(started);
+	}
+
+	/// <summary>The device's sessions, which the game's clock follows.</summary>
+	private class Sessions : Cyvinix.Core1.Common.Native.INativeEnvironment
+	{
+		public event Action LowMemoryRisen;
+		public event Action SessionBegan;
+		public event Action SessionEnded;
+		public void OnInitializing() { }
+		public string ProcessBundleShortNameToPlatformDependent(string bundleShortName) => bundleShortName;
+		public bool TryGetResourceAssembly(out string assemblyName) => (assemblyName = null) != null;
+		public long GetProcessSystemMemoryUsageBytes() => 0;
+		public Stream GetBuiltInSettingsFileStream() => null;
+		public bool CheckBundleIsBuiltIn(string bundleId, out string path, out string assemblyName) => (path = assemblyName = null) != null;
+		public Cyvinix.Core1.Common.StorageManagement.StorageManager.INativeEnvironment CreateStorageManagerNativeEnvironment() => null;
+	}
+
+	[Fact]
+	public void RegistrationTheServerRefusesWithoutDetailsIsAnsweredAsFailed()
+	{
+		if (Cyvinix.Core1.Common.Native.NativeEnvironment.Instance == null)
+			Cyvinix.Core1.Common.Native.NativeEnvironment.Initialize(new Sessions());
+		// The server runs no contest of this id and refuses with no payload.
+		ITournamentService service = new SolvelixTournamentService("Weekly");
+		ITournamentService.RegistrationResult result = null;
+		service.RegisterPlayer(new ITournamentService.RegisterPlayerInfo { TournamentId = "Weekly-19700101", TeamId = "team-1" }, r => result = r);
+		Until(() => result != null);
+		Assert.False(result.Success);
+		Assert.Equal("team-1", result.TeamId);
 	}
 }
