@@ -93,7 +93,7 @@ namespace Quarenia.Analytics.Android.Firebase
 			}
 
 			UpdateUserId();
-			// Subscribed on every Activate and never removed, so handlers pile up.
+			// Subscribed on every Activate and removed in Deactivate.
 			AnalyticsManager.Instance.UserIdChanged += UpdateUserId;
 
 			firebaseAnalytics.SetAnalyticsCollectionEnabled(true);
@@ -103,6 +103,7 @@ namespace Quarenia.Analytics.Android.Firebase
 		{
 			base.Deactivate();
 
+			AnalyticsManager.Instance.UserIdChanged -= UpdateUserId;
 			// Requires an earlier Activate; otherwise firebaseAnalytics is still null.
 			firebaseAnalytics.SetAnalyticsCollectionEnabled(false);
 		}
