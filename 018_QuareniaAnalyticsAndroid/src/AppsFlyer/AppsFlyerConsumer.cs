@@ -57,6 +57,7 @@ namespace Quarenia.Analytics.Android.AppsFlyer
 		{
 			base.Deactivate();
 
+			AnalyticsManager.Instance.UserIdChanged -= UpdateUserId;
 			// Deactivation stops the SDK, and Activate starts it again.
 			AppsFlyerLib.Instance.Stop(true, activity.Application);
 		}
