@@ -77,8 +77,7 @@ namespace Quarenia.Analytics.Android.Facebook
 			// Applies the current id before subscribing, so an id set before activation is not
 			// missed.
 			UpdateUserId();
-			// The handler is never removed in Deactivate, so each Activate adds one more
-			// subscription.
+			// The handler is removed again in Deactivate.
 			AnalyticsManager.Instance.UserIdChanged += UpdateUserId;
 
 			FacebookSdk.AutoLogAppEventsEnabled = true;
@@ -92,6 +91,7 @@ namespace Quarenia.Analytics.Android.Facebook
 		{
 			base.Deactivate();
 
+			AnalyticsManager.Instance.UserIdChanged -= UpdateUserId;
 			// Only automatic logging is switched off; explicit TrackEvent calls still reach the
 			// SDK.
 			FacebookSdk.AutoLogAppEventsEnabled = false;
