@@ -13,7 +13,7 @@ namespace Match3.Tests
 	/// The board rules of a played level: the level's board is made as the level's host makes it and
 	/// driven by frames, the player's touches passed through the window's input.
 	/// </summary>
-	public class PlayBoardTests
+	public partial class PlayBoardTests
 	{
 		private class Level
 		{
