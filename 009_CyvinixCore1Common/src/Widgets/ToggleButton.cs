@@ -29,9 +29,9 @@ namespace Cyvinix.Core1.Common.Widgets
 		[YuzuMember]
 		public bool SelfControlled
 		{
-			get => mx;
+			get => selfControlled;
 			[Obsolete("Yuzu Only")]
-			set => mx = value;
+			set => selfControlled = value;
 		}
 
 		[YuzuMember]
@@ -50,7 +50,7 @@ namespace Cyvinix.Core1.Common.Widgets
 		/// for false; FillState reads null as unselected.
 		/// </summary>
 		private bool? isSelected = null;
-		private bool mx;
+		private bool selfControlled;
 
 		public ToggleButton()
 		{
