@@ -118,18 +118,12 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 
 				if (anySection)
 				{
-					float angle;
-					var temp = begin.Value;
-					var temp2 = end.Value;
-					angle = temp.GetRotationForDirection(temp2, IsometricMath.DefaultScreenToWorldProjection);
+					float angle = begin.Value.GetRotationForDirection(end.Value, IsometricMath.DefaultScreenToWorldProjection);
 
 					waySections = new[] { new LineSection(beginTime, endTime, angle) };
 				}
 
-				float distance;
-				var temp3 = begin.Value;
-				var temp4 = end.Value;
-				distance = temp3.GetDistanceForDirection(temp4, IsometricMath.DefaultScreenToWorldProjection);
+				float distance = begin.Value.GetDistanceForDirection(end.Value, IsometricMath.DefaultScreenToWorldProjection);
 
 				rawSections = new[] { new RawSection(distance, beginTime, endTime) };
 
@@ -164,9 +158,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 					}
 					else
 					{
-						var temp = begin.Value;
-						var temp2 = curr.Value;
-						angle = temp.GetRotationForDirection(temp2, IsometricMath.DefaultScreenToWorldProjection);
+						angle = begin.Value.GetRotationForDirection(curr.Value, IsometricMath.DefaultScreenToWorldProjection);
 					}
 
 					if (curr.Value.EqualsApproximate(end.Value))
@@ -175,9 +167,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 					}
 					else
 					{
-						var temp3 = curr.Value;
-						var temp4 = end.Value;
-						prevIntervalAngle = temp3.GetRotationForDirection(temp4, IsometricMath.DefaultScreenToWorldProjection);
+						prevIntervalAngle = curr.Value.GetRotationForDirection(end.Value, IsometricMath.DefaultScreenToWorldProjection);
 					}
 
 					var tempTimeBegin = timePivot - beforeValue.GetValue(timePivot);
@@ -214,9 +204,7 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 			{
 				var curr = keyframesList[i];
 				var currTime = AnimationUtils.FramesToSeconds(curr.Frame);
-				var temp = previousKeyframe.Value;
-				var temp2 = curr.Value;
-				float distance = temp.GetDistanceForDirection(temp2, IsometricMath.DefaultScreenToWorldProjection);
+				float distance = previousKeyframe.Value.GetDistanceForDirection(curr.Value, IsometricMath.DefaultScreenToWorldProjection);
 				rawSections.Add(new RawSection(distance, prevTime, currTime));
 				prevTime = currTime;
 				previousKeyframe = curr;
