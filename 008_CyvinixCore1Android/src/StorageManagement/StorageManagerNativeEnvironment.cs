@@ -38,7 +38,7 @@ public class StorageManagerNativeEnvironment : Core1.Common.StorageManagement.St
 		var startActivator = new object();
 		spaceWatcherActivator = startActivator;
 
-		var lastKnownSpace = (long)descriptor.FreeSpace;
+		var lastKnownSpace = descriptor.FreeSpace;
 		// Polls every 10 seconds; the loop exits once spaceWatcherActivator no longer holds this
 		// start's token.
 		new Thread(() => {
@@ -61,11 +61,11 @@ public class StorageManagerNativeEnvironment : Core1.Common.StorageManagement.St
 				}
 
 				var currentSpace = descriptor.FreeSpace;
-				if (lastKnownSpace == (long)currentSpace) {
+				if (lastKnownSpace == currentSpace) {
 					continue;
 				}
 
-				lastKnownSpace = (long)currentSpace;
+				lastKnownSpace = currentSpace;
 				spaceChanged.Notify();
 			}
 		}) { IsBackground = true }.Start();
