@@ -294,7 +294,7 @@ namespace Cyvinix.Core1.Common.Pagination
 				{
 					// Speed is in container sizes per second. A 40-point move in 0.016 s on an
 					// 800-point owner gives 40 / 0.016 / 800 = 3.125.
-					nextKinematicSpeed = (float)(deltaPosition / accumulatedDeltaTime / OwnerSize);
+					nextKinematicSpeed = deltaPosition / accumulatedDeltaTime / OwnerSize;
 				}
 
 				// Near-zero samples are ignored, so a frame without finger movement does not erase
