@@ -513,13 +513,13 @@ namespace Cyvinix.Core1.Common.IsometricSorting
 				return 1;
 			}
 
-			var sortThE = Math.Min(orthYLeft, orthYRight) - Math.Min(other.orthYLeft, other.orthYRight);
-			if (sortThE < 0)
+			var orthYDifference = Math.Min(orthYLeft, orthYRight) - Math.Min(other.orthYLeft, other.orthYRight);
+			if (orthYDifference < 0)
 			{
 				return -1;
 			}
 
-			if (sortThE > 0)
+			if (orthYDifference > 0)
 			{
 				return 1;
 			}
