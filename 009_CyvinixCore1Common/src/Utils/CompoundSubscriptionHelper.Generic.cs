@@ -143,13 +143,13 @@ namespace Cyvinix.Core1.Common.Utils
 
 			bool ISubscription.IsIdenticalTo (ISubscription to)
 			{
-				var to2 = to as ProxySubscription;
-				if (to2 == null)
+				var toProxy = to as ProxySubscription;
+				if (toProxy == null)
 					return false;
 
 				// Proxies count as identical only if they wrap equal inner subscriptions in the
 				// same order.
-				return destSubscriptions.SequenceEqual (to2.destSubscriptions);
+				return destSubscriptions.SequenceEqual (toProxy.destSubscriptions);
 			}
 
 			~ProxySubscription()
