@@ -30,14 +30,12 @@ namespace Cyvinix.Core1.Common.Utils
 			// A mirrored matrix has a negative U-by-V cross product, which is carried into the Y
 			// scale. With U (2,0) and V (0,-3) the result is (2,-3).
 			var vSign = Math.Sign(Vector2.CrossProduct(u, v));
-			var scale = new Vector2(u.Length, v.Length * vSign);
-			return scale;
+			return new Vector2(u.Length, v.Length * vSign);
 		}
 		
 		public static Vector2 ExtractTranslation(this Matrix32 matrix)
 		{
-			var translation = matrix.T;
-			return translation;
+			return matrix.T;
 		}
 		
 		/// <summary>
@@ -45,8 +43,7 @@ namespace Cyvinix.Core1.Common.Utils
 		/// </summary>
 		public static float ExtractRotation(this Matrix32 matrix)
 		{
-			var rotation = matrix.U.Atan2Deg;
-			return rotation;
+			return matrix.U.Atan2Deg;
 		}
 	}
 }
