@@ -128,8 +128,7 @@ namespace Cyvinix.Core1.Common.Components
 
 			// DoNotRun skips only while the animation is running. Restart always runs from
 			// MarkerId.
-			var itargetAnimationIsRunning = IfAnimationRunning;
-			if (itargetAnimationIsRunning != RunAnimationOption.DoNotRun || !animation.IsRunning)
+			if (IfAnimationRunning != RunAnimationOption.DoNotRun || !animation.IsRunning)
 			{
 				animation.Run(MarkerId);
 			}
