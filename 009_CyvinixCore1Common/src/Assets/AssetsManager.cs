@@ -522,8 +522,7 @@ namespace Cyvinix.Core1.Common.Assets
 
 		private bool IsCacheAllowed()
 		{
-			var isCacheAllowed = true;
-			return isCacheAllowed;
+			return true;
 		}
 
 		private void CtorPartial()
