@@ -34,12 +34,12 @@ namespace Cyvinix.Core1.Common.Widgets
 		                  "Will skip or vice versa NOT skip clicks on the listed elements")]
 		public PassingPolicy OnElementsPassingPolicy
 		{
-			get => my;
+			get => onElementsPassingPolicy;
 			[Obsolete("Yuzu Only")]
-			set => my = value;
+			set => onElementsPassingPolicy = value;
 		}
 
-		private PassingPolicy my;
+		private PassingPolicy onElementsPassingPolicy;
 		
 		public OverrideableHitTestFrame()
 		{
