@@ -25,7 +25,7 @@ namespace Cyvinix.Core1.Common.Presenters
 
 			// Rotation is in degrees and converted to radians; the offset transform is applied in
 			// the widget's local space, before its world transform.
-			var parentMatrix = Matrix32.Transformation(Vector2.Zero, customNodeData.transform2.Scale, customNodeData.transform2.Rotation * 0.017453292f, customNodeData.transform2.Translation) * widget.LocalToWorldTransform;
+			var parentMatrix = Matrix32.Transformation(Vector2.Zero, customNodeData.transform2.Scale, customNodeData.transform2.Rotation * Mathf.DegToRad, customNodeData.transform2.Translation) * widget.LocalToWorldTransform;
 			var transform = parentMatrix.ToTransform2();
 
 			customNodeData.node.Position = transform.Translation;
