@@ -16,12 +16,12 @@ namespace Cyvinix.Core2.Common.RewardSystem
     {
       // Rechecked on every RewardsManager Changed notification; passes while any reward presenter
       // is active. It reports no timer or counter, so both are null.
-      new DelegatableNaiveConditionSubscription(out subscription, (Action<NestedSubscriptionHolder>) (holder => RewardsManager.Instance.Changed.Subscribe(ref holder.Subscription, (Action<ISubscription>) null, onChanged)), (OnCheckDelegate) ((out TimeSpan? leftTime, out int? increment) =>
+      new DelegatableNaiveConditionSubscription(out subscription, holder => RewardsManager.Instance.Changed.Subscribe(ref holder.Subscription, null, onChanged), (out TimeSpan? leftTime, out int? increment) =>
       {
         increment = new int?();
         leftTime = new TimeSpan?();
         return RewardsManager.Instance.HasActivePresenters();
-      }), (Action<NestedSubscriptionHolder>) (holder => holder.Subscription.Unsubscribe())).Start();
+      }, holder => holder.Subscription.Unsubscribe()).Start();
     }
   }
 }

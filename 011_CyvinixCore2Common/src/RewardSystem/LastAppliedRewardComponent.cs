@@ -21,7 +21,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
     private void OnStart()
     {
       // Listens only for changes to this rewardTypeId; each change asks the helper to refill.
-      RewardsManager.Instance.LastAppliedRewardChanged.Subscribe(ref subscription, (System.Action<ISubscription>) null, this.rewardTypeId, new System.Action<string>(_ => this.fillStateHelper.ModelChanged(null, false)));
+      RewardsManager.Instance.LastAppliedRewardChanged.Subscribe(ref subscription, null, this.rewardTypeId, new System.Action<string>(_ => this.fillStateHelper.ModelChanged(null, false)));
     }
 
     private void OnStop()
@@ -31,7 +31,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
       ISubscription subscription = this.subscription;
       if (subscription != null)
         subscription.Unsubscribe();
-      this.subscription = (ISubscription) null;
+      this.subscription = null;
     }
 
     private void FillState(bool animated)

@@ -12,13 +12,13 @@ namespace Cyvinix.Core2.Common.RewardSystem
     private readonly Fragment fragment;
 
     public PresentFragmentReward(string fragmentPath)
-      : base((RewardType) null)
+      : base(null)
     {
       this.fragmentPath = fragmentPath;
     }
 
     public PresentFragmentReward(Fragment fragment)
-      : base((RewardType) null)
+      : base(null)
     {
       this.fragment = fragment;
     }

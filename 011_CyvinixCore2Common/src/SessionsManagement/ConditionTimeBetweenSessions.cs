@@ -32,7 +32,7 @@ namespace Cyvinix.Core2.Common.SessionsManagement
     {
       // Rechecked whenever SessionsManager raises Changed; the subscribe and unsubscribe lambdas
       // tie that subscription to this condition's lifetime.
-      new DelegatableNaiveConditionSubscription(out subscription, (Action<NestedSubscriptionHolder>) (holder => SessionsManager.Instance.Changed.Subscribe(ref holder.Subscription, (Action<ISubscription>) null, onChanged)), delegate(out TimeSpan? time, out int? increment)
+      new DelegatableNaiveConditionSubscription(out subscription, holder => SessionsManager.Instance.Changed.Subscribe(ref holder.Subscription, null, onChanged), delegate(out TimeSpan? time, out int? increment)
       {
         time = new TimeSpan?();
         increment = new int?();
@@ -40,7 +40,7 @@ namespace Cyvinix.Core2.Common.SessionsManagement
         // Fails while no delta is known; otherwise the range is tested in seconds, e.g. 1.5 hours
         // between sessions gives 5400.
         return delta.HasValue && this.deltaTimeRangeHelper.Check(delta.GetValueOrDefault().TotalSeconds);
-      }, (Action<NestedSubscriptionHolder>) (holder => holder.Subscription.Unsubscribe())).Start();
+      }, holder => holder.Subscription.Unsubscribe()).Start();
     }
   }
 }

@@ -31,13 +31,13 @@ namespace Cyvinix.Core2.Common.SessionsManagement
       this.OnGameSessionBegan();
       // Any shared storage change stamps the current session, so the delta is measured from the
       // last activity, not from the session start.
-      AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref this.globalStorageSubscription, (Action<ISubscription>) null, new Action<System.Collections.Generic.IEnumerable<Type>>(this.OnGameSessionAdvanced));
-      AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref this.storageSubscription, (Action<ISubscription>) null, typeof (SessionsManager.Storage), (Action<Type>) (_ => this.Changed.Notify()));
+      AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref this.globalStorageSubscription, null, new Action<System.Collections.Generic.IEnumerable<Type>>(this.OnGameSessionAdvanced));
+      AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref this.storageSubscription, null, typeof (SessionsManager.Storage), _ => this.Changed.Notify());
     }
 
     private void OnGameSessionBegan() => AsyncStorage2<SharedStorage>.Change(new AsyncStorage2MemberProcessor<SessionsManager.Storage>(this.CalcTimeDeltaBetweenSessions), true);
 
-    private void OnGameSessionAdvanced(System.Collections.Generic.IEnumerable<Type> c) => AsyncStorage2<SharedStorage>.Change((AsyncStorage2MemberProcessor<SessionsManager.Storage>) ((ref SessionsManager.Storage storage) => storage.CurrentSessionLastChangeDate = new DateTimeOffset?(TimeManager.Instance.Now)), false);
+    private void OnGameSessionAdvanced(System.Collections.Generic.IEnumerable<Type> c) => AsyncStorage2<SharedStorage>.Change((ref SessionsManager.Storage storage) => storage.CurrentSessionLastChangeDate = new DateTimeOffset?(TimeManager.Instance.Now), false);
 
     public static void Activate()
     {
@@ -74,7 +74,7 @@ namespace Cyvinix.Core2.Common.SessionsManagement
       {
       }
 
-      IAsyncStorage2Member IAsyncStorage2Member.Clone() => (IAsyncStorage2Member) (SessionsManager.Storage) this.MemberwiseClone();
+      IAsyncStorage2Member IAsyncStorage2Member.Clone() => (SessionsManager.Storage) this.MemberwiseClone();
     }
   }
 }

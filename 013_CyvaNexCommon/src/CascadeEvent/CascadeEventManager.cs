@@ -831,7 +831,7 @@ namespace CyvaNex.Common.CascadeEvent
 			private readonly CascadeEventManager manager;
 
 			public GreetingsRewardImpl(CascadeEventManager manager) : base(
-				(RewardType)null)
+				null)
 			{
 				this.manager = manager;
 			}

@@ -228,7 +228,7 @@ namespace CyvaNex.Common.CloudSave
 			var lastSentChangeDate = SharedStorage.Instance.ChangeDate;
 			// Snapshot taken before the device-id stamp; it becomes LastUploadedSave only once the
 			// upload succeeds.
-			var clone = SharedStorage.Instance.Clone() as SharedStorage;
+			var clone = SharedStorage.Instance.Clone();
 			cloudSaveService.UploadSave(
 				SharedStorage.Instance,
 				() => {

@@ -17,7 +17,7 @@ namespace CyvaNex.Common.Notifications
 		{
 			new DelegatableNaiveConditionSubscription(
 				out subscription,
-				holder => NotificationManager.Instance?.Changed.Subscribe(ref holder.Subscription, (Action<ISubscription>)null, onChanged),
+				holder => NotificationManager.Instance?.Changed.Subscribe(ref holder.Subscription, null, onChanged),
 				OnCheckImpl,
 				holder => holder.Subscription?.Unsubscribe(),
 				null,

@@ -34,7 +34,7 @@ namespace CyvaNex.Common.Notifications
 		/// </summary>
 		public bool? IsNotificationsEnabled
 		{
-			get => ((AsyncStorage2<SharedStorage>)AsyncStorage2<SharedStorage>.Instance).Get<Storage>().IsNotificationsEnabled;
+			get => AsyncStorage2<SharedStorage>.Instance.Get<Storage>().IsNotificationsEnabled;
 			private set => AsyncStorage2<SharedStorage>.Change<Storage>(
 				(ref Storage storage) =>
 				{
@@ -131,7 +131,7 @@ namespace CyvaNex.Common.Notifications
 			}
 			RewardsManager.Instance.RegisterProvider(this, rewardSystemPriority);
 
-			((AsyncStorage2<SharedStorage>)AsyncStorage2<SharedStorage>.Instance).DataChanged.Subscribe(ref storageSubscription, null, types =>
+			AsyncStorage2<SharedStorage>.Instance.DataChanged.Subscribe(ref storageSubscription, null, types =>
 				fillStateHelper.ModelChanged());
 
 			fillStateHelper.Start();
@@ -277,7 +277,7 @@ namespace CyvaNex.Common.Notifications
 			{
 				return null;
 			}
-			var storage = ((AsyncStorage2<SharedStorage>)AsyncStorage2<SharedStorage>.Instance).Get<Storage>();
+			var storage = AsyncStorage2<SharedStorage>.Instance.Get<Storage>();
 			var currentIndex = indexGeneratorSubscription.GetIndex();
 			if (!storage.IsNotificationsEnabled.HasValue
 				&& currentIndex != null

@@ -23,7 +23,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 		{
 			new DelegatableNaiveResultSubscription<string>(
 				out subscription,
-				holder => PlayStreakEventManager.Instance.Changed.Subscribe(ref holder.Subscription, (Action<ISubscription>)null, onChanged),
+				holder => PlayStreakEventManager.Instance.Changed.Subscribe(ref holder.Subscription, null, onChanged),
 				() => PlayStreakEventManager.Instance.State.ToString(),
 				holder => holder.Subscription.Unsubscribe()
 			).Start();

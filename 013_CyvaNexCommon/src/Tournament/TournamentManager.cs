@@ -69,7 +69,7 @@ namespace CyvaNex.Common.Tournament
 		private readonly Dictionary<TournamentType, ITournamentService> servicesMap = new Dictionary<TournamentType, ITournamentService>();
 		private readonly Dictionary<TournamentType, ValueHolderClass<ISubscription>> servicesSubscriptionMap = new Dictionary<TournamentType, ValueHolderClass<ISubscription>>();
 
-		public TournamentEventItem ActiveTournament => ((AsyncStorage)AsyncStorage.Instance).Get<Storage>().ActiveTournament;
+		public TournamentEventItem ActiveTournament => AsyncStorage.Instance.Get<Storage>().ActiveTournament;
 
 		public int NextLevelNumber => environment.GetPlayerLevel();
 
@@ -567,7 +567,7 @@ namespace CyvaNex.Common.Tournament
 				}
 				if (
 					rewardConsumerId == typeof(TournamentEventScoresEarnedConsumerId) &&
-					!((AsyncStorage)AsyncStorage.Instance).Get<Storage>().IsTutorialScreenShown
+					!AsyncStorage.Instance.Get<Storage>().IsTutorialScreenShown
 				) {
 					return new TutorialRewardImpl(this, null);
 				}
