@@ -54,9 +54,9 @@ namespace Cyvinix.Core2.Common.Components
 		private void FillStateInner(bool animated)
 		{
 			// Only an owner that implements IText receives the text. Null text is assigned as is.
-			if (Owner is not IText text1) return;
+			if (Owner is not IText textOwner) return;
 			
-			text1.Text = text;
+			textOwner.Text = text;
 		}
 	}
 }

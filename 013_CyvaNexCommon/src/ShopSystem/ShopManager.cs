@@ -617,9 +617,9 @@ namespace CyvaNex.Common.ShopSystem
 			{
 				// Only the first unwatched appeared offer is returned; the rest wait for later
 				// calls.
-				foreach (var type0 in cachedAppearedSpecialOfferTypes)
+				foreach (var offerType in cachedAppearedSpecialOfferTypes)
 				{
-					return new SpecialOfferInfoRewardImpl(this, GetBundleItem(type0));
+					return new SpecialOfferInfoRewardImpl(this, GetBundleItem(offerType));
 				}
 			}
 			return null;

@@ -77,21 +77,21 @@ namespace CyvaNex.Common.Statistics
         public float GetLoseFactor(string id)
         {
             Storage.WinLooseElement value;
-            bool flag;
+            bool found;
             
-            flag = AsyncStorage2<SharedStorage>.Instance.Get<Storage>().WinLoseByIdMap.TryGetValue(id, out value);
+            found = AsyncStorage2<SharedStorage>.Instance.Get<Storage>().WinLoseByIdMap.TryGetValue(id, out value);
             
-            if (!flag)
+            if (!found)
             {
                 return 0f;
             }
-            int num = value.CurRangeLoseCount + value.PrevRangeLoseCount;
-            int num2 = value.CurRangeWinCount + value.PrevRangeWinCount;
-            if (num2 + num == 0)
+            int loseCount = value.CurRangeLoseCount + value.PrevRangeLoseCount;
+            int winCount = value.CurRangeWinCount + value.PrevRangeWinCount;
+            if (winCount + loseCount == 0)
             {
                 return 0f;
             }
-            return (float)num / (float)(num2 + num);
+            return (float)loseCount / (float)(winCount + loseCount);
         }
 
         private void Activate()
@@ -106,11 +106,11 @@ namespace CyvaNex.Common.Statistics
 
             IAsyncStorage2Member IAsyncStorage2Member.Clone()
             {
-                Storage obj = (Storage)MemberwiseClone();
+                Storage clone = (Storage)MemberwiseClone();
                 // The map is copied deeply, because the elements can change and a shallow clone
                 // would share them with the stored copy.
-                obj.WinLoseByIdMap = WinLoseByIdMap.ToDictionary((KeyValuePair<string, WinLooseElement> pair) => pair.Key, (KeyValuePair<string, WinLooseElement> pair) => pair.Value.Clone());
-                return obj;
+                clone.WinLoseByIdMap = WinLoseByIdMap.ToDictionary((KeyValuePair<string, WinLooseElement> pair) => pair.Key, (KeyValuePair<string, WinLooseElement> pair) => pair.Value.Clone());
+                return clone;
             }
 
             [YuzuMember]
