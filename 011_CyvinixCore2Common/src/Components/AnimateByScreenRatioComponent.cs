@@ -141,8 +141,8 @@ namespace Cyvinix.Core2.Common.Components
 		/// </summary>
 		string GetProperIDUseRatio(float screenRatio)
 		{
-			(float ratio, string animationId) minRatio = (float.MinValue, "");
-			(float ratio, string animationId) maxRatio = (float.MaxValue, "");
+			(float ratio, string animationId) largestRatio = (float.MinValue, "");
+			(float ratio, string animationId) fittingRatio = (float.MaxValue, "");
 			
 			foreach ((string displayMarkerName, object markerId) in selectAnimationsHelper.TangerineListMarkerIds(false))
 			{
@@ -151,20 +151,20 @@ namespace Cyvinix.Core2.Common.Components
 				float screenWidth, screenHeight;
 				// Markers that are not two parsable numbers are ignored.
 				if (words.Length != 2 || !float.TryParse(words[0], out screenWidth) || !float.TryParse(words[1], out screenHeight)) continue;
-				float validNumberratio = screenWidth / screenHeight;
-				if (minRatio.ratio < validNumberratio)
+				float markerRatio = screenWidth / screenHeight;
+				if (largestRatio.ratio < markerRatio)
 				{
-					minRatio = (validNumberratio, str);
+					largestRatio = (markerRatio, str);
 				}
 				// Takes a marker only if its ratio is at least the screen ratio and below the best
 				// found so far.
-				if (!(screenRatio > validNumberratio) && !(maxRatio.ratio <= validNumberratio))
+				if (!(screenRatio > markerRatio) && !(fittingRatio.ratio <= markerRatio))
 				{
-					maxRatio = (validNumberratio, str);
+					fittingRatio = (markerRatio, str);
 				}
 			}
 
-			return !string.IsNullOrEmpty(maxRatio.animationId) ? maxRatio.animationId : minRatio.animationId;
+			return !string.IsNullOrEmpty(fittingRatio.animationId) ? fittingRatio.animationId : largestRatio.animationId;
 		}
 	}
 }
