@@ -146,21 +146,20 @@ namespace Cyvinix.Core2.Common.Components
 			
 			foreach ((string displayMarkerName, object markerId) in selectAnimationsHelper.TangerineListMarkerIds(false))
 			{
-				var str = displayMarkerName;
-				var words = str.Split(':', 'r');
+				var words = displayMarkerName.Split(':', 'r');
 				float screenWidth, screenHeight;
 				// Markers that are not two parsable numbers are ignored.
 				if (words.Length != 2 || !float.TryParse(words[0], out screenWidth) || !float.TryParse(words[1], out screenHeight)) continue;
 				float markerRatio = screenWidth / screenHeight;
 				if (largestRatio.ratio < markerRatio)
 				{
-					largestRatio = (markerRatio, str);
+					largestRatio = (markerRatio, displayMarkerName);
 				}
 				// Takes a marker only if its ratio is at least the screen ratio and below the best
 				// found so far.
 				if (!(screenRatio > markerRatio) && !(fittingRatio.ratio <= markerRatio))
 				{
-					fittingRatio = (markerRatio, str);
+					fittingRatio = (markerRatio, displayMarkerName);
 				}
 			}
 

@@ -22,10 +22,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
 
     void IRewardConsumer.OnConsumed(Reward consumedReward)
     {
-      Action<Reward> onConsumed = this.onConsumed;
-      if (onConsumed == null)
-        return;
-      onConsumed(consumedReward);
+      this.onConsumed?.Invoke(consumedReward);
     }
 
     bool IRewardConsumer.IsPutInPresenter(Fragment presenter) => false;

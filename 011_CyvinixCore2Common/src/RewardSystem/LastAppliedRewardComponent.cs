@@ -28,9 +28,7 @@ namespace Cyvinix.Core2.Common.RewardSystem
     {
       // The field is cleared so a later OnStart subscribes afresh instead of reusing a dead
       // subscription.
-      ISubscription subscription = this.subscription;
-      if (subscription != null)
-        subscription.Unsubscribe();
+      this.subscription?.Unsubscribe();
       this.subscription = null;
     }
 

@@ -8,8 +8,7 @@ namespace Cyvinix.Core2.Common.Simulators
   {
     public static void Activate()
     {
-      Node root = Game.Root;
-      root.Updating += OnGameRootUpdating;
+      Game.Root.Updating += OnGameRootUpdating;
     }
 
     private static void OnGameRootUpdating(float delta)

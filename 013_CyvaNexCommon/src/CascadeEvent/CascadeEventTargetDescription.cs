@@ -25,8 +25,7 @@ namespace CyvaNex.Common.CascadeEvent
 		/// </summary>
 		public bool CheckPossibleTarget(object analyzedObject)
 		{
-			bool result = PossibleTargetToAllowedConditions.CheckImmediately(new SimpleContextSeeker(analyzedObject));
-			return result;
+			return PossibleTargetToAllowedConditions.CheckImmediately(new SimpleContextSeeker(analyzedObject));
 		}
 
 		/// <summary>

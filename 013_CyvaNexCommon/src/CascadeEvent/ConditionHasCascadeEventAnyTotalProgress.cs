@@ -28,10 +28,9 @@ namespace CyvaNex.Common.CascadeEvent
 					return false;
 				}
 				int? currentStageIndex = item.CurrentStageIndex;
-				int num = 0;
 				// A null stage index counts as no progress, so only an index of 1 or more passes;
 				// for example, index 0 with score 0 and unconsumed score 0 fails.
-				return (currentStageIndex.GetValueOrDefault() > num & currentStageIndex.HasValue) || item.CurrentScore > 0 || item.UnconsumedScore > 0;
+				return (currentStageIndex.GetValueOrDefault() > 0 & currentStageIndex.HasValue) || item.CurrentScore > 0 || item.UnconsumedScore > 0;
 			}, delegate(NestedSubscriptionHolder holder)
 			{
 				holder.Subscription?.Unsubscribe();

@@ -142,8 +142,7 @@ namespace CyvaNex.Common.StorageManagement
             IAsyncStorage2Member IAsyncStorage2Member.Clone()
             {
                 // A shallow copy is enough while the only field is a bool.
-                var clone = (LocalStorage)MemberwiseClone();
-                return clone;
+                return (LocalStorage)MemberwiseClone();
             }
         }
 

@@ -836,8 +836,7 @@ namespace CyvaNex.Common.Tournament
 			public IAsyncStorage2Member Clone()
 			{
 				// This is a shallow copy, so ActiveTournament is the same object in the clone.
-				var clone = (Storage)MemberwiseClone();
-				return clone;
+				return (Storage)MemberwiseClone();
 			}
 
 			public void OnChanged() {
@@ -851,8 +850,7 @@ namespace CyvaNex.Common.Tournament
 
 			public IAsyncStorage2Member Clone()
 			{
-				var clone = (LocalStorage)MemberwiseClone();
-				return clone;
+				return (LocalStorage)MemberwiseClone();
 			}
 
 			public void OnChanged()

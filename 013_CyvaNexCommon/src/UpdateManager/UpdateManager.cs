@@ -133,13 +133,11 @@ namespace CyvaNex.Common.UpdateManager {
 		}
 
 		private bool CalculateHasUpdate() {
-			var hasUpdate = settingsProvider.GetValue<bool>(Settings.HasUpdate);
-			return hasUpdate;
+			return settingsProvider.GetValue<bool>(Settings.HasUpdate);
 		}
 
 		private bool CalculateIsForceUpdate() {
-			var isForcedUpdate = settingsProvider.GetValue<bool>(Settings.ForcedUpdate);
-			return isForcedUpdate;
+			return settingsProvider.GetValue<bool>(Settings.ForcedUpdate);
 		}
 
 		public static void Activate(

@@ -219,8 +219,7 @@ namespace CyvaNex.Common.WinStreakEvent
 
 			IAsyncStorage2Member IAsyncStorage2Member.Clone()
 			{
-				var result = (Storage)MemberwiseClone();
-				return result;
+				return (Storage)MemberwiseClone();
 			}
 		}
 
