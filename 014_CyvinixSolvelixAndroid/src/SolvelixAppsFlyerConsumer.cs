@@ -29,8 +29,8 @@ namespace Cyvinix.Solvelix.Android
 				{
                     // The purchase id is stored under the AppsFlyer parameter name for OrderId,
                     // overwriting any earlier value.
-                    var paymentId = BaseAppsFlyerAnalyticsConsumer.EventParameterNameMap[AnalyticsEventParameterName.OrderId];
-                    specialEvent.AdditionalFeatures[paymentId] = specialEvent.Features[AnalyticsEventParameterName.ItemId].ToString();
+                    var orderIdKey = BaseAppsFlyerAnalyticsConsumer.EventParameterNameMap[AnalyticsEventParameterName.OrderId];
+                    specialEvent.AdditionalFeatures[orderIdKey] = specialEvent.Features[AnalyticsEventParameterName.ItemId].ToString();
 				}
 			}
 			else if (@event is CustomAnalyticsEvent customEvent)

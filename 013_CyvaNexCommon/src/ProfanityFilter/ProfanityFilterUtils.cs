@@ -170,7 +170,7 @@ namespace CyvaNex.Common.ProfanityFilter
 
 			var startIndex = 0;
 			var endIndex = -1;
-			var toL = false;
+			var textStarted = false;
 
 			for (var i = 0; i < inString.Length; i++)
 			{
@@ -178,7 +178,7 @@ namespace CyvaNex.Common.ProfanityFilter
 
 				if ((onlySpace && c <= 0x7F && c == ' ') || (!onlySpace && !settings.IsSymbolTextual(c)))
 				{
-					if (!toL)
+					if (!textStarted)
 					{
 						// Characters are counted only until the first kept character. Trailing
 						// ones are dropped through endIndex.
@@ -187,7 +187,7 @@ namespace CyvaNex.Common.ProfanityFilter
 				}
 				else
 				{
-					toL = true;
+					textStarted = true;
 					endIndex = i;
 				}
 			}
