@@ -273,7 +273,7 @@ namespace CyvaNex.Common.PlayStreakEvent
 			// into one reward.
 			RewardType BuildEventRewardType()
 			{
-				RewardType type_ = new RewardType();
+				RewardType rewardType = new RewardType();
 				foreach (var list in description.OneRewardListsList) {
 					var available = list.Where(rew => rew.AvailabilityConditions.CheckImmediately()).ToList();
 					if (available.Count <= 0)
@@ -281,9 +281,9 @@ namespace CyvaNex.Common.PlayStreakEvent
 					// The maximum passed is Count - 1; this assumes Mathf.RandomInt includes its
 					// upper bound, so every entry can be picked.
 					var picked = available[Mathf.RandomInt(0, available.Count - 1)];
-					EntitiesMerging.MergeEntities(type_, picked.Reward);
+					EntitiesMerging.MergeEntities(rewardType, picked.Reward);
 				}
-				return type_.BuildForApplying();
+				return rewardType.BuildForApplying();
 			}
 
 			if (

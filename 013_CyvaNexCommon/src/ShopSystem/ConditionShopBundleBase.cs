@@ -122,11 +122,11 @@ namespace CyvaNex.Common.ShopSystem
                     // largest time among false bundles is kept.
                     TimeSpan? timeSpanToFalse = null;
                     TimeSpan? timeSpanToTrue = null;
-                    var condResInvert = true;
+                    var allTrue = true;
                     foreach (var bundleId in GetBundleIds())
                     {
                         var cond = bundleProcessor(bundleId, out var leftTimeByBundleId);
-                        condResInvert &= cond;
+                        allTrue &= cond;
                         if (leftTimeByBundleId != null)
                         {
                             if (cond)
@@ -148,8 +148,8 @@ namespace CyvaNex.Common.ShopSystem
                         }
                     }
 
-                    leftTime = condResInvert ? timeSpanToFalse : timeSpanToTrue;
-                    return condResInvert;
+                    leftTime = allTrue ? timeSpanToFalse : timeSpanToTrue;
+                    return allTrue;
             }
         }
 
