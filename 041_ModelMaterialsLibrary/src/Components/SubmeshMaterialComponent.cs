@@ -87,9 +87,9 @@ namespace ModelMaterialsLibrary.Components
 						{
 							var component = exceptNodes.Owner as SubmeshMaterialComponent;
 							foreach (var item in component.oldMaterials.ToList()) {
-								if (item.Item3 == currentMaterial) {
+								if (item.newMaterial == currentMaterial) {
 									component.oldMaterials.Remove(item);
-									return item.Item2;
+									return item.oldMaterial;
 								}
 							}
 
@@ -215,9 +215,9 @@ namespace ModelMaterialsLibrary.Components
 
 			// Restores in insertion order; a submesh recorded twice ends with its earliest
 			// material.
-			foreach ((Submesh3D item1, IMaterial item2, IMaterial item3) in oldMaterials) {
-				var key = item1;
-				var value = item2;
+			foreach ((Submesh3D submesh, IMaterial oldMaterial, IMaterial newMaterial) in oldMaterials) {
+				var key = submesh;
+				var value = oldMaterial;
 				key.Material = value;
 			}
 			oldMaterials.Clear();
