@@ -162,8 +162,7 @@ namespace ModelMaterialsLibrary.Components
 					item.Owner = Nodes;
 				}
 			} else {
-				var owner = Owner;
-				var mesh3D = owner as Mesh3D;
+				var mesh3D = Owner as Mesh3D;
 				if (mesh3D != null && ExceptNodes.All(i => i.Id != mesh3D.Id)) {
 					SetMaterialForSubmeshes(mesh3D, takeInAccountScopeStrict);
 				}
@@ -216,9 +215,7 @@ namespace ModelMaterialsLibrary.Components
 			// Restores in insertion order; a submesh recorded twice ends with its earliest
 			// material.
 			foreach ((Submesh3D submesh, IMaterial oldMaterial, IMaterial newMaterial) in oldMaterials) {
-				var key = submesh;
-				var value = oldMaterial;
-				key.Material = value;
+				submesh.Material = oldMaterial;
 			}
 			oldMaterials.Clear();
 			wasApplied = false;
@@ -343,9 +340,7 @@ namespace ModelMaterialsLibrary.Components
 			public void RevertChanges()
 			{
 				foreach (var item in oldMaterials) {
-					var submesh = item.submesh;
-					var material = item.material;
-					submesh.Material = material;
+					item.submesh.Material = item.material;
 				}
 				oldMaterials.Clear();
 			}
