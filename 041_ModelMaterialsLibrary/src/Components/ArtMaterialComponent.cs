@@ -19,7 +19,7 @@ namespace ModelMaterialsLibrary.Components
 		private bool albedoEnabled;
 		private ColorGradient gradient;
 		private Color4 diffuseColor;
-		private Lime.Blending blenidng;
+		private Lime.Blending blending;
 		private ArtMaterialBlendingMode matcapBlendingMode;
 		private bool normalMapEnabled;
 		private ITexture normalMap;
@@ -152,11 +152,11 @@ namespace ModelMaterialsLibrary.Components
 		[YuzuMember]
 		public Lime.Blending Blending
 		{
-			get => blenidng;
+			get => blending;
 			set
 			{
-				if (blenidng != value) {
-					blenidng = value;
+				if (blending != value) {
+					blending = value;
 					if (Owner != null) {
 						SetMaterial();
 					}
@@ -278,7 +278,7 @@ namespace ModelMaterialsLibrary.Components
 				FresnelEnabled = fresnelEnabled,
 				FresnelBasedAlpha = fresnelBasedAlpha,
 				FresnelBlendingMode = FresnelBlendingMode,
-				Blending = blenidng,
+				Blending = blending,
 				DiffuseColor = diffuseColor,
 				AlbedoEnabled = albedoEnabled,
 				MatcapBlendingMode = MatcapBlendingMode,
