@@ -257,8 +257,8 @@ namespace Quarenia.Network
                 // fail on.
                 return request.RequestParams.ClearMethod switch
                 {
-                    ClearMethod.GC => new WeekReferenceContainer<NetworkRequest<T>>(request),
-                    ClearMethod.GCAfterComplete => request.IsDisposed || request.IsResponseAvailable || request.Error != null ? new WeekReferenceContainer<NetworkRequest<T>>(request) : new SimpleItemContainer<NetworkRequest<T>>(request),
+                    ClearMethod.GC => new WeakReferenceContainer<NetworkRequest<T>>(request),
+                    ClearMethod.GCAfterComplete => request.IsDisposed || request.IsResponseAvailable || request.Error != null ? new WeakReferenceContainer<NetworkRequest<T>>(request) : new SimpleItemContainer<NetworkRequest<T>>(request),
                     ClearMethod.Manual => new SimpleItemContainer<NetworkRequest<T>>(request),
                     _ => null
                 };
@@ -314,11 +314,11 @@ namespace Quarenia.Network
             }
         }
 
-        private class WeekReferenceContainer<T> : IItemContainer<T> where T : class
+        private class WeakReferenceContainer<T> : IItemContainer<T> where T : class
         {
             private readonly WeakReference<T> reference;
 
-            public WeekReferenceContainer(T item)
+            public WeakReferenceContainer(T item)
             {
                 reference = new WeakReference<T>(item);
             }
