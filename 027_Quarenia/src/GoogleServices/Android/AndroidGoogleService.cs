@@ -22,11 +22,7 @@ namespace Quarenia.GoogleServices.Android
     /// </summary>
     public class AndroidGoogleService : IGoogleService
     {
-        /// <summary>
-        /// The listener below passes the literal 666 for the same request, so the two values must
-        /// stay equal.
-        /// </summary>
-        private const int ActivityRequestCode = 666;
+        internal const int ActivityRequestCode = 666;
         private const string googleUserIdKey = "quareniaGoogleUserId";
         private const string googleUserNameKey = "quareniaGoogleUserName";
         private const string googleEmailKey = "quareniaGoogleUserEmail";
@@ -220,9 +216,7 @@ namespace Quarenia.GoogleServices.Android
                 if (!(result is BeginSignInResult r))
                     throw new Exception("Can't cast OnSuccess() result to BeginSignInResult at AndroidGoogleService");
 
-                // Request code 666 must match ActivityRequestCode, or AndroidGoogleService ignores
-                // the result.
-                NativeEnvironment.Instance.Activity.StartIntentSenderForResult(r.PendingIntent.IntentSender, 666, null, ActivityFlags.None, ActivityFlags.None, 0);
+                NativeEnvironment.Instance.Activity.StartIntentSenderForResult(r.PendingIntent.IntentSender, AndroidGoogleService.ActivityRequestCode, null, ActivityFlags.None, ActivityFlags.None, 0);
             });
         }
 
