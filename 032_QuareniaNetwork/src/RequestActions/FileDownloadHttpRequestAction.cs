@@ -207,7 +207,7 @@ namespace Quarenia.Network.RequestActions
                             fileStream,
                             progress: new StreamExtensions.DelegatableProgress(async copiedBytes =>
                             {
-                                context.Progress = (int)(((float)copiedBytes + (float)startFrom) * 100 / remoteFileSize);
+                                context.Progress = (int)(((float)copiedBytes + startFrom) * 100 / remoteFileSize);
 
                                 if (preoccupation != null)
                                 {
