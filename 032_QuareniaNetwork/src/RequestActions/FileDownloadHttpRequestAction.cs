@@ -250,8 +250,7 @@ namespace Quarenia.Network.RequestActions
                 }
                 else
                 {
-                    var checkError = await CheckResponseError(response);
-                    return (null, checkError);
+                    return (null, await CheckResponseError(response));
                 }
             }
 
