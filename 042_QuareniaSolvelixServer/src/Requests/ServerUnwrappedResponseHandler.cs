@@ -13,8 +13,7 @@ namespace Quarenia.Solvelix.Server.Requests
 		public virtual (TResponse value, INetworkError error) HandleResponse(byte[] data)
 		{
 			// Any parse error is passed through to the caller.
-			var (response, error) = jsonResponseHandler.HandleResponse(data);
-			return (response, error);
+			return jsonResponseHandler.HandleResponse(data);
 		}
 	}
 }
