@@ -112,9 +112,7 @@ namespace Quarenia.Analytics.Android.Evdemex
 						break;
 
 					case AnalyticsEventType.UserUpdate:
-						// AdditionalFeatures must actually be a Dictionary<string, object>,
-						// otherwise the cast throws.
-						foreach (var (key, value) in (Dictionary<string, object>)specialEvent.AdditionalFeatures)
+						foreach (var (key, value) in specialEvent.AdditionalFeatures)
 						{
 							eventInfo[key] = value.ToString();
 						}
@@ -130,7 +128,7 @@ namespace Quarenia.Analytics.Android.Evdemex
 							eventInfo[key.ToString()] = value.ToString();
 						}
 
-						foreach (var (key, value) in (Dictionary<string, object>)specialEvent.AdditionalFeatures)
+						foreach (var (key, value) in specialEvent.AdditionalFeatures)
 						{
 							eventInfo[key] = value.ToString();
 						}
@@ -141,7 +139,7 @@ namespace Quarenia.Analytics.Android.Evdemex
 			}
 			else if (@event is CustomAnalyticsEvent customEvent)
 			{
-				foreach (var (key, value) in (Dictionary<string, object>)customEvent.Features)
+				foreach (var (key, value) in customEvent.Features)
 				{
 					eventInfo[key] = value.ToString();
 				}
