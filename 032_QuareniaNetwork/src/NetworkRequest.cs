@@ -110,13 +110,13 @@ namespace Quarenia.Network
 			}
 		}
 		
-		public NetworkRequest(RequestParams requestParams, IRequestAction requestProcessor,
+		public NetworkRequest(RequestParams requestParams, IRequestAction requestAction,
 			IResponseHandler<TResponse> responseHandler, IRequestBatch parentBatch)
 		{
 			this.parentBatch = parentBatch;
 			ResponseHandler = responseHandler;
 			RequestParams = requestParams;
-			RequestAction = requestProcessor;
+			RequestAction = requestAction;
 
 			// Records the context at creation time; a response is accepted only when the context
 			// is still the same.
