@@ -102,9 +102,8 @@ namespace Quarenia.LocalNotifications.Android
             // id and refreshes its extras.
             PendingIntent pendingIntent = PendingIntent.GetBroadcast(Activity, notificationId, intent, PendingIntentFlags.UpdateCurrent);
 
-            var currentTimeMilliseconds = CurrentTimeMilliseconds;
             // Example: now 1,000,000 ms plus a 30 s delay gives a first show at 1,030,000 ms.
-            long firstShow = currentTimeMilliseconds + (long)delay.TotalMilliseconds;
+            long firstShow = CurrentTimeMilliseconds + (long)delay.TotalMilliseconds;
             if (repeatInterval.HasValue)
             {
                 // Repeating alarms use the interval in milliseconds; a one-hour interval is
