@@ -13,7 +13,7 @@ namespace Quarenia.Network.Android
         {
             // The service is fetched once from the current activity, so the native environment
             // must hold an activity before this constructor runs.
-            connectivityManager = ((Context)NativeEnvironment.Instance.Activity).GetSystemService(Context.ConnectivityService) as ConnectivityManager;
+            connectivityManager = NativeEnvironment.Instance.Activity.GetSystemService(Context.ConnectivityService) as ConnectivityManager;
         }
 
         public NetworkConnectionType GetConnectionType()
