@@ -77,90 +77,90 @@ namespace Match3.Meta
 		/// </summary>
 		public static Dictionary<int, List<LevelWarningDescription>> GetWarnings(LevelDescription[] levels, bool suppressWarningsOfLevels = false, bool suppressWarningsOfTiers = false, bool suppressWarningsOfBoard = false, BackgroundWorker canceller = null)
 		{
-			Dictionary<int, List<LevelWarningDescription>> dictionary = new Dictionary<int, List<LevelWarningDescription>>();
-			LevelInfoTierPack levelInfoTierPack = null;
+			Dictionary<int, List<LevelWarningDescription>> warningsByKey = new Dictionary<int, List<LevelWarningDescription>>();
+			LevelInfoTierPack previousTierPack = null;
 			if (levels == null || (canceller != null && canceller.CancellationPending))
 			{
-				return dictionary;
+				return warningsByKey;
 			}
 			LevelDescription[] array = levels;
 			for (int i = 0; i < array.Length; i++)
 			{
 				LevelDescription levelDescription = array[i];
-				LevelInfoTierPack levelInfoTierPack2;
+				LevelInfoTierPack tierPack;
 				try
 				{
-					levelInfoTierPack2 = CityConfig.LoadTierPackFromDisk(levelDescription.Identifier, levelDescription.Order - 1, isKB: false);
+					tierPack = CityConfig.LoadTierPackFromDisk(levelDescription.Identifier, levelDescription.Order - 1, isKB: false);
 				}
 				catch (System.Exception)
 				{
-					levelInfoTierPack = null;
+					previousTierPack = null;
 					continue;
 				}
-				if (levelInfoTierPack2.Identifier.Equals(LevelIdentifier.Dummy))
+				if (tierPack.Identifier.Equals(LevelIdentifier.Dummy))
 				{
-					levelInfoTierPack = null;
+					previousTierPack = null;
 					continue;
 				}
-				List<LevelWarningDescription> list = new List<LevelWarningDescription>();
-				List<LevelWarningDescription> list2 = new List<LevelWarningDescription>();
+				List<LevelWarningDescription> warningsForCurrentLevel = new List<LevelWarningDescription>();
+				List<LevelWarningDescription> warningsForPreviousLevel = new List<LevelWarningDescription>();
 				// The neighbour comparison runs only when the previous entry loaded. A failed load
-				// or a Dummy pack resets levelInfoTierPack to null, so the level after a gap is
+				// or a Dummy pack resets previousTierPack to null, so the level after a gap is
 				// never compared with the one before the gap. Only the first tiers of the two
 				// levels are compared.
-				if (levelInfoTierPack != null && !suppressWarningsOfLevels && CompareByLevelsForCity(levelInfoTierPack[0], levelInfoTierPack2[0], levelDescription.Order, 1, list2, list))
+				if (previousTierPack != null && !suppressWarningsOfLevels && CompareByLevelsForCity(previousTierPack[0], tierPack[0], levelDescription.Order, 1, warningsForPreviousLevel, warningsForCurrentLevel))
 				{
-					if (list2.Count > 0)
+					if (warningsForPreviousLevel.Count > 0)
 					{
 						// Similarity warnings for the previous level are copied to every one of
 						// its tiers, each key getting its own list copy so later AddRange calls on
 						// one tier do not leak into the others.
-						for (int num = 0; num < levelInfoTierPack.Count; num++)
+						for (int tierIndex = 0; tierIndex < previousTierPack.Count; tierIndex++)
 						{
 							// Result keys are LevelIndex * 3 + tier index, so each level owns
 							// three consecutive keys; LevelIndex 4, tier 2 (index 1) gives key 13.
 							// The scheme assumes no pack has more than three tiers, or keys would
 							// collide with the next level.
-							if (!dictionary.ContainsKey(levelInfoTierPack.LevelIndex * 3 + num))
+							if (!warningsByKey.ContainsKey(previousTierPack.LevelIndex * 3 + tierIndex))
 							{
-								dictionary.Add(levelInfoTierPack.LevelIndex * 3 + num, new List<LevelWarningDescription>(list2));
+								warningsByKey.Add(previousTierPack.LevelIndex * 3 + tierIndex, new List<LevelWarningDescription>(warningsForPreviousLevel));
 							}
 							else
 							{
-								dictionary[levelInfoTierPack.LevelIndex * 3 + num].AddRange(new List<LevelWarningDescription>(list2));
+								warningsByKey[previousTierPack.LevelIndex * 3 + tierIndex].AddRange(new List<LevelWarningDescription>(warningsForPreviousLevel));
 							}
 						}
 					}
-					if (list.Count > 0)
+					if (warningsForCurrentLevel.Count > 0)
 					{
-						for (int num = 0; num < levelInfoTierPack2.Count; num++)
+						for (int tierIndex = 0; tierIndex < tierPack.Count; tierIndex++)
 						{
-							if (!dictionary.ContainsKey(levelInfoTierPack2.LevelIndex * 3 + num))
+							if (!warningsByKey.ContainsKey(tierPack.LevelIndex * 3 + tierIndex))
 							{
-								dictionary.Add(levelInfoTierPack2.LevelIndex * 3 + num, new List<LevelWarningDescription>(list));
+								warningsByKey.Add(tierPack.LevelIndex * 3 + tierIndex, new List<LevelWarningDescription>(warningsForCurrentLevel));
 							}
 							else
 							{
-								dictionary[levelInfoTierPack2.LevelIndex * 3 + num].AddRange(new List<LevelWarningDescription>(list));
+								warningsByKey[tierPack.LevelIndex * 3 + tierIndex].AddRange(new List<LevelWarningDescription>(warningsForCurrentLevel));
 							}
 						}
 					}
 				}
-				Dictionary<int, List<LevelWarningDescription>> warningsForLevel = GetWarningsForLevel(levelInfoTierPack2, suppressWarningsOfTiers, suppressWarningsOfBoard);
+				Dictionary<int, List<LevelWarningDescription>> warningsForLevel = GetWarningsForLevel(tierPack, suppressWarningsOfTiers, suppressWarningsOfBoard);
 				foreach (KeyValuePair<int, List<LevelWarningDescription>> item in warningsForLevel)
 				{
-					if (!dictionary.ContainsKey(item.Key))
+					if (!warningsByKey.ContainsKey(item.Key))
 					{
 						// The level's own lists are fresh per call, so they can be stored directly
 						// without copying.
-						dictionary.Add(item.Key, item.Value);
+						warningsByKey.Add(item.Key, item.Value);
 						continue;
 					}
-					dictionary[item.Key].AddRange(item.Value);
+					warningsByKey[item.Key].AddRange(item.Value);
 				}
 				// Assigned only after a successful load, so the next iteration compares against
 				// this level.
-				levelInfoTierPack = levelInfoTierPack2;
+				previousTierPack = tierPack;
 				// Cancellation is checked after each level, so partial results gathered so far are
 				// still returned.
 				if (canceller != null && canceller.CancellationPending)
@@ -168,55 +168,55 @@ namespace Match3.Meta
 					break;
 				}
 			}
-			return dictionary;
+			return warningsByKey;
 		}
 
 		private static Dictionary<int, List<LevelWarningDescription>> GetWarningsForLevel(LevelInfoTierPack levelInfoTierPack, bool suppressWarningsOfTiers = false, bool suppressWarningsOfBoard = false)
 		{
-			Dictionary<int, List<LevelWarningDescription>> dictionary = new Dictionary<int, List<LevelWarningDescription>>();
-			List<LevelWarningDescription> list = new List<LevelWarningDescription>();
+			Dictionary<int, List<LevelWarningDescription>> warningsByKey = new Dictionary<int, List<LevelWarningDescription>>();
+			List<LevelWarningDescription> tierWarnings = new List<LevelWarningDescription>();
 			// The file-level GUID warning lands in the list of tier index 0, because the list is
 			// only flushed at the end of the first loop pass.
-			CheckLevelFile(levelInfoTierPack, list);
+			CheckLevelFile(levelInfoTierPack, tierWarnings);
 			for (int i = 0; i < levelInfoTierPack.Count; i++)
 			{
 				LevelInfo levelInfo = levelInfoTierPack[i];
 				// LevelIndex is 0-based; warnings report 1-based level and tier numbers.
-				int levelIndex = levelInfoTierPack.LevelIndex + 1;
-				int levelNumber = i + 1;
+				int levelNumber = levelInfoTierPack.LevelIndex + 1;
+				int tierNumber = i + 1;
 				if (!suppressWarningsOfBoard)
 				{
 					List<ItemKind> allowedItems = levelInfo.GetAllowedItems();
-					CheckTeleportBlocking(levelInfo, levelIndex, levelNumber, list);
-					CheckCornerstones(levelInfo, levelIndex, levelNumber, list);
-					CheckSpawners(levelInfo, levelIndex, levelNumber, list);
-					CheckPlagueBlockingGoals(levelInfo, levelIndex, levelNumber, list, allowedItems);
-					CheckRandomMarbleGroups(levelInfo, levelIndex, levelNumber, list, allowedItems);
-					CheckButter(levelInfo, levelIndex, levelNumber, list);
-					CheckSyncLinkedBrickLinks(levelInfo, levelIndex, levelNumber, list);
+					CheckTeleportBlocking(levelInfo, levelNumber, tierNumber, tierWarnings);
+					CheckCornerstones(levelInfo, levelNumber, tierNumber, tierWarnings);
+					CheckSpawners(levelInfo, levelNumber, tierNumber, tierWarnings);
+					CheckPlagueBlockingGoals(levelInfo, levelNumber, tierNumber, tierWarnings, allowedItems);
+					CheckRandomMarbleGroups(levelInfo, levelNumber, tierNumber, tierWarnings, allowedItems);
+					CheckButter(levelInfo, levelNumber, tierNumber, tierWarnings);
+					CheckSyncLinkedBrickLinks(levelInfo, levelNumber, tierNumber, tierWarnings);
 				}
 				if (!suppressWarningsOfTiers)
 				{
 					for (int j = 0; j < levelInfoTierPack.Count; j++)
 					{
-						LevelInfo levelInfo2 = levelInfoTierPack[j];
+						LevelInfo otherTierInfo = levelInfoTierPack[j];
 						// Reference comparison skips the tier itself; each differing pair is
 						// reported from both sides, once per tier.
-						if (levelInfo != levelInfo2)
+						if (levelInfo != otherTierInfo)
 						{
-							CompareByTiersForLevel(levelInfo, levelInfo2, levelIndex, levelNumber, j + 1, list);
+							CompareByTiersForLevel(levelInfo, otherTierInfo, levelNumber, tierNumber, j + 1, tierWarnings);
 						}
 					}
 				}
 				// A new list is started only after a non-empty one is stored, so an empty list can
 				// be reused by the next tier.
-				if (list.Count > 0)
+				if (tierWarnings.Count > 0)
 				{
-					dictionary.Add(levelInfoTierPack.LevelIndex * 3 + i, list);
-					list = new List<LevelWarningDescription>();
+					warningsByKey.Add(levelInfoTierPack.LevelIndex * 3 + i, tierWarnings);
+					tierWarnings = new List<LevelWarningDescription>();
 				}
 			}
-			return dictionary;
+			return warningsByKey;
 		}
 
 		private static bool CompareByLevelsForCity(LevelInfo previousLevelInfo, LevelInfo currentLevelInfo, int numberLevel, int numberTier, List<LevelWarningDescription> warningsForPreviousLevel, List<LevelWarningDescription> warningsForCurrentLevel)
@@ -337,17 +337,17 @@ namespace Match3.Meta
 			List<BoardGoal> goals = BoardGoal.GetGoals(levelInfo, Match3GlobalEnvironment.Instance.Config.MaximumGoalCount);
 			// The warning needs both a plague cell and at least one marble or resource goal whose
 			// item cannot appear in the allowed items, so it cannot be refilled.
-			bool flag = board.EnumerateCells().Any((Cell c) => c.IsPlague);
-			bool flag2 = false;
+			bool hasPlague = board.EnumerateCells().Any((Cell c) => c.IsPlague);
+			bool hasNonRenewableGoal = false;
 			foreach (BoardGoal item in goals)
 			{
 				if ((item.IsGenericMarbleGoal || item.IsResourceGoal) && !levelMarbles.Contains(BoardGoal.GetGoalItemKind(item.Type)))
 				{
-					flag2 = true;
+					hasNonRenewableGoal = true;
 					break;
 				}
 			}
-			if (flag2 && flag)
+			if (hasNonRenewableGoal && hasPlague)
 			{
 				warnings.Add(new LevelWarningDescription
 				{
@@ -381,8 +381,8 @@ namespace Match3.Meta
 			// Source search runs only when the level has a stone goal and still needs more stones.
 			if (BoardGoal.GetGoals(levelInfo, Match3GlobalEnvironment.Instance.Config.MaximumGoalCount).Any((BoardGoal goal) => goal.Type == GoalType.Drop) && board.SpawnMoreStones > 0)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool hasInfiniteSource = false;
+				bool hasFiniteSource = false;
 				foreach (Cell item in board.EnumerateCells())
 				{
 					if (!CellExtraFactory.TryGet<SpawnerExtra>(item.Extras, out SpawnerExtra extra))
@@ -394,33 +394,33 @@ namespace Match3.Meta
 						// Entries whose spawn kind is not an item are treated like cornerstone
 						// entries. An advanced one-shot entry only counts as a finite source; any
 						// other entry is an infinite source and ends the search.
-						if (!entry.SpawnKind.TryGetItem(out var item2) || item2 == ItemKind.ItemCornerstoneKind)
+						if (!entry.SpawnKind.TryGetItem(out var itemKind) || itemKind == ItemKind.ItemCornerstoneKind)
 						{
 							if (entry.IsAdvanced && entry.IsOnce)
 							{
-								flag2 = true;
+								hasFiniteSource = true;
 							}
 							else if (!entry.IsAdvanced || !entry.IsOnce)
 							{
-								flag = true;
+								hasInfiniteSource = true;
 								break;
 							}
 						}
 					}
-					if (flag)
+					if (hasInfiniteSource)
 					{
 						break;
 					}
 				}
 				// No source at all is critical; only finite sources gives a non-critical warning.
-				if (!flag)
+				if (!hasInfiniteSource)
 				{
 					warnings.Add(new LevelWarningDescription
 					{
 						NumberLevel = levelNumber,
 						NumberTier = tierNumber,
-						WarningMessage = (flag2 ? "Has no cornerstone infinite source" : "Has no cornerstone source"),
-						IsCritical = !flag2
+						WarningMessage = (hasFiniteSource ? "Has no cornerstone infinite source" : "Has no cornerstone source"),
+						IsCritical = !hasFiniteSource
 					});
 				}
 			}
@@ -446,14 +446,14 @@ namespace Match3.Meta
 		private static void CheckSpawners(LevelInfo levelInfo, int levelNumber, int tierNumber, List<LevelWarningDescription> warnings)
 		{
 			LogicBoard board = Match3GlobalEnvironment.Instance.BoardProvider.GetBoard<LogicBoard>(levelInfo, 1);
-			foreach (Cell item4 in board.EnumerateCells())
+			foreach (Cell cell in board.EnumerateCells())
 			{
-				string message = $"({item4.X}x{item4.Y})";
-				if (board.IsSpawner(item4.X, item4.Y) && (CellExtraFactory.Contains<InfinityMarbleDamagerExtra>(item4.Extras) || CellExtraFactory.Contains<InfinitySlicesExtra>(item4.Extras)))
+				string message = $"({cell.X}x{cell.Y})";
+				if (board.IsSpawner(cell.X, cell.Y) && (CellExtraFactory.Contains<InfinityMarbleDamagerExtra>(cell.Extras) || CellExtraFactory.Contains<InfinitySlicesExtra>(cell.Extras)))
 				{
 					AddWarning("Spawner is blocked at " + message);
 				}
-				if (!CellExtraFactory.TryGet<SpawnerExtra>(item4.Extras, out var extra))
+				if (!CellExtraFactory.TryGet<SpawnerExtra>(cell.Extras, out var extra))
 				{
 					continue;
 				}
@@ -465,8 +465,8 @@ namespace Match3.Meta
 				// Spawning cornerstones is flagged only when the board starts with none.
 				if (board.NumCornerstones(false) == 0 && entries.Exists(delegate(SpawnerData entry)
 				{
-					ItemKind item2;
-					return entry.SpawnKind.TryGetItem(out item2) && item2 == ItemKind.ItemCornerstoneKind;
+					ItemKind itemKind;
+					return entry.SpawnKind.TryGetItem(out itemKind) && itemKind == ItemKind.ItemCornerstoneKind;
 				}))
 				{
 					AddWarning("Spawner contains Cornerstone at " + message);
@@ -475,16 +475,16 @@ namespace Match3.Meta
 				{
 					AddWarning("Spawner entry(-ies) contains invalid range " + message, isCritical: false);
 				}
-				IGrouping<string, SpawnerData>[] array = entries.GroupBy((SpawnerData item) => item.SpawnKind.Id).ToArray();
+				IGrouping<string, SpawnerData>[] groupsByKind = entries.GroupBy((SpawnerData item) => item.SpawnKind.Id).ToArray();
 				// Grouping is by spawn kind Id; a single group means the spawner always produces
 				// the same kind.
-				if (array.Length == 1)
+				if (groupsByKind.Length == 1)
 				{
 					AddWarning("Spawner contains only one unique entry at " + message, isCritical: false);
 				}
 				// Within one kind, every entry must have a distinct Group; repeated Group values
 				// mark duplicates.
-				if (!array.All(UniqueGroupsOnly))
+				if (!groupsByKind.All(UniqueGroupsOnly))
 				{
 					AddWarning("Spawner contains duplicate entries at " + message, isCritical: false);
 				}
@@ -501,8 +501,8 @@ namespace Match3.Meta
 			}
 			static bool UniqueGroupsOnly(IEnumerable<SpawnerData> data)
 			{
-				SpawnerData[] array2 = data.ToArray();
-				return array2.Length == (from item in array2
+				SpawnerData[] groupEntries = data.ToArray();
+				return groupEntries.Length == (from item in groupEntries
 					select item.Group).Distinct().Count();
 			}
 		}
@@ -511,8 +511,8 @@ namespace Match3.Meta
 		{
 			LogicBoard board = Match3GlobalEnvironment.Instance.BoardProvider.GetBoard<LogicBoard>(levelInfo, 1);
 			Dictionary<ItemKind, List<ItemKind>> randomMarbleGroups = board.GetRandomMarbleGroups(levelMarbles);
-			HashSet<ItemKind> hashSet = new HashSet<ItemKind>();
-			bool flag = false;
+			HashSet<ItemKind> replacementMarbles = new HashSet<ItemKind>();
+			bool hasEmptyGroup = false;
 			foreach (KeyValuePair<ItemKind, List<ItemKind>> item in randomMarbleGroups)
 			{
 				if (item.Value.Count == 0)
@@ -524,17 +524,17 @@ namespace Match3.Meta
 						WarningMessage = $"Any replacement for {item.Key} will result in a match",
 						IsCritical = true
 					});
-					flag = true;
+					hasEmptyGroup = true;
 				}
-				foreach (ItemKind item2 in item.Value)
+				foreach (ItemKind marble in item.Value)
 				{
-					hashSet.Add(item2);
+					replacementMarbles.Add(marble);
 				}
 			}
 			// Shortage is checked only when no group is empty, to avoid a second critical warning
 			// for the same cause. It fires when there are more random items than distinct
 			// replacement marbles.
-			if (!flag && randomMarbleGroups.Count > hashSet.Count)
+			if (!hasEmptyGroup && randomMarbleGroups.Count > replacementMarbles.Count)
 			{
 				warnings.Add(new LevelWarningDescription
 				{
@@ -585,9 +585,9 @@ namespace Match3.Meta
 				}
 				// Only right and down links are checked, so each linked pair is examined once,
 				// from its top or left cell.
-				bool flag = extra.HasLinkRight && board.TryGetCell(item.Coordinate + IntVector2.Right, out Cell cell) && CellExtraFactory.Contains<SyncLinkedBrickExtra>(cell.Extras) && !ArePositionsShareSameArea(new IntVector2[2] { item.Coordinate, cell.Coordinate });
-				bool flag2 = extra.HasLinkDown && board.TryGetCell(item.Coordinate + IntVector2.Down, out Cell cell2) && CellExtraFactory.Contains<SyncLinkedBrickExtra>(cell2.Extras) && !ArePositionsShareSameArea(new IntVector2[2] { item.Coordinate, cell2.Coordinate });
-				if (flag || flag2)
+				bool hasLinkOutsideRight = extra.HasLinkRight && board.TryGetCell(item.Coordinate + IntVector2.Right, out Cell cell) && CellExtraFactory.Contains<SyncLinkedBrickExtra>(cell.Extras) && !ArePositionsShareSameArea(new IntVector2[2] { item.Coordinate, cell.Coordinate });
+				bool hasLinkOutsideDown = extra.HasLinkDown && board.TryGetCell(item.Coordinate + IntVector2.Down, out Cell cell2) && CellExtraFactory.Contains<SyncLinkedBrickExtra>(cell2.Extras) && !ArePositionsShareSameArea(new IntVector2[2] { item.Coordinate, cell2.Coordinate });
+				if (hasLinkOutsideRight || hasLinkOutsideDown)
 				{
 					string text = $"({item.X}x{item.Y})";
 					warnings.Add(new LevelWarningDescription
