@@ -424,19 +424,19 @@ namespace Match3.Game
 
 		bool IsDiagonal(int x, int y)
 		{
-			bool tl = CheckCoffee(x - 1, y);
-			bool tr = CheckCoffee(x + 1, y);
-			bool bll = CheckCoffee(x, y - 1);
-			bool bm = CheckCoffee(x, y + 1);
+			bool left = CheckCoffee(x - 1, y);
+			bool right = CheckCoffee(x + 1, y);
+			bool top = CheckCoffee(x, y - 1);
+			bool bottom = CheckCoffee(x, y + 1);
 
-			bool tlall = CheckCoffee(x - 1, y - 1);
-			bool trb = CheckCoffee(x + 1, y + 1);
-			bool tlb = CheckCoffee(x - 1, y + 1);
-			bool tla = CheckCoffee(x + 1, y - 1);
+			bool topLeft = CheckCoffee(x - 1, y - 1);
+			bool bottomRight = CheckCoffee(x + 1, y + 1);
+			bool bottomLeft = CheckCoffee(x - 1, y + 1);
+			bool topRight = CheckCoffee(x + 1, y - 1);
 
 			// True when two adjacent orthogonal neighbours and the diagonal between them are all
 			// desert, forming a filled 2x2 corner.
-			return (tl && bll && tlall) || (bll && tr && tla) || (tr && bm && trb) || (bm && tl && tlb);
+			return (left && top && topLeft) || (top && right && topRight) || (right && bottom && bottomRight) || (bottom && left && bottomLeft);
 		}
 
 		/// <summary>
