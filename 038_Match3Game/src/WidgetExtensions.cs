@@ -474,41 +474,41 @@ namespace Match3.Game
             {
                 foreach (var n in nodes)
                 {
-                    var asd = new List<IAnimator>();
+                    var detachedAnimators = new List<IAnimator>();
                     IAnimator a;
                     // Animators for the five blended properties are detached for the blend's
                     // duration. This keeps animation updates from overwriting the values written
                     // each frame.
                     if (n.Animators.TryFind("Position", out a))
                     {
-                        asd.Add(a);
+                        detachedAnimators.Add(a);
                     }
                     
                     if (n.Animators.TryFind("Scale", out a))
                     {
-                        asd.Add(a);
+                        detachedAnimators.Add(a);
                     }
 
                     if (n.Animators.TryFind("Size", out a))
                     {
-                        asd.Add(a);
+                        detachedAnimators.Add(a);
                     }
                     
                     if (n.Animators.TryFind("Rotation", out a))
                     {
-                        asd.Add(a);
+                        detachedAnimators.Add(a);
                     }
                     
                     if (n.Animators.TryFind("Color", out a))
                     {
-                        asd.Add(a);
+                        detachedAnimators.Add(a);
                     }
                     
-                    animators.Add(new Tuple<Node, List<IAnimator>>(n, asd));
+                    animators.Add(new Tuple<Node, List<IAnimator>>(n, detachedAnimators));
                     
                     // Detaching happens after the list is recorded, so the finally block knows
                     // which animators to add back to which node.
-                    asd.ForEach((animator) => n.Animators.Remove(animator));
+                    detachedAnimators.ForEach((animator) => n.Animators.Remove(animator));
                 }
 
                 // Interpolation

@@ -43,7 +43,7 @@ namespace Match3.Game
 			for (int i = 0; i < NumMarbles; i++) {
 				var marbleId = GetMarbleAnimationWidgetId(i);
 				string skinnedMarbleId = string.Empty;
-				ITexture mb = null, noShadow = null, nsh = null, shadow = null;
+				ITexture mb = null, noShadow = null, marbleShadow = null, shadow = null;
 				// Textures come from the mechanic's visual when the marble id maps to an available
 				// mechanic type. Any image that is missing, or a marble with no mechanic type,
 				// falls back to an empty SerializableTexture further down.
@@ -56,7 +56,7 @@ namespace Match3.Game
 						noShadow = noShadowImage.Texture;
 					}
 					if (visual.TryFind<Lime.Image>("MarbleShadow", out var marbleShadowImage)) {
-						nsh = marbleShadowImage.Texture;
+						marbleShadow = marbleShadowImage.Texture;
 					}
 					if (visual.TryFind<Lime.Image>("Shadow", out var shadowImage)) {
 						shadow = shadowImage.Texture;
@@ -75,7 +75,7 @@ namespace Match3.Game
 				}
 				marbleTextures[0, i] = mb;
 				marbleTextures[1, i] = noShadow ?? new SerializableTexture();
-				marbleTextures[2, i] = nsh ?? new SerializableTexture();
+				marbleTextures[2, i] = marbleShadow ?? new SerializableTexture();
 				marbleTextures[3, i] = shadow ?? new SerializableTexture();
 
 				// A widget with the skinned id takes priority over the plain one. The plain widget

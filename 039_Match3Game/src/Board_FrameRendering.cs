@@ -517,7 +517,7 @@ namespace Match3.Game
 
 			SetRenderingLayer(BoardLayer.Butter);
 
-			var yomodifier = new Vector2(0.0f, Match3GlobalEnvironment.Instance.Config.ButterPositionOffsetY);
+			var butterOffset = new Vector2(0.0f, Match3GlobalEnvironment.Instance.Config.ButterPositionOffsetY);
 			var drawingArea = GetDrawingArea();
 			// The loop covers corners between cells, so it starts one cell up and left to include
 			// the outer edges.
@@ -537,7 +537,7 @@ namespace Match3.Game
 						RendererWrapper.Current.DrawSprite(
 							butterFrameTextures[value],
 							ModulateAlpha(globalColor, TransitedAlpha(x, y)),
-							(Vector2)TransitedPosition(x, y) * LogicBoard.CellSize + LogicBoard.CellSize * 0.5f + yomodifier,
+							(Vector2)TransitedPosition(x, y) * LogicBoard.CellSize + LogicBoard.CellSize * 0.5f + butterOffset,
 							LogicBoard.CellSize,
 							drawSize,
 							Vector2.One

@@ -2768,9 +2768,9 @@ namespace Match3.Game
 				// The fast-win-with-resources cheat invents a rough resource count from turns,
 				// board size and score goal. It is clamped between the goal and itself, or left
 				// unbounded above when there is no goal.
-				int roughase = info.turnLimit * board.NumCells() / (info.NumNonResourceMarbles * 12) + info.scoreGoal / 100;
+				int roughResourceCount = info.turnLimit * board.NumCells() / (info.NumNonResourceMarbles * 12) + info.scoreGoal / 100;
 				int goal = info.resource1Goal == 0 ? int.MaxValue : info.resource1Goal;
-				return fromLongboards + Mathf.Clamp(roughase, info.resource1Goal, goal);
+				return fromLongboards + Mathf.Clamp(roughResourceCount, info.resource1Goal, goal);
 			}
 			return fromLongboards;
 		}

@@ -66,8 +66,8 @@ namespace Match3.Game
 				TryBreakWallHelper(position, direction, reason, ref score);
 				if (score > 0)
 				{
-					var bbsType = DirectionHelpers.IsHorizontal(direction) ? CellScoreType.VerticalWall : CellScoreType.HorizontalWall;
-					AddScore(position.X, position.Y, score, 0, ItemKind.None, bbsType);
+					var wallScoreType = DirectionHelpers.IsHorizontal(direction) ? CellScoreType.VerticalWall : CellScoreType.HorizontalWall;
+					AddScore(position.X, position.Y, score, 0, ItemKind.None, wallScoreType);
 				}
 			}
 		}

@@ -336,10 +336,10 @@ namespace Match3.Game
 			var secondHandler = swapContainer.TryFind<Widget>("SecondHandler");
 			// The container is anchored at the left or top cell of the pair and shifted half a
 			// cell towards the other, so it sits on their shared edge.
-			var lttb = firstCell.X < secondCell.X || firstCell.Y < secondCell.Y ? firstCell.Coordinate : secondCell.Coordinate;
+			var leftOrTopCoordinate = firstCell.X < secondCell.X || firstCell.Y < secondCell.Y ? firstCell.Coordinate : secondCell.Coordinate;
 
 			var positionOffset = swapDirection.IsHorizontal() ? Vector2.Right : Vector2.Down;
-			swapContainer.Position = CellCenter(lttb) + positionOffset * LogicBoard.CellSize * 0.5f;
+			swapContainer.Position = CellCenter(leftOrTopCoordinate) + positionOffset * LogicBoard.CellSize * 0.5f;
 			widgets.AddNode(swapContainer);
 
 			var swapAnimByItems = "CommonSwap";

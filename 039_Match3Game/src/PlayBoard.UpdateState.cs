@@ -808,9 +808,9 @@ namespace Match3.Game
                     AddScoreByMarbleCount(p.X, p.Y, matchRec.Length, matchRec.color);
                     AddScore(p, matchRec.breakScore);
                 }
-                var dic = new Dictionary<ItemKind, DamageReason>();
+                var damageReasonByColor = new Dictionary<ItemKind, DamageReason>();
                 var crossSwapDamageReasons = new Dictionary<MatchRec, DamageReason>(0);
-                var ll = (LogicBoard.InvalidCell, Direction.Undefined);
+                var butteredSwapCell = (LogicBoard.InvalidCell, Direction.Undefined);
                 // With unique swipe damage, pairs of swap-point matches are found where one swap
                 // cell's neighbour in its swap direction lies in the other match, and each pair
                 // shares a single swipe damage reason. Scanning from the end, each match is paired
@@ -838,11 +838,11 @@ namespace Match3.Game
                 foreach (var matchRec in matches) {
                     // One damage reason is shared by all matches of the same color, so a cell hit
                     // by two matches of that color takes damage only once.
-                    if(!dic.TryGetValue(matchRec.color, out var damageReason)) {
+                    if(!damageReasonByColor.TryGetValue(matchRec.color, out var damageReason)) {
                         damageReason = matchRec.swapPoint == LogicBoard.InvalidCell ?
                             DamageReason.FromAutoMatch(matchRec.color, swapData?.swipeBonusActivation ?? crossSwapDamageReasons.GetValueOrDefault(matchRec)) :
                             DamageReason.FromMatch(matchRec.color, swapData?.swipeBonusActivation ?? crossSwapDamageReasons.GetValueOrDefault(matchRec));
-                        dic.Add(matchRec.color, damageReason);
+                        damageReasonByColor.Add(matchRec.color, damageReason);
                     }
                     var marbleFlyingContainer = CreateContainerForFlyingMarble?.Invoke();
                     var isMarbleFlyingContainerUsed = false;
@@ -914,19 +914,19 @@ namespace Match3.Game
                             matchedCellsButter = true;
                         }
                     }
-                    if (ll.Item1 == LogicBoard.InvalidCell)
+                    if (butteredSwapCell.Item1 == LogicBoard.InvalidCell)
                     {
                         // Once per frame, a buttered swap cell outside the match records the swap
                         // direction, so butter can be carried into the neighbouring cell.
                         if (c1 != null && !matchRec.Cells.Contains(c1.Value) &&
                             TryGetCell(c1.Value, out var cell) && cell.hasButter && !MechanicFactory.IsPad(cell.Content)) {
                             var dir = c2 != null ? DirectionHelpers.ToDirection(c2.Value - c1.Value) : Direction.Undefined;
-                            ll = (c1.Value, dir);
+                            butteredSwapCell = (c1.Value, dir);
                             matchedCellsButter = true;
                         } else if (c2 != null && !matchRec.Cells.Contains(c2.Value) &&
                             TryGetCell(c2.Value, out cell) && cell.hasButter && !MechanicFactory.IsPad(cell.Content)) {
                             var dir = c1 != null ? DirectionHelpers.ToDirection(c1.Value - c2.Value) : Direction.Undefined;
-                            ll = (c2.Value, dir);
+                            butteredSwapCell = (c2.Value, dir);
                             matchedCellsButter = true;
                         }
                     }
@@ -976,10 +976,10 @@ namespace Match3.Game
                             }
                             putIt = true;
                         } else if (isButterFillingBySwap) {
-                            if (ll.Item1 != LogicBoard.InvalidCell) {
-                                var cell = ll.Item1 + ll.Item2.ToIntVector();
-                                AnimateButterShowing(GetCell(cell), ll.Item2);
-                                ll.Item1 = LogicBoard.InvalidCell;
+                            if (butteredSwapCell.Item1 != LogicBoard.InvalidCell) {
+                                var cell = butteredSwapCell.Item1 + butteredSwapCell.Item2.ToIntVector();
+                                AnimateButterShowing(GetCell(cell), butteredSwapCell.Item2);
+                                butteredSwapCell.Item1 = LogicBoard.InvalidCell;
                                 putIt = true;
                             }
                         }
