@@ -241,12 +241,12 @@ namespace Match3.Game
 
 			// Half the default frame size in units of 85; the offset centres the occupied cells
 			// inside it.
-			Vector2 frameSize = new Vector2(LogicBoard.DefaultWidth, LogicBoard.DefaultHeight) * 85 / 2;
+			Vector2 frameSize = new Vector2(LogicBoard.DefaultWidth, LogicBoard.DefaultHeight) * LogicBoard.DefaultCellSize / 2;
 			Vector2 boardActualSize = (maxs + mins + IntVector2.One) * LogicBoard.CellSize / 2;
-			float yFactor = LogicBoard.CellSize.Y / 85;
+			float yFactor = LogicBoard.CellSize.Y / LogicBoard.DefaultCellSize;
 			// When cells are shorter than 85, the height is cut by the missing part per row; for 6
 			// rows and CellSize.Y 68 that is 6 × 0.2 × 85 × 0.5 = 51.
-			boardActualSize.Y -= (maxs.Y - mins.Y + 1) * (1f - yFactor) * 85 * .5f;
+			boardActualSize.Y -= (maxs.Y - mins.Y + 1) * (1f - yFactor) * LogicBoard.DefaultCellSize * .5f;
 			return (frameSize - boardActualSize);
 		}
 

@@ -29,7 +29,7 @@ namespace Match3.Game
 
 		public const float DefaultCellSize = 85.0f;
 
-		public static readonly Vector2 CellSize = new Vector2(85.0f, 85.0f);
+		public static readonly Vector2 CellSize = new Vector2(DefaultCellSize, DefaultCellSize);
 		/// <summary>
 		/// The mean of the two cell dimensions, so 85 while cells are square.
 		/// </summary>

@@ -138,7 +138,7 @@ namespace Match3.Game
 			SetupBoard();
 			boardContainer = Root["BoardContainer"] as Frame;
 			// Container size is board cells times 85 units per cell.
-			boardContainer.Size = new Vector2(LogicBoard.DefaultWidth, LogicBoard.DefaultHeight) * 85f;
+			boardContainer.Size = new Vector2(LogicBoard.DefaultWidth, LogicBoard.DefaultHeight) * LogicBoard.DefaultCellSize;
 			// Old children are cleared so the new board is the only content.
 			boardContainer.Nodes.Clear();
 			board.Attach(boardContainer);

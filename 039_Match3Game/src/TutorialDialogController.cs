@@ -365,7 +365,7 @@ namespace Match3.Game
 		private Vector2 CalcCellSize()
 		{
 			// Fallback of 85 units per side when board positions are unavailable.
-			Vector2 size = Vector2.One * 85;
+			Vector2 size = Vector2.One * LogicBoard.DefaultCellSize;
 			if (boardCellPosFunc != null) {
 				// One cell step is the distance from cell (0,0) to (1,1).
 				size = boardCellPosFunc(IntVector2.One) - boardCellPosFunc(IntVector2.Zero);

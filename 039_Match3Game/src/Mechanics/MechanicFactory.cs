@@ -26,7 +26,7 @@ namespace Match3.Game.Mechanics
 		{
 			// The pixel offset is scaled down by 85 and added to the cell before rounding. A piece
 			// shifted far enough therefore sorts as if it sat in the neighbouring cell.
-			var gridPos = (coordinate.ToVector2() + offset / 85f).Round();
+			var gridPos = (coordinate.ToVector2() + offset / LogicBoard.DefaultCellSize).Round();
 			// Example: cell (2, 3), zero offset, layer 1 gives 1000 * (2 + 300) + 100 * 6 =
 			// 302600.
 			return 1000 * (gridPos.X + gridPos.Y * 100) + 100 * (5 + interactionLayer);
