@@ -220,7 +220,7 @@ namespace Match3.Game
 					return GoalType.BonusKite;
 				default:
 					// -1 is not a defined goal type; it marks kinds with no bonus goal.
-					return (GoalType)(-1);
+					return GoalTypeHelper.NonGoal;
 			}
 		}
 
