@@ -272,7 +272,7 @@ namespace Match3.Game
 				{
 					map = map20;
 				}
-				else if (FillControl == FillControl.Restrict_1_5 || (FillControl == FillControl.Default && maxIterationCount > ItemScore))
+				else if (FillControl == FillControl.Restrict_1_5 || (FillControl == FillControl.Default && maxIterationCount > 10))
 				{
 					map = map15;
 				}

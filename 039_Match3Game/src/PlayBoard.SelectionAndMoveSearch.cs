@@ -64,7 +64,7 @@ namespace Match3.Game
 			{
 				List<ItemKind> sortedByAmountItems = weights.Keys
 					.ToList();
-				// Sorts kinds by how many are on the board, most first. Entry [0] gets ItemScore
+				// Sorts kinds by how many are on the board, most first. Entry [0] gets 10
 				// as its helper target and entry [1] gets 5, so a positive intensity favours the
 				// kinds already plentiful. Every kind from the enum is in the list, so indexes 0
 				// and 1 exist whenever the enum has two values.
@@ -72,7 +72,7 @@ namespace Match3.Game
 
 				foreach (ItemKind kind in weights.Keys)
 				{
-					int helperWeight = kind == sortedByAmountItems[0] ? ItemScore : kind == sortedByAmountItems[1] ? 5 : 1;
+					int helperWeight = kind == sortedByAmountItems[0] ? 10 : kind == sortedByAmountItems[1] ? 5 : 1;
 					var weight = weights[kind];
 					// The helper only acts while comboCounter is within the configured limit.
 					// Longer combo chains fall back to the unadjusted weight.
