@@ -265,7 +265,7 @@ namespace Match3.Game
 		private Vector2 GetItemPositionFromAnimation(Cell cell)
 		{
 			Vector2 pos = cell.Item.Position;
-			var group = (cell.Item.widget as Widget).TryFindNode("MarbleGroup");
+			var group = cell.Item.widget.TryFindNode("MarbleGroup");
 			if (group != null) {
 				pos += (group as Widget).Position - (group.Parent as Widget).Size / 2;
 			}
@@ -534,7 +534,7 @@ namespace Match3.Game
 
 		private void RenderWaffles(bool isOverBoard)
 		{
-			SetRenderingLayer((BoardLayer) ((isOverBoard) ? BoardLayer.OverBoardWaffles : BoardLayer.Waffles));
+			SetRenderingLayer((isOverBoard) ? BoardLayer.OverBoardWaffles : BoardLayer.Waffles);
 			IntRectangle area = GetDrawingArea();
 			for (int j = area.Top; j < area.Bottom; ++j) {
 				for (int i = area.Left; i < area.Right; ++i) {

@@ -716,7 +716,7 @@ namespace Match3.Game
 			float arcAngle = angle * 0.8f;
 			float stepAngleHalf = stepAngle / 2f;
 			
-			float stepAlpha = (float)color.A / 255f;
+			float stepAlpha = color.A / 255f;
 			float alpha = frame.Opacity;
 			fanVertices[0].Pos = center;
 			fanVertices[0].Color = color;

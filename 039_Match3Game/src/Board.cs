@@ -52,7 +52,7 @@ namespace Match3.Game
 			{
 				// With currentAreaOnly set, only cells flagged isLongboardExclusive are counted;
 				// all others are skipped.
-				if (currentAreaOnly && !(bool)cell.isLongboardExclusive)
+				if (currentAreaOnly && !cell.isLongboardExclusive)
 					continue;
 				if (Mechanics.TryGetValue(cell.Coordinate, out IMechanic mechanic))
 				{
@@ -76,7 +76,7 @@ namespace Match3.Game
 			int mechanicsOnBoard = 0;
 			foreach (Cell cell in EnumerateCells())
 			{
-				if (currentAreaOnly && !(bool)cell.isLongboardExclusive)
+				if (currentAreaOnly && !cell.isLongboardExclusive)
 					continue;
 				if (Mechanics.TryGetValue(cell.Coordinate, out IMechanic mechanic))
 				{

@@ -537,7 +537,7 @@ namespace Match3.Game
 						RendererWrapper.Current.DrawSprite(
 							butterFrameTextures[value],
 							ModulateAlpha(globalColor, TransitedAlpha(x, y)),
-							(Vector2)TransitedPosition(x, y) * LogicBoard.CellSize + LogicBoard.CellSize * 0.5f + butterOffset,
+							TransitedPosition(x, y) * LogicBoard.CellSize + LogicBoard.CellSize * 0.5f + butterOffset,
 							LogicBoard.CellSize,
 							drawSize,
 							Vector2.One

@@ -2283,7 +2283,7 @@ namespace Match3.Game
 						if (Root.Input.WasKeyPressed(Key.Keypad1 + i)) {
 							var cell = board.GetCell(boardCell);
 
-							var itemKind = (ItemKind)(ItemKind.HorizontalBomb + i);
+							var itemKind = ItemKind.HorizontalBomb + i;
 							if (cell.Item?.IsBonusOrFlash ?? true) {
 								if (cell.Item?.bonusWidget != null) {
 									cell.Item.bonusWidget.Unlink();
@@ -2293,7 +2293,7 @@ namespace Match3.Game
 									kind = itemKind
 								};
 							} else {
-								board.ReplaceItemKind(cell, (ItemKind)(ItemKind.HorizontalBomb + i));
+								board.ReplaceItemKind(cell, ItemKind.HorizontalBomb + i);
 							}
 							board.ProcessTurnByCheatAction();
 							hadChanges = true;
@@ -2304,7 +2304,7 @@ namespace Match3.Game
 						if (Root.Input.WasKeyPressed(Key.Keypad7 + i)) {
 							var cell = board.GetCell(boardCell);
 
-							var itemKind = (ItemKind)(ItemKind.ItemMarble1 + i);
+							var itemKind = ItemKind.ItemMarble1 + i;
 							if (cell.Item?.IsBonusOrFlash ?? true) {
 								cell.Item = new Item {
 									kind = itemKind

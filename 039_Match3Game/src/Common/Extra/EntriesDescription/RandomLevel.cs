@@ -44,7 +44,7 @@ namespace Match3.Game.Common.Extra.EntriesDescription
 		{
 			if (level.HasValue) return level.Value;
 			// The first roll is cached, so shared instances give every caller the same level.
-			return (int)(level = Mathf.RandomInt(MinLevel, MaxLevel)).Value;
+			return (level = Mathf.RandomInt(MinLevel, MaxLevel)).Value;
 		}
 	}
 }
