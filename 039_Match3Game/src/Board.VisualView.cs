@@ -75,8 +75,7 @@ namespace Match3.Game
 		{
 			var transition = widgets.CalcTransitionToSpaceOf(space);
 			var localPos = TransitedPosition(cellPosition.X, cellPosition.Y) * CellSize + CellSize * pivot;
-			var result = localPos * transition;
-			return result;
+			return localPos * transition;
 		}
 
 		protected virtual void Render()

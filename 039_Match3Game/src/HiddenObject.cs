@@ -232,8 +232,7 @@ namespace Match3.Game
 		public HiddenObject Clone()
 		{
 			// Shallow copy: the clone shares the cell list and vertex arrays with this object.
-			var result = (HiddenObject)base.MemberwiseClone();
-			return result;
+			return (HiddenObject)base.MemberwiseClone();
 		}
 
 		internal void RefreshIcon(Board board)

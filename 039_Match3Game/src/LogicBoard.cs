@@ -398,8 +398,7 @@ namespace Match3.Game
 		{
 			// This includes cornerstones not yet on the board, both stashed and still to spawn.
 			// The local flag only affects the on-board part.
-			var res = CalcCountOfCornerstonesOnBoard(localOnLongboard) + StashedCornerstones + SpawnMoreStones;
-			return res;
+			return CalcCountOfCornerstonesOnBoard(localOnLongboard) + StashedCornerstones + SpawnMoreStones;
 		}
 
 		public bool IsSpawner(int x, int y)

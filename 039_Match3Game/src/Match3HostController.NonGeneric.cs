@@ -618,8 +618,7 @@ namespace Match3.Game
 			// Sorted in descending order so Take picks the largest remaining hit point totals. A
 			// negative or zero count left takes nothing and gives 0.
 			sorted.Sort((a, b) => b - a);			
-			var result = sorted.Take(left).Sum();
-			return result;
+			return sorted.Take(left).Sum();
 		}
 
 

@@ -83,10 +83,9 @@ namespace Match3.Meta
 			{
 				return warningsByKey;
 			}
-			LevelDescription[] array = levels;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < levels.Length; i++)
 			{
-				LevelDescription levelDescription = array[i];
+				LevelDescription levelDescription = levels[i];
 				LevelInfoTierPack tierPack;
 				try
 				{
@@ -319,8 +318,7 @@ namespace Match3.Meta
 
 		private static void CheckLevelFile(LevelInfoTierPack tierPack, List<LevelWarningDescription> warnings)
 		{
-			Guid key = tierPack.Identifier.Key;
-			if (!key.Equals(tierPack[0].StatisticsKey))
+			if (!tierPack.Identifier.Key.Equals(tierPack[0].StatisticsKey))
 			{
 				warnings.Add(new LevelWarningDescription
 				{

@@ -156,8 +156,7 @@ namespace Match3.Game.Common.Components.Mechanics
 		public IEnumerable<(string id, object link)> TangerineGetSpawnableMechanicIds()
 		{
 			// Always yields a single entry of two empty strings, whatever the registry holds.
-			var result = new List<(string id, object link)> { (string.Empty, string.Empty) };
-			return result;
+			return new List<(string id, object link)> { (string.Empty, string.Empty) };
 		}
     }
 }
