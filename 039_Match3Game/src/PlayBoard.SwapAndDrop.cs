@@ -45,10 +45,10 @@ namespace Match3.Game
 
 			// A move passed by the caller takes precedence over a search; if it equals the shown
 			// hint nothing is redone, so the highlight is not restarted every frame.
-			var ss = desiredPosition ?? FindHighestPriorityCombo();
-			if (ss == comboHighlightPosition)
+			var comboMove = desiredPosition ?? FindHighestPriorityCombo();
+			if (comboMove == comboHighlightPosition)
 				return;
-			if (ss.LeftTop == LogicBoard.InvalidCell)
+			if (comboMove.LeftTop == LogicBoard.InvalidCell)
 			{
 				ClearComboHighlight();
 				return;
@@ -56,28 +56,28 @@ namespace Match3.Game
 
 			var desiredPosOffset = new Vector2(0, Match3GlobalEnvironment.Instance.Config.ComboHighlightOffsetY);
 
-			comboHighlight.Position = CellCenter(ss.LeftTop) + desiredPosOffset;
+			comboHighlight.Position = CellCenter(comboMove.LeftTop) + desiredPosOffset;
 			// The hint is rotated 90 degrees for a horizontal swap and 180 for every other move
 			// type.
-			comboHighlight.Rotation = ss.Type == MoveType.HorizontalSwap ? 90 : 180;
+			comboHighlight.Rotation = comboMove.Type == MoveType.HorizontalSwap ? 90 : 180;
 			comboHighlight.RunAnimation("Show");
 			isComboHighlightShown = true;
-			comboHighlightPosition = ss;
+			comboHighlightPosition = comboMove;
 
-			var first = GetCellSafe(ss.LeftTop);
-			var second = GetCellSafe(ss.RightBottom);
+			var first = GetCellSafe(comboMove.LeftTop);
+			var second = GetCellSafe(comboMove.RightBottom);
 			if (first?.Item != null && second?.Item != null)
 			{
 				first.Item.comboHighlightTimer = ComboHighlightTime;
 				second.Item.comboHighlightTimer = ComboHighlightTime;
-				first.Item.comboHighlightDirection = ss.Direction.ToIntVector();
+				first.Item.comboHighlightDirection = comboMove.Direction.ToIntVector();
 				// The two items point at each other: the second uses the inverse of the move
 				// direction.
-				second.Item.comboHighlightDirection = ss.Direction.Inverse().ToIntVector();
+				second.Item.comboHighlightDirection = comboMove.Direction.Inverse().ToIntVector();
 				ShowEnergeticHighlights(first.Coordinate);
 				ShowEnergeticHighlights(second.Coordinate);
 
-				OnHintEmerged?.Invoke(ss);
+				OnHintEmerged?.Invoke(comboMove);
 			}
 		}
 

@@ -247,7 +247,7 @@ namespace Match3.Game.Common
 			}
 
 			var data = keyframes[^1].Clone();
-			int skeep = 0;
+			int stepCounter = 0;
 			int previousKeyCount = keyframes.Count;
 			Vector2 force;
 			while (true) {
@@ -318,7 +318,7 @@ namespace Match3.Game.Common
 				data.Position += data.Velocity * dt;
 				
 				// Records every fourth step as a keyframe.
-				if ((++skeep & 3) == 0) {
+				if ((++stepCounter & 3) == 0) {
 					keyframes.Add(data.Clone());
 					float angle = data.Velocity.Atan2Deg;
 					// Unwraps the angle so it stays within 180 degrees of the previous one. This
