@@ -533,7 +533,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
         }
 
         // The takeoff cell's score moves onto the reason and is committed after
-        // ComboHighlightBrightness, also used here as the lock time, so the whole explosion shows
+        // 0.3 s, also used here as the lock time, so the whole explosion shows
         // as a single number.
         damageReason.AccumulatedScore = RemoveCellScore(pos);
 
@@ -568,11 +568,11 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
             if (!TryGetCell(pos + relativePosition, out var cell) || cell.isLockedByLongboard || !cellRaceResolver.TryReserve(cell.Coordinate, 0.05f, lockTag))
                 continue;
 
-            cell.LockFromFalling(ComboHighlightBrightness);
+            cell.LockFromFalling(0.3f);
             cell.AutoBreak(0.05f, damageReason, BreakType.KiteTakeOff, butter);
         }
 
-        softTasks.Add(Task.Delay(ComboHighlightBrightness, () => { CommitAccumulatedScore(pos, damageReason); }), null);
+        softTasks.Add(Task.Delay(0.3f, () => { CommitAccumulatedScore(pos, damageReason); }), null);
     }
 
     private void AddScore(IntVector2 xy, int count,

@@ -842,7 +842,7 @@ namespace Match3.Game
 			
 			// Score is committed only after the unlock time, so it collects everything the
 			// explosion broke.
-			if (unlockTime > ComboHighlightBrightness / speedFactor)
+			if (unlockTime > 0.3f / speedFactor)
 			{
 				DamageReason scoreDmgReason;
 				if (isFromKite)
@@ -887,7 +887,7 @@ namespace Match3.Game
 							var cellOffset = ((Vector2) center) - new Vector2(x, y);
 							float implosionImpactTime =
 								(Mathf.Max(cellOffset.Length, 2) - 2) * 0.2f;
-							cellOffset = Vector2.Up * Mathf.Pow(ComboHighlightBrightness, cellOffset.Length / radius);
+							cellOffset = Vector2.Up * Mathf.Pow(0.3f, cellOffset.Length / radius);
 
 							cell.Item.bombImplosionEffectForce = cellOffset * BombImplosionEffectForceGain;
 							cell.Item.bombImplosionEffectTimer =

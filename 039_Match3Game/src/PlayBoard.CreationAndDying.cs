@@ -530,7 +530,7 @@ namespace Match3.Game
 					cell.timer = 0;
 					// Every spiral gets a random speed, so cells that die together do not stay in
 					// step.
-					cell.spiralDyingSpeed = Mathf.RandomFloat(ComboHighlightTime, 2.5f);
+					cell.spiralDyingSpeed = Mathf.RandomFloat(1.5f, 2.5f);
 					return;
 				}
 
@@ -818,7 +818,7 @@ namespace Match3.Game
 		}
 
 		/// <summary>
-		/// After a 0.1 second delay, the widget fades and shrinks over ComboHighlightBrightness
+		/// After a 0.1 second delay, the widget fades and shrinks over 0.3
 		/// seconds, using k = 1 - t², and then unlinks itself. For example, halfway through k is
 		/// 0.75, so the alpha is 0.75.
 		/// </summary>
@@ -838,12 +838,12 @@ namespace Match3.Game
 				time += delta;
 				if (time > 0)
 				{
-					var k = (time / ComboHighlightBrightness).Clamp(0f, 1f);
+					var k = (time / 0.3f).Clamp(0f, 1f);
 					k = 1 - k*k;
 					w.Color = startColor * Color4.FromFloats(1f, 1f, 1f, k);
 					w.Scale = startScale * Mathf.Lerp(k, 0.5f, 1f);
 				}
-				if (time > ComboHighlightBrightness)
+				if (time > 0.3f)
 				{
 					w.Unlink();
 				}

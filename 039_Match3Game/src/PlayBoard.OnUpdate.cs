@@ -136,7 +136,7 @@ namespace Match3.Game
 								// The falling lock lasts as long as the longest break delay scaled
 								// by the area height, so nothing drops into the column while it is
 								// still breaking.
-								cell.lockedFromFallingTimer = ComboHighlightBrightness + (endBoardY * 0.05f);
+								cell.lockedFromFallingTimer = 0.3f + (endBoardY * 0.05f);
 							}
 						}
 
@@ -677,7 +677,7 @@ namespace Match3.Game
 				playBubbleSounds = false;
 				// Between 1 and 3 distinct bubble sounds are picked without repeats. The first
 				// plays at once, and the rest are delayed by random amounts up to
-				// ComboHighlightBrightness seconds.
+				// 0.3 seconds.
 				var bubblesCount = random.Next(1, 4);
 				var soundIndexes = new List<int>(Enumerable.Range(0, bubblesCount));
 				for (var i = 0; i < bubblesCount; i++)
@@ -688,7 +688,7 @@ namespace Match3.Game
 
 					bubbleSoundsToPlay.Add((
 						() => Match3GlobalEnvironment.Instance.PlaySound($"BubbleWarp{soundIndex}", null, 0, 50, pitch, 0.5f, volume)
-					, i == 0 ? 0f : (float)random.NextDouble() * ComboHighlightBrightness));
+					, i == 0 ? 0f : (float)random.NextDouble() * 0.3f));
 					soundIndexes.Remove(soundIndex);
 				}
 			}

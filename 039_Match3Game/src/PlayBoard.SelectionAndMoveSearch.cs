@@ -111,10 +111,10 @@ namespace Match3.Game
 			allowedItemsReweightedByHelper = new List<ItemKind>();
 			foreach (var kind in newWeights.Keys)
 			{
-				// Weights are scaled by ItemRotationStopSpeed and rounded into a copy count.
+				// Weights are scaled by 10 and rounded into a copy count.
 				// Example: weight 1.5 with a factor of 10 adds 15 copies. A kind whose scaled
 				// weight rounds to 0 or below is left out of the pool entirely.
-				int patchedWeight = (newWeights[kind] * ItemRotationStopSpeed).Round();
+				int patchedWeight = (newWeights[kind] * 10f).Round();
 				for (int i = 0; i < patchedWeight; ++i)
 				{
 					allowedItemsReweightedByHelper.Add(kind);

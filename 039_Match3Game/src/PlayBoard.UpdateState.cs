@@ -217,12 +217,12 @@ namespace Match3.Game
                             }
                             if (item.squatTime > 0) {
                                 // t runs from 0 to 4 across WaveItemTime. The squat eases in until
-                                // t reaches ComboHighlightBrightness, then eases back out over the
+                                // t reaches 0.3, then eases back out over the
                                 // next 0.7.
                                 var t = (1 - (item.squatTime / WaveItemTime)) * 4;
-                                var squat = t < ComboHighlightBrightness ?
-                                    Toolbox.SineSoftMotion(t / ComboHighlightBrightness) :
-                                    Toolbox.SineSoftMotion(1 - ((t - ComboHighlightBrightness) / 0.7f));
+                                var squat = t < 0.3f ?
+                                    Toolbox.SineSoftMotion(t / 0.3f) :
+                                    Toolbox.SineSoftMotion(1 - ((t - 0.3f) / 0.7f));
                                 item.BasePosition += c.FallDirection.ToVector() * (squat * 8);
                             }
                             if (item.bombImplosionEffectTimer > 0f &&
