@@ -585,14 +585,14 @@ namespace Match3.Game
 					// Galantine uses a doubled grid where a cell's centre is x*2+2. For x = 0,
 					// (2-1)*0.5 gives 0.5 cell, which is the cell centre. Fan offsets are scaled
 					// by the given scale.
-					var workerOffset = (Vector2)(center - IntVector2.One) + (Vector2)fanOffsets[i] * scale;
-					var vertex = workerOffset * 0.5f * LogicBoard.CellSize;
+					var gridOffset = (Vector2)(center - IntVector2.One) + (Vector2)fanOffsets[i] * scale;
+					var vertex = gridOffset * 0.5f * LogicBoard.CellSize;
 					if (galantineVertexOffsets != null) {
 						// galantineVertexOffsets is indexed in doubled-grid coordinates, per fan
 						// vertex.
-						var wekerPosition = center + fanOffsets[i];
+						var gridPosition = center + fanOffsets[i];
 						vertex.Y += Match3GlobalEnvironment.Instance.Config.GalantinePositionOffsetY;
-						vertex += galantineVertexOffsets[wekerPosition.X, wekerPosition.Y];
+						vertex += galantineVertexOffsets[gridPosition.X, gridPosition.Y];
 					}
 					galantineVertices[i].Pos = vertex;
 					galantineVertices[i].UV1 = Vector2.Half + (Vector2)fanOffsets[i] * Vector2.Half;
