@@ -86,18 +86,18 @@ namespace Match3.Game
 				// Turns the timer into MatchHighlightBlinks pulses, each rising from 0 to 1 and
 				// back to 0.
 				x = Mathf.Cos(x * Mathf.Pi * 2) * -0.5f + 0.5f;
-				scale += x * 0.2f;
-				highlight = x * 0.5f;
+				scale += x * LogicBoard.MatchHighlightSize;
+				highlight = x * LogicBoard.MatchHighlightBrightness;
 			}
 
 			if (item.comboHighlightTimer > 0 && item.comboHighlightTimer < LogicBoard.ComboHighlightTime) {
-				// The factor 2 makes two pulses over ComboHighlightTime. The guard on line 89
+				// ComboHighlightBlinks (2) makes two pulses over ComboHighlightTime. The guard above
 				// excludes the boundary values.
-				float x = item.comboHighlightTimer / LogicBoard.ComboHighlightTime * 2;
+				float x = item.comboHighlightTimer / LogicBoard.ComboHighlightTime * LogicBoard.ComboHighlightBlinks;
 				x = Mathf.Cos(x * Mathf.Pi * 2) * -0.5f + 0.5f;
-				scale += x * 0.1f;
-				highlight = x * 0.3f;
-				rPos += LogicBoard.CellSize * (Vector2)item.comboHighlightDirection * x * 0.1f;
+				scale += x * LogicBoard.ComboHighlightSize;
+				highlight = x * LogicBoard.ComboHighlightBrightness;
+				rPos += LogicBoard.CellSize * (Vector2)item.comboHighlightDirection * x * LogicBoard.ComboHighlightOffset;
 			}
 
 			scale *= cell?.ZoomInFactor ?? 1;
@@ -182,7 +182,7 @@ namespace Match3.Game
 					if (item.montpensierFadeOutTimer > 0) {
 						// The fade lasts 0.2 time units and reaches full transparency when the
 						// timer runs down to 0.
-						col = col.Transparentify(1 - item.montpensierFadeOutTimer / 0.2f);
+						col = col.Transparentify(1 - item.montpensierFadeOutTimer / LogicBoard.MontpensierFadeTime);
 					}
 
 					RendererWrapper.Current.PushState(RenderState.Transform1);

@@ -688,7 +688,7 @@ public partial class PlayBoard : Board, IPlayBoard, IMatch3BoardMonitorContext, 
 
                 if (cell != null && cell.Item != null && cell.Item.montpensier) {
                     cell.Item.montpensier = false;
-                    cell.Item.montpensierFadeOutTimer = 0.2f;
+                    cell.Item.montpensierFadeOutTimer = MontpensierFadeTime;
                 }
             }
         }

@@ -800,7 +800,7 @@ namespace Match3.Game
 
 					if (TryActivatePostProcesses())
 					{
-						idleSteps = 2;
+						idleSteps = DefaultIdleSteps;
 						return;
 					}
 
@@ -809,7 +809,7 @@ namespace Match3.Game
 					if (waitForStaticFieldFlag == 1)
 					{
 						waitForStaticFieldFlag = 2;
-						idleSteps = 2;
+						idleSteps = DefaultIdleSteps;
 						return;
 					}
 

@@ -334,7 +334,7 @@ namespace Match3.Game
                         // spring pulls BaseRotation back to zero, with stiffness 100 and damping
                         // 5.
                         if (c.state != CellState.FlyingTo && c.state != CellState.DyingSpecial && c.state != CellState.DyingSpiral) {
-                            var rotationSpeedDecreasing = item.rotationSpeed * -5.0f;
+                            var rotationSpeedDecreasing = item.rotationSpeed * -ItemRotationDamping;
                             var rotationSpeedIncreasing = item.BaseRotation * -100.0f;
                             item.rotationSpeed += rotationSpeedIncreasing * delta + rotationSpeedDecreasing * delta;
                             var prevSign = item.BaseRotation > 0;
@@ -1098,7 +1098,7 @@ namespace Match3.Game
                     }
                     // Any activity on the board resets the idle-step count to 2.
                     if (c.Item != null && c.state != CellState.Idle || c.lockedFromFallingTimer > 0 || c.DamagePending || cellRaceResolver.IsReserved(c.Coordinate)) {
-                        idleSteps = 2;
+                        idleSteps = DefaultIdleSteps;
                     }
                 }
             }

@@ -199,7 +199,7 @@ namespace Match3.Game
         public int CollectedInfinitySlicesCount = 0;
 
         public Lime.Vector2 Center => boardCenter;
-        float TurnLimitDieTime = 0.6f;
+        float TurnLimitDieTime = DefaultTurnLimitDieTime;
         readonly Random trashingRng = new Random();
 
         private readonly List<(Action play, float delay)> bubbleSoundsToPlay = new List<(Action play, float delay)>();
