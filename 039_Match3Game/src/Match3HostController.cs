@@ -371,7 +371,7 @@ namespace Match3.Game
 				Root.Tasks.Add(AnimateHiddenObjectFlyTask(ho, clone));
 				// Keeps the longboard from moving to its next area for 2 seconds while the piece
 				// flies.
-				dontChangeLongboardAreaTimer = 2f;
+				dontChangeLongboardAreaTimer = DelayLongboardOnCollect;
 			};
 
 			board.CreateContainerForFlyingMarble = () =>
@@ -524,7 +524,7 @@ namespace Match3.Game
 					// 1 gives speed 1.25.
 					anim.AnimationSpeed = 1f / animationSpeedFactor * FlyingAnimationSpeedFactor;
 					// The longboard lock lasts twice the animation speed value.
-					dontChangeLongboardAreaTimer = 2f * anim.AnimationSpeed;
+					dontChangeLongboardAreaTimer = DelayLongboardOnCollect * anim.AnimationSpeed;
 
 					var rotationFactor = animationSpeedFactor * 1.1f;
 					var spline = anim.TryFind<Spline>("Spline");
@@ -598,7 +598,7 @@ namespace Match3.Game
 					item.DropCapsule?.UnlinkAndDispose();
 					item.DropCapsule = null;
 					anim.AnimationSpeed = Mathf.RandomFloat(0.8f, 1.2f) * FlyingAnimationSpeedFactor;
-					dontChangeLongboardAreaTimer = 2f * anim.AnimationSpeed;
+					dontChangeLongboardAreaTimer = DelayLongboardOnCollect * anim.AnimationSpeed;
 					anim.Visible = true;
 					anim.RunAnimation("Start");
 					anim.AnimationStopped += anim.UnlinkAndDispose;
@@ -623,7 +623,7 @@ namespace Match3.Game
 				// not dispose it.
 				anim.DefaultAnimation.ScheduleAssuredStopped(anim.UnlinkAndDispose, true);
 				anim.AnimationSpeed = Mathf.RandomFloat(0.8f, 1.2f) * FlyingAnimationSpeedFactor;
-				dontChangeLongboardAreaTimer = 2f * anim.AnimationSpeed;
+				dontChangeLongboardAreaTimer = DelayLongboardOnCollect * anim.AnimationSpeed;
 				return anim;
 			};
 
