@@ -228,9 +228,9 @@ namespace Robot.Layer3.Common.World.AiScripts
 				// Consume the pending rewind before this frame's update so it runs once per
 				// attach; the fast-forward happens inside the collection, which calls back to set
 				// isRewindActivated for its duration.
-				float delta2 = rewindTime;
+				float pendingRewindTime = rewindTime;
 				rewindTime = 0f;
-				aiScriptControllerCollection.FastForward(delta2, this, delegate
+				aiScriptControllerCollection.FastForward(pendingRewindTime, this, delegate
 				{
 					// While this flag is set, CharacterSay returns early, so fast-forwarded steps
 					// never show bubbles.
@@ -675,37 +675,37 @@ namespace Robot.Layer3.Common.World.AiScripts
 			{
 				return;
 			}
-			float value = AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSingleCountdownSec);
-			float value2 = AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSequenceCountdownSec);
+			float singleCountdownSec = AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSingleCountdownSec);
+			float sequenceCountdownSec = AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSequenceCountdownSec);
 			// The sequence window must not exceed the single window; a misconfiguration throws
 			// here instead of silently breaking throttling.
-			if (value2 > value)
+			if (sequenceCountdownSec > singleCountdownSec)
 			{
 				throw new InvalidOperationException("AiScriptConcurrentBubblesSequenceCountdownSec > AiScriptConcurrentBubblesSingleCountdownSec");
 			}
 			// Each controller is limited to one bubble per single-countdown window unless the
 			// bubble is forced.
-			if (TimeManager.Instance.SessionInGameTime - lastSuccessfulShowBubbleTime < (double)value && !isForcefullySay)
+			if (TimeManager.Instance.SessionInGameTime - lastSuccessfulShowBubbleTime < (double)singleCountdownSec && !isForcefullySay)
 			{
 				return;
 			}
-			int num = 0;
+			int recentSpeakerCount = 0;
 			// This counts controllers, including this one, that spoke within the sequence window.
 			// For example, with a max count of 3 and three recent speakers, every controller's
 			// timestamp is reset to now. That silences all of them for the single window, and
 			// unforced bubbles are dropped.
 			foreach (AiScriptsController aiScriptsController in aiScriptControllerCollection.GetAiScriptControllers())
 			{
-				if (TimeManager.Instance.SessionInGameTime - aiScriptsController.lastSuccessfulShowBubbleTime < (double)value2)
+				if (TimeManager.Instance.SessionInGameTime - aiScriptsController.lastSuccessfulShowBubbleTime < (double)sequenceCountdownSec)
 				{
-					num++;
+					recentSpeakerCount++;
 				}
 			}
-			if (num >= AiScriptsManager.Instance.Settings.GetValue<int>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSequenceMaxCount))
+			if (recentSpeakerCount >= AiScriptsManager.Instance.Settings.GetValue<int>(AiScriptsManager.Setting.AiScriptConcurrentBubblesSequenceMaxCount))
 			{
-				foreach (AiScriptsController aiScriptsController2 in aiScriptControllerCollection.GetAiScriptControllers())
+				foreach (AiScriptsController aiScriptsController in aiScriptControllerCollection.GetAiScriptControllers())
 				{
-					aiScriptsController2.lastSuccessfulShowBubbleTime = TimeManager.Instance.SessionInGameTime;
+					aiScriptsController.lastSuccessfulShowBubbleTime = TimeManager.Instance.SessionInGameTime;
 				}
 				if (!isForcefullySay)
 				{
