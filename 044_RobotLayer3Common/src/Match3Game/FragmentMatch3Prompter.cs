@@ -66,21 +66,19 @@ namespace Robot.Layer3.Common.Match3Game
 
 		private void FillStateInner(bool animated)
 		{
-			bool? num = environment.IsSpendsAcquired();
+			bool? spendsAcquired = environment.IsSpendsAcquired();
 			// A null result means the state is unknown; the last shown state is kept and nothing
 			// animates.
-			if (num.HasValue)
+			if (spendsAcquired.HasValue)
 			{
-				bool? flag = activeSpendsAcquired;
-				bool? flag2 = num;
 				// Nullable equality: the animation runs only on an actual change, including the
 				// first known value after null.
-				if (!(flag.GetValueOrDefault() == flag2.GetValueOrDefault() & flag.HasValue == flag2.HasValue))
+				if (activeSpendsAcquired != spendsAcquired)
 				{
-					activeSpendsAcquired = num;
+					activeSpendsAcquired = spendsAcquired;
 					// The animation name is the boolean's text form, "True" or "False", so the
 					// scene must hold both animations.
-					TryRunAnimation(num.ToString(), "Spends", 0.0);
+					TryRunAnimation(spendsAcquired.ToString(), "Spends", 0.0);
 				}
 			}
 		}
