@@ -29,14 +29,14 @@ namespace Robot.Layer4.Common
 			{
 				// Moves coins to the sent total by the difference, e.g. 120 sent with 100 held
 				// earns 20.
-				int num = rawBox.Amount - PlayerInventory.Instance.SoftCurrency;
-				if (num > 0)
+				int difference = rawBox.Amount - PlayerInventory.Instance.SoftCurrency;
+				if (difference > 0)
 				{
-					PlayerInventory.Instance.EarnSoftCurrency(num, 0);
+					PlayerInventory.Instance.EarnSoftCurrency(difference, 0);
 				}
-				else if (num < 0)
+				else if (difference < 0)
 				{
-					PlayerInventory.Instance.SpendSoftCurrency(num.Abs());
+					PlayerInventory.Instance.SpendSoftCurrency(difference.Abs());
 				}
 			}) : null));
 			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "InfinityLives") ? ((Action)delegate
@@ -49,8 +49,8 @@ namespace Robot.Layer4.Common
 				{
 					// Sets unlimited lives to the sent time by adding the difference from what
 					// remains.
-					double num = rawBox.Amount - PlayerHealth.Instance.InfinityHealthTime;
-					PlayerHealth.Instance.AddInfinityHealthTime(num, "ServerBox");
+					double difference = rawBox.Amount - PlayerHealth.Instance.InfinityHealthTime;
+					PlayerHealth.Instance.AddInfinityHealthTime(difference, "ServerBox");
 				}
 				else
 				{
@@ -80,14 +80,14 @@ namespace Robot.Layer4.Common
 			} : ((rawBox.BoxTypeIndex == 5 && rawBox.Content == "QuestCurrency") ? ((Action)delegate
 			{
 				// Moves quest currency to the sent total; an equal value spends zero.
-				int num = rawBox.Amount - QuestManager.Instance.QuestCurrency;
-				if (num > 0)
+				int difference = rawBox.Amount - QuestManager.Instance.QuestCurrency;
+				if (difference > 0)
 				{
-					questManagerCheatActions.EarnQuestCurrency(num, "ServerBox");
+					questManagerCheatActions.EarnQuestCurrency(difference, "ServerBox");
 				}
 				else
 				{
-					questManagerCheatActions.SpendQuestCurrency(num.Abs(), "ServerBox");
+					questManagerCheatActions.SpendQuestCurrency(difference.Abs(), "ServerBox");
 				}
 			}) : null)));
 		}
