@@ -262,11 +262,11 @@ namespace Robot.Layer3.Common.World.Bubbles
 				}
 
 				if (flipHorizontally) {
-					var temp = this.GetLastSuccessfulBubblePositionInSpaceOf(Anchor.TopLeft, space: this.bubbleTailHolder);
-					if (temp.HasValue)
+					var topLeftPosition = this.GetLastSuccessfulBubblePositionInSpaceOf(Anchor.TopLeft, space: this.bubbleTailHolder);
+					if (topLeftPosition.HasValue)
 					{
 						initialTailScale.X = -initialTailScale.X;
-						initialTailPosition = temp.Value;
+						initialTailPosition = topLeftPosition.Value;
 					}
 				}
 
