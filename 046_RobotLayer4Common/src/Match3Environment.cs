@@ -841,11 +841,11 @@ namespace Robot.Layer4.Common
 		{
 			bool IsUnlocked(PowerUpType powerUpType)
 			{
-				var powerUpType3 = Match3PowerUpTypesManager.Instance.GetPowerUpTypeByLegacy(powerUpType);
-				if (powerUpType3 == null)
+				var match3PowerUpType = Match3PowerUpTypesManager.Instance.GetPowerUpTypeByLegacy(powerUpType);
+				if (match3PowerUpType == null)
 					return false;
 
-				return PlayerInventory.Instance.GetPowerUpItem(powerUpType3).Available;
+				return PlayerInventory.Instance.GetPowerUpItem(match3PowerUpType).Available;
 			}
 
 			// A power-up is listed when it maps to an inventory type and the inventory item is
@@ -867,11 +867,11 @@ namespace Robot.Layer4.Common
 				if (fragment == null)
 					return;
 
-				var powerUpType3 = Match3PowerUpTypesManager.Instance.GetPowerUpTypeByLegacy(powerUpType);
-				if (powerUpType3 == null)
+				var match3PowerUpType = Match3PowerUpTypesManager.Instance.GetPowerUpTypeByLegacy(powerUpType);
+				if (match3PowerUpType == null)
 					return;
 
-				var powerUpItem = PlayerInventory.Instance.GetPowerUpItem(powerUpType3);
+				var powerUpItem = PlayerInventory.Instance.GetPowerUpItem(match3PowerUpType);
 				if (powerUpItem == null)
 					return;
 
