@@ -1076,8 +1076,8 @@ namespace Robot.Layer4.Common.Match3Tutorials
 			yield return null; 
 			var matchCells = new List<IntVector2>();
 			var swapCells = new List<IntVector2>();
-			var crdt = environment.TutorialTemplates.CustomSpawnerTemplates();
-			yield return environment.Wait(crdt, TutorialType.CustomSpawner);
+			var customSpawnerTemplates = environment.TutorialTemplates.CustomSpawnerTemplates();
+			yield return environment.Wait(customSpawnerTemplates, TutorialType.CustomSpawner);
 			yield return environment.CreateAndShowTutorial(dialog,
 				c => environment.UpdateBoardCellDialogLayout(c, new IntVector2(customCells[0].X, customCells[0].Y), dialog), TutorialType.CustomSpawner,
 				new TutorialHighlight {
@@ -2765,13 +2765,13 @@ namespace Robot.Layer4.Common.Match3Tutorials
 			environment.WaitForParentSceneBecomeActive(TutorialType.TrashInnateLevelOne);
 			var matchCells = new List<IntVector2>();
 			var swapCells = new List<IntVector2>();
-			var crct1 = environment.TutorialTemplates.CrawlerTrashCurve1();
+			var trashCurveTemplates = environment.TutorialTemplates.CrawlerTrashCurve1();
 			// Get can return null, so the check comes before HasTrashOrTrashInside.
 			yield return environment.WaitForSlideDown(TutorialType.TrashInnateLevelOne,
 				c =>
 					environment.Get(c) != null &&
 					Match3RandomHelpers.HasTrashOrTrashInside(environment.Get(c)));
-			yield return environment.Wait(crct1, TutorialType.TrashInnateLevelOne);
+			yield return environment.Wait(trashCurveTemplates, TutorialType.TrashInnateLevelOne);
 			var dialog = environment.CreateTutorialDialog(TutorialType.TrashInnateLevelOne);
 			dialog.Clarification = environment.StringPool.GetString("TutorialText.Trash.Instruction" + environment.UserData.Configuration.Profile.TextSuffix);
 			yield return null;
@@ -2786,7 +2786,7 @@ namespace Robot.Layer4.Common.Match3Tutorials
 					matchCells)
 				);
 			yield return environment.ShowCompleteTutorialDialog(dialog, TutorialType.TrashInnateLevelOne);
-			yield return environment.WaitForSwap(TutorialType.TrashInnateLevelOne, () => !crct1.TemplatesNotExists());
+			yield return environment.WaitForSwap(TutorialType.TrashInnateLevelOne, () => !trashCurveTemplates.TemplatesNotExists());
 			// Each matched trash cell is waited on in turn before the dialog closes.
 			foreach(var p in matchCells) {
 				yield return environment.WaitForMatch(TutorialType.TrashInnateLevelOne, c => c == p);
@@ -2801,11 +2801,11 @@ namespace Robot.Layer4.Common.Match3Tutorials
 			environment.WaitForParentSceneBecomeActive(TutorialType.TrashInnateLevelTwo);
 			var matchCells = new List<IntVector2>();
 			var swapCells = new List<IntVector2>();
-			var crctt2 = environment.TutorialTemplates.CrawlerTrashCurveTrash2();
+			var trashCurveTemplates = environment.TutorialTemplates.CrawlerTrashCurveTrash2();
 			yield return environment.WaitForSlideDown(TutorialType.TrashInnateLevelTwo,
 				c => environment.Get(c) != null &&
 				Match3RandomHelpers.HasTrashOrTrashInside(environment.Get(c)));
-			yield return environment.Wait(crctt2, TutorialType.TrashInnateLevelTwo);
+			yield return environment.Wait(trashCurveTemplates, TutorialType.TrashInnateLevelTwo);
 			var dialog = environment.CreateTutorialDialog(TutorialType.TrashInnateLevelTwo);
 			dialog.Clarification = environment.StringPool.GetString("TutorialText.Trash.Instruction" + environment.UserData.Configuration.Profile.TextSuffix);
 			yield return null;
@@ -2820,7 +2820,7 @@ namespace Robot.Layer4.Common.Match3Tutorials
 					matchCells)
 				);
 			yield return environment.ShowCompleteTutorialDialog(dialog, TutorialType.TrashInnateLevelTwo);
-			yield return environment.WaitForSwap(TutorialType.TrashInnateLevelTwo, () => !crctt2.TemplatesNotExists());
+			yield return environment.WaitForSwap(TutorialType.TrashInnateLevelTwo, () => !trashCurveTemplates.TemplatesNotExists());
 			foreach(var p in matchCells) {
 				yield return environment.WaitForMatch(TutorialType.TrashInnateLevelTwo, c => c == p);
 			}
