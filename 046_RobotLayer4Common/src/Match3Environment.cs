@@ -369,33 +369,33 @@ namespace Robot.Layer4.Common
 		/// the highlight layer 30 is above every other board layer except the dialog resource bar
 		/// at 60.
 		/// </summary>
-		int Match3GlobalEnvironment.IExtensionProvider.ScoresLayer => 24;
+		int Match3GlobalEnvironment.IExtensionProvider.ScoresLayer => RenderLayers.Match3Scores;
 
-		int Match3GlobalEnvironment.IExtensionProvider.DialogResBarLayer => 60;
+		int Match3GlobalEnvironment.IExtensionProvider.DialogResBarLayer => RenderLayers.Match3DialogResBar;
 
-		int Match3GlobalEnvironment.IExtensionProvider.OverMixerSwapLayer => 29;
+		int Match3GlobalEnvironment.IExtensionProvider.OverMixerSwapLayer => RenderLayers.Match3OverMixerSwap;
 
-		int Match3GlobalEnvironment.IExtensionProvider.ChainBreakEffectLayer => 28;
+		int Match3GlobalEnvironment.IExtensionProvider.ChainBreakEffectLayer => RenderLayers.Match3ChainBreakEffect;
 
-		int Match3GlobalEnvironment.IExtensionProvider.CommonLayer => 21;
+		int Match3GlobalEnvironment.IExtensionProvider.CommonLayer => RenderLayers.Match3Common;
 
-		int Match3GlobalEnvironment.IExtensionProvider.DialogTutorialLayer => 24;
+		int Match3GlobalEnvironment.IExtensionProvider.DialogTutorialLayer => RenderLayers.Match3DialogTutorial;
 
-		int Match3GlobalEnvironment.IExtensionProvider.FlyingMarbleLayer => 23;
+		int Match3GlobalEnvironment.IExtensionProvider.FlyingMarbleLayer => RenderLayers.Match3FlyingMarble;
 
-		int Match3GlobalEnvironment.IExtensionProvider.FlyingMarbleShadowLayer => 22;
+		int Match3GlobalEnvironment.IExtensionProvider.FlyingMarbleShadowLayer => RenderLayers.Match3FlyingMarbleShadow;
 
-		int Match3GlobalEnvironment.IExtensionProvider.DialogTutorialLayerHighlight => 30;
+		int Match3GlobalEnvironment.IExtensionProvider.DialogTutorialLayerHighlight => RenderLayers.Match3DialogTutorialHighlight;
 
 		int Match3GlobalEnvironment.IExtensionProvider.DialogTutorialLayerHack => 24;
 
-		int Match3GlobalEnvironment.IExtensionProvider.FlyingKiteLayer => 24;
+		int Match3GlobalEnvironment.IExtensionProvider.FlyingKiteLayer => RenderLayers.Match3FlyingKite;
 
-		int Match3GlobalEnvironment.IExtensionProvider.PowerUpEffectLayer => 28;
+		int Match3GlobalEnvironment.IExtensionProvider.PowerUpEffectLayer => RenderLayers.Match3PowerUpEffect;
 
-		int Match3GlobalEnvironment.IExtensionProvider.ScoresOverPowerUpEffectLayer => 29;
+		int Match3GlobalEnvironment.IExtensionProvider.ScoresOverPowerUpEffectLayer => RenderLayers.Match3ScoresOverPowerUpEffect;
 
-		int Match3GlobalEnvironment.IExtensionProvider.ComplimentLayer => 25;
+		int Match3GlobalEnvironment.IExtensionProvider.ComplimentLayer => RenderLayers.Match3Compliment;
 
 		int Match3GlobalEnvironment.IExtensionProvider.CollectedSoupDrops => 0;
 
