@@ -3,6 +3,7 @@ using Cyvinix.Core1.Common.IsometricSorting;
 using Cyvinix.Core1.Common.NavigationSystem;
 using Cyvinix.Core1.Common.Assets;
 using Lime;
+using Robot.Layer2.Common;
 
 namespace Robot.Layer3.Common.World
 {
@@ -30,7 +31,7 @@ namespace Robot.Layer3.Common.World
         public WorldWidget()
         {
             // The layer value is fixed in code and set at construction.
-            Layer = 15;
+            Layer = RenderLayers.World;
             // Acts as the isometric host, so isometric targets nested inside it are sorted
             // together.
             RenderChainBuilder = new IsometricHostRenderChainBuilder(

@@ -5,6 +5,7 @@ using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.GameSystem;
 using JetBrains.Annotations;
 using Lime;
+using Robot.Layer2.Common;
 using Robot.Layer3.Common.World.InteractionScenes;
 using Robot.Layer3.Common.World.Items.Customization;
 using Yuzu;
@@ -329,7 +330,7 @@ namespace Robot.Layer3.Common.World.Items
 			
 			var fragment = FrameStartCustomization.Create();
 			fragment.AddToNode(this);
-			fragment.Layer = 50;
+			fragment.Layer = RenderLayers.ItemCustomization;
 			fragment.Position = TryFind<Frame>("StartCustomizationPosition", out var startPositionFrame) 
 				? startPositionFrame.Position : LocalMousePosition();
 			fragment.TryRunShowAnimation();

@@ -3,6 +3,7 @@ using Cyvinix.Core1.Common.Extensions;
 using Cyvinix.Core1.Common.IsometricSorting;
 using Cyvinix.Core1.Common.Utils;
 using Lime;
+using Robot.Layer2.Common;
 using Robot.Layer3.Common.World.Items;
 using System;
 using System.Collections.Generic;
@@ -53,7 +54,7 @@ namespace Robot.Layer3.Common.World.Rooms
 
         public RoomWidget()
         {
-            Layer = 15;
+            Layer = RenderLayers.World;
             RenderChainBuilder = new IsometricHostRenderChainBuilder(this);
             // Availability picks the "Available" or "Unavailable" marker of the "Mode" animation.
             selectModeAnimationsHelper = new SelectAnimationsHelper<RoomAvailability>(this, "Mode", (RoomAvailability.Available, "Available"), (RoomAvailability.Unavailable, "Unavailable"));
