@@ -228,7 +228,7 @@ namespace Com.Evdemex.Sdk
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexCampaignInfluence']/field[@name='INFLUENCED_PREFS']"
 		[Register ("INFLUENCED_PREFS")]
-		public const string InfluencedPrefs = (string) "evdemex.influenced_data_v2";
+		public const string InfluencedPrefs = "evdemex.influenced_data_v2";
 		/// <summary>
 		/// This wraps com.evdemex.sdk.EvdemexCampaignInfluence, which saves, reads and removes
 		/// influenced-campaign entries in shared preferences.

@@ -514,63 +514,63 @@ namespace Com.Evdemex.Sdk {
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='BUTTON_TEXT_KEY']"
 		[Register ("BUTTON_TEXT_KEY")]
-		public const string ButtonTextKey = (string) "button_text";
+		public const string ButtonTextKey = "button_text";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='CAMPAIGN_TYPE']"
 		[Register ("CAMPAIGN_TYPE")]
-		public const string CampaignType = (string) "campaign_type";
+		public const string CampaignType = "campaign_type";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='CONTEXT_ID_KEY']"
 		[Register ("CONTEXT_ID_KEY")]
-		public const string ContextIdKey = (string) "context_id_key";
+		public const string ContextIdKey = "context_id_key";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='EVENT_PAYLOAD']"
 		[Register ("EVENT_PAYLOAD")]
-		public const string EventPayload = (string) "event_payload";
+		public const string EventPayload = "event_payload";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='NO_ACTION_ICON']"
 		[Register ("NO_ACTION_ICON")]
-		public const int NoActionIcon = (int) 0;
+		public const int NoActionIcon = 0;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='PUSH_ACTION_TYPE_KEY']"
 		[Register ("PUSH_ACTION_TYPE_KEY")]
-		public const string PushActionTypeKey = (string) "action_type";
+		public const string PushActionTypeKey = "action_type";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='PUSH_ACTION_URL_KEY']"
 		[Register ("PUSH_ACTION_URL_KEY")]
-		public const string PushActionUrlKey = (string) "action_url";
+		public const string PushActionUrlKey = "action_url";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='PUSH_BUNDLE']"
 		[Register ("PUSH_BUNDLE")]
-		public const string PushBundle = (string) "notification";
+		public const string PushBundle = "notification";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='PUSH_NOTIFICATION_ID']"
 		[Register ("PUSH_NOTIFICATION_ID")]
-		public const string PushNotificationId = (string) "notification_id";
+		public const string PushNotificationId = "notification_id";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='RULES_KEY']"
 		[Register ("RULES_KEY")]
-		public const string RulesKey = (string) "rules";
+		public const string RulesKey = "rules";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='SILENT_PAYLOAD_KEY']"
 		[Register ("SILENT_PAYLOAD_KEY")]
-		public const string SilentPayloadKey = (string) "_s.SilentPayload";
+		public const string SilentPayloadKey = "_s.SilentPayload";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='SOUND_DEFAULT']"
 		[Register ("SOUND_DEFAULT")]
-		public const string SoundDefault = (string) "default";
+		public const string SoundDefault = "default";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='EVDEMEX_CAMPAIGN_KEY']"
 		[Register ("EVDEMEX_CAMPAIGN_KEY")]
-		public const string EvdemexCampaignKey = (string) "campaign";
+		public const string EvdemexCampaignKey = "campaign";
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='EVDEMEX_PUSH_VERSION']"
 		[Register ("EVDEMEX_PUSH_VERSION")]
-		public const int EvdemexPushVersion = (int) 1;
+		public const int EvdemexPushVersion = 1;
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/field[@name='EVDEMEX_SILENT_TRACKING_KEY']"
 		[Register ("EVDEMEX_SILENT_TRACKING_KEY")]
-		public const string EvdemexSilentTrackingKey = (string) "_sp";
+		public const string EvdemexSilentTrackingKey = "_sp";
 
 		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexNotificationConstants']/constructor[@name='EvdemexNotificationConstants' and count(parameter)=0]"
 		[Register (".ctor", "()V", "")]

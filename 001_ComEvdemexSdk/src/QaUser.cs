@@ -13,11 +13,11 @@ public class QaUser : global::Java.Lang.Object {
 
 	// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='QaUser']/field[@name='LOG_QUEUE_FLUSH_INTERVAL_MILLIS']"
 	[Register ("LOG_QUEUE_FLUSH_INTERVAL_MILLIS")]
-	protected const int LogQueueFlushIntervalMillis = (int) 4000;
+	protected const int LogQueueFlushIntervalMillis = 4000;
 
 	// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='QaUser']/field[@name='REST_CLIENT_TIMEOUT_MILLIS']"
 	[Register ("REST_CLIENT_TIMEOUT_MILLIS")]
-	protected const int RestClientTimeoutMillis = (int) 15000;
+	protected const int RestClientTimeoutMillis = 15000;
 
 	/// <summary>
 	/// Held in a static field because Java keeps a pointer to this delegate once a managed override

@@ -17,13 +17,13 @@ namespace Com.Evdemex.Sdk.Conversations {
 		/// those assemblies only after they are rebuilt.
 		/// </summary>
 		[global::Android.Runtime.Register ("BUILD_TYPE")]
-		public const string BuildType = (string) "release";
+		public const string BuildType = "release";
 
 		[global::Android.Runtime.Register ("DEBUG")]
-		public const bool Debug = (bool) false;
+		public const bool Debug = false;
 
 		[global::Android.Runtime.Register ("LIBRARY_PACKAGE_NAME")]
-		public const string LibraryPackageName = (string) "com.evdemex.sdk.conversations";
+		public const string LibraryPackageName = "com.evdemex.sdk.conversations";
 
 		internal static new IntPtr class_ref {
 			get {

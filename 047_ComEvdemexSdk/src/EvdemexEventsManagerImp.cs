@@ -153,7 +153,7 @@ namespace Com.Evdemex.Sdk {
 
 		// Metadata.xml XPath field reference: path="/api/package[@name='com.evdemex.sdk']/class[@name='EvdemexEventsManagerImp']/field[@name='PREF_EVENT_SEND_RESPONSE_LOG']"
 		[Register ("PREF_EVENT_SEND_RESPONSE_LOG")]
-		protected const string PrefEventSendResponseLog = (string) "EVENT_SEND_RESPONSE_LOG";
+		protected const string PrefEventSendResponseLog = "EVENT_SEND_RESPONSE_LOG";
 		/// <summary>
 		/// The field and method names keep the "belvitor" spelling. They must match the handler
 		/// name in the Register attribute below, or Java cannot find the handler.

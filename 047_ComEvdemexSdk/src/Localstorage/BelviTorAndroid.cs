@@ -940,7 +940,7 @@ namespace Com.Evdemex.Sdk.Localstorage
 			/// rebuilt.
 			/// </summary>
 			[Register ("SIGNATURE_SUFFIX")]
-			public const string SignatureSuffix = (string) "_SGT";
+			public const string SignatureSuffix = "_SGT";
 		}
 	}
 }
