@@ -279,13 +279,12 @@ namespace Robot.Layer3.Common.World.AiScripts
 				// When a path was under way, the character is moved to the next waypoint so it
 				// does not freeze mid-segment on detach. This only happens when the follower is
 				// Moving and still belongs to the current environment.
-				Vector2? vector = navigationFollower?.GetNextPointPosition();
+				Vector2? nextPoint = navigationFollower?.GetNextPointPosition();
 				Matrix32 matrix = WorldManager.Instance.CalcGroundToScreenTransform();
-				Vector2? vector2 = ((!vector.HasValue) ? ((Vector2?)null) : new Vector2?(vector.GetValueOrDefault() * matrix));
-				Vector2? vector3 = vector2;
-				if (vector3.HasValue && navigationFollower.State == NavigationFollower.StateType.Moving && appliedEnvironmentId == AiScriptsManager.Instance.EnvironmentId)
+				Vector2? nextScreenPoint = ((!nextPoint.HasValue) ? ((Vector2?)null) : new Vector2?(nextPoint.GetValueOrDefault() * matrix));
+				if (nextScreenPoint.HasValue && navigationFollower.State == NavigationFollower.StateType.Moving && appliedEnvironmentId == AiScriptsManager.Instance.EnvironmentId)
 				{
-					character.Move(new CharacterTransform(vector3.Value, navigationFollower.Rotation), AiScriptsManager.Reason);
+					character.Move(new CharacterTransform(nextScreenPoint.Value, navigationFollower.Rotation), AiScriptsManager.Reason);
 				}
 				CharacterQuiet();
 				SetDesiredItem(null);
@@ -588,8 +587,8 @@ namespace Robot.Layer3.Common.World.AiScripts
 			// A still-valid current follower is passed to FindPath, so a redirect continues
 			// smoothly from the current motion.
 			bool fallbackOldNavigationFollower = this.navigationFollower != null && this.navigationFollower.State != NavigationFollower.StateType.Finished;
-			Vector2? vector = WorldManager.Instance.GroundConversationHost.CalculatePositionFor(staticItem);
-			if (!vector.HasValue)
+			Vector2? itemPosition = WorldManager.Instance.GroundConversationHost.CalculatePositionFor(staticItem);
+			if (!itemPosition.HasValue)
 			{
 				return false;
 			}
@@ -613,7 +612,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 					calculateExitRotation = startCharacterRotation;
 				}
 			}
-			NavigationFollower navigationFollower = NavigationFollower.FindPath(navigationGraph, transform.Value.Rotation, WorldManager.Instance.CalcScreenToGroundTransform() * transform.Value.Position, vector.Value, new NavigationFollowerSettings(character.RotationSpeed, character.MoveSpeed, character.RotationalSpeedWhenMoving), fallbackOldNavigationFollower ? this.navigationFollower : null, AiScriptsManager.Instance.GetDisablePoints(character), AiScriptsManager.Instance.GetDisabledGroups(character), AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationMeshWidgetRandomFactorFindPath), AiScriptsManager.Instance.GetBusyPoints(), AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationBusyPointWeight), calculateExitRotation, AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationFollowerPreRotationFactor));
+			NavigationFollower navigationFollower = NavigationFollower.FindPath(navigationGraph, transform.Value.Rotation, WorldManager.Instance.CalcScreenToGroundTransform() * transform.Value.Position, itemPosition.Value, new NavigationFollowerSettings(character.RotationSpeed, character.MoveSpeed, character.RotationalSpeedWhenMoving), fallbackOldNavigationFollower ? this.navigationFollower : null, AiScriptsManager.Instance.GetDisablePoints(character), AiScriptsManager.Instance.GetDisabledGroups(character), AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationMeshWidgetRandomFactorFindPath), AiScriptsManager.Instance.GetBusyPoints(), AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationBusyPointWeight), calculateExitRotation, AiScriptsManager.Instance.Settings.GetValue<float>(AiScriptsManager.Setting.NavigationFollowerPreRotationFactor));
 			if (navigationFollower == null)
 			{
 				return false;
