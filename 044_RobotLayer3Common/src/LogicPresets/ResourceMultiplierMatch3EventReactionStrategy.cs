@@ -191,7 +191,7 @@ namespace Robot.Layer3.Common.LogicPresets
 			};
 			// Loaded asynchronously; the fragment is appended to the current activity only once
 			// loading finishes.
-			Cyvinix.Core2.Common.Extensions.WidgetExtensions.LoadInGameAssetAsync(effectPath, appendGainedMultiplier, false, false, (Func<Cyvinix.Core2.Common.ActivitiesSystem.Fragment>)null, 0.2);
+			Cyvinix.Core2.Common.Extensions.WidgetExtensions.LoadInGameAssetAsync(effectPath, appendGainedMultiplier, false, false, null, 0.2);
 		}
 
 		/// <summary>

@@ -103,7 +103,7 @@ namespace Robot.Layer3.Common.Match3Game
 			C source;
 			// The fragment's own context is searched first; the game provider is the fallback, and
 			// only once an environment exists.
-			if ((object)(source = this.BaseFindContext(predicate, analyzedObjects)) != null)
+			if ((source = this.BaseFindContext(predicate, analyzedObjects)) != null)
 			{
 				return source;
 			}

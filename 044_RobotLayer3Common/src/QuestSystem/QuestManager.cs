@@ -333,7 +333,7 @@ To what number to round.")]
       public DegreeRoundingPeace(int rightBorder, int degreeRounding)
       {
         RightBorder = rightBorder;
-        DegreeRounding = (double)degreeRounding;
+        DegreeRounding = degreeRounding;
       }
     }
 

@@ -281,7 +281,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 				// Moving and still belongs to the current environment.
 				Vector2? nextPoint = navigationFollower?.GetNextPointPosition();
 				Matrix32 matrix = WorldManager.Instance.CalcGroundToScreenTransform();
-				Vector2? nextScreenPoint = ((!nextPoint.HasValue) ? ((Vector2?)null) : new Vector2?(nextPoint.GetValueOrDefault() * matrix));
+				Vector2? nextScreenPoint = ((!nextPoint.HasValue) ? null : new Vector2?(nextPoint.GetValueOrDefault() * matrix));
 				if (nextScreenPoint.HasValue && navigationFollower.State == NavigationFollower.StateType.Moving && appliedEnvironmentId == AiScriptsManager.Instance.EnvironmentId)
 				{
 					character.Move(new CharacterTransform(nextScreenPoint.Value, navigationFollower.Rotation), AiScriptsManager.Reason);

@@ -144,7 +144,7 @@ namespace Robot.Layer3.Common.World.AiScripts
 							interactions[interactionData] = new List<IStaticItem>();
 							// The cast truncates, so a small weight times a small multiplier can
 							// become 0 and the interaction then adds nothing.
-							totalInteractionsWeight += (int) ((float) interactionData.GetWeight() * multiplier);
+							totalInteractionsWeight += (int) (interactionData.GetWeight() * multiplier);
 						}
 
 						interactions[interactionData].Add(staticItem);
