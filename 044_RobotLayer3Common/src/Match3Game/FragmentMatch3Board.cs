@@ -722,7 +722,7 @@ namespace Robot.Layer3.Common.Match3Game
             {
                 failStateData = new FailStateData(
                     match3BoardContext,
-                    unchecked((Match3.Game.EndOfLimitsReason)0),
+                    Match3.Game.EndOfLimitsReason.Unknown,
                     (i, b) => { },
                     type => { },
                     () => { },
