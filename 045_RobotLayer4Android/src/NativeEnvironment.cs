@@ -27,10 +27,9 @@ namespace Robot.Layer4.Android
 			SolvelixAnalytics.GetSolvelixAnalyticConsumers();
 
 		/// <summary>
-		/// The cast gives the null argument a concrete delegate type, so the constructor overload
-		/// is chosen unambiguously; no extra key-value pairs are supplied.
+		/// No extra key-value pairs are supplied.
 		/// </summary>
 		ICrashReporter INativeEnvironment.GetCrashReporter() =>
-			new CrashlyticsReporter(true, (Func<IEnumerable<(string, string)>>)null);
+			new CrashlyticsReporter(true, null);
 	}
 }

@@ -52,7 +52,7 @@ namespace Robot.Layer4.Common
 			}
 
 			// The count is kept in shared storage, so it persists with the save.
-			int arg = ((AsyncStorage2<SharedStorage>)AsyncStorage2<SharedStorage>.Instance).Get<Storage>().WatchedNotEnoughQuestCurrencyCount;
+			int arg = AsyncStorage2<SharedStorage>.Instance.Get<Storage>().WatchedNotEnoughQuestCurrencyCount;
 			if (arg < this.Settings.GetValue<int>(Setting.TargetNotEnoughQuestCurrencyShowingCount))
 			{
 				ShowFragmentNotEnoughQuestCurrency();

@@ -755,7 +755,7 @@ namespace Robot.Layer4.Common {
 			};
 			// boosts_sum adds power-ups used in the level and pre-level boosters. For example, 2
 			// power-ups and 1 booster give 3. Per-type counts are added as boosts_<id> after it.
-			var boostsSumDataList = new List<(string, object)> { ("boosts_sum", (object)(levelPlaySummary.UsedPowerUpCollection.Sum(x => x.Value) + levelPlaySummary.UsedPrelevelBoostersCollection.Sum(x => x.Value)))};
+			var boostsSumDataList = new List<(string, object)> { ("boosts_sum", levelPlaySummary.UsedPowerUpCollection.Sum(x => x.Value) + levelPlaySummary.UsedPrelevelBoostersCollection.Sum(x => x.Value))};
 			foreach (var (tag, amount) in levelPlaySummary.UsedPrelevelBoostersCollection)
 			{
 				boostsSumDataList.Add(("boosts_"+tag, amount));

@@ -49,7 +49,7 @@ namespace Robot.Layer4.Common
 			// The current shared storage is prepared for sending before the copy is taken, so the
 			// copy includes that work.
 			CloudSaveManager.Instance.ProcessCurrentSharedStorageBeforeSend();
-			return (SharedStorage)((AsyncStorage2<SharedStorage>)AsyncStorage2<SharedStorage>.Instance).Clone();
+			return AsyncStorage2<SharedStorage>.Instance.Clone();
 		}
 	}
 }

@@ -61,7 +61,7 @@ namespace Robot.Layer4.Common
 			var totalUsedLevels = storage.TotalUsedLevels;
 			// With no active tournament or no generated levels the config stays null, and
 			// GetNextLevelNumber would then fail on a null config.
-			if ((object)CyvaNex.Common.Tournament.TournamentManager.Instance.ActiveTournament == null || currentLevels.Count == 0) {
+			if (CyvaNex.Common.Tournament.TournamentManager.Instance.ActiveTournament == null || currentLevels.Count == 0) {
 				return;
 			}
 			cityConfig = new Match3.Meta.CityConfig(new Match3.Meta.CityConfig.CityConfigData());
@@ -75,8 +75,8 @@ namespace Robot.Layer4.Common
 				// config.
 				var levelIndex = currentLevels[i] - 1;
 				cityConfig.AddLevel(mainLevels[levelIndex].Level);
-				((System.Collections.Generic.List<object>)cityConfig.Levels[totalUsedLevels + i].MetadataCollection)
-					.AddRange((System.Collections.Generic.List<object>)mainLevels[levelIndex].MetadataCollection);
+				cityConfig.Levels[totalUsedLevels + i].MetadataCollection
+					.AddRange(mainLevels[levelIndex].MetadataCollection);
 			}
 			cityConfig.Save(city);
 		}
