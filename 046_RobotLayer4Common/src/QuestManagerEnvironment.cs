@@ -52,8 +52,8 @@ namespace Robot.Layer4.Common
 			}
 
 			// The count is kept in shared storage, so it persists with the save.
-			int arg = AsyncStorage2<SharedStorage>.Instance.Get<Storage>().WatchedNotEnoughQuestCurrencyCount;
-			if (arg < this.Settings.GetValue<int>(Setting.TargetNotEnoughQuestCurrencyShowingCount))
+			int watchedCount = AsyncStorage2<SharedStorage>.Instance.Get<Storage>().WatchedNotEnoughQuestCurrencyCount;
+			if (watchedCount < this.Settings.GetValue<int>(Setting.TargetNotEnoughQuestCurrencyShowingCount))
 			{
 				ShowFragmentNotEnoughQuestCurrency();
 				// Counts only the capped showings, not the fallback one below.
