@@ -34,7 +34,7 @@ public class SolvelixTests
 	{
 		public SubscriptionHelper Changed { get; } = new BasicSubscriptionHelper("Authorization@SolvelixTests");
 		public bool IsReady => true;
-		public SharedStorage GetClonedStorageForNewSave() => (SharedStorage)((AsyncStorage2<SharedStorage>)SharedStorage.Instance).Clone();
+		public SharedStorage GetClonedStorageForNewSave() => SharedStorage.Instance.Clone();
 	}
 
 	/// <summary>The Android platform's purchase data: the store receipt goes to the server.</summary>
