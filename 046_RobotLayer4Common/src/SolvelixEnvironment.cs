@@ -14,7 +14,7 @@ namespace Robot.Layer4.Common
 		{
 			// Type 4 boxes add the amount, type 5 boxes set the total. Here a positive amount
 			// earns coins, a negative one spends the absolute value and zero does nothing.
-			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "Coins") ? ((Action)delegate
+			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "Coins") ? delegate
 			{
 				if (rawBox.Amount > 0)
 				{
@@ -24,8 +24,8 @@ namespace Robot.Layer4.Common
 				{
 					PlayerInventory.Instance.SpendSoftCurrency(rawBox.Amount.Abs());
 				}
-			}) : null));
-			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 5 && rawBox.Content == "Coins") ? ((Action)delegate
+			} : null));
+			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 5 && rawBox.Content == "Coins") ? delegate
 			{
 				// Moves coins to the sent total by the difference, e.g. 120 sent with 100 held
 				// earns 20.
@@ -38,12 +38,12 @@ namespace Robot.Layer4.Common
 				{
 					PlayerInventory.Instance.SpendSoftCurrency(difference.Abs());
 				}
-			}) : null));
-			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "InfinityLives") ? ((Action)delegate
+			} : null));
+			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "InfinityLives") ? delegate
 			{
 				PlayerHealth.Instance.AddInfinityHealthTime(rawBox.Amount, "ServerBox");
-			}) : null));
-			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 5 && rawBox.Content == "InfinityLives") ? ((Action)delegate
+			} : null));
+			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 5 && rawBox.Content == "InfinityLives") ? delegate
 			{
 				if (rawBox.Amount > 0)
 				{
@@ -57,15 +57,15 @@ namespace Robot.Layer4.Common
 					// A zero or negative target removes all remaining unlimited-lives time.
 					PlayerHealth.Instance.AddInfinityHealthTime(-PlayerHealth.Instance.InfinityHealthTime, "ServerBox");
 				}
-			}) : null));
+			} : null));
 			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "Level") ? delegate
 			{
 				match3MetaManagerCheatActions.ShiftProgress(rawBox.Amount);
-			} : ((rawBox.BoxTypeIndex == 5 && rawBox.Content == "Level") ? ((Action)delegate
+			} : ((rawBox.BoxTypeIndex == 5 && rawBox.Content == "Level") ? delegate
 			{
 				// The sent level is shifted down by two before it is stored as progress.
 				match3MetaManagerCheatActions.SetProgress(rawBox.Amount - 2);
-			}) : null)));
+			} : null)));
 			SolvelixServerBoxesManager.Instance.RegisterParser(new SolvelixServerBoxesManager.DelegatableBoxParser((SolvelixServerBoxesManager.RawServerBox rawBox) => (rawBox.BoxTypeIndex == 4 && rawBox.Content == "QuestCurrency") ? delegate
 			{
 				if (rawBox.Amount > 0)
@@ -77,7 +77,7 @@ namespace Robot.Layer4.Common
 				{
 					questManagerCheatActions.SpendQuestCurrency(rawBox.Amount.Abs(), "ServerBox");
 				}
-			} : ((rawBox.BoxTypeIndex == 5 && rawBox.Content == "QuestCurrency") ? ((Action)delegate
+			} : ((rawBox.BoxTypeIndex == 5 && rawBox.Content == "QuestCurrency") ? delegate
 			{
 				// Moves quest currency to the sent total; an equal value spends zero.
 				int difference = rawBox.Amount - QuestManager.Instance.QuestCurrency;
@@ -89,7 +89,7 @@ namespace Robot.Layer4.Common
 				{
 					questManagerCheatActions.SpendQuestCurrency(difference.Abs(), "ServerBox");
 				}
-			}) : null)));
+			} : null)));
 		}
 	}
 }
