@@ -254,59 +254,59 @@ namespace Cyvinix.Core1.Common.NavigationSystem
 			var distanceInSectors = 1;
 			var iteratedAllSectors = true;
 			lock (this) {
-			while (iteratedAllSectors) {
-				if (point != null) {
-					iteratedAllSectors = false;
-				}
+				while (iteratedAllSectors) {
+					if (point != null) {
+						iteratedAllSectors = false;
+					}
 
-				List<(int, int)> sectorsIndex = new List<(int, int)>();
-				int indexLeftTop = (int)((position.X - leftTopPosition.X) / SectorSize);
-				int indexRightBottom = (int)((position.Y - leftTopPosition.Y) / SectorSize);
-				for (var fromDistanceX = -distanceInSectors; fromDistanceX <= distanceInSectors; fromDistanceX++) {
-					for (var fromDistanceY = -distanceInSectors; fromDistanceY <= distanceInSectors; fromDistanceY++) {
-						if (indexLeftTop + fromDistanceX >= 0 && indexRightBottom + fromDistanceY >= 0
-							&& indexLeftTop + fromDistanceX < wightSectors && indexRightBottom + fromDistanceY < heightSectors) {
-							// Beyond the first ring, every cell but the centre is searched again.
-							// This repeats work but does not change the result.
-							if (fromDistanceX != 0 || fromDistanceY != 0 || distanceInSectors <= 1) {
-								sectorsIndex.Add((indexLeftTop + fromDistanceX, indexRightBottom + fromDistanceY));
+					List<(int, int)> sectorsIndex = new List<(int, int)>();
+					int indexLeftTop = (int)((position.X - leftTopPosition.X) / SectorSize);
+					int indexRightBottom = (int)((position.Y - leftTopPosition.Y) / SectorSize);
+					for (var fromDistanceX = -distanceInSectors; fromDistanceX <= distanceInSectors; fromDistanceX++) {
+						for (var fromDistanceY = -distanceInSectors; fromDistanceY <= distanceInSectors; fromDistanceY++) {
+							if (indexLeftTop + fromDistanceX >= 0 && indexRightBottom + fromDistanceY >= 0
+								&& indexLeftTop + fromDistanceX < wightSectors && indexRightBottom + fromDistanceY < heightSectors) {
+								// Beyond the first ring, every cell but the centre is searched again.
+								// This repeats work but does not change the result.
+								if (fromDistanceX != 0 || fromDistanceY != 0 || distanceInSectors <= 1) {
+									sectorsIndex.Add((indexLeftTop + fromDistanceX, indexRightBottom + fromDistanceY));
+								}
 							}
 						}
 					}
-				}
 
-				foreach (var sectorIndex in sectorsIndex) {
-					var currentSector = sectors[sectorIndex.Item1, sectorIndex.Item2];
-					if (currentSector != null) {
-						var currentPoints = currentSector.Points;
-						if (currentPoints != null) {
-							foreach (var node in currentPoints) {
-								if (hashDisabledPoints != null && hashDisabledPoints.Contains(node.Id)) {
-									continue;
+					foreach (var sectorIndex in sectorsIndex) {
+						var currentSector = sectors[sectorIndex.Item1, sectorIndex.Item2];
+						if (currentSector != null) {
+							var currentPoints = currentSector.Points;
+							if (currentPoints != null) {
+								foreach (var node in currentPoints) {
+									if (hashDisabledPoints != null && hashDisabledPoints.Contains(node.Id)) {
+										continue;
+									}
+									if (hashDisabledGroups != null && hashDisabledGroups.Contains(node.GroupId)) {
+										continue;
+									}
+									if (!((INavigationPoint)node).IsActive) {
+										continue;
+									}
+									var subtractDistance = (position - node.Position).Length;
+									if (distance < subtractDistance) {
+										continue;
+									}
+									distance = subtractDistance;
+									point = node;
 								}
-								if (hashDisabledGroups != null && hashDisabledGroups.Contains(node.GroupId)) {
-									continue;
-								}
-								if (!((INavigationPoint)node).IsActive) {
-									continue;
-								}
-								var subtractDistance = (position - node.Position).Length;
-								if (distance < subtractDistance) {
-									continue;
-								}
-								distance = subtractDistance;
-								point = node;
 							}
 						}
 					}
+					distanceInSectors++;
+					// Stops once the ring is certainly wider than the whole grid, so an empty or fully
+					// disabled graph still ends.
+					if (distanceInSectors > Math.Abs(indexLeftTop) + Math.Abs(indexRightBottom) + wightSectors + heightSectors) {
+						break;
+					}
 				}
-				distanceInSectors++;
-				// Stops once the ring is certainly wider than the whole grid, so an empty or fully
-				// disabled graph still ends.
-				if (distanceInSectors > Math.Abs(indexLeftTop) + Math.Abs(indexRightBottom) + wightSectors + heightSectors) {
-					break;
-				}
-			}
 			}
 			return point;
 		}
