@@ -164,26 +164,11 @@ public class SolvelixTests
 		Assert.False(started);
 	}
 
-	/// <summary>The device's sessions, which the game's clock follows.</summary>
-	private class Sessions : Cyvinix.Core1.Common.Native.INativeEnvironment
-	{
-		public event Action LowMemoryRisen;
-		public event Action SessionBegan;
-		public event Action SessionEnded;
-		public void OnInitializing() { }
-		public string ProcessBundleShortNameToPlatformDependent(string bundleShortName) => bundleShortName;
-		public bool TryGetResourceAssembly(out string assemblyName) => (assemblyName = null) != null;
-		public long GetProcessSystemMemoryUsageBytes() => 0;
-		public Stream GetBuiltInSettingsFileStream() => null;
-		public bool CheckBundleIsBuiltIn(string bundleId, out string path, out string assemblyName) => (path = assemblyName = null) != null;
-		public Cyvinix.Core1.Common.StorageManagement.StorageManager.INativeEnvironment CreateStorageManagerNativeEnvironment() => null;
-	}
-
 	[Fact]
 	public void RegistrationTheServerRefusesWithoutDetailsIsAnsweredAsFailed()
 	{
 		if (Cyvinix.Core1.Common.Native.NativeEnvironment.Instance == null)
-			Cyvinix.Core1.Common.Native.NativeEnvironment.Initialize(new Sessions());
+			Cyvinix.Core1.Common.Native.NativeEnvironment.Initialize(new global::Device());
 		// The server runs no contest of this id and refuses with no payload.
 		ITournamentService service = new SolvelixTournamentService("Weekly");
 		ITournamentService.RegistrationResult result = null;
