@@ -52,7 +52,7 @@ public class NetworkTests
 			"/echo" => ctx.Request.HttpMethod + " " + new StreamReader(ctx.Request.InputStream).ReadToEnd(),
 			"/500" => "boom",
 			"/text" => "abc",
-			"/file" => "file body",
+			"/file" or "/broken" => "file body",
 			_ => "ok " + hit,
 		};
 		ctx.Response.StatusCode = path == "/500" ? 500 : path == "/flaky" && hit == 1 ? 503 : 200;
@@ -61,6 +61,12 @@ public class NetworkTests
 		try {
 			var bytes = Encoding.UTF8.GetBytes(body);
 			ctx.Response.ContentLength64 = bytes.Length;
+			if (path == "/broken" && ctx.Request.HttpMethod == "GET" && hit == 1) {
+				// The first body breaks off after four of its nine bytes.
+				await ctx.Response.OutputStream.WriteAsync(bytes, 0, 4);
+				ctx.Response.Abort();
+				return;
+			}
 			if (ctx.Request.HttpMethod != "HEAD")
 				await ctx.Response.OutputStream.WriteAsync(bytes);
 			ctx.Response.Close();
@@ -150,6 +156,19 @@ public class NetworkTests
 		var request = await Done(NetworkManager.Instance.ExecuteRequest(action, new StringResponseHandler(), NoBatch()));
 
 		Assert.Equal(resultPath, request.Response);
+		Assert.Equal("file body", File.ReadAllText(resultPath));
+	}
+
+	[Fact]
+	public async Task FileDownloadSucceedsAgainAfterTheConnectionBreaksMidBody()
+	{
+		var resultPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "file.bin");
+
+		var broken = await Done(NetworkManager.Instance.ExecuteRequest(new FileDownloadHttpRequestAction(new Uri(Url + "broken"), false, resultPath), new StringResponseHandler(), NoBatch()));
+		Assert.NotNull(broken.Error);
+		var request = await Done(NetworkManager.Instance.ExecuteRequest(new FileDownloadHttpRequestAction(new Uri(Url + "broken"), false, resultPath), new StringResponseHandler(), NoBatch()));
+
+		Assert.Null(request.Error);
 		Assert.Equal("file body", File.ReadAllText(resultPath));
 	}
 }
