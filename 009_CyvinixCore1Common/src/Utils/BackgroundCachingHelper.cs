@@ -228,9 +228,8 @@ namespace Cyvinix.Core1.Common.Utils
 					Thread.Yield();
 				}
 				subscription.Unsubscribe();
-				// The background thread has already run the post action for this result, so this
-				// does nothing further.
-				cachedData.ConsumePreloadingAction();
+				// The wait ends only once the background thread has run the post action for this
+				// result.
 			}
 			else
 			{
