@@ -134,7 +134,7 @@ namespace Match3.Game
 				res = singleCachedLogicBoard;
 				// The slot is compared by LevelInfo reference only, not by Hash, so edits to the
 				// same LevelInfo are not detected here.
-				if (cloneIt || levelInfoForSingleCachedLogicBoard != levelInfo || !(singleCachedLogicBoard is TBoard))
+				if (cloneIt || !HasBoard<TBoard>(levelInfo))
 				{
 					res = LoadLogicBoard(levelInfo, version, createAfterLoad, resType);
 					if (!cloneIt)
