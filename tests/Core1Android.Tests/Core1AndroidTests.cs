@@ -45,4 +45,19 @@ public class Core1AndroidTests
 			File.Delete(path);
 		}
 	}
+
+	[Fact]
+	public void OccupyingAShorterFileKeepsItsContent()
+	{
+		var storage = Create("BuildInSettings.json").CreateStorageManagerNativeEnvironment();
+		var path = Path.Combine(Path.GetTempPath(), $"core1android-{Guid.NewGuid():N}");
+		try {
+			File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+			Assert.True(storage.TryOccupyFileSync(path, 10, 3, out var stream));
+			stream.Dispose();
+			Assert.Equal(new byte[] { 1, 2, 3, 0, 0, 0, 0, 0, 0, 0 }, File.ReadAllBytes(path));
+		} finally {
+			File.Delete(path);
+		}
+	}
 }
