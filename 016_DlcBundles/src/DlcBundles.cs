@@ -592,7 +592,8 @@ namespace DlcBundles
 			// size reaching it and the last patch used. A set serves as the queue, so a version
 			// already waiting is not queued twice, and the next version taken is whatever the set
 			// enumerates first. Versions above ActualVersion are still relaxed but never expanded.
-			for (var queue = new HashSet<int> { fromVersion ?? graph.Keys.Min() }; queue.Count > 0;) {
+			var start = fromVersion ?? graph.Keys.Min();
+			for (var queue = new HashSet<int> { start }; queue.Count > 0;) {
 				var current = queue.First();
 				var res = graph[current];
 				foreach (var e in res.Edges) {
@@ -604,15 +605,16 @@ namespace DlcBundles
 					// Example: patches 1->2 (size 10), 2->3 (size 5) and 1->3 (size 20) give
 					// version 3 a cost of 15 through version 2, so the chain 1->2->3 is kept over
 					// the 20-byte direct patch.
+					// The start version costs nothing, so no patch back to it is recorded.
 					var length = (res.Result?.length ?? 0) + e.Info.Size;
-					if (targetRes.Result == null || targetRes.Result.Value.length > length) {
+					if (target != start && (targetRes.Result == null || targetRes.Result.Value.length > length)) {
 						targetRes.Result = (length, e.Info);
-					}
 
-					// A version reached again by a cheaper route is queued again, so later patches
-					// are re-relaxed from its new cost.
-					if (target <= bundleInfo.ActualVersion) {
-						queue.Add(target);
+						// Only a version reached first or again by a cheaper route is queued, so later
+						// patches are re-relaxed from its new cost.
+						if (target <= bundleInfo.ActualVersion) {
+							queue.Add(target);
+						}
 					}
 				}
 				queue.Remove(current);

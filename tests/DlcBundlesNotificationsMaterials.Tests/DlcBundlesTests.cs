@@ -126,5 +126,11 @@ public class DlcBundlesTests
 		Assert.Equal(new[] { "1-2", "2-3" }, Utils.GetPatches(info, 1).ConvertAll(p => p.Path));
 		Assert.Equal(new[] { "2-3" }, Utils.GetPatches(info, 2).ConvertAll(p => p.Path));
 		Assert.Empty(Utils.GetPatches(new BundleInfo()));
+
+		// A downgrade patch back to an older version closes a cycle; the search still ends.
+		info.Patches.Add(new BundleInfo.PatchInfo { BaseVersion = 3, CurrentVersion = 1, Size = 8, Path = "3-1" });
+		var search = System.Threading.Tasks.Task.Run(() => Utils.GetPatches(info, 1));
+		Assert.True(search.Wait(5000));
+		Assert.Equal(new[] { "1-2", "2-3" }, search.Result.ConvertAll(p => p.Path));
 	}
 }
