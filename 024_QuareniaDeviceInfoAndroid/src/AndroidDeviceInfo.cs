@@ -108,11 +108,10 @@ namespace Quarenia.DeviceInfo.Android
                     // All android devices have 'cat' command so we can gather information from the file system.
                     using (var process = new Java.Lang.ProcessBuilder(new[] { "/system/bin/cat", filePath }).Start())
                     {
-                        // Output is parsed only while the process still reports itself alive. A
+                        // The output is read to its end, however soon the process exits. A
                         // file that fails to parse leaves this core's value at 0, so it cannot
                         // raise the maximum.
-                        if (process.IsAlive &&
-                            ulong.TryParse(new StreamReader(process.InputStream).ReadToEnd(), out corMaxFrequency) &&
+                        if (ulong.TryParse(new StreamReader(process.InputStream).ReadToEnd(), out corMaxFrequency) &&
                             corMaxFrequency > maxFrequency)
                         {
                             maxFrequency = corMaxFrequency;
