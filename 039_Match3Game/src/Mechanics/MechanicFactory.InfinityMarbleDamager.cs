@@ -45,7 +45,7 @@ namespace Match3.Game.Mechanics
 						// Damage this damager creates is applied back to each of its own parts as
 						// it is raised.
 						DamageCreated += part.ExcludeDamage;
-						RegisterPart(part);
+						RegisterPart(part, new IntVector2(column, row));
 					}
 				}
 			}

@@ -501,10 +501,7 @@ namespace Match3.Game.Mechanics
 						// Damage that this damager creates is applied to its own parts through
 						// ExcludeDamage.
 						base.DamageCreated += part.ExcludeDamage;
-						// No offset is given, so every part is registered under the default
-						// offset. Because Dictionary.Add rejects duplicate keys, a size larger
-						// than one cell would fail here.
-						RegisterPart(part);
+						RegisterPart(part, new IntVector2(x, y));
 					}
 				}
 			}
