@@ -497,9 +497,9 @@ namespace Match3.Game
 				Match3GlobalEnvironment.Instance.BonusConfig.DiscoBallSettings.Default.SingleDamageFromAllSpawned;
 
 			// Unless disco ball single damage is on, flash damage is tagged with the dying item's
-			// kind, so each color counts as a separate flash source. This reads cell.Item before
-			// the null check below.
-			if (!isDiscoBallSingleDamage && DamageReason.IsFromFlash(damageReason))
+			// kind, so each color counts as a separate flash source. A cell without an item keeps
+			// the damage as it is.
+			if (!isDiscoBallSingleDamage && cell.Item != null && DamageReason.IsFromFlash(damageReason))
 			{
 				damageReason = DamageReason.FromFlash(cell.Item.kind);
 			}
