@@ -77,6 +77,11 @@ namespace Match3.Game
 						SetupContent(skipLegacyCellContent: true);
 						return true;
 					} else {
+						// A mechanic absorbed earlier in this loop is put back as it was, so the
+						// failed setup adds nothing.
+						if (result) {
+							TryRemoveMechanic(position);
+						}
 						return false;
 					}
 				}
