@@ -246,12 +246,13 @@ namespace Match3.Game.Common.Components.PowerUps
 		private void DeactivateHighlight()
 		{
 			// Runs the stop marker, then disposes the effect once the default animation has surely
-			// stopped.
-			selectionEffect?.RunAnimation(uniqueSettings.HighlightStopMarkerId);
-			selectionEffect?.DefaultAnimation.ScheduleAssuredStopped(() =>
+			// stopped. The field is cleared at once, so a highlight started meanwhile is kept.
+			var effect = selectionEffect;
+			selectionEffect = null;
+			effect?.RunAnimation(uniqueSettings.HighlightStopMarkerId);
+			effect?.DefaultAnimation.ScheduleAssuredStopped(() =>
 			{
-				selectionEffect?.UnlinkAndDispose();
-				selectionEffect = null;
+				effect.UnlinkAndDispose();
 			}, true);
 		}
 	}
