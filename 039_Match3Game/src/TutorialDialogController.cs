@@ -178,12 +178,12 @@ namespace Match3.Game
 			bool button = ((td.BoardCellsMaskFunc == null) && !td.HideGotItButton) || td.ShowGotItButton;
 			if (button) {
 				Root.TryRunAnimation("Button", "BubbleOptions");
+			} else {
+				Root.TryRunAnimation("Text", "BubbleOptions");
 				var btn = Root.TryFind<Widget>("BtnClose");
 				if (btn != null) {
 					btn.Visible = false;
 				}
-			} else {
-				Root.TryRunAnimation("Text", "BubbleOptions");
 			}
 
 			{
