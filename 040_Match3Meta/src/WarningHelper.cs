@@ -389,10 +389,10 @@ namespace Match3.Meta
 					}
 					foreach (SpawnerData entry in extra.Entries)
 					{
-						// Entries whose spawn kind is not an item are treated like cornerstone
-						// entries. An advanced one-shot entry only counts as a finite source; any
-						// other entry is an infinite source and ends the search.
-						if (!entry.SpawnKind.TryGetItem(out var itemKind) || itemKind == ItemKind.ItemCornerstoneKind)
+						// Only cornerstone entries count. An advanced one-shot entry only counts
+						// as a finite source; any other entry is an infinite source and ends the
+						// search.
+						if (entry.SpawnKind.TryGetItem(out var itemKind) && itemKind == ItemKind.ItemCornerstoneKind)
 						{
 							if (entry.IsAdvanced && entry.IsOnce)
 							{

@@ -1,6 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Lime;
 using Match3.Game;
+using Match3.Game.Common.Extra;
+using Match3.Meta;
 using Xunit;
 
 namespace Match3.Tests
@@ -24,6 +29,22 @@ namespace Match3.Tests
 				new[] { (GoalType.Score, 500), (GoalType.Drop, 3), (BoardGoal.GetGoalType(ItemKind.ItemMarble3), 12) },
 				goals.Select(g => (g.Type, g.Target)));
 			Assert.Equal(20, info.turnLimit);
+		}
+
+		[Fact]
+		public void ADropLevelWhoseOnlySpawnerSpawnsTrashIsWarnedToHaveNoCornerstoneSource()
+		{
+			TestEnvironment.Install();
+			var levels = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), $"match3goals-{Guid.NewGuid():N}")).FullName;
+			CfgManager.ResetConfigsDirectories(levels, levels);
+			var id = new LevelIdentifier(Guid.NewGuid());
+			var spawner = CellExtraManager.FormatJsonExtra(IntVector2.Zero, new List<ICellExtraData> { new SpawnerExtra(new[] { new SpawnerData("Trash") }) });
+			File.WriteAllText(Path.Combine(levels, id.GetFilename()),
+				"Tier 1\n" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "GoalsLevel.txt")).TrimEnd() + "\n" + spawner + "\n");
+
+			var warnings = WarningHelper.GetWarnings(new[] { new WarningHelper.LevelDescription { Identifier = id, Order = 1 } });
+
+			Assert.Contains(warnings.Values.SelectMany(w => w), w => w.WarningMessage == "Has no cornerstone source");
 		}
 	}
 }
