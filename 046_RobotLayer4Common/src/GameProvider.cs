@@ -236,6 +236,11 @@ namespace Robot.Layer4.Common
 
 		protected override bool OnSpendOnFirstMove(Match3StartParameters startParameters)
 		{
+			// Every booster is checked before anything is charged, so a first move refused for a
+			// booster out of stock keeps the life and the other boosters.
+			if (startParameters.EnumerateActivatedBoosters().Any(booster => PlayerInventory.Instance.GetPrelevelBoosterItem(booster) is var item && (item.Count < 1 || !item.Available))) {
+				return false;
+			}
 			// A level with no custom meta still spends health. Only an explicit IsSpendsHealth of
 			// false skips the charge.
 			if (MetaLevelInfo.FindMetaOrDefault<Match3CustomMeta>()?.IsSpendsHealth ?? true) {
@@ -248,8 +253,7 @@ namespace Robot.Layer4.Common
 				lifeTransition = lifeConsumption.TryCreateHealthTransition();
 			}
 
-			// Boosters are charged one at a time. A failure part-way returns false without
-			// refunding boosters already consumed, or the life.
+			// Boosters are charged one at a time; all of them were checked in stock above.
 			foreach(var booster in startParameters.EnumerateActivatedBoosters())
 			{
 				if(!PlayerInventory.Instance.ConsumeBooster(booster, 1))

@@ -157,6 +157,34 @@ public class PrelevelBoosterTests
 	}
 
 	[Fact]
+	public void ABoosterGoneFromStockBeforeTheFirstMoveRefusesItAndTakesNoLife()
+	{
+		// The booster is bought, picked and placed on the board as above.
+		var window = StartWindow();
+		PlayerInventory.Instance.EarnSoftCurrency(Price, 0);
+		Assert.Equal((true, false), Purchase(window));
+		((IMatch3PrelevelBoosterItemsContext)window).SetSelected(Booster(), true);
+		Toolbox.LogicRng = new Random(1);
+		Play(window);
+		Assert.True(GameRun.Until(() => Activity() is ActivityMatch3 && Match3Manager.Instance.CurrentState == Match3Manager.State.PrePlay));
+		var board = LevelTests.Board();
+		var controller = LevelTests.Controller();
+		var cells = LevelTests.Cells(board);
+		IntVector2[] Bombs() => cells.Where(cell => board[cell.X, cell.Y].Item?.kind == ItemKind.AreaBomb).ToArray();
+		Assert.True(GameRun.Until(() => Bombs().Length == 1 && controller.IsIdle()));
+		var lives = PlayerHealth.Instance.CalculateHealth(false);
+
+		// The picked booster is spent before the first move: the first move is refused, and the
+		// life it would take is kept.
+		Assert.True(PlayerInventory.Instance.ConsumeBooster(Booster(), Owned()));
+		var bomb = Bombs().Single();
+		GameRun.Swipe(board, bomb, cells.Contains(bomb + IntVector2.Down) ? bomb + IntVector2.Down : bomb + IntVector2.Up);
+		Assert.True(GameRun.Until(() => Match3Manager.Instance.CurrentState == Match3Manager.State.None));
+		Assert.Equal(lives, PlayerHealth.Instance.CalculateHealth(false));
+		LevelTests.LeaveForTheWorld();
+	}
+
+	[Fact]
 	public void WithTooLittleSoftCurrencyTheBoosterIsNotBought()
 	{
 		var window = StartWindow();
