@@ -661,9 +661,12 @@ namespace Robot.Layer3.Common.World.AiScripts
 			{
 				OnStoppingPattern.RaiseStoppingRecursive(interactionSceneWidget);
 				interactionSceneWidget.Unlink();
-				// This re-subscribes ProcessState on the unlinked widget. Cached widgets
-				// (CachePolicy.Singleton) may be reused later.
-				interactionSceneWidget.SubscribeAnimationStopped(interactionSceneWidget.DefaultRuntimeAnimationId, stateHelper.ProcessState);
+				// ProcessState is taken off the unlinked widget's stopped callbacks: cached widgets
+				// (CachePolicy.Singleton) may be reused later by another controller.
+				if (interactionSceneWidget.Animations.TryFind(interactionSceneWidget.DefaultRuntimeAnimationId, out var animation))
+				{
+					animation.AssuredStopped -= stateHelper.ProcessState;
+				}
 			}
 			interactionSceneWidget = null;
 		}
