@@ -262,14 +262,13 @@ namespace Robot.Layer3.Common.Fragments.Match3
 
 			foreach (Match3GoalItem goalItem in gameProvider.LevelInfo.Goals.GetItems())
 			{
-				// One widget per goal; with several holders the same widget is added to each in
-				// turn.
-				var goalItemWidget = Match3GoalItemWidget.Create();
+				// One widget per goal and holder, as a widget has only one parent.
 				foreach (Widget goalsHolder in goalsHolderReferenceHelper.EnumerateReferencedInstances())
 				{
+					var goalItemWidget = Match3GoalItemWidget.Create();
 					goalsHolder.AddNode(goalItemWidget);
+					goalItemWidget.SetGoalItem(goalItem);
 				}
-				goalItemWidget.SetGoalItem(goalItem);
 			}
 		}
 
