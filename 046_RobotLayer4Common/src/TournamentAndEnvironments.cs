@@ -266,7 +266,11 @@ namespace Robot.Layer4.Common
 		CyvaNex.Common.LevelDifficultyEvent.LevelDifficultyMeta CyvaNex.Common.LevelDifficultyEvent.ILevelDifficultyMetaProvider.CurrentMeta {
 			get {
 				var levelManager = TournamentEventLevelManager.Instance;
-				// Returns null when no preview exists for the next level number.
+				// Returns null when the tournament city has no config (no active tournament or no
+				// generated levels) or no preview exists for the next level number.
+				if (Match3.Meta.CityManager.GetConfig(levelManager.City) == null) {
+					return null;
+				}
 				return Robot.Layer3.Common.Match3Meta.Match3MetaManager.Instance
 					.GetLevelPreview(levelManager.City, levelManager.GetNextLevelNumber())
 					?.FindMetaOrDefault<CyvaNex.Common.LevelDifficultyEvent.LevelDifficultyMeta>();
