@@ -6,6 +6,7 @@ using Task = System.Threading.Tasks.Task;
 using Cyvinix.Core1.Common.BundleManager;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.EntitiesLists;
+using Cyvinix.Core1.Common.PrefixTrees;
 using Cyvinix.Core1.Common.SettingsProvider;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core1.Common.Yuzu;
@@ -13,6 +14,7 @@ using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Cyvinix.Core2.Common.TransitionalView;
 using CyvaNex.Common.InAppPurchase;
+using CyvaNex.Common.ProfanityFilter;
 using CyvaNex.Common.ShopSystem;
 using CyvaNex.Common.WinStreakEvent;
 using Lime;
@@ -195,5 +197,27 @@ public class CyvaNexBTests
 		provider.ConsumeReward(typeof(ShopManager.ShopPurchaseConsumerId), null, null).Apply();
 		Assert.Equal(100, PlayerInventory.Instance.SoftCurrency);
 		Assert.Single(ShopManager.Instance.GetBundlePurchasingItem(starterPack).PurchaseDates);
+	}
+
+	[Fact]
+	public void TheProfanityFilterAnswersOnceItsDictionariesHaveLoaded()
+	{
+		// The five word and symbol lists the description names, empty.
+		var folder = Path.Combine(TestGame.Folder, "Profanity");
+		Directory.CreateDirectory(Path.Combine(folder, "Group_ProfanityFilter", "Master"));
+		foreach (var name in new[] { "BlackWords", "BlackWordsStrictly", "WhiteWords", "BlackSymbols", "WhiteSymbols" }) {
+			Assert.True(new PatriciaVoidTrie().TrySerializeToFile(Path.Combine(folder, "Group_ProfanityFilter", "Master", name + "Dictionary.bin")));
+		}
+		((AggregateAssetBundle)AssetBundle.Current).Attach(new UnpackedAssetBundle(folder));
+		ProfanityFilterManager.Activate("Group_ProfanityFilter/Master/ProfanityFilterDescription");
+
+		(string value, bool hasChanged)? result = null;
+		ProfanityFilterManager.Instance.TryFilterText("hello there", "***", "*", done => result = done);
+		// The lists load in the background and are handed over on the game's frames.
+		for (var i = 0; i < 100 && result == null; i++) {
+			TestGame.Frame();
+			System.Threading.Thread.Sleep(20);
+		}
+		Assert.Equal(("hello there", false), result);
 	}
 }

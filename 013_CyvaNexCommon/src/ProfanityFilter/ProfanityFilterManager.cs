@@ -101,7 +101,7 @@ namespace CyvaNex.Common.ProfanityFilter {
 
 		/// <summary>
 		/// All five loads start together and complete in any order; each completion re-runs
-		/// OnProcessState.
+		/// OnProcessState. Every change of state is told to StateChanged subscribers.
 		/// </summary>
 		private void OnStateChanged(StateType newValue, StateType oldValue) {
 			if (newValue == StateType.Initializing) {
@@ -111,6 +111,8 @@ namespace CyvaNex.Common.ProfanityFilter {
 				LoadPrefixTrieFromAssetBundle(this.description.BlackSymbolsDictionaryPath, this.OnBlackSymbolsTrieLoadingDone);
 				LoadPrefixTrieFromAssetBundle(this.description.WhiteSymbolsDictionaryPath, this.OnWhiteSymbolsTrieLoadingDone);
 			}
+
+			this.StateChanged.Notify();
 		}
 
 		private void OnProcessState() {
