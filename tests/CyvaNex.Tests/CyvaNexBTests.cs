@@ -16,6 +16,7 @@ using Cyvinix.Core2.Common.TransitionalView;
 using CyvaNex.Common.InAppPurchase;
 using CyvaNex.Common.ProfanityFilter;
 using CyvaNex.Common.ShopSystem;
+using CyvaNex.Common.UpdateManager;
 using CyvaNex.Common.WinStreakEvent;
 using Lime;
 using Plugin.InAppBilling;
@@ -115,6 +116,13 @@ public class CyvaNexBTests
 		void PlayerHealth.IEventsConsumer.OnInfinityHealthTimeAdded(double seconds, string reasonTag) { }
 	}
 
+	/// <summary>The update notices' windows, which the test does not open.</summary>
+	private class UpdateWindows : IUpdateManagerEnvironment
+	{
+		public (string ConfigName, int Fallback) HasUpdateWindowInfo => (null, 0);
+		public (string ConfigName, int Fallback) ForcedUpdateWindowInfo => (null, 0);
+	}
+
 	/// <summary>
 	/// The shared test game with the part's Data folder added to its assets and the transitions
 	/// the events read; the events are activated once, as the game does.
@@ -152,6 +160,15 @@ public class CyvaNexBTests
 			await Task.Delay(20);
 		}
 		Assert.True(condition());
+	}
+
+	/// <summary>A folder of files the test adds to the game's assets.</summary>
+	private static string AssetsFolder(string name, string subfolder)
+	{
+		var folder = Path.Combine(TestGame.Folder, name);
+		Directory.CreateDirectory(Path.Combine(folder, subfolder));
+		((AggregateAssetBundle)AssetBundle.Current).Attach(new UnpackedAssetBundle(folder));
+		return Path.Combine(folder, subfolder);
 	}
 
 	private static int WinStreakLevel => WinStreakEventManager.Instance.GetItem().Level;
@@ -203,12 +220,10 @@ public class CyvaNexBTests
 	public void TheProfanityFilterAnswersOnceItsDictionariesHaveLoaded()
 	{
 		// The five word and symbol lists the description names, empty.
-		var folder = Path.Combine(TestGame.Folder, "Profanity");
-		Directory.CreateDirectory(Path.Combine(folder, "Group_ProfanityFilter", "Master"));
+		var folder = AssetsFolder("Profanity", "Group_ProfanityFilter/Master");
 		foreach (var name in new[] { "BlackWords", "BlackWordsStrictly", "WhiteWords", "BlackSymbols", "WhiteSymbols" }) {
-			Assert.True(new PatriciaVoidTrie().TrySerializeToFile(Path.Combine(folder, "Group_ProfanityFilter", "Master", name + "Dictionary.bin")));
+			Assert.True(new PatriciaVoidTrie().TrySerializeToFile(Path.Combine(folder, name + "Dictionary.bin")));
 		}
-		((AggregateAssetBundle)AssetBundle.Current).Attach(new UnpackedAssetBundle(folder));
 		ProfanityFilterManager.Activate("Group_ProfanityFilter/Master/ProfanityFilterDescription");
 
 		(string value, bool hasChanged)? result = null;
@@ -219,5 +234,26 @@ public class CyvaNexBTests
 			System.Threading.Thread.Sleep(20);
 		}
 		Assert.Equal(("hello there", false), result);
+	}
+
+	[Fact]
+	public void ViewingTheUpdateNoticeTellsTheWaitForTheNextOneToStartAgain()
+	{
+		// Conditions as the settings file holds them: the notice may be shown, a forced update may not.
+		const string conditions = "{{ \"class\": \"Cyvinix.Core1.Common.Conditions.AvailabilityConditions, 009_CyvinixCore1Common\", \"Or\": [{0}] }}";
+		File.WriteAllText(Path.Combine(AssetsFolder("Update", "Update"), "UpdateSettings.json"), "{ \"HasUpdate\": true, \"ForcedUpdate\": false, " +
+			"\"HasUpdateConditions\": " + string.Format(conditions, "{ \"And\": [ { \"class\": \"Cyvinix.Core1.Common.Conditions.ConditionAlways, 009_CyvinixCore1Common\" } ] }") +
+			", \"ForcedUpdateConditions\": " + string.Format(conditions, "") + " }");
+		UpdateManager.Activate(new UpdateWindows(), new SettingsProvider<UpdateManager.Settings>("Update/UpdateSettings.json", PersistenceLibrary.ForSettings, false), 0);
+		var changes = 0;
+		new ConditionTimePassedSinceLastWatchedUpdate().Subscribe(out var due, () => changes++);
+		Assert.True(due.Check(out _, out _));
+
+		// The player is shown the update notice; the next one waits a day from now.
+		IRewardsProvider provider = UpdateManager.Instance;
+		var before = changes;
+		provider.ConsumeReward(typeof(UpdateManager.UpdateInfoConsumerId), null, null).NotifyPresented();
+		Assert.True(changes > before);
+		Assert.False(due.Check(out _, out _));
 	}
 }

@@ -108,9 +108,9 @@ namespace CyvaNex.Common.UpdateManager {
 			environment.ForcedUpdateWindowInfo.Item1.LoadOrDefault<Fragment>(() => new Fragment(environment.ForcedUpdateWindowInfo.Item2));
 
 		private void Initialize() {
-			// Storage changes refresh the state so conditions depending on the last-watched date
-			// are re-evaluated.
-			AsyncStorage2.Instance.DataChanged.Subscribe(ref environmentSubscription, typeof(Storage), _ => { fillStateHelper.ModelChangedForSubscription(); });
+			// Storage changes refresh the state and notify, so conditions depending on the
+			// last-watched date are re-evaluated.
+			AsyncStorage2.Instance.DataChanged.Subscribe(ref environmentSubscription, typeof(Storage), _ => { fillStateHelper.ModelChangedForSubscription(); Changed.Notify(); });
 
 			hasUpdateConditions.Subscribe(out hasUpdateConditionsSubscription, Changed.Notify);
 			forcedUpdateConditions.Subscribe(out forcedUpdateConditionsSubscription, Changed.Notify);
