@@ -4,10 +4,12 @@ using CyvaNex.Common.Authorization;
 using CyvaNex.Common.GDPR;
 using CyvaNex.Common.Google.Authorization;
 using CyvaNex.Common.InGamePurchaseSystem;
+using CyvaNex.Common.InPlaceReward;
 using Cyvinix.Core1.Common.Conditions;
 using Cyvinix.Core1.Common.EntitiesLists;
 using Cyvinix.Core1.Common.Utils;
 using Cyvinix.Core2.Common.ActivitiesSystem;
+using Cyvinix.Core2.Common.GameSystem;
 using Cyvinix.Core2.Common.RewardSystem;
 using Lime;
 using Quarenia.GoogleServices;
@@ -72,6 +74,12 @@ public class CyvaNexATests
 	private class PurchaseEnvironment : InGamePurchaseManager.IEnvironment { }
 
 	private class ShopActivity : Activity { }
+
+	/// <summary>A widget whose scene is built when the test says so, as loading the scene does.</summary>
+	private class Scene : Widget
+	{
+		public void Build() => NotifyOnBuilt();
+	}
 
 	[Fact]
 	public void GoogleSignInAuthorizesTheManagerOnlyWithAnAccount()
@@ -146,5 +154,34 @@ public class CyvaNexATests
 		Assert.Equal(new[] { true, false }, results);
 		Assert.Equal(20, SoftCurrency.Balance);
 		Assert.Equal(1, gem.Applied);
+	}
+
+	[Fact]
+	public void AnInPlaceRewardTakenOutOfTheGameIsNoLongerHeld()
+	{
+		TestGame.Ensure();
+		// The game's environment setup, which tells nodes when they enter or leave the game.
+		Cyvinix.Core1.Common.CitrusEnvironment.Setup();
+		if (InPlaceRewardManager.Instance == null)
+			InPlaceRewardManager.Activate();
+		var placed = PlaceAndTakeOut();
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		GC.Collect();
+		Assert.False(placed.IsAlive);
+
+		// The reward is offered while it is in the game, then its widget leaves the game.
+		static WeakReference PlaceAndTakeOut()
+		{
+			var widget = new Scene();
+			var reward = new InPlaceRewardManager.InPlaceRewardComponent { Enabled = true, RewardId = "chest" };
+			widget.Components.Add(reward);
+			Game.Root.Nodes.Add(widget);
+			widget.Build();
+			TestGame.Frame();
+			widget.Unlink();
+			TestGame.Frame();
+			return new WeakReference(reward);
+		}
 	}
 }

@@ -160,6 +160,7 @@ namespace CyvaNex.Common.InPlaceReward
 				
 				consumerLock?.Free();
 				consumerLock = null;
+				RewardsManager.Instance.UnregisterProvider(this);
 			}
 
 			private void OnFillState(bool animated)
@@ -175,7 +176,7 @@ namespace CyvaNex.Common.InPlaceReward
 				}
 				
 				// The null check keeps repeated fills from registering and locking again. The
-				// provider is registered here but never unregistered in the code shown.
+				// provider is registered here and unregistered when the state is cleaned.
 				if (consumerLock == null)
 				{
 					RewardsManager.Instance.RegisterProvider(this, RewardSystemPriority);
