@@ -71,7 +71,7 @@ namespace Quarenia.Network
 
 		private RequestBatch<TResponse> GetBatch<TResponse>(IRequestAction requestAction, RequestParams requestParams)
 		{
-			// AlwaysNew batches are not stored in the map, so they are never shared with other
+			// NoBatch batches are not stored in the map, so they are never shared with other
 			// requests.
 			if (requestParams.BatchingType == BatchingType.NoBatch)
 				return new RequestBatch<TResponse>(cachingStrategy);

@@ -14,7 +14,7 @@ namespace Match3.Game
 
 		/// <summary>
 		/// Depends on enum order: marbles run from ItemMarble1 to ItemRandom6, with the resource
-		/// marbles (up to ItemOrangeKind) first.
+		/// marbles (up to ItemMarble3) first.
 		/// </summary>
 		public static bool IsMarble(this ItemKind kind)
 		{

@@ -76,8 +76,8 @@ namespace Match3.Game.AdaptiveHints
 		public AdaptiveHintTargets Target => Id.ParseEnum<AdaptiveHintTargets>(false);
 
 		/// <summary>
-		/// Both bonuses must map to a hint target. Equal targets add the Duplicate flag, e.g. two
-		/// line bombs give LineBonus | Duplicate; different ones combine their flags.
+		/// Both bonuses must map to a hint target. Equal targets add the Double flag, e.g. two
+		/// line bombs give LineBonus | Double; different ones combine their flags.
 		/// </summary>
 		public static bool TryGetComboTarget(ItemKind bonus1, ItemKind bonus2, out AdaptiveHintTargets target)
 		{
